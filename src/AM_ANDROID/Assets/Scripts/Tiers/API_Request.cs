@@ -1,0 +1,97 @@
+using SimpleJSON;
+using System.Collections;
+using System.Collections.Generic;
+
+using UnityEngine;
+using UnityEngine.Networking;
+
+public class API_Request
+{
+
+
+	public UnityWebRequest request;
+
+	API_Response response;
+	public const int TIMEOUT = 18; // Tempsà partir duquel on autorise le retry -> afin de ne pas avoir un timeout au dela demandé par l'user
+
+
+	public IEnumerator TimeoutProcess;
+	public delegate void ActionDelegate(API_Response response, Hashtable passedParams = null);
+	private ActionDelegate myCallback;
+	public MonoBehaviour myContext;
+
+	public Hashtable myPassedParams;
+
+	private bool canRetry;
+
+	public API_Request(UnityWebRequest request, MonoBehaviour context, ActionDelegate callback, Hashtable passingParams = null)
+	{
+		this.request = request;
+		myCallback = callback;
+		myContext = context;
+		this.myPassedParams = passingParams;
+
+
+		TimeoutProcess = WaitForTimeout();
+		myContext.StartCoroutine(TimeoutProcess);
+
+
+		// -------- Switch to response
+		response = new API_Response(callback, this);
+
+		myContext.StartCoroutine(WaitRequest(this.request.Send()));
+	}
+
+	IEnumerator WaitRequest(AsyncOperation www)
+	{
+		yield return www;
+		myContext.StartCoroutine(response.WaitOneFrame());
+	}
+
+	/**
+     * Relance la requête
+     */
+	public void Retry()
+	{
+		request.Abort();
+		canRetry = false;
+		TimeoutProcess = WaitForTimeout();
+		myContext.StartCoroutine(TimeoutProcess);
+		request.Send();
+	}
+
+	/**
+     * Retry puis timeout
+     */
+	IEnumerator WaitForTimeout()
+	{
+		yield return new WaitForSeconds((float)TIMEOUT);
+
+		if (canRetry)
+		{//premier timeout atteint on retente
+			Retry();
+		}
+		else
+		{
+			Debug.Log("Request progress:" + request.downloadProgress);
+			myCallback(new API_Response("Reached the defined timeout", API_Response.State.ERROR, 408), myPassedParams);
+			Abort();    // deuxieme timeout atteint on stoppe
+		}
+
+		TimeoutProcess = null;
+	}
+
+	/**
+     * Termine la requête
+     */
+	public void Abort()
+	{
+
+		if (request != null && !request.isDone)
+		{
+			myContext.StopCoroutine(TimeoutProcess);
+			request.Abort();
+		}
+	}
+
+}

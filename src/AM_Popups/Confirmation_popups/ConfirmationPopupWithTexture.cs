@@ -1,0 +1,43 @@
+using AircraftConfigurationConstants;
+using AM;
+using AM.API;
+using DG.Tweening;
+using APIJSON.SHOP.WORKSHOP;
+using Tracking;
+using UnityEngine;
+using Event = Tracking.Event;
+
+public class ConfirmationPopupWithTexture : ConfirmationPopup
+{
+    [SerializeField]
+    private UITexture _uiTexture;
+    
+    [SerializeField]
+    private UILabel _titleLabel;
+    
+    #region META_DATA
+
+    public void SetTexture(Texture texture)
+    {
+        _uiTexture.mainTexture = texture;
+    }
+    
+    public void SetTextureWithCustomSize(Texture texture, int width, int height)
+    {
+        _uiTexture.width = width;
+        _uiTexture.height = height;
+        _uiTexture.mainTexture = texture;
+    }
+    
+    public void UpdatePopupButton1Label(string button1Label)
+    {
+        Button1Label.text = button1Label;
+    }
+    
+    public void UpdatePopupTitleLabel(string titleLabel)
+    {
+        _titleLabel.text = titleLabel;
+    }
+    
+    #endregion META_DATA
+}

@@ -1,0 +1,10 @@
+using APIJSON.GLOBAL;
+
+namespace APIJSON.ACCOUNT.COUPON_CODE
+{
+    [System.Serializable]
+    public class CouponCode : BaseMessage
+    {
+
+    }
+}

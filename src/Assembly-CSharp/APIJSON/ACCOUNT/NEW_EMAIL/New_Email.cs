@@ -1,0 +1,10 @@
+using APIJSON.GLOBAL;
+
+namespace APIJSON.ACCOUNT.NEW_EMAIL
+{
+    [System.Serializable]
+    public class New_Email : BaseMessage
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using APIJSON.GLOBAL;
+
+namespace APIJSON.ACCOUNT.NEW_PASSWORD
+{
+    [System.Serializable]
+    public class New_Password : BaseMessage
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using APIJSON.GLOBAL;
+
+namespace APIJSON.ACCOUNT.RESET
+{
+    [System.Serializable]
+    public class Reset: BaseMessage
+    {
+
+    }
+}

@@ -1,0 +1,7 @@
+public class FooterBackButton : FooterSimpleButton
+{
+	protected override void ButtonPressed()
+	{
+		AMPopupManager.BackButtonPressed();
+	}
+}

@@ -1,0 +1,105 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Networking;
+using APIJSON.ALERTS;
+
+public class API_AM_ALERTS : MonoBehaviour
+{
+    
+	public delegate void OnNewsRequestFinishedHandler(NewsResult newsResult);
+	public event OnNewsRequestFinishedHandler OnNewsRequestFinished;
+    
+	public delegate void OnAlertsRequestFinishedHandler(AlertResult alertResult);
+	public event OnAlertsRequestFinishedHandler OnAlertsRequestFinished;
+
+	private float requestStartNews;
+	#region news
+
+	public void RequestNews ()
+    {
+		RequestNewsRoutine ();
+	}
+
+	void RequestNewsRoutine ()
+    {
+        requestStartNews = Time.time;
+
+		string uri = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/news/" + API_AM_Info._deviceId + "/" + API_AM_Info.VERSION_CODE + "/android?access_token=");
+
+		API_Request newsRequest = new API_Request(UnityWebRequest.Get(uri), this, HandleNewsDelegate, null);
+
+	}
+
+	void HandleNewsDelegate (API_Response response, Hashtable passedParams) {
+		if (response.state == API_Response.State.Success) {
+
+			NewsResult newsResult = JsonUtility.FromJson<NewsResult> (response.responseMessage);
+			NewsRequestFinished (newsResult);
+            AM.SendEvent("News", Time.time - requestStartNews);
+        } else {
+			Debug.Log ("Error in RequestNewsRoutine:" + response.responseMessage);
+            AM.RequestFailed("News", response.responseMessage);
+            if (response.isUnauthorized())
+            {
+                AM.API.User.Refresh(() =>
+                {
+                    RequestNews();
+                });
+            }
+        }
+        StartCoroutine(HandleNewsRoutine());
+    }
+
+    private IEnumerator HandleNewsRoutine()
+    {
+        while (!ResumeCompagnie.loaded)
+        {
+            yield return null;
+        }
+        MessageCountUpdater.UpdateText();
+    }
+
+	void NewsRequestFinished (NewsResult newsResult) {
+		if (OnNewsRequestFinished != null) {
+			OnNewsRequestFinished (newsResult);
+		}
+	}
+	#endregion
+
+	#region alerts
+	public void RequestAlerts ()
+    {
+		RequestAlertsRoutine ();
+	}
+
+	void RequestAlertsRoutine ()
+    {
+        string uri = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/alert/" + API_AM_Info._deviceId + "/" + API_AM_Info.VERSION_CODE + "?access_token=");
+		Debug.Log ("Alerts:" + uri);
+
+        API_Request alertsRequest = new API_Request(UnityWebRequest.Get(uri), this, HandleAlertsDelegate, null);
+
+	}
+	void HandleAlertsDelegate (API_Response response, Hashtable passedParams) {
+		if (response.state == API_Response.State.Success) {
+
+			AlertResult alertResult = JsonUtility.FromJson<AlertResult> (response.responseMessage);
+			AlertsRequestFinished (alertResult);
+		} else {
+			Debug.Log ("Error in RequestAlertsRoutine:" + response.responseMessage);
+            AM.RequestFailed("Alerts", response.responseMessage);
+            if (response.isUnauthorized())
+            {
+                AM.API.User.Refresh();
+            }
+        }
+    }
+
+	void AlertsRequestFinished (AlertResult alertResult) {
+		if (OnAlertsRequestFinished != null) {
+			OnAlertsRequestFinished (alertResult);
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class iPhoneXActiveObject : MonoBehaviour
+{
+	private void Start()
+    {
+        if (iPhoneXLayoutHandler.IsiPhoneX)
+        {
+            gameObject.SetActive(true);
+        }
+        else
+        {
+            gameObject.SetActive(false);
+        }
+    }    
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AircraftCategory : MonoBehaviour {
+    [HideInInspector]
+    public string type; //aircrafttype
+}

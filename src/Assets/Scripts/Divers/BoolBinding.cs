@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BoolBinding : MonoBehaviour {
+
+    public bool isTrue;
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class AmPlusSocialProofUpdater : MonoBehaviour
+{
+    [Header("AmPlus Social Proof Items")]
+    [SerializeField]
+    private GameObject[] _socialProofObjectsToActivate = null;
+
+    private WaitWhile _waitWhile;
+
+    // ##### MONOBEHAVIOUR METHODS ##### //
+    private void OnEnable()
+    {
+        LoadingHandler.OnAmPlusStatusUpdated += RefreshSocialProof;
+        ResourcesUpdater.OnAmPlusStatusUpdated += RefreshSocialProof;
+        ShopPurchasableAmPlus.OnAmPlusStatusUpdated += RefreshSocialProof;
+        API_AM_USER.OnAmPlusStatusUpdated += RefreshSocialProof;
+        RefreshSocialProof();
+    }
+
+    private void OnDisable()
+    {
+        LoadingHandler.OnAmPlusStatusUpdated -= RefreshSocialProof;
+        ResourcesUpdater.OnAmPlusStatusUpdated -= RefreshSocialProof;
+        ShopPurchasableAmPlus.OnAmPlusStatusUpdated -= RefreshSocialProof;
+        API_AM_USER.OnAmPlusStatusUpdated -= RefreshSocialProof;
+    }
+
+    private void RefreshSocialProof()
+    {
+        foreach(GameObject goToActivate in _socialProofObjectsToActivate)
+        {
+            goToActivate.SetActive(API_AM_Info.IsAMPlus);
+        }
+
+    }
+}

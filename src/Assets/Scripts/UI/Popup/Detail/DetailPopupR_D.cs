@@ -1,0 +1,206 @@
+using System;
+using DG.Tweening;
+using UnityEngine;
+using I2.Loc;
+
+public class DetailPopupR_D : MonoBehaviour
+{
+    private int indexLastEventUnlocked = -1;
+
+    [SerializeField]
+    private UILabel titleLabel;
+
+    [SerializeField]
+    private UILabel subTitleLabel;
+
+    [SerializeField]
+    private UILabel timeLabel;
+
+    [SerializeField]
+    private UILabel descriptionLabel;
+
+    [SerializeField]
+    private RDLevelData[] levelDescription;
+
+    [SerializeField]
+    private UILabel priceLabel;
+
+    [SerializeField]
+    private UIEventTrigger bluebarTrigger;
+
+    [SerializeField]
+    private UILabel bluebarLabel;
+
+    [SerializeField]
+    private UISprite spriteLastEventUnlocked;
+
+    [Serializable]
+    public class RDLevelData
+    {
+        public UILabel descriptionLabel;
+        public GameObject toggle;
+        public GameObject toggleHighlight;
+    }
+
+    public void SetContent(APIJSON.RESEARCH.Item item)
+    {
+        this.indexLastEventUnlocked = -1;
+        base.gameObject.SetActive(true);
+        base.GetComponent<TweenScale>().PlayForward();
+        this.titleLabel.text = "[007ECA]" + item.title.ToUpper() + "[-]\n" + item.subtitle.ToUpper();
+        this.timeLabel.text = "-";
+        this.descriptionLabel.GetComponent<UILabel>().text = item.description;
+
+        string str = API_AM_Info.IsSpeed ? " :time_irl:" : string.Empty;
+
+        double num = 0.0;
+        for (int i = 0; i < item.steps.Length; i++)
+        {
+            this.levelDescription[i].descriptionLabel.text = item.steps[i].details;
+            this.levelDescription[i].descriptionLabel.width = (AMTools.IsHd ? 1080 : 540);
+            this.levelDescription[i].toggleHighlight.SetActive(value: false);
+            if (!item.steps[i].unlocked && num == 0.0)
+            {
+                num = item.steps[i].price;
+                var timeSpan = TimeSpan.FromSeconds(item.steps[i].duration);
+                if (timeSpan.TotalHours >= 24.0)
+                {
+                    switch (LocalizationManager.CurrentLanguage)
+                    {
+                        case "French":
+                            this.timeLabel.text = string.Format("{0:00}J {1:00}H {2:00}M",
+                                timeSpan.Days, timeSpan.Hours, timeSpan.Minutes) + str;
+                            break;
+                        case "English":
+                            this.timeLabel.text = string.Format("{0:00}D {1:00}H {2:00}M",
+                                timeSpan.Days, timeSpan.Hours, timeSpan.Minutes) + str;
+                            break;
+                        case "German":
+                            this.timeLabel.text = string.Format("{0:00}T {1:00}S {2:00}M",
+                                timeSpan.Days, timeSpan.Hours, timeSpan.Minutes) + str;
+                            break;
+                        default:
+                            this.timeLabel.text = string.Format("{0:00}D {1:00}H {2:00}M",
+                                timeSpan.Days, timeSpan.Hours, timeSpan.Minutes) + str;
+                            break;
+                    }
+                }
+                else
+                {
+                    this.timeLabel.text = string.Format("{0:00}H {1:00}M", timeSpan.Hours, timeSpan.Minutes) + str;
+                }
+            }
+            else if (item.steps[i].unlocked)
+            {
+                this.levelDescription[i].toggle.SetActive(value: true);
+                this.indexLastEventUnlocked = i;
+            }
+        }
+
+        for (int i = item.steps.Length; i < 4; i++)
+        {
+            this.levelDescription[i].descriptionLabel.text = "";
+        }
+
+        this.priceLabel.text = AMTools.FormatNumberWithSeparator(num, false, false, false);
+        this.bluebarTrigger.onClick.Clear();
+        SetLastLevelUnlocked(item);
+    }
+
+    public void SetContent(APIJSON.RESEARCH.Item item, string stepId)
+    {
+        this.indexLastEventUnlocked = -1;
+        base.gameObject.SetActive(true);
+        base.GetComponent<TweenScale>().PlayForward();
+        this.titleLabel.text = "[007ECA]" + item.title.ToUpper() + "[-]\n" + item.subtitle.ToUpper();
+        this.timeLabel.text = "-";
+        this.descriptionLabel.GetComponent<UILabel>().text = item.description;
+
+        double num = 0.0;
+        for (int num2 = 0; num2 < item.steps.Length; num2++)
+        {
+            this.levelDescription[num2].descriptionLabel.text = item.steps[num2].details;
+            this.levelDescription[num2].descriptionLabel.width = (AMTools.IsHd ? 1080 : 540);
+            if (item.steps[num2].stepId.ToString() == stepId)
+            {
+                this.levelDescription[num2].descriptionLabel.UpdateNGUIText();
+                Vector2 vector2 = NGUIText.CalculatePrintedSize(item.steps[num2].details);
+                this.levelDescription[num2].toggleHighlight.SetActive(value: true);
+                this.levelDescription[num2].toggleHighlight.GetComponent<UISprite>()
+                    .SetDimensions((int)vector2.x + (AMTools.IsHd ? 8 : 4), (int)vector2.y + (AMTools.IsHd ? 4 : 2));
+            }
+            else
+            {
+                this.levelDescription[num2].toggleHighlight.SetActive(value: false);
+            }
+
+            string str = API_AM_Info.IsSpeed ? " :time_irl:" : string.Empty;
+
+            if (!item.steps[num2].unlocked && num == 0.0)
+            {
+                num = item.steps[num2].price;
+                var timeSpan2 = TimeSpan.FromSeconds(item.steps[num2].duration);
+                if (timeSpan2.TotalHours >= 24.0)
+                {
+                    switch (LocalizationManager.CurrentLanguage)
+                    {
+                        case "French":
+                            this.timeLabel.text = string.Format("{0:00}J {1:00}H {2:00}M", timeSpan2.Days,
+                                timeSpan2.Hours, timeSpan2.Minutes) + str;
+                            break;
+                        case "German":
+                            this.timeLabel.text = string.Format("{0:00}T {1:00}S {2:00}M", timeSpan2.Days,
+                                timeSpan2.Hours, timeSpan2.Minutes) + str;
+                            break;
+                        default:
+                            this.timeLabel.text = string.Format("{0:00}D {1:00}H {2:00}M", timeSpan2.Days,
+                                timeSpan2.Hours, timeSpan2.Minutes) + str;
+                            break;
+                    }
+                }
+                else if (LocalizationManager.CurrentLanguage == "German")
+                {
+                    this.timeLabel.text = string.Format("{0:00}S {1:00}M", timeSpan2.Hours, timeSpan2.Minutes) + str;
+                }
+                else
+                {
+                    this.timeLabel.text = string.Format("{0:00}H {1:00}M", timeSpan2.Hours, timeSpan2.Minutes) + str;
+                }
+            }
+            else if (item.steps[num2].unlocked)
+            {
+                this.levelDescription[num2].toggle.SetActive(value: true);
+                this.indexLastEventUnlocked = num2;
+            }
+        }
+
+        for (int num2 = item.steps.Length; num2 < 4; num2++)
+        {
+            this.levelDescription[num2].descriptionLabel.text = "";
+        }
+
+        this.priceLabel.text = AMTools.FormatNumberWithSeparator(num, false, false, false);
+        this.bluebarTrigger.onClick.Clear();
+        SetLastLevelUnlocked(item);
+    }
+
+    private void SetLastLevelUnlocked(APIJSON.RESEARCH.Item item)
+    {
+        if (indexLastEventUnlocked == -1)
+        {
+            subTitleLabel.text = item.effectName;
+            spriteLastEventUnlocked.gameObject.SetActive(value: false);
+        }
+        else
+        {
+            subTitleLabel.text = item.effectName;
+            spriteLastEventUnlocked.gameObject.SetActive(value: true);
+            spriteLastEventUnlocked.transform.localPosition = new Vector3(
+                levelDescription[indexLastEventUnlocked].descriptionLabel.transform.localPosition.x +
+                levelDescription[indexLastEventUnlocked].descriptionLabel.printedSize.x / 2f +
+                levelDescription[indexLastEventUnlocked].toggle.transform.localPosition.x / 2f,
+                levelDescription[indexLastEventUnlocked].descriptionLabel.transform.localPosition.y, 0f);
+            spriteLastEventUnlocked.width = ((int)levelDescription[indexLastEventUnlocked].descriptionLabel.printedSize.x + levelDescription[indexLastEventUnlocked].toggle.GetComponent<UISprite>().width + (AMTools.IsHd ? 30 : 15));
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class BobNotificationBadge : NotificationBadge
+{
+    public override void SetBadge()
+    {
+        if (ShouldDisplayBadge())
+        {
+            BadgeSpriteObject.SetActive(true);
+            BadgeCountLabel.text = "!";
+        }
+        else
+        {
+            BadgeSpriteObject.SetActive(false);
+        }
+    }
+
+    public override bool ShouldDisplayBadge()
+    {
+        return GameNotificationHandler.instance != null
+            && GameNotificationHandler.instance.notification != null
+            && GameNotificationHandler.instance.notification.bobIsFree;
+    }
+}

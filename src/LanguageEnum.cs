@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class LanguageEnum : MonoBehaviour {
+	public LanguageEnum.Language language;
+
+	public enum Language
+	{
+		French, English
+	}
+}

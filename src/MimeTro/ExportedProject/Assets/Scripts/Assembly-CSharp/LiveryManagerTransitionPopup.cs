@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class LiveryManagerTransitionPopup : TransitionPopup
+{
+
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}

@@ -1,0 +1,12 @@
+using AM;
+using DG.Tweening;
+using Functions;
+using Helper;
+using I2.Loc;
+using TMPro;
+using UnityEngine;
+using AM.Special;
+
+public class ResumeCompagnieOld : MonoBehaviour
+{
+}

@@ -1,0 +1,1 @@
+public class HelpPanelFactory : HomePopupFactory<HelpPanel> { }

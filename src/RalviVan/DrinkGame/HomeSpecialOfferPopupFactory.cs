@@ -1,0 +1,1 @@
+public class HomeSpecialOfferPopupFactory : HomePopupFactory<SpecialOffer> {}

@@ -1,0 +1,7 @@
+public class WaitingListButton : HomePageButton
+{
+    protected override void ButtonAction()
+    {
+        PopupOpener.OpenOverlayWaitingList();
+    }
+}

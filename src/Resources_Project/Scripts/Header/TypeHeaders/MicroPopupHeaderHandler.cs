@@ -1,0 +1,7 @@
+namespace Header
+{
+    [System.Serializable]
+    public class MicroPopupHeaderHandler : HeaderHandler
+    {
+    }
+}

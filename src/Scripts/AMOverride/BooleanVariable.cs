@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName="Scriptables/BoolVariable")]
+public class BooleanVariable : ScriptableObject
+{
+    public bool Value;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class SubMenuCategoryItem : MonoBehaviour {
+  public SubMenu.SubMenuCategory category;
+}

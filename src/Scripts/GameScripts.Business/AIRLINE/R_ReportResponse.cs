@@ -1,0 +1,11 @@
+using System;
+using APIJSON.GLOBAL;
+
+namespace APIJSON.AIRLINE
+{
+	[Serializable]
+	public class ReportResponse : BaseMessage
+	{
+		public int reportsLeft;
+	}
+}

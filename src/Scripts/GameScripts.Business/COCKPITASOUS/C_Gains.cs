@@ -1,0 +1,13 @@
+using System;
+using APIJSON.GLOBAL;
+
+namespace APIJSON.COCKPITASOUS
+{
+	[Serializable]
+	public class Gains
+	{
+		public int[] lots;
+
+		public Label label;
+	}
+}

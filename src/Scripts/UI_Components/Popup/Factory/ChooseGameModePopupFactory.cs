@@ -1,0 +1,4 @@
+public class ChooseGameModePopupFactory : HomePopupFactory<ChooseGameModePopup>
+{
+
+}

@@ -1,0 +1,3 @@
+public class RatingDontLikeAppPopupFactory : HomePopupFactory<ConfirmationPopup>
+{
+}

@@ -1,0 +1,3 @@
+public class RatingStep1PopupFactory : HomePopupFactory<ConfirmationPopup>
+{
+}

@@ -1,0 +1,3 @@
+public class RatingStep2PopupFactory : HomePopupFactory<ConfirmationPopup>
+{
+}

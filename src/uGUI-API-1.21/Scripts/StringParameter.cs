@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StringParameter : MonoBehaviour {
+	
+	public string _value = "default";
+}
