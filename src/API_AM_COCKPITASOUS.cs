@@ -196,4 +196,27 @@ public class API_AM_COCKPITASOUS : MonoBehaviour
 		if (OnCockpitASousValidateAdsRequestFinished != null)
 			OnCockpitASousValidateAdsRequestFinished (validateAds);
 	}
+
+	// The second exchange offer of the rules
+	public void RequestCockpitASousExchange2()
+	{
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/cockpitASous/exchange" + "?access_token=");
+		Hashtable form = new Hashtable { { "exchange", 2 } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.COCKPITASOUS.Exchange result = JsonUtility.FromJson<APIJSON.COCKPITASOUS.Exchange>(response.responseMessage);
+				CockpitASousExchangeRequestFinished(result);
+				AM.SendEvent("CockpitASousExchange2", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("CockpitASousExchange2", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestCockpitASousExchange2());
+			}
+		});
+	}
 }

@@ -4,7 +4,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
 using APIJSON;
-using AM.API;
+using static AM; // AM is the API root class
 using Facebook.Unity;
 
 public class API_AM_SHOP : MonoBehaviour

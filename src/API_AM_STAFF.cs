@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
-using AM.API;
+using static AM; // AM is the API root class
 using System.Collections;
 using APIJSON;
 

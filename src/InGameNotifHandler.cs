@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class InGameNotifHandler : MonoBehaviour {
+public partial class InGameNotifHandler : MonoBehaviour {
 
 	public TweenPosition tween;
 	public GameObject SuccessObject, FailObject;

@@ -4,7 +4,7 @@ using APIJSON.USER;
 using APIJSON.HUBS;
 using System;
 using System.Collections.Generic;
-using AM.API;
+using static AM; // AM is the API root class
 using System.Linq;
 
 public class TutoElement9 : ATutoElement

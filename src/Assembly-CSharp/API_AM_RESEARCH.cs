@@ -417,4 +417,28 @@ public class API_AM_RESEARCH : MonoBehaviour
             OnResearchResetRequestFinished(message);
         }
     }
+
+    public delegate void OnResearchFullTreeRequestFinishedHandler(ResearchTreeSlug researchTreeRequest);
+    public event OnResearchFullTreeRequestFinishedHandler OnResearchFullTreeRequestFinished;
+
+    public void RequestResearchFullTree()
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/research/tree" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				ResearchTreeSlug result = JsonUtility.FromJson<ResearchTreeSlug>(response.responseMessage);
+				if (OnResearchFullTreeRequestFinished != null) OnResearchFullTreeRequestFinished(result);
+				AM.SendEvent("ResearchFullTree", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("ResearchFullTree", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestResearchFullTree());
+			}
+		});
+    }
 }

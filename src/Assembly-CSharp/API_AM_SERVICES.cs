@@ -177,4 +177,28 @@ public class API_AM_SERVICES : MonoBehaviour {
             OnServiceBonusSendFinished(json);
         }
     }
+
+    public delegate void OnServicesFullTreeRequestFinishedHandler(APIJSON.SERVICES_3_0.ServicesFullTreeResult servicesFullTreeResult);
+    public event OnServicesFullTreeRequestFinishedHandler OnServicesFullTreeRequestFinished;
+
+    public void RequestServicesFullTree()
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/services/tree" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.SERVICES_3_0.ServicesFullTreeResult result = JsonUtility.FromJson<APIJSON.SERVICES_3_0.ServicesFullTreeResult>(response.responseMessage);
+				if (OnServicesFullTreeRequestFinished != null) OnServicesFullTreeRequestFinished(result);
+				AM.SendEvent("ServicesFullTree", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("ServicesFullTree", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestServicesFullTree());
+			}
+		});
+    }
 }

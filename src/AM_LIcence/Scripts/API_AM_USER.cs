@@ -21,9 +21,9 @@ public class API_AM_USER : MonoBehaviour
 
 	public delegate void OnBadConnectionHandler();
 
-	public delegate void OnPasswordRegenHandler(JSONNode message);
+	public delegate void OnPasswordRegenHandler(APIJSON.GLOBAL.BaseMessage message);
 
-	public delegate void OnPasswordRegenFailedWithInfosHandler(JSONNode node);
+	public delegate void OnPasswordRegenFailedWithInfosHandler(APIJSON.GLOBAL.BaseMessage node);
 
 	public delegate void OnPasswordRegenFailedHandler(API_Response response);
 
@@ -62,6 +62,18 @@ public class API_AM_USER : MonoBehaviour
 	public event OnServerListFailedHandler OnServerListFailed;
 
 	public APIJSON.USER.ServerList CurrentServerList = null;
+
+	public delegate void OnPushTokenUnregisteredHandler(APIJSON.GLOBAL.BaseMessage message);
+
+	public event OnPushTokenUnregisteredHandler OnPushTokenUnregistered;
+
+	public event Action OnAmPlusStatusUpdated;
+
+	public void InvokeAmPlusStatusUpdated()
+	{
+		if (OnAmPlusStatusUpdated != null)
+			OnAmPlusStatusUpdated();
+	}
 
 	public void LoginFailed(int code, string message = null, Hashtable hash = null)
 	{
@@ -202,6 +214,17 @@ public class API_AM_USER : MonoBehaviour
 		}
 	}
 
+	// force: a new refresh even while one is in flight (account switch)
+	public void Refresh(Action callback, bool force)
+	{
+		if (force && RefreshTokenCoroutine != null)
+		{
+			StopCoroutine(RefreshTokenCoroutine);
+			RefreshTokenCoroutine = null;
+		}
+		Refresh(callback);
+	}
+
 	public void Refresh(Action callback = null)
 	{
 		if (RefreshTokenCoroutine == null)
@@ -287,15 +310,21 @@ public class API_AM_USER : MonoBehaviour
 
 	public void UnregisterPushToken()
 	{
-		StartCoroutine(UnregisterPushTokenRoutine());
+		UnregisterPushToken(API_AM_Info._id_player, API_AM_Info.BASE_URL, API_AM_Info._access_token);
 	}
 
-	private IEnumerator UnregisterPushTokenRoutine()
+	// Logout's form: the account, its server and its token are passed since the session is being cleared
+	public void UnregisterPushToken(int id, string baseURL, string token)
+	{
+		StartCoroutine(UnregisterPushTokenRoutine(id, baseURL, token));
+	}
+
+	private IEnumerator UnregisterPushTokenRoutine(int id, string baseURL, string token)
 	{
 		yield return AM.API.Network.CheckInternet();
 		if (API_AM_Info.internetReachable)
 		{
-			string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/device/update/" + API_AM_Info._deviceId + "?access_token=");
+			string url = baseURL + "/" + id + "/device/update/" + API_AM_Info._deviceId + "?access_token=" + token;
 			Debug.Log("UnregisterToken:" + API_AM_Info._deviceId);
 			Hashtable hash = new Hashtable();
 			hash.Add("deviceName", SystemInfo.deviceModel);
@@ -309,10 +338,11 @@ public class API_AM_USER : MonoBehaviour
 
 	private void HandleUnregisterPushTokenActionDelegate(API_Response response, Hashtable passedParams)
 	{
-		if (response.state == API_Response.ResponseState.OK)
-		{
-			Debug.Log("OK");
-		}
+		APIJSON.GLOBAL.BaseMessage message = response.state == API_Response.ResponseState.OK
+			? JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage)
+			: new APIJSON.GLOBAL.BaseMessage(response.responseCode, response.responseMessage);
+		if (OnPushTokenUnregistered != null)
+			OnPushTokenUnregistered(message);
 	}
 
 	private void RegisterPushToken(string userID, string pushToken)
@@ -533,13 +563,13 @@ public class API_AM_USER : MonoBehaviour
 		}
 	}
 
-	private void PasswordRegen(JSONNode message)
+	private void PasswordRegen(APIJSON.GLOBAL.BaseMessage message)
 	{
 		if (OnPasswordRegen != null)
 			OnPasswordRegen(message);
 	}
 
-	private void PasswordRegenFailedWithInfos(JSONNode node)
+	private void PasswordRegenFailedWithInfos(APIJSON.GLOBAL.BaseMessage node)
 	{
 		if (OnPasswordRegenFailedWithInfos != null)
 		{
@@ -579,14 +609,13 @@ public class API_AM_USER : MonoBehaviour
 	{
 		if (response.state == API_Response.ResponseState.OK)
 		{
-			var N = JSON.Parse(response.responseMessage);
-			PasswordRegen(N);
+			PasswordRegen(JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage));
 		}
 		else
 		{
 			Debug.Log("Error in RegenPasswordRoutine:" + response);
 			if(response.responseCode == (int)HttpStatusCode.Accepted)
-				PasswordRegenFailedWithInfos(JSON.Parse(response.responseMessage));
+				PasswordRegenFailedWithInfos(JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage));
 			else
 				PasswordRegenFailed(response);
 		}

@@ -1,7 +1,7 @@
 using AircraftConfigurationConstants;
 using APIJSON.SHOP.WORKSHOP;
-using AM;
-using AM.API;
+using static AM; // AM is the API root class
+using static AM; // AM is the API root class
 using DG.Tweening;
 using APIJSON.BFA_HUBS;
 using Tracking;

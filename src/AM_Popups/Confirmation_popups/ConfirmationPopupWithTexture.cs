@@ -1,6 +1,6 @@
 using AircraftConfigurationConstants;
-using AM;
-using AM.API;
+using static AM; // AM is the API root class
+using static AM; // AM is the API root class
 using DG.Tweening;
 using APIJSON.SHOP.WORKSHOP;
 using Tracking;

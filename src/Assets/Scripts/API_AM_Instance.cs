@@ -62,6 +62,18 @@ public class API_AM_Instance : MonoBehaviour {
     public API_AM_RANKING Ranking;
     [HideInInspector]
     public API_AM_INVESTMENT Investment;
+    [HideInInspector]
+    public API_AM_SKINSSHOP SkinsShop;
+    [HideInInspector]
+    public API_AM_IATA IATA;
+    [HideInInspector]
+    public API_AM_WHEELTCGAME WheelTCGame;
+    [HideInInspector]
+    public API_AM_LOADING Loading;
+    [HideInInspector]
+    public API_AM_MAINTENANCE Maintenance;
+    [HideInInspector]
+    public API_AM_RANKINGTYCOONSEASON RankingTycoonSeason;
 
     public GameObject[] countries;
 
@@ -101,12 +113,22 @@ public class API_AM_Instance : MonoBehaviour {
 			Gifts = gameObject.AddComponent<API_AM_GIFTS>();
 			Ranking = gameObject.AddComponent<API_AM_RANKING>();
 			Investment = gameObject.AddComponent<API_AM_INVESTMENT>();
+			SkinsShop = gameObject.AddComponent<API_AM_SKINSSHOP>();
+			IATA = gameObject.AddComponent<API_AM_IATA>();
+			WheelTCGame = gameObject.AddComponent<API_AM_WHEELTCGAME>();
+			Loading = gameObject.AddComponent<API_AM_LOADING>();
+			Maintenance = gameObject.AddComponent<API_AM_MAINTENANCE>();
+			RankingTycoonSeason = gameObject.AddComponent<API_AM_RANKINGTYCOONSEASON>();
 
             DontDestroyOnLoad (this.gameObject);
 		} else {
 			Destroy(this.gameObject);
 		}
 	}
+
+	public string GetVersion() { return API_AM_Info.APP_VERSION; }
+
+	public string GetVersionCode() { return API_AM_Info.VERSION_CODE; }
 
 	void Start()
 	{

@@ -364,7 +364,7 @@ public class API_AM_AIRCRAFTS : MonoBehaviour
             OnBuyAircraftRequestFinished(boughtAircraft);
     }
 
-    IEnumerator RequestBuyAircraftRoutine(int category, int quantity, string name, int[] values, int hubId)
+    IEnumerator RequestBuyAircraftRoutine(int category, int quantity, string name, int[] values, int hubId, int skinId = -1)
     {
         requestStartDetailAircraft = Time.time;
 
@@ -388,6 +388,7 @@ public class API_AM_AIRCRAFTS : MonoBehaviour
 			hash.Add("seatsFirst", values[2]);
 			hash.Add("payload", values[3]);
             hash.Add("hubId", hubId);
+            if (skinId >= 0) hash.Add("skinId", skinId);
 
 			API_Request request = new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(hash)), this, BuyAircraftDelegate,hash);
 		}
@@ -425,6 +426,12 @@ public class API_AM_AIRCRAFTS : MonoBehaviour
     public void RequestBuyAircraft(int category, int quantity, string name, int[] values, int hubId)
     {
             StartCoroutine(RequestBuyAircraftRoutine(category, quantity, name, values, hubId));
+    }
+
+    // The newer purchase form: the livery that the new aircraft wears
+    public void RequestBuyAircraft(int category, int quantity, string name, int[] values, int hubId, int skinId)
+    {
+            StartCoroutine(RequestBuyAircraftRoutine(category, quantity, name, values, hubId, skinId));
     }
 
 
@@ -797,6 +804,9 @@ public class API_AM_AIRCRAFTS : MonoBehaviour
         StartCoroutine(ExtendLeasingRoutine(aircraftID, days,quickExtend));
     }
 
+    // The newer form names the aircraft for the caller's own messages; the request is the same
+    public void ExtendLeasing(string aircraftID, int days, bool quickExtend, string aircraftName) { ExtendLeasing(aircraftID, days, quickExtend); }
+
     #endregion
 
 
@@ -859,4 +869,54 @@ public class API_AM_AIRCRAFTS : MonoBehaviour
 
 
     #endregion
+
+    public delegate void OnAircraftRepairedHandler(RepairedAircraft repairedAircraft);
+    public event OnAircraftRepairedHandler OnAircraftRepaired;
+    public delegate void OnAllAircraftsOptimizedRequestFinishedHandler(APIJSON.BFA_AIRCRAFT.AircraftsListResult aircraftListResult);
+    public event OnAllAircraftsOptimizedRequestFinishedHandler OnAllAircraftsOptimizedRequestFinished;
+
+    // checkType: the maintenance check asked (A, C or D)
+    public void RepairAircraft(string aircraftID, string checkType)
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/aircraft/" + aircraftID + "/repair" + "?access_token=");
+		Hashtable form = new Hashtable { { "checkType", checkType } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				RepairedAircraft result = JsonUtility.FromJson<RepairedAircraft>(response.responseMessage);
+				if (OnAircraftRepaired != null) OnAircraftRepaired(result);
+				AM.SendEvent("RepairAircraft", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("RepairAircraft", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RepairAircraft(aircraftID, checkType));
+			}
+		});
+    }
+
+    // hubId -1: the aircraft of every hub
+    public void RequestAllAircraftsOptimized(int hubId = -1)
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/bfa/aircraft" + (hubId >= 0 ? "?hubId=" + hubId + "&" : "?") + "access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.BFA_AIRCRAFT.AircraftsListResult result = JsonUtility.FromJson<APIJSON.BFA_AIRCRAFT.AircraftsListResult>(response.responseMessage);
+				if (OnAllAircraftsOptimizedRequestFinished != null) OnAllAircraftsOptimizedRequestFinished(result);
+				AM.SendEvent("AllAircraftsOptimized", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AllAircraftsOptimized", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestAllAircraftsOptimized(hubId));
+			}
+		});
+    }
 }

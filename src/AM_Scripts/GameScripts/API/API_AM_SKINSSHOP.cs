@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
-using AIECSYS;
+// using AIECSYS;
 using APIJSON.BFA_SKINS;
 using APIJSON.SKINSSHOP;
 using APIJSON.GLOBAL;

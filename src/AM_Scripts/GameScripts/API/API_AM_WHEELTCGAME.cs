@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
-using AIECSYS;
+// using AIECSYS;
 using APIJSON.WHEELTCGAME;
 
 public class API_AM_WHEELTCGAME : APIHandler

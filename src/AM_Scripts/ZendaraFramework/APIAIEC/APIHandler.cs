@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
-using AIECSYS;
+// using AIECSYS;
 using APIJSON.GLOBAL;
 
 public abstract class APIHandler : MonoBehaviour 

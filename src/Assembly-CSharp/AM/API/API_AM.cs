@@ -26,6 +26,13 @@ public static class AM {
 		GameAnalyticsSDK.GameAnalytics.NewErrorEvent(GameAnalyticsSDK.GAErrorSeverity.Error, result);
 	}
 	
+	// The newer wrappers' failure path: no answer or a timeout is a lost connection (OnBadConnection); the caller reports the rest
+	public static void BasicErrorManagement(API_Response response) {
+		if(response.responseCode == 0 || response.responseCode == (int)System.Net.HttpStatusCode.RequestTimeout) {
+			API.User.BadConnection();
+		}
+	}
+
 	public static void SendInfoToGA(string eventType, string message) {
 		GameAnalyticsSDK.GameAnalytics.NewErrorEvent(GameAnalyticsSDK.GAErrorSeverity.Info, "Info:" + eventType + ":" + message);
 	}

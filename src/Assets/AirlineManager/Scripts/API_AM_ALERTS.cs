@@ -102,4 +102,27 @@ public class API_AM_ALERTS : MonoBehaviour
 		}
 	}
 	#endregion
+
+    // The words of the day that the player has seen
+    public void MarkAsSeen(System.Collections.Generic.List<int> ids)
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/alert/seen" + "?access_token=");
+		Hashtable form = new Hashtable { { "ids", string.Join(",", ids) } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.GLOBAL.BaseMessage result = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage);
+				
+				AM.SendEvent("AlertsMarkAsSeen", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AlertsMarkAsSeen", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => MarkAsSeen(ids));
+			}
+		});
+    }
 }

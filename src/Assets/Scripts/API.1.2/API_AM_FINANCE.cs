@@ -593,4 +593,77 @@ public class API_AM_FINANCE : MonoBehaviour
         if (OnFinanceStatementFinished != null)
             OnFinanceStatementFinished.Invoke(statementPeriode);
     }
+
+	public delegate void OnTaxesRequestFinishedHandler(APIJSON.FINANCES.TaxesRequest taxesRequest);
+	public event OnTaxesRequestFinishedHandler OnTaxesRequestFinished;
+	public delegate void OnSetPaymentTypeFinishedHandler(APIJSON.FINANCES.PaymentType paymentType);
+	public event OnSetPaymentTypeFinishedHandler OnSetPaymentTypeFinished;
+	public delegate void OnSendExpressLoanEstimationFinishedHandler(APIJSON.FINANCES.ExpressLoanEstimation loanEstimation);
+	public event OnSendExpressLoanEstimationFinishedHandler OnSendExpressLoanEstimationFinished;
+
+	public void RequestTaxes()
+	{
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/finance/taxes" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.FINANCES.TaxesRequest result = JsonUtility.FromJson<APIJSON.FINANCES.TaxesRequest>(response.responseMessage);
+				if (OnTaxesRequestFinished != null) OnTaxesRequestFinished(result);
+				AM.SendEvent("Taxes", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("Taxes", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestTaxes());
+			}
+		});
+	}
+
+	// weekPayment: the taxes are paid each week (else once)
+	public void SetPaymentType(bool weekPayment)
+	{
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/finance/taxes/paymentType" + "?access_token=");
+		Hashtable form = new Hashtable { { "weekPayment", weekPayment ? 1 : 0 } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.FINANCES.PaymentType result = JsonUtility.FromJson<APIJSON.FINANCES.PaymentType>(response.responseMessage);
+				if (OnSetPaymentTypeFinished != null) OnSetPaymentTypeFinished(result);
+				AM.SendEvent("SetPaymentType", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("SetPaymentType", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => SetPaymentType(weekPayment));
+			}
+		});
+	}
+
+	public void ExpressLoanEstimation(string bankId, long amount, int weeks)
+	{
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/finance/bank/" + bankId + "/expressLoan/estimation" + "?access_token=");
+		Hashtable form = new Hashtable { { "amount", amount }, { "duration", weeks } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.FINANCES.ExpressLoanEstimation result = JsonUtility.FromJson<APIJSON.FINANCES.ExpressLoanEstimation>(response.responseMessage);
+				if (OnSendExpressLoanEstimationFinished != null) OnSendExpressLoanEstimationFinished(result);
+				AM.SendEvent("ExpressLoanEstimation", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("ExpressLoanEstimation", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => ExpressLoanEstimation(bankId, amount, weeks));
+			}
+		});
+	}
 }

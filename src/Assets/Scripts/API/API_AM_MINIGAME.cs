@@ -1,3 +1,4 @@
+using APIWebRequest = API_Response; // the newer name of the response
 using SimpleJSON;
 using System.Collections;
 using UnityEngine;

@@ -47,7 +47,7 @@ public class API_AM_NETWORK : MonoBehaviour
         }
     }
 
-    public Coroutine CheckInternet()
+    public Coroutine CheckInternet(bool beforeRequest = false)
     {
         return StartCoroutine(CheckInternetRoutine());
     }

@@ -10,7 +10,7 @@ using Helper;
 using APIJSON.AIRLINE;
 using APIJSON.ALERTS;
 using APIJSON.LOADING;
-using AM.API;
+using static AM; // AM is the API root class
 using DG.Tweening;
 using I2.Loc;
 

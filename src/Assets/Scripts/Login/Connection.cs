@@ -1,5 +1,5 @@
 using System;
-using AM;
+using static AM; // AM is the API root class
 using Facebook.Unity;
 using GooglePlayGames;
 using I2.Loc;
@@ -7,6 +7,7 @@ using UnityEngine;
 
 public static class Connection
 {
+    private static API_AM_USER API_AM_USER { get { return AM.API.User; } } // the newer static form, joined to AM.API.User
     private static int _lastID;
     private static string _baseURL;
     private static string _token;
@@ -187,7 +188,7 @@ public static class Connection
     public static void Logout(int id, string logoutBaseURL, string token, bool deleteLoginAndPassword = true,
         bool goBackToLaunchScreen = true)
     {
-        AM.AM.SendEvent("Logout", -1);
+        AM.SendEvent("Logout", -1);
         AudioManager.Instance.StartIntroTheme();
         WordOfTheDayReconnectionPopup.Instance.CleanContent();
 

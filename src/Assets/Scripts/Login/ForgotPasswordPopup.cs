@@ -1,10 +1,11 @@
-using AM;
+using static AM; // AM is the API root class
 using APIJSON.GLOBAL;
 using I2.Loc;
 using UnityEngine;
 
 public class ForgotPasswordPopup : MicroPopup
 {
+    private static API_AM_USER API_AM_USER { get { return AM.API.User; } } // the newer static form, joined to AM.API.User
     private const string LowNetworkTranslationKey = "Start/LowNetwork";
     private const string GenericErrorTranslationKey = "Start/MissingPasswordPanel/Error";
 

@@ -1,5 +1,5 @@
 using System.Collections;
-using AM;
+using static AM; // AM is the API root class
 using DG.Tweening;
 using Helper;
 using I2.Loc;

@@ -1,5 +1,5 @@
 using System.Linq;
-using AM;
+using static AM; // AM is the API root class
 using I2.Loc;
 using UnityEngine;
 

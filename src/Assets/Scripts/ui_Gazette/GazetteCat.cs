@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using AM;
+using static AM; // AM is the API root class
 using APIJSON;
 using APIJSON.GAZETTE;
 using UnityEngine;

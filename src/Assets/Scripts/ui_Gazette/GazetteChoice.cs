@@ -1,4 +1,4 @@
-using AM;
+using static AM; // AM is the API root class
 using APIJSON.GAZETTE;
 using DG.Tweening;
 using UnityEngine;

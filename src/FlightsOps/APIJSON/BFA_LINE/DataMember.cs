@@ -1,12 +1,12 @@
 using System;
 using APIJSON.BFA_HUBS;
-using APIJSON.BFA_SELL;
-using APIJSON.GAME_CENTER;
+// using APIJSON.BFA_SELL;
+// using APIJSON.GAME_CENTER;
 using APIJSON.IATA;
 using APIJSON.LINE;
-using Ports.PortsUtil;
-using TravelCard;
-using TravelCardResult = APIJSON.GAME_CENTER.TravelCardResult;
+// using Ports.PortsUtil;
+// using TravelCard;
+// using TravelCardResult = APIJSON.GAME_CENTER.TravelCardResult;
 
 namespace APIJSON.BFA_LINE
 {

@@ -1,6 +1,6 @@
 using System;
 using APIJSON.ACCOUNT.SPONSORSHIP;
-using APIJSON.ACCOUNT.WORKSHOP;
+// using APIJSON.ACCOUNT.WORKSHOP;
 using APIJSON.AGENDA;
 using APIJSON.ALERTS;
 using APIJSON.ALLIANCE;
@@ -9,7 +9,7 @@ using APIJSON.GLOBAL;
 using APIJSON.GIFTS;
 using APIJSON.MESSAGES;
 using APIJSON.USER;
-using File = Global.File;
+// using File = Global.File;
 
 namespace APIJSON.EVENT
 {

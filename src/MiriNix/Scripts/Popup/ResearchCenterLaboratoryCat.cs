@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using AMTools = AMTools;
 
 public class ResearchCenterLaboratoryCat : AMPopupCat
 {

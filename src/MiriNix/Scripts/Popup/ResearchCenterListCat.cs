@@ -2,7 +2,6 @@ using APIJSON.RESEARCH;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using AMTools = AMTools;
 
 public class ResearchCenterListCat : AMPopupCat
 {

@@ -3,11 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 
 [RequireComponent (typeof(PopupMovement))]
-public class AMPopup : MonoBehaviour, I_AMPopup
+public partial class AMPopup : MonoBehaviour, I_AMPopup
 {
 	//Public variables and Enums
 	public GameObject RootPanel							= null;
-	public enum Position {Forward = 1, Middle = 0, Backward = -1};
+	public enum Position {Forward = 1, Middle = 0, Backward = -1, FOREGROUND = Middle};
 	public Position PopupPosition;
 	
 	protected HamburgerMenu 	m_hbMenu 				= null;
@@ -170,10 +170,10 @@ public class AMPopup : MonoBehaviour, I_AMPopup
 		PopupPosition = Position.Middle;
 	}	
 	
-	public virtual void	HandleOnBadConnection(){}
+	public virtual void	HandleOnBadConnection(){ ErrorPopup.DisplayConnectionError(_retryAction); }
 }
 
-public class AMPopupCat : MonoBehaviour {
+public partial class AMPopupCat : MonoBehaviour {
 	public string 						categoryName;
 	public GameObject 					rootObject;
 	public AMPopup 						parent;

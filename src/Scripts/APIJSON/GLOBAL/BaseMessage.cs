@@ -14,6 +14,11 @@ namespace APIJSON.GLOBAL
         public DateTime inGameDateTime;
         public DateTime irlDateTime;
         public Pagination paging;
+
+        public BaseMessage() { }
+
+        // A failed answer (timeout, HTTP error) given to the failure events: status 0, the HTTP code as errorCode
+        public BaseMessage(int errorCode, string message) { this.errorCode = errorCode; this.message = fullErrorMessage = message; }
         
         public System.DateTime GetScriptDateTime() => AMTools.GetDateTime(scriptDateTime.date);
         public System.DateTime GetInGameDateTime() => AMTools.GetDateTime(inGameDateTime.date);

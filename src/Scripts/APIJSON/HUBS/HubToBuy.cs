@@ -53,5 +53,6 @@ namespace APIJSON.HUBS
         public int auditBusPassenger;
         public int auditFirstPassenger;
         public int auditCargo;
+        public AuditPercentiles auditPercentiles;
     }
 }

@@ -44,6 +44,8 @@ namespace APIJSON.SERVICES
     [Serializable]
     public class Carac
     {
+        public string name;
+        public string image;
         public string label;
         public double value;
         public string description;

@@ -1,3 +1,4 @@
+using ResponseState = API_Response.State; // the newer name of the response states
 using UnityEngine;
 using System.Collections;
 using UnityEngine.Networking;
@@ -468,5 +469,59 @@ public class API_AM_PLANNING : MonoBehaviour
         {
             OnAircraftPlanningDeleteAllFailed(json);
         }
+    }
+
+    public delegate void OnAircraftPlanningMovedHandler(APIJSON.PLANNING.PlanningMoveResult planningMoved, FlightInfo flight);
+    public event OnAircraftPlanningMovedHandler OnAircraftPlanningMoved;
+    public event OnAircraftPlanningMovedHandler OnAircraftPlanningMoveFailed;
+    public delegate void OnAircraftPlanningSetManyHandler(APIJSON.GLOBAL.BaseMessage response);
+    public event OnAircraftPlanningSetManyHandler OnAircraftPlanningSetMany;
+
+    public void MoveAircraftPlanning(string aircraftID, object takeOffTime, int flightID, FlightInfo flight)
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/planning/move/" + aircraftID + "?access_token=");
+		Hashtable form = new Hashtable { { "planning_id", flightID }, { "takeOffTime", takeOffTime } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.PLANNING.PlanningMoveResult result = JsonUtility.FromJson<APIJSON.PLANNING.PlanningMoveResult>(response.responseMessage);
+				if (result.status == 1) { if (OnAircraftPlanningMoved != null) OnAircraftPlanningMoved(result, flight); }
+				else if (OnAircraftPlanningMoveFailed != null) OnAircraftPlanningMoveFailed(result, flight);
+				AM.SendEvent("AircraftPlanningMove", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AircraftPlanningMove", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => MoveAircraftPlanning(aircraftID, takeOffTime, flightID, flight));
+				else
+					if (OnAircraftPlanningMoveFailed != null) OnAircraftPlanningMoveFailed(null, flight);
+			}
+		});
+    }
+
+    // json: the plannings to copy, as the popup serialized them
+    public void SetManyAircraftPlanning(string json)
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/planning/setMany" + "?access_token=");
+		Hashtable form = new Hashtable { { "planning", json } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.GLOBAL.BaseMessage result = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage);
+				if (OnAircraftPlanningSetMany != null) OnAircraftPlanningSetMany(result);
+				AM.SendEvent("AircraftPlanningSetMany", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AircraftPlanningSetMany", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => SetManyAircraftPlanning(json));
+			}
+		});
     }
 }

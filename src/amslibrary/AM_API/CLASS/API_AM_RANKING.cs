@@ -1,3 +1,4 @@
+using ResponseState = API_Response.State; // the newer name of the response states
 using UnityEngine;
 using System.Collections;
 using UnityEngine.Networking;

@@ -24,9 +24,14 @@ public class API_Request
 
 	private bool canRetry;
 
+	// The newer wrappers' form: a request name (for their logs) and a progress flag come first and last
+	public API_Request(string name, UnityWebRequest request, MonoBehaviour context, ActionDelegate callback, Hashtable passingParams = null, bool reportProgress = false)
+		: this(request, context, callback, passingParams) { }
+
 	public API_Request(UnityWebRequest request, MonoBehaviour context, ActionDelegate callback, Hashtable passingParams = null)
 	{
 		this.request = request;
+		canRetry = true; // the first timeout sends the request once more, the second one fails
 		myCallback = callback;
 		myContext = context;
 		this.myPassedParams = passingParams;
@@ -39,13 +44,14 @@ public class API_Request
 		// -------- Switch to response
 		response = new API_Response(callback, this);
 
-		myContext.StartCoroutine(WaitRequest(this.request.Send()));
+		myContext.StartCoroutine(WaitRequest(this.request, this.request.Send()));
 	}
 
-	IEnumerator WaitRequest(AsyncOperation www)
+	IEnumerator WaitRequest(UnityWebRequest sent, AsyncOperation www)
 	{
 		yield return www;
-		myContext.StartCoroutine(response.WaitOneFrame());
+		if (sent == request) // an attempt replaced by Retry ends unheard
+			myContext.StartCoroutine(response.WaitOneFrame());
 	}
 
 	/**
@@ -57,7 +63,8 @@ public class API_Request
 		canRetry = false;
 		TimeoutProcess = WaitForTimeout();
 		myContext.StartCoroutine(TimeoutProcess);
-		request.Send();
+		request = new UnityWebRequest(request.url, request.method, new DownloadHandlerBuffer(), request.uploadHandler);
+		myContext.StartCoroutine(WaitRequest(request, request.Send()));
 	}
 
 	/**
@@ -70,6 +77,7 @@ public class API_Request
 		if (canRetry)
 		{//premier timeout atteint on retente
 			Retry();
+			yield break; // the retry's own timeout takes over
 		}
 		else
 		{

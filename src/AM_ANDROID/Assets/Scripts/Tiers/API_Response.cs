@@ -12,7 +12,13 @@ public class API_Response
 
 	public List<byte> myDatas;
 
-	public enum State { OK, ERROR };
+	public enum State { OK, ERROR, SUCCESS = OK, Success = OK, success = OK };
+	// Names that other versions of the wrappers test the state with
+	public const State RESPONSE_SUCCESS = State.OK;
+	public static class STATE { public const State OK = State.OK; }
+	public static class States { public const State Success = State.OK; }
+	public static class eStates { public const State ok = State.OK; }
+	public static class ResponseState { public const State OK = State.OK; }
 
 	public API_Request myAPIRequest;
 
@@ -75,6 +81,8 @@ public class API_Response
 			responseMessage = (System.Text.Encoding.UTF8.GetString(myAPIRequest.request.downloadHandler.data));
 		}
 	}
+
+	public bool IsUnauthorized() { return isUnauthorized(); }
 
 	public bool isUnauthorized()
 	{

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using AM;
+using static AM; // AM is the API root class
 using APIJSON.ALERTS;
 using System;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using OnePF;
-using AM;
+using static AM; // AM is the API root class
 
 public class NoAdsHandler : MonoBehaviour {
 

@@ -605,4 +605,51 @@ public class API_AM_LINES : MonoBehaviour
     {
         if (OnShowFlightEnded != null) OnShowFlightEnded(json);
     }
+
+    public delegate void OnAllLinesOptimizedGotHandler(APIJSON.BFA_LINE.RouteListResult json);
+    public event OnAllLinesOptimizedGotHandler OnAllLinesOptimizedGot;
+    public delegate void OnLineEfficiencyFinishedHandler(LineEfficiencyResult result);
+    public event OnLineEfficiencyFinishedHandler OnLineEfficiencyFinished;
+
+    public void RequestAllLinesOptimized(int hubId)
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/bfa/lines?hubId=" + hubId + "&access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.BFA_LINE.RouteListResult result = JsonUtility.FromJson<APIJSON.BFA_LINE.RouteListResult>(response.responseMessage);
+				if (OnAllLinesOptimizedGot != null) OnAllLinesOptimizedGot(result);
+				AM.SendEvent("AllLinesOptimized", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AllLinesOptimized", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestAllLinesOptimized(hubId));
+			}
+		});
+    }
+
+    public void RequestLineEfficiency(int lineId)
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/line/" + lineId + "/efficiency" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				LineEfficiencyResult result = JsonUtility.FromJson<LineEfficiencyResult>(response.responseMessage);
+				if (OnLineEfficiencyFinished != null) OnLineEfficiencyFinished(result);
+				AM.SendEvent("LineEfficiency", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("LineEfficiency", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestLineEfficiency(lineId));
+			}
+		});
+    }
 }

@@ -1,7 +1,7 @@
 using I2.Loc;
 using UnityEngine;
 using System.Collections;
-using AM.API;
+using static AM; // AM is the API root class
 
 public class CardHolderCat : AMPopupCat
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using SimpleJSON;
 using System.Collections;
 using APIJSON.HUBS;
-using ModalPanelManager;
+// using ModalPanelManager;
 using UnityEngine.Networking;
 
 public class API_AM_HUBS : MonoBehaviour
@@ -251,5 +251,76 @@ public class API_AM_HUBS : MonoBehaviour
 		{
 			OnSellHubFinished(json);
 		}
+	}
+
+	public delegate void OnAllHubsOptimizedRequestFinishedHandler(APIJSON.BFA_HUBS.HubsListResult hubsRequest);
+	public event OnAllHubsOptimizedRequestFinishedHandler OnAllHubsOptimizedRequestFinished;
+	public delegate void OnUnfreezeDetailsFinishedHandler(APIJSON.HUBS.UnfreezeDetails unfreezeDetails);
+	public event OnUnfreezeDetailsFinishedHandler OnUnfreezeDetailsFinished;
+	public delegate void OnUnfreezeFinishedHandler(APIJSON.GLOBAL.BaseMessage response);
+	public event OnUnfreezeFinishedHandler OnUnfreezeFinished;
+
+	public void RequestAllHubsOptimized()
+	{
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/bfa/hubs" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.BFA_HUBS.HubsListResult result = JsonUtility.FromJson<APIJSON.BFA_HUBS.HubsListResult>(response.responseMessage);
+				if (OnAllHubsOptimizedRequestFinished != null) OnAllHubsOptimizedRequestFinished(result);
+				AM.SendEvent("AllHubsOptimized", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AllHubsOptimized", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestAllHubsOptimized());
+			}
+		});
+	}
+
+	public void RequestUnfreezeDetails(int hubId)
+	{
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/hub/" + hubId + "/unfreeze" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.HUBS.UnfreezeDetails result = JsonUtility.FromJson<APIJSON.HUBS.UnfreezeDetails>(response.responseMessage);
+				if (OnUnfreezeDetailsFinished != null) OnUnfreezeDetailsFinished(result);
+				AM.SendEvent("UnfreezeDetails", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("UnfreezeDetails", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestUnfreezeDetails(hubId));
+			}
+		});
+	}
+
+	public void RequestUnfreeze(int hubId)
+	{
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/hub/unfreeze" + "?access_token=");
+		Hashtable form = new Hashtable { { "hubId", hubId } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.GLOBAL.BaseMessage result = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage);
+				if (OnUnfreezeFinished != null) OnUnfreezeFinished(result);
+				AM.SendEvent("Unfreeze", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("Unfreeze", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestUnfreeze(hubId));
+			}
+		});
 	}
 }

@@ -1,4 +1,4 @@
-using AM.API;
+using static AM; // AM is the API root class
 using UnityEngine;
 using System.Collections.Generic;
 using APIJSON.SHOP.CARDHOLDER;

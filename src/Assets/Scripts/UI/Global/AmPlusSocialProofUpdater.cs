@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class AmPlusSocialProofUpdater : MonoBehaviour
 {
+    private static API_AM_USER API_AM_USER { get { return AM.API.User; } } // the newer static form, joined to AM.API.User
     [Header("AmPlus Social Proof Items")]
     [SerializeField]
     private GameObject[] _socialProofObjectsToActivate = null;

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using APIJSON.MAINTENANCE;
 using APIJSON;
-using AM;
+using static AM; // AM is the API root class
 
 public class BobEndGameResumePopup : MicroPopup
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using APIJSON.MAINTENANCE;
-using AM;
+using static AM; // AM is the API root class
 
 public class BobIntroPopup : AMPopupStandard
 {

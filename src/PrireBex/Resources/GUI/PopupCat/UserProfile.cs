@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using AM;
+using static AM; // AM is the API root class
 using AM.Franchises;
 using APIJSON;
 using DG.Tweening;

@@ -1,7 +1,7 @@
 using System;
 using Firebase.Crashlytics;
 using UnityEngine;
-using AM;
+using static AM; // AM is the API root class
 
 public class ProfilePicture : MonoBehaviour
 {

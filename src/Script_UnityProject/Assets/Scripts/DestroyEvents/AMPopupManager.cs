@@ -10,7 +10,7 @@ public enum AMPopupMovement
 	RIGHT
 }
 
-public class AMPopupManager : MonoBehaviour
+public partial class AMPopupManager : MonoBehaviour
 {
 	public static AMPopupManager instance = null;
 	public static bool isPopupOpen

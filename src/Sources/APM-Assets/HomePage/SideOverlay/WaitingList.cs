@@ -4,7 +4,7 @@ using System.Linq;
 using APIJSON.EVENT;
 using I2.Loc;
 using UnityEngine;
-using AM.API;
+using static AM; // AM is the API root class
 using System.Collections.Generic;
 using Helper;
 using AM.THEME.GenericInputs;

@@ -5,13 +5,24 @@ using APIJSON.ACCOUNT.NEW_PASSWORD;
 using APIJSON.ACCOUNT.RESET;
 using APIJSON.ACCOUNT.SPONSORSHIP;
 using APIJSON.ACCOUNT.COUPON_CODE;
-using DataDeserialize;
+// using DataDeserialize;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.Networking;
 
 public class API_AM_ACCOUNT : MonoBehaviour
 {
+    // Logout: the leaving account's tokens are deleted on its server (Connection calls it once the push token is unregistered)
+    public static void DeleteTokens(int id, string baseURL, string token)
+    {
+        string url = baseURL + "/" + id + "/account/delete/tokens?access_token=" + token;
+        new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(new Hashtable { { "deviceId", API_AM_Info._deviceId } })), AM.API.Account, (response, passedParams) =>
+        {
+            if (response.state != API_Response.State.SUCCESS)
+                AM.RequestFailed("DeleteTokens", response.responseMessage);
+        });
+    }
+
     public delegate void OnEmailChangedHandler(New_Email newEmail);
 
     public event OnEmailChangedHandler OnEmailChanged;

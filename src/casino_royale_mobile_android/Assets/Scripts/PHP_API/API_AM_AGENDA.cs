@@ -141,4 +141,59 @@ public class API_AM_AGENDA : MonoBehaviour
         }
     }
     #endregion
+
+    public delegate void OnAgendaObjectiveListRequestFinishedHandler(Agenda[] agenda);
+    public event OnAgendaObjectiveListRequestFinishedHandler OnAgendaObjectiveListRequestFinished;
+    public delegate void OnRequestRouteFinishedHandler();
+    public event OnRequestRouteFinishedHandler OnRequestRouteFinished;
+
+    // The newer name of the ended objectives' request
+    public void RequestAgendaEndedObjectives()
+    {
+        RequestEndedAgendaEvents();
+    }
+
+    public void RequestAgendaObjectiveList()
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/agenda/objectives" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.LOADING.Loading2 result = JsonUtility.FromJson<APIJSON.LOADING.Loading2>(response.responseMessage);
+				if (OnAgendaObjectiveListRequestFinished != null) OnAgendaObjectiveListRequestFinished(result.agenda);
+				AM.SendEvent("AgendaObjectiveList", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AgendaObjectiveList", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestAgendaObjectiveList());
+			}
+		});
+    }
+
+    // Tells the server that the player went through a route of the game (objectives that ask for it)
+    public void RequestRoute(string route)
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/agenda/route" + "?access_token=");
+		Hashtable form = new Hashtable { { "route", route } };
+		new API_Request(UnityWebRequest.Post(url, AM.CreateFormLegacy(form)), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.GLOBAL.BaseMessage result = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage);
+				if (OnRequestRouteFinished != null) OnRequestRouteFinished();
+				AM.SendEvent("Route", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("Route", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestRoute(route));
+			}
+		});
+    }
 }

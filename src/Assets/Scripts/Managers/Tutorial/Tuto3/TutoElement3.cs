@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using AM;
+using static AM; // AM is the API root class
 using SimpleJSON;
 
 public class TutoElement3 : ATutoElement

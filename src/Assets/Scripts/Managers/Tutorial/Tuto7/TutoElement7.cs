@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using SimpleJSON;
-using AM;
+using static AM; // AM is the API root class
 
 public class TutoElement7 : ATutoElement
 {

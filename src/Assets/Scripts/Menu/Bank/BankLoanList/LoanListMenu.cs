@@ -1,5 +1,5 @@
 using System.Collections;
-using AM.API;
+using static AM; // AM is the API root class
 using APIJSON;
 using APIJSON.FINANCES;
 using I2.Loc;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using AM.API;
+using static AM; // AM is the API root class
 using APIJSON;
 using APIJSON.FINANCES;
 using Helper;

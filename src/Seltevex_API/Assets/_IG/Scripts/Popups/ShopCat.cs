@@ -321,7 +321,7 @@ public class ShopCat : AMPopupCat {
 		}
 		Debug.Log("I'm going to buy old[" + _currentIndex + "]");
 		string val = _olds[_currentIndex];
-		JSONNode o = JSON.Parse(val);
+		JSONNode o = SimpleJSON.JSON.Parse(val);
 		_itemId = (string) o["offerId"];
 		_val = (string) o["price"];
 		_time = (long) o["transactionDate"].AsDouble;

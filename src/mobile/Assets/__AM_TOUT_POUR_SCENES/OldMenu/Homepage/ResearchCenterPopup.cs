@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using APIJSON.RESEARCH;
 using APIJSON.SERVICES_3_0;
-using AM;
+using static AM; // AM is the API root class
 using UnityEngine;
 
 public class ResearchCenterPopup : AMPopupWithCat

@@ -2,7 +2,7 @@ using APIJSON.AGENDA;
 using System;
 using UnityEngine;
 using I2.Loc;
-using AM;
+using static AM; // AM is the API root class
 
 namespace HomePage {
     public class AgendaGuidedTourObjective : AgendaSubObjective

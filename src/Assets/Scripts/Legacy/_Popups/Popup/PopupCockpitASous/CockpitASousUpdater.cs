@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using AM;
+using static AM; // AM is the API root class
 using SimpleJSON;
 using FMOD.Studio;
 

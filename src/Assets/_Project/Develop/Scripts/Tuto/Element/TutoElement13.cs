@@ -160,7 +160,7 @@ public class TutoElement13 : ATutoElement
     //Comportement en cas de perte de connexion
     void HandleOnBadConnection()
     {
-        AM.ErrorHandler errorHandler = MainRouter.ErrorHandler;
+        ErrorHandler errorHandler = MainRouter.ErrorHandler;
         Hashtable param = new Hashtable();
         param.Add("Request", "LignesCountry");
         param.Add("hubId", _myManager._hubId);
@@ -290,7 +290,7 @@ public class TutoElement13 : ATutoElement
     //Comportement en cas de perte de connexion
     void HandleOnBadConnectionAchat()
     {
-        AM.ErrorHandler errorHandler = MainRouter.ErrorHandler;
+        ErrorHandler errorHandler = MainRouter.ErrorHandler;
         Hashtable param = new Hashtable();
         param.Add("Request", "AchatLigne");
         param.Add("hubId", _myManager._hubId);

@@ -91,7 +91,7 @@ public class TutoElement14 : ATutoElement
     //Comportement en cas de perte de connexion
     void HandleOnBadConnection()
     {
-        AM.ErrorHandler errorHandler = MainRouter.ErrorHandler;
+        ErrorHandler errorHandler = MainRouter.ErrorHandler;
         Hashtable param = new Hashtable();
         param.Add("Request", "Welcome9");
         errorHandler.OpenError(param);

@@ -181,7 +181,7 @@ public class TutoElement16 : ATutoElement
     //Comportement en cas de perte de connexion
     void HandleOnBadConnection()
     {
-        AM.ErrorHandler errorHandler = MainRouter.ErrorHandler;
+        ErrorHandler errorHandler = MainRouter.ErrorHandler;
         Hashtable param = new Hashtable();
         param.Add("Request", "AircraftBuyingList");
         param.Add("category", "Long");

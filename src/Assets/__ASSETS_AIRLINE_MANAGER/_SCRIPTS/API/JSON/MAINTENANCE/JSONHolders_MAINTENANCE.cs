@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using API_AM_GLOBAL;
+// using API_AM_GLOBAL;
 using APIJSON.COUNTRY;
 
 namespace APIJSON.MAINTENANCE
@@ -155,7 +155,7 @@ namespace APIJSON.MAINTENANCE
     public class Messages
     {
         public string A;
-        public D D;
+        public string D;
         public string bob;
     }
 
@@ -257,8 +257,14 @@ namespace APIJSON.MAINTENANCE
         public BobPlayResume resume;
     }
 
+    // A Bob game session as the client keeps it: the resume that the play request answers
     [Serializable]
-    public class BobPlayResume
+    public class BobSession
+    {
+    }
+
+    [Serializable]
+    public class BobPlayResume : BobSession
     {
         public bool isFreeGame;
         public int costToPlay;

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using API_AM_GLOBAL;
+// using API_AM_GLOBAL;
 using APIJSON.GLOBAL;
 using APIJSON.COUNTRY;
 using APIJSON.AUDIT;

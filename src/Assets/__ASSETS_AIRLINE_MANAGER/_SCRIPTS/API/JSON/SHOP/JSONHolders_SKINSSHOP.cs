@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using API_AM_GLOBAL;
+// using API_AM_GLOBAL;
 using APIJSON.GLOBAL;
 
 namespace APIJSON.SKINSSHOP

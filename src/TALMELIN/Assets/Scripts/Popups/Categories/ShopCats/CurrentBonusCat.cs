@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using APIJSON.SHOP;
 using APIJSON.USER;
-using AM;
+using static AM; // AM is the API root class
 using I2.Loc;
 
 public class CurrentBonusCat : AMPopupCat

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using APIJSON.GIFTS;
-using AM;
+using static AM; // AM is the API root class
 using I2.Loc;
 using APIJSON.SHOP;
 using APIJSON.SHOP.WORKSHOP;

@@ -1,5 +1,5 @@
 using System;
-using AM.API;
+using static AM; // AM is the API root class
 using APIJSON.SHOP.CARDHOLDER;
 using AssetBundles;
 using DG.Tweening;

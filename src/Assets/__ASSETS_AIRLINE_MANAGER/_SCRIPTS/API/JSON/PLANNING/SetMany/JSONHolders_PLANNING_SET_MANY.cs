@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using API_AM_GLOBAL;
+// using API_AM_GLOBAL;
 
 namespace APIJSON.PLANNING.SET_MANY
 {

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using APIJSON.GLOBAL;
 using APIJSON.SHOP;
-using AM;
+using static AM; // AM is the API root class
 using Firebase.Crashlytics;
 using GameAnalyticsSDK;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using AM;
+using static AM; // AM is the API root class
 using APIJSON.BFA_HUBS;
 using APIJSON.IATA;
 using APIJSON.HUBS;

@@ -1,0 +1,212 @@
+// The host's part of the game (what Unity's player would do): server stand-in, scenes, frames, screen as text, input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+    public sealed class GameHost : IDisposable
+    {
+        /// <summary>Root components of scene 0, the loading scene (type names in the game's assembly).</summary>
+        public static readonly string[] LoadingScene = { "LoadingScreen", "API_AM_Instance", "AudioManager", "AtlasesManager" };
+
+        /// <summary>Root components of scene 1, the main scene: the start object and the menu root (gaps/startup.md §2.2).</summary>
+        public static readonly string[] MainScene =
+        {
+            "LoadingHandler", "LaunchScreenCreator", "StartLoader", "AMPopupManager", "HomePopupManager",
+            "HomePageLayoutManager", "Header.MenuHeaderHandler", "Footer", "LeftOverlayPanelManager",
+            "RightOverlayPanelManager", "FlightsInit", "FullScreenLoader.InfiniteLoader", "WordOfTheDayReconnectionPopup",
+            "AirlineInfo", "GameNotificationHandler", "ExternalAppDeepLinkingManager", "PopupBackgroundHandler",
+            "GuidedTourManager", "BobGameCreator", "EnableGameMaintenance", "AMPopupManagerLink",
+        };
+
+        /// <summary>Seconds of game time run after each command.</summary>
+        public float SecondsPerCommand { get; set; } = 0.5f;
+        public GameServer.Server Server { get; }
+        /// <summary>Root component names not found in the game's assembly (not in the build yet).</summary>
+        public IReadOnlyList<string> Missing => _missing;
+        readonly List<string> _missing = new List<string>();
+
+        /// <summary>Starts the server stand-in on a free loopback port and points AM_SERVER at it.</summary>
+        public GameHost(string? dataFolder = null)
+        {
+            string data = dataFolder ?? GameServer.Server.FindDefaultData()
+                ?? throw new DirectoryNotFoundException("stubs/GameServer/data not found; give a data folder");
+            Server = new GameServer.Server(data);
+            Environment.SetEnvironmentVariable("AM_SERVER", Server.BaseAddress);
+        }
+
+        /// <summary>Registers the scenes, loads scene 0 and runs the first frames.</summary>
+        public void Start(float seconds = 0f)
+        {
+            EngineHost.RegisterScene(0, "Loading", Resolve(LoadingScene));
+            EngineHost.RegisterScene(1, "Main", Resolve(MainScene));
+            UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+            EngineHost.Step();
+            if (seconds > 0) EngineHost.RunFor(seconds);
+        }
+
+        Type[] Resolve(string[] names)
+        {
+            var types = GameTypes();
+            var found = new List<Type>();
+            foreach (string name in names)
+            {
+                Type? type = types.FirstOrDefault(t => t.FullName == name) ?? types.FirstOrDefault(t => t.Name == name);
+                if (type != null) found.Add(type); else _missing.Add(name);
+            }
+            return found.ToArray();
+        }
+
+        static Type[] GameTypes()
+        {
+            var assembly = Assembly.Load("AirlineManager");
+            try { return assembly.GetTypes().Where(t => typeof(Component).IsAssignableFrom(t)).ToArray(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null && typeof(Component).IsAssignableFrom(t)).ToArray()!; }
+        }
+
+        public void Wait(float seconds) => EngineHost.RunFor(seconds);
+        public bool Until(Func<bool> done, float timeoutSeconds) => EngineHost.RunUntil(done, timeoutSeconds);
+
+        /// <summary>The GameObject at "Root/child/child"; "#n" after a name picks the n-th sibling of that name (from 1).</summary>
+        public GameObject? Find(string path)
+        {
+            var parts = path.Split('/');
+            GameObject? current = null;
+            IEnumerable<GameObject> candidates = EngineHost.RootObjects;
+            foreach (string part in parts)
+            {
+                current = Named(candidates, part).FirstOrDefault();
+                if (current == null) return null;
+                candidates = Children(current);
+            }
+            return current;
+        }
+
+        GameObject Require(string path) => Find(path) ?? throw new ArgumentException("no object at " + path);
+
+        static IEnumerable<GameObject> Children(GameObject go)
+        {
+            var t = go.transform;
+            for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i).gameObject;
+        }
+
+        static IEnumerable<GameObject> Named(IEnumerable<GameObject> objects, string part)
+        {
+            int hash = part.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(part.Substring(hash + 1), out int n))
+                return objects.Where(o => o.name == part.Substring(0, hash)).Skip(n).Take(1);
+            return objects.Where(o => o.name == part);
+        }
+
+        /// <summary>Every active label, button, input and toggle, one a line: "path  kind  value".</summary>
+        public string Show()
+        {
+            var text = new StringBuilder();
+            foreach (var (root, path) in WithPaths(EngineHost.RootObjects.ToList(), ""))
+                Describe(root, path, text);
+            return text.ToString();
+        }
+
+        static IEnumerable<(GameObject, string)> WithPaths(List<GameObject> objects, string prefix)
+        {
+            var seen = new Dictionary<string, int>();
+            foreach (var go in objects)
+            {
+                if (go == null) continue;
+                seen.TryGetValue(go.name, out int count);
+                seen[go.name] = count + 1;
+                yield return (go, prefix + go.name + (count > 0 ? "#" + count : ""));
+            }
+        }
+
+        static void Describe(GameObject go, string path, StringBuilder text)
+        {
+            if (!go.activeInHierarchy) return;
+            foreach (var label in go.GetComponents<UILabel>()) text.Append(path).Append("  label  ").AppendLine(Quote(label.text));
+            foreach (var input in go.GetComponents<UIInput>()) text.Append(path).Append("  input  ").AppendLine(Quote(input.value));
+            foreach (var toggle in go.GetComponents<UIToggle>()) text.Append(path).Append("  toggle  ").AppendLine(toggle.value ? "on" : "off");
+            foreach (var button in go.GetComponents<UIButton>()) text.Append(path).Append("  button").AppendLine(button.isEnabled ? "" : "  (disabled)");
+            foreach (var (child, childPath) in WithPaths(Children(go).ToList(), path + "/"))
+                Describe(child, childPath, text);
+        }
+
+        static string Quote(string? s) => "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"") + "\"";
+
+        /// <summary>An NGUI click: OnClick sent to the object (UIButton, UIEventTrigger, UIEventListener react).</summary>
+        public void Click(string path) { UICamera.Notify(Require(path), "OnClick", null); RunCommandFrames(); }
+
+        /// <summary>Sets the input's value; the game reads it when it wants.</summary>
+        public void Type(string path, string text)
+        {
+            var input = Require(path).GetComponents<UIInput>().FirstOrDefault() ?? throw new ArgumentException("no UIInput at " + path);
+            input.value = text;
+            RunCommandFrames();
+        }
+
+        /// <summary>SendMessage(method, arg), the argument converted to the type of the receiving method's parameter.</summary>
+        public void Send(string path, string method, string? arg = null)
+        {
+            var go = Require(path);
+            if (arg == null) go.SendMessage(method);
+            else go.SendMessage(method, ConvertArgument(go, method, arg));
+            RunCommandFrames();
+        }
+
+        static object ConvertArgument(GameObject go, string method, string arg)
+        {
+            foreach (var component in go.GetComponents<MonoBehaviour>())
+            {
+                var parameter = component.GetType()
+                    .GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(m => m.Name == method && m.GetParameters().Length == 1)
+                    .Select(m => m.GetParameters()[0].ParameterType).FirstOrDefault();
+                if (parameter == null || parameter == typeof(string) || parameter == typeof(object)) continue;
+                if (parameter.IsEnum) return Enum.Parse(parameter, arg, true);
+                return Convert.ChangeType(arg, parameter, CultureInfo.InvariantCulture);
+            }
+            return arg;
+        }
+
+        /// <summary>Presses a key (a KeyCode name such as Escape) for the next frame.</summary>
+        public void Key(string name) { Input.PressKey(Enum.Parse<KeyCode>(name, true)); RunCommandFrames(); }
+
+        void RunCommandFrames() => EngineHost.RunFor(SecondsPerCommand);
+
+        /// <summary>Runs one command line of the Player; false for quit.</summary>
+        public bool Execute(string line)
+        {
+            var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) { RunCommandFrames(); return true; }
+            string Arg(int i) => words.Length > i ? words[i] : throw new ArgumentException("usage: " + Usage);
+            switch (words[0])
+            {
+                case "show": RunCommandFrames(); break;
+                case "click": Click(line.Trim().Substring(6)); break;
+                case "type": Type(Arg(1), words.Length > 2 ? words[2] : ""); break;
+                case "send":
+                    var rest = Arg(2).Split(' ', 2);
+                    Send(words[1], rest[0], rest.Length > 1 ? rest[1] : null); break;
+                case "key": Key(Arg(1)); break;
+                case "wait": Wait(float.Parse(Arg(1), CultureInfo.InvariantCulture)); break;
+                case "quit": return false;
+                default: throw new ArgumentException("unknown command; " + Usage);
+            }
+            return true;
+        }
+
+        public const string Usage = "show | click PATH | type PATH TEXT | send PATH METHOD [ARG] | key NAME | wait SECONDS | quit";
+
+        /// <summary>Ends the game (every object destroyed, scenes forgotten) and stops the server.</summary>
+        public void Dispose()
+        {
+            EngineHost.Reset();
+            Server.Dispose();
+        }
+    }
+}

@@ -1,0 +1,29 @@
+// The start: runs the game as Unity's player would, reading commands from standard input and printing the screen.
+// Usage: dotnet run --project examples/Player -- [dataFolder]     (default: stubs/GameServer/data)
+using System;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            using var host = new GameHost(args.Length > 0 ? args[0] : null);
+            Console.Error.WriteLine($"Player: server stand-in at {host.Server.BaseAddress}; commands: {GameHost.Usage}");
+            host.Start(1f);
+            if (host.Missing.Count > 0)
+                Console.Error.WriteLine("Player: root components not in the build, skipped: " + string.Join(", ", host.Missing));
+            Console.Write(host.Show());
+            string? line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                try { if (!host.Execute(line)) break; }
+                catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+                Console.WriteLine("----");
+                Console.Write(host.Show());
+                if (UnityEngine.Application.quitRequested) { Console.WriteLine("the game quit"); break; }
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+// What the popup stack handles (AMPopup), written from its implementer.
+public interface I_AMPopup
+{
+}

@@ -1,0 +1,149 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing): there is no store here, so initialization fails (PurchasingUnavailable)
+// and nothing can be bought. Only a test's own call to UnityPurchasing.TestApprovePurchases opens a test store.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum PurchaseProcessingResult { Complete, Pending }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product i, PurchaseFailureReason p);
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(string productId, string payload);
+    }
+
+    public interface IExtensionProvider { }
+    public interface IPurchasingModule { }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        private static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+        public static StandardPurchasingModule Instance() => instance;
+    }
+
+    public class ProductDefinition
+    {
+        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public string id { get; }
+        public ProductType type { get; }
+    }
+
+    public class ProductMetadata
+    {
+        public ProductMetadata(string priceString, string currencyCode, decimal price)
+        {
+            localizedPriceString = priceString; isoCurrencyCode = currencyCode; localizedPrice = price;
+        }
+        public string localizedPriceString { get; }
+        public string isoCurrencyCode { get; }
+        public decimal localizedPrice { get; }
+    }
+
+    public class Product
+    {
+        internal Product(ProductDefinition definition, ProductMetadata metadata) { this.definition = definition; this.metadata = metadata; }
+        public ProductDefinition definition { get; }
+        public ProductMetadata metadata { get; }
+        public string receipt { get; internal set; }
+        public string transactionID { get; internal set; }
+    }
+
+    public class ProductCollection
+    {
+        private readonly List<Product> all;
+        internal ProductCollection(IEnumerable<Product> products) { all = products.ToList(); }
+        public Product WithID(string id) => all.FirstOrDefault(p => p.definition.id == id);
+    }
+
+    public class PurchaseEventArgs
+    {
+        internal PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
+        public Product purchasedProduct { get; }
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
+        private ConfigurationBuilder() { }
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
+        public ConfigurationBuilder AddProducts(IEnumerable<ProductDefinition> products)
+        {
+            definitions.AddRange(products);
+            return this;
+        }
+    }
+
+    public static class UnityPurchasing
+    {
+        internal static bool testApprove;
+        private static decimal testPrice;
+        private static string testCurrency;
+
+        /// <summary>Stand-in only, for tests (nothing in the game or the Player calls it). With approve true, the next
+        /// Initialize opens a test store whose products cost <paramref name="localizedPrice"/> and whose purchases are
+        /// paid (receipts that only the stand-in validator accepts, and only while approval is on); with false (the
+        /// default) initialization fails and a purchase in an already open test store is declined.</summary>
+        public static void TestApprovePurchases(bool approve, decimal localizedPrice = 1m, string isoCurrencyCode = "EUR")
+        {
+            testApprove = approve;
+            testPrice = localizedPrice;
+            testCurrency = isoCurrencyCode;
+        }
+
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            if (!testApprove)
+            {
+                listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
+                return;
+            }
+            string priceString = testPrice.ToString("0.00", CultureInfo.InvariantCulture) + " " + testCurrency;
+            var products = builder.definitions.Select(d => new Product(d, new ProductMetadata(priceString, testCurrency, testPrice)));
+            listener.OnInitialized(new TestStore(listener, new ProductCollection(products)), new TestExtensions());
+        }
+
+        private class TestExtensions : IExtensionProvider { }
+
+        private class TestStore : IStoreController
+        {
+            private readonly IStoreListener listener;
+            private int purchases;
+
+            public TestStore(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
+            public ProductCollection products { get; }
+
+            public void InitiatePurchase(string productId, string payload)
+            {
+                Product product = products.WithID(productId);
+                if (product == null)
+                {
+                    listener.OnPurchaseFailed(new Product(new ProductDefinition(productId, ProductType.Consumable), null), PurchaseFailureReason.ProductUnavailable);
+                    return;
+                }
+                if (!testApprove)
+                {
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    return;
+                }
+                purchases++;
+                product.transactionID = "TEST." + productId + "." + purchases;
+                product.receipt = Security.CrossPlatformValidator.IssueTestReceipt(product.transactionID, "test-token-" + purchases);
+                listener.ProcessPurchase(new PurchaseEventArgs(product));
+            }
+        }
+    }
+}

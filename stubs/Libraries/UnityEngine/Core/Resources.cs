@@ -1,0 +1,58 @@
+// Stand-in for Unity's UnityEngine.Resources: a GameObject asked by path is a scene-made prefab of that name; other assets are blank placeholders.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
+
+        /// <summary>Stand-in only: a prefab-like asset (not in a scene, no messages) made by the lazy scene; Instantiate makes live copies.
+        /// Used for Resources and asset bundles.</summary>
+        public static GameObject MakeSceneObject(string name) => new GameObject(name, true, true);
+
+        public static Object Load(string path) => Load(path, typeof(GameObject));
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (loaded.TryGetValue((path, systemTypeInstance), out var o) && !Object.IsNull(o)) return o;
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (systemTypeInstance == typeof(GameObject)) o = MakeSceneObject(name);
+            else if (typeof(Component).IsAssignableFrom(systemTypeInstance)) o = MakeSceneObject(name).GetComponent(systemTypeInstance);
+            else if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract) o = ScriptableObject.CreateInstance(systemTypeInstance);
+            else o = Placeholder(systemTypeInstance);
+            if (o != null) o.name = name;
+            return loaded[(path, systemTypeInstance)] = o;
+        }
+
+        // A blank asset: the type itself, or the first concrete engine type derived from it, made with its parameterless constructor.
+        static Object Placeholder(Type type)
+        {
+            Type t = new[] { type }.Concat(typeof(Object).Assembly.GetTypes().Where(type.IsAssignableFrom))
+                .FirstOrDefault(c => !c.IsAbstract && c.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
+            return t == null ? null : (Object)Activator.CreateInstance(t, true);
+        }
+
+        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var r = new ResourceRequest { asset = Load(path, type == typeof(Object) ? typeof(GameObject) : type) };
+            r.Finish();
+            return r;
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            foreach (var k in loaded.Where(p => ReferenceEquals(p.Value, assetToUnload)).Select(p => p.Key).ToArray()) loaded.Remove(k);
+        }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
+
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.ToArray<T>(Engine.Live(typeof(T), true));
+
+        internal static void Forget() => loaded.Clear();
+    }
+}

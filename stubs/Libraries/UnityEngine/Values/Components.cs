@@ -1,0 +1,158 @@
+// Stand-in for Unity's scene components that draw, collide or animate (Camera, Renderer family, colliders, Rigidbody2D,
+// Animator, ParticleSystem ...), plus LayerMask, Physics2D, RaycastHit and Font: they hold their state and draw nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        /// <summary>The first enabled camera tagged MainCamera.</summary>
+        public static Camera main { get { foreach (var c in FindObjectsOfType<Camera>()) if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c; return null; } }
+        public bool orthographic { get; set; } = true;
+        public float orthographicSize { get; set; } = 1f;
+        public int cullingMask { get; set; } = -1;
+        public float depth { get; set; }
+        public float nearClipPlane { get; set; } = -10f;
+        public float farClipPlane { get; set; } = 10f;
+        public int pixelWidth => Screen.width;
+        public int pixelHeight => Screen.height;
+        public float aspect => (float)pixelWidth / pixelHeight;
+        /// <summary>Orthographic projection around the camera's position (its rotation is ignored).</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 p)
+        {
+            float unit = orthographicSize * 2f / pixelHeight; Vector3 o = transform.position;
+            return new Vector3(o.x + (p.x - pixelWidth / 2f) * unit, o.y + (p.y - pixelHeight / 2f) * unit, o.z + p.z);
+        }
+        public Vector3 WorldToScreenPoint(Vector3 p)
+        {
+            float unit = orthographicSize * 2f / pixelHeight; Vector3 o = transform.position;
+            return new Vector3((p.x - o.x) / unit + pixelWidth / 2f, (p.y - o.y) / unit + pixelHeight / 2f, p.z - o.z);
+        }
+        public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0f)), transform.rotation * Vector3.forward);
+        public void Render() { }
+        public void RenderDontRestore() { }
+    }
+
+    public class Renderer : Component
+    {
+        Material m_Material;
+        public bool enabled { get; set; } = true;
+        public Material material { get => m_Material ??= new Material(); set => m_Material = value; }
+        public Material sharedMaterial { get => material; set => m_Material = value; }
+    }
+    public class MeshRenderer : Renderer { }
+    public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } public Color color { get; set; } = Color.white; }
+    public class LineRenderer : Renderer { }
+    public class ParticleSystemRenderer : Renderer { }
+    public class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5f;
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+        public Gradient colorGradient { get; set; } = new Gradient();
+        public void Clear() { }
+    }
+
+    public class Collider : Component { public bool enabled { get; set; } = true; public bool isTrigger { get; set; } }
+    public class BoxCollider : Collider { public Vector3 center { get; set; } public Vector3 size { get; set; } = Vector3.one; }
+    public class Collider2D : Behaviour { public bool isTrigger { get; set; } }
+    public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public Vector2 offset { get; set; } }
+    public class Collision2D { public Collider2D collider { get; internal set; } public GameObject gameObject => collider?.gameObject; }
+    public class Rigidbody2D : Component
+    {
+        public bool isKinematic { get; set; }
+        public bool simulated { get; set; } = true;
+        public Vector2 velocity { get; set; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Transform transform => collider?.transform;
+    }
+    public struct RaycastHit2D
+    {
+        public Vector2 point { get; set; }
+        public Collider2D collider { get; set; }
+        public Transform transform => collider?.transform;
+    }
+    /// <summary>No physics is simulated: rays hit nothing.</summary>
+    public static class Physics2D
+    {
+        public static RaycastHit2D[] GetRayIntersectionAll(Ray ray) => new RaycastHit2D[0];
+        public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance) => new RaycastHit2D[0];
+    }
+
+    /// <summary>Layers named in the project's settings are not here: a name gets the next free user layer (8..31) when first asked.</summary>
+    public struct LayerMask
+    {
+        static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
+        public int value { get; set; }
+        public static implicit operator int(LayerMask m) => m.value;
+        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+        public static int NameToLayer(string layerName)
+        {
+            lock (names)
+            {
+                int i = names.IndexOf(layerName);
+                if (i >= 0 || string.IsNullOrEmpty(layerName)) return i;
+                if (names.Count >= 32) return -1;
+                names.Add(layerName); return names.Count - 1;
+            }
+        }
+        public static string LayerToName(int layer) { lock (names) return layer >= 0 && layer < names.Count ? names[layer] ?? "" : ""; }
+        public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
+    }
+
+    public class Font : Object { }
+
+    public class AnimationClip : Object { public float length { get; set; } }
+    public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
+    /// <summary>Keeps the state it was told to play and its speed; it animates nothing.</summary>
+    public class Animator : Behaviour
+    {
+        public float speed { get; set; } = 1f;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
+        /// <summary>Stand-in only: the last state given to Play.</summary>
+        public string playingState { get; private set; }
+        public void Play(string stateName) => playingState = stateName;
+        public void Play(string stateName, int layer) => playingState = stateName;
+        public void Play(string stateName, int layer, float normalizedTime) => playingState = stateName;
+    }
+
+    [Serializable]
+    public struct GradientColorKey { public Color color; public float time; public GradientColorKey(Color col, float time) { color = col; this.time = time; } }
+    [Serializable]
+    public struct GradientAlphaKey { public float alpha; public float time; public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; } }
+
+    /// <summary>Blends its keys linearly, colour and alpha apart.</summary>
+    [Serializable]
+    public class Gradient
+    {
+        GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
+        GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
+        {
+            this.colorKeys = (GradientColorKey[])colorKeys.Clone(); Array.Sort(this.colorKeys, (a, b) => a.time.CompareTo(b.time));
+            this.alphaKeys = (GradientAlphaKey[])alphaKeys.Clone(); Array.Sort(this.alphaKeys, (a, b) => a.time.CompareTo(b.time));
+        }
+        public Color Evaluate(float time)
+        {
+            Color c = Blend(colorKeys, k => k.time, k => (Vector4)k.color, time);
+            c.a = Blend(alphaKeys, k => k.time, k => new Vector4(k.alpha, 0, 0, 0), time).x;
+            return c;
+        }
+        static Vector4 Blend<K>(K[] keys, Func<K, float> t, Func<K, Vector4> v, float time)
+        {
+            if (keys.Length == 0) return Vector4.one;
+            if (time <= t(keys[0])) return v(keys[0]);
+            for (int i = 1; i < keys.Length; i++)
+                if (time <= t(keys[i])) return Vector4.Lerp(v(keys[i - 1]), v(keys[i]), Mathf.InverseLerp(t(keys[i - 1]), t(keys[i]), time));
+            return v(keys[keys.Length - 1]);
+        }
+    }
+}

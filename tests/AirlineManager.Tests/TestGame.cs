@@ -1,0 +1,72 @@
+// Test harness: starts the game exactly like examples/Player, with the test's own server data and a fresh device.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Player;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace AirlineManager.Tests
+{
+    /// <summary>
+    /// One game run: the server stand-in answers from tests/data/&lt;dataName&gt;; the device data (PlayerPrefs, database,
+    /// log: AM_DATA) starts empty in a temporary folder, removed at the end.
+    /// <code>using var game = TestGame.Start("start"); game.Click("..."); Assert.Contains("...", game.Show());</code>
+    /// </summary>
+    public sealed class TestGame : IDisposable
+    {
+        public GameHost Host { get; }
+        public GameServer.Server Server => Host.Server;
+        public IReadOnlyList<GameServer.Request> Requests => Server.Requests;
+        readonly string _device;
+
+        TestGame(string dataName, float startSeconds)
+        {
+            _device = Path.Combine(Path.GetTempPath(), "am-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_device);
+            Environment.SetEnvironmentVariable("AM_DATA", _device);
+            Host = new GameHost(DataFolder(dataName));
+            Host.Start(startSeconds);
+        }
+
+        public static TestGame Start(string dataName, float startSeconds = 1f) => new TestGame(dataName, startSeconds);
+
+        /// <summary>tests/data/&lt;name&gt;, found upwards from the test binaries.</summary>
+        public static string DataFolder(string name)
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string candidate = Path.Combine(dir.FullName, "tests", "data", name);
+                if (Directory.Exists(candidate)) return candidate;
+            }
+            throw new DirectoryNotFoundException("tests/data/" + name + " not found");
+        }
+
+        public string Show() => Host.Show();
+        public void Click(string path) => Host.Click(path);
+        public void Type(string path, string text) => Host.Type(path, text);
+        public void Send(string path, string method, string? arg = null) => Host.Send(path, method, arg);
+        public void Key(string name) => Host.Key(name);
+        public void Wait(float seconds) => Host.Wait(seconds);
+
+        /// <summary>Runs frames until the screen shows the text; fails the test with the screen otherwise.</summary>
+        public string WaitFor(string text, float timeoutSeconds = 10f)
+        {
+            if (!Host.Until(() => Host.Show().Contains(text), timeoutSeconds))
+                Assert.Fail($"\"{text}\" not on the screen after {timeoutSeconds} s:\n{Show()}\nrequests:\n{string.Join("\n", Requests)}");
+            return Show();
+        }
+
+        /// <summary>The requests received for a path (e.g. "/oauth/v2").</summary>
+        public GameServer.Request[] RequestsTo(string path) => Requests.Where(r => r.Path == path).ToArray();
+
+        public void Dispose()
+        {
+            Host.Dispose();
+            Environment.SetEnvironmentVariable("AM_DATA", null);
+            try { Directory.Delete(_device, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+        }
+    }
+}
