@@ -16,11 +16,11 @@ public class API_AM_BUSINESS : MonoBehaviour
 
 	public delegate void OnPaymentSuccessfulHandler ();
 
-	public delegate void OnOffersRequestedhandler (APIJSON.BUSINESS.Susbscription subscription);
+	public delegate void OnOffersRequestedhandler (APIJSON.BUSINESS.Subscription subscription);
 
 	public delegate void OnPaymentAMCFailedHandler (int status, string message);
 
-	public delegate void OnPaymentAMCSuccessfulHandler ();
+	public delegate void OnPaymentAMCSuccessfulHandler (int status, string message);
 
 	public event OnUnlockWithAdSuccessHandler OnUnlockWithAdSuccess;
 
@@ -225,7 +225,7 @@ public class API_AM_BUSINESS : MonoBehaviour
 		}
 	}
 
-	private void OffersRequested (APIJSON.BUSINESS.Susbscription subscription)
+	private void OffersRequested (APIJSON.BUSINESS.Subscription subscription)
 	{
 		if (OnOffersRequested != null)
 			OnOffersRequested (subscription);
@@ -252,7 +252,7 @@ public class API_AM_BUSINESS : MonoBehaviour
 	{
 
 		if (response.state == API_Response.State.OK) {
-			APIJSON.BUSINESS.Susbscription subscription = JsonUtility.FromJson<APIJSON.BUSINESS.Susbscription> (response.responseMessage);
+			APIJSON.BUSINESS.Subscription subscription = JsonUtility.FromJson<APIJSON.BUSINESS.Subscription> (response.responseMessage);
 			OffersRequested (subscription);
 
 			AM.SendEvent ("Offers", Time.time - requestStartOffers);
@@ -282,7 +282,7 @@ public class API_AM_BUSINESS : MonoBehaviour
 	private void PaymentAMCSuccessful (int status, string message)
 	{
 		if (OnPaymentAMCSuccessful != null)
-			OnPaymentAMCSuccessful ();
+			OnPaymentAMCSuccessful (status, message);
 	}
 
 	private IEnumerator SendPaymentAMCRoutine (int id, int amount)

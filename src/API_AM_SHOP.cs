@@ -18,7 +18,7 @@ public class API_AM_SHOP : MonoBehaviour
 	public delegate void OnShopOffersFinishedHandler(APIJSON.SHOP.AMCTC.AMCTC offers);
 	public event OnShopOffersFinishedHandler OnShopOffersRequestFinished;
 
-	public delegate void OnShopOfferPurchaseFinishedHandler(SimpleJSON.JSONNode json, bool isSwitch);
+	public delegate void OnShopOfferPurchaseFinishedHandler(APIJSON.GLOBAL.BaseMessage message, bool isSwitch);
 	public event OnShopOfferPurchaseFinishedHandler OnShopOfferPurchaseRequestFinished;
 
 	public delegate void OnShopPurchaseTimedOutHandler(bool isSwitch);
@@ -74,6 +74,9 @@ public class API_AM_SHOP : MonoBehaviour
 		}
 	}
     float lastTimePurchase;
+	// Newer callers give the transaction's date itself (milliseconds since 1970, as dt).
+	public void SendShopOfferPurchase(string _id, string _price, System.DateTime date, string _trId, string _currency, string json, bool isSwitch = false) => SendShopOfferPurchase(_id, _price, (long)(date.ToUniversalTime() - new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)).TotalMilliseconds, _trId, _currency, json, isSwitch);
+
 	public void SendShopOfferPurchase(string _id, string _price, long dt, string _trId, string _currency, string json, bool isSwitch = false) {
 
         if (Time.time - lastTimePurchase > 3)
@@ -204,7 +207,7 @@ public class API_AM_SHOP : MonoBehaviour
 
 	void ShopOfferPurchaseRequestFinished(SimpleJSON.JSONNode json, bool isSwitch){
 		if (OnShopOfferPurchaseRequestFinished != null) {
-			OnShopOfferPurchaseRequestFinished(json, isSwitch);
+			OnShopOfferPurchaseRequestFinished(JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(json.ToString()), isSwitch);
 		}
 	}
 

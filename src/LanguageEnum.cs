@@ -7,4 +7,6 @@ public class LanguageEnum : MonoBehaviour {
 	{
 		French, English
 	}
+
+	public static string ToString(Language language) { return language.ToString(); }
 }

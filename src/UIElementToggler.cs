@@ -20,7 +20,7 @@ public class UIElementToggler : MonoBehaviour
     /// Change the state of the element on/off, changing the style applier and the enabled value of the collider
     /// </summary>
     /// <param name="enabled"></param>
-    public void Enable(bool enabled)
+    public void Enable(bool enabled = true)
     {
         _collider.enabled = enabled;
         _styleApplier.SetStyle(enabled ? _activeStyle : _inactiveStyle);

@@ -10,7 +10,8 @@ namespace Player
         {
             using var host = new GameHost(args.Length > 0 ? args[0] : null);
             Console.Error.WriteLine($"Player: server stand-in at {host.Server.BaseAddress}; commands: {GameHost.Usage}");
-            host.Start(1f);
+            try { host.Start(1f); }
+            catch (Exception e) { Console.WriteLine("error: " + e.Message); }
             if (host.Missing.Count > 0)
                 Console.Error.WriteLine("Player: root components not in the build, skipped: " + string.Join(", ", host.Missing));
             Console.Write(host.Show());

@@ -434,12 +434,12 @@ public class BigLuggageHandler : MonoBehaviour
 		AM.API.User.OnBadConnection += this.HandleOnBadPurchaseConnection;
 		AM.API.Shop.SendShopOfferPurchase(this.itemId, this.price, obj.PurchaseTime, obj.OrderId, this.currency, OpenIABEventManager.base64JSON, false);
 	}
-	private void OnShopOfferPurchaseRequestFinished(JSONNode json, bool isSwitch)
+	private void OnShopOfferPurchaseRequestFinished(APIJSON.GLOBAL.BaseMessage json, bool isSwitch)
 	{
 		Debug.Log(json);
 		AM.API.User.OnBadConnection -= this.HandleOnBadPurchaseConnection;
 		AM.API.Shop.OnShopOfferPurchaseRequestFinished -= this.OnShopOfferPurchaseRequestFinished;
-		if (json["status"].AsInt != 0)
+		if (json.status != 0)
 		{
 			AM.API.Finance.RequestResources();
 			AM.SendInfoToGA("Fin Achat Sans Achat en attente", "AirlineID:" + API_AM_Info._id_player);

@@ -1,4 +1,3 @@
-using AMToolsNamespace;
 using APIJSON.SHOP.CARDHOLDER;
 using DG.Tweening;
 using I2.Loc;

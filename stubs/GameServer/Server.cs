@@ -22,7 +22,7 @@ namespace GameServer
 
     /// <summary>
     /// Listens on 127.0.0.1. GET /a/b?... answers &lt;data&gt;/a/b.json; another method looks for
-    /// &lt;data&gt;/METHOD/a/b.json first, then &lt;data&gt;/a/b.json. No file: 404. "{server}" in a served file becomes
+    /// &lt;data&gt;/METHOD/a/b.json first, then &lt;data&gt;/a/b.json. No file: 404. A first line "HTTP 202" sets the status. "{server}" in a served file becomes
     /// <see cref="Address"/> (host:port, as the game's "gameServer" field holds it; write "http://{server}" for a URL).
     /// Files are read on each request, so a test may change them while the game runs.
     /// </summary>
@@ -97,6 +97,13 @@ namespace GameServer
 
             string? file = FindFile(method, path);
             int status = file != null ? 200 : 404;
+            string text = file != null ? File.ReadAllText(file).Replace("{server}", Address) : "";
+            if (text.StartsWith("HTTP "))   // a first line "HTTP 202" answers that status with the rest of the file
+            {
+                int eol = text.IndexOf('\n');
+                status = int.Parse(text.Substring(5, (eol < 0 ? text.Length : eol) - 5).Trim());
+                text = eol < 0 ? "" : text.Substring(eol + 1);
+            }
             var record = new Request(method, path, ParseUrlEncoded(req.Url.Query.TrimStart('?')),
                 ParseForm(req.ContentType, body), headers, status);
             lock (_requests) { _requests.Add(record); Log?.WriteLine(record); }
@@ -107,7 +114,7 @@ namespace GameServer
                 res.StatusCode = status;
                 res.ContentType = "application/json; charset=utf-8";
                 byte[] output = file != null
-                    ? Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{server}", Address))
+                    ? Encoding.UTF8.GetBytes(text)
                     : Encoding.UTF8.GetBytes("{\"status\":0,\"message\":\"no data for " + method + " " + path + "\"}");
                 res.ContentLength64 = output.Length;
                 res.OutputStream.Write(output, 0, output.Length);

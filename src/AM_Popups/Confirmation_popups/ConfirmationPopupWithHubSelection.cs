@@ -41,7 +41,7 @@ public class ConfirmationPopupWithHubSelection : ConfirmationPopup
         _webTextureHelper = Helper.WebTextureHelper.Instantiate(_hubsArrayRef[0].airport.country.flagPath,_selectedHubFlagtexture);
         if (gameObject.activeInHierarchy)
         {
-            _webTextureHelper?.Load(preDownload:true, monobehaviour:this);
+            _webTextureHelper?.Load(useCustomBehaviourToHoldCoroutine: this);
         }
         
         _hubList.items.Clear();
@@ -95,7 +95,7 @@ public class ConfirmationPopupWithHubSelection : ConfirmationPopup
 
     private void OnEnable()
     {
-        _webTextureHelper?.Load(preDownload:true, monobehaviour:this);
+        _webTextureHelper?.Load(useCustomBehaviourToHoldCoroutine: this);
     }
 
     private void NewHubSelected()
@@ -105,7 +105,7 @@ public class ConfirmationPopupWithHubSelection : ConfirmationPopup
         _webTextureHelper = Helper.WebTextureHelper.Instantiate(HubChosen.airport.country.flagPath,_selectedHubFlagtexture);
         if (gameObject.activeInHierarchy)
         {
-            _webTextureHelper?.Load(preDownload:true, monobehaviour:this);
+            _webTextureHelper?.Load(useCustomBehaviourToHoldCoroutine: this);
         }
     }
     
@@ -113,7 +113,7 @@ public class ConfirmationPopupWithHubSelection : ConfirmationPopup
     {
         FullScreenLoader.InfiniteLoader.StaticBeginLoading();
 
-        Shop.SendWorkshopOfferPurchase(workshopAircraftOffer.id.ToString(),
+        API.Shop.SendWorkshopOfferPurchase(workshopAircraftOffer.id.ToString(),
             workshopAircraftOffer.isSpecialBonus, HubChosen.id.ToString());
     }
 }

@@ -88,6 +88,24 @@ public class GuidedTourManager : MonoBehaviour {
 		currentGuidedTour.StartGuidedTour();
 	}
 
+	public static GuidedTourManager Instance { get { return instance; } }
+
+	public bool InProgress { get { return isGuidedVisiteInProgress; } }
+
+	// The close button of Sophia's guided-tour dialog ends the guided tour in progress.
+	public static void EndGuidedTourConfirmation() {
+		if (instance != null && instance.isGuidedVisiteInProgress) {
+			instance.Stop();
+		}
+	}
+
+	// After the tutorial's end the agenda button hides the pointers that led to it.
+	public static void HideEffects() {
+		foreach (UnityEngine.GameObject arrow in instance.arrows) {
+			arrow.SetActive(false);
+		}
+	}
+
 	public static void StopAll() {
 		instance.StopAllVisiteGuided();
 	}

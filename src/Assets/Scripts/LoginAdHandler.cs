@@ -111,7 +111,7 @@ public class LoginAdHandler : MonoBehaviour
         }
     }
 
-    void HandleOnPaymentAMCSuccessful()
+    void HandleOnPaymentAMCSuccessful(int status, string message)
     {
         logoutButton.GetComponent<TweenPosition>().PlayForward();
         LoadFlights();

@@ -45,7 +45,22 @@ public class MainRouter : MonoBehaviour
 
 	public static ComplexLoader ComplexLoader => FindObjectOfType<ComplexLoader>();
 
-	public static InGameNotifHandler InGameNotifHandler => FindObjectOfType<InGameNotifHandler>();
+	// The general notification banner (not one of its Messagerie/Budget/Gazette kinds when it can be told apart).
+	public static InGameNotifHandler InGameNotifHandler
+	{
+		get
+		{
+			InGameNotifHandler[] handlers = FindObjectsOfType<InGameNotifHandler>();
+			foreach (InGameNotifHandler handler in handlers)
+			{
+				if (handler.GetType() == typeof(InGameNotifHandler))
+				{
+					return handler;
+				}
+			}
+			return handlers.Length > 0 ? handlers[0] : null;
+		}
+	}
 
 	public static MessagerieNotificationHandler MessagerieNotificationHandler => FindObjectOfType<MessagerieNotificationHandler>();
 

@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
-using API;
-using API_AM;
 using APIJSON.WHEELTCGAME;
 using DG.Tweening;
 using FMODUnity;
 using I2.Loc;
-using Sirenix.OdinInspector;
 using UnityEngine;
 
 public class TCWheel : AMPopupStandard

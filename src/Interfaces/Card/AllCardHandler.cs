@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SocialPoint.SoftCurrency;
 using APIJSON.SHOP.CARDHOLDER;
 using System;
 
@@ -20,7 +19,7 @@ public class AllCardHandler : MonoBehaviour {
     /// <summary>
     /// All cards gain.
     /// </summary>
-    CardHolderBonus[] _bonuses;
+    APIJSON.SHOP.CARDHOLDER.CardHolderBonus[] _bonuses;
     public GameObject previewCard;
     CardPreview[] cards;
 
@@ -28,7 +27,7 @@ public class AllCardHandler : MonoBehaviour {
     /// Opens all cards.
     /// </summary>
     /// <param name="bonuses">Bonuses.</param>
-    public void OpenAllCards(CardHolderBonus[] bonuses)
+    public void OpenAllCards(APIJSON.SHOP.CARDHOLDER.CardHolderBonus[] bonuses)
     {
         this._bonuses = bonuses;
 

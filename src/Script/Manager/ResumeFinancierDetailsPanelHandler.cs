@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using DatabaseHandler;
+// using DatabaseHandler;
 using I2.Loc;
 using UnityEngine;
 using APIJSON.FINANCES;
@@ -80,7 +80,7 @@ public class ResumeFinancierDetailsPanelHandler : MonoBehaviour
         options.pageTitle = "Help";
         options.barBackgroundColor = "#BFCBE9";
         options.textColor = "#000000";
-        System.Collections.Generic.List<Parametre> parameters = DatabaseHandler.Database.SelectAllFromTable("Parametres","key = 'access_token'");
+        var parameters = DatabaseHandler.Database.SelectAllFromTable("Parametres","key = 'access_token'");
         if(parameters.Count>0)
         {
             InAppBrowser.OpenURL(link,options);

@@ -18,9 +18,9 @@ public class CardsRarityCell : MonoBehaviour
 
     public UISprite backgroundSprite;
 
-    public IEnumerator Init(CardHolderBonus[] bonuses, CardRarity cardsRarity)
+    public IEnumerator Init(APIJSON.SHOP.CARDHOLDER.CardHolderBonus[] bonuses, CardRarity cardsRarity)
     {
-        bonuses = bonuses.OrderBy((CardHolderBonus arg) => arg.displayOrder).ToArray();
+        bonuses = bonuses.OrderBy((APIJSON.SHOP.CARDHOLDER.CardHolderBonus arg) => arg.displayOrder).ToArray();
         for (int i = 0; i < bonuses.Length; i++)
         {
             NGUITools.AddChild(cellGrid.gameObject, previewCard).GetComponent<CardPreview>().Init(bonuses[i]);

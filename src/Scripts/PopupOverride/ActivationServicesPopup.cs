@@ -4,7 +4,6 @@ using I2.Loc;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 public class ActivationServicesPopup : MicroPopup
 {
@@ -188,8 +187,9 @@ public class ActivationServicesPopup : MicroPopup
         AM.API.Services.SendServicesBonus(_bonus.id.ToString());
     }
 
-    private void OnServiceBonusSendFinished(APIJSON.GLOBAL.BaseMessage node)
+    private void OnServiceBonusSendFinished(SimpleJSON.JSONNode json)
     {
+        APIJSON.GLOBAL.BaseMessage node = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(json.ToString());
         AM.API.Services.OnServiceBonusSendFinished -= OnServiceBonusSendFinished;
         if (node.status == 0)
         {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Helper;
 using UnityEngine.Events;
-using APIJSON.AIRLINES;
+using APIJSON.AIRLINE;
 using APIJSON.RANKING;
 
 public class Ranking : SideOverlayCat {

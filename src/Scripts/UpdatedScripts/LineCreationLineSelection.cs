@@ -7,6 +7,8 @@ using APIJSON.COUNTRY;
 using APIJSON.LINE;
 using UnityEngine;
 using Object = System.Object;
+using Hub = APIJSON.BFA_HUBS.Hub;
+using Country = APIJSON.COUNTRY.Country;
 
 public class LineCreationLineSelection : AMPopupWithBigList<LineCreationLineElement, OpenHubLineLine, SortableLineItem>
 {
@@ -59,7 +61,7 @@ public class LineCreationLineSelection : AMPopupWithBigList<LineCreationLineElem
     private void InitializeFilters()
     {
         _filter.nameFilter = string.Empty;
-        _filter.typeFilter = (int) FilterHandler<SortableLineItem>.TYPE_FILTER.ALL;
+        _filter.typeFilter = 0; // TYPE_FILTER.ALL: the footer list's first choice
     }
 
     private void OnLinesLoaded(OpenHubLine linesToBuy)

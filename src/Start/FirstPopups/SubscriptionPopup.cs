@@ -3,7 +3,7 @@ using APIJSON.ACCOUNT.NEW_PASSWORD;
 using Facebook.Unity;
 using FullScreenLoader;
 using I2.Loc;
-using Stores;
+// using Stores; (a store plug-in's namespace; nothing of it is used here)
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -314,7 +314,7 @@ public class SubscriptionPopup : MicroPopup
         }
     }
 
-    void AM_API_Account_OnPasswordChangedFailed(New_Password newPassword)
+    void AM_API_Account_OnPasswordChangedFailed()
     {
         AM.API.Account.OnPasswordChanged -= AM_API_Account_OnPasswordChanged;
         AM.API.Account.OnPasswordChangedFailed -= AM_API_Account_OnPasswordChangedFailed;

@@ -6,7 +6,7 @@ using SimpleJSON;
 /// <summary>
 /// Planning de la semaine
 /// </summary>
-public class Planning
+public partial class Planning
 {	
     public enum DAYS
     {
@@ -23,7 +23,9 @@ public class Planning
         [Description("WeekDays/Day6")]
         Samedi,
         [Description("WeekDays/Day7")]
-        Dimanche
+        Dimanche,
+        None = -1,
+        Monday = Lundi, Tuesday = Mardi, Wednesday = Mercredi, Thursday = Jeudi, Friday = Vendredi, Saturday = Samedi, Sunday = Dimanche
     }
     public Dictionary<DAYS, List<FlightInfo>> weekFlights = new Dictionary<DAYS, List<FlightInfo>>();
     private event API_AM_PLANNING.OnAircraftPlanningSavedHandler saveEvent;

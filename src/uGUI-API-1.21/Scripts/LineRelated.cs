@@ -5,7 +5,7 @@ using SimpleJSON;
 using I2.Loc;
 
 [Serializable]
-public class Demand 
+public partial class Demand 
 {
 	public int eco;
 	public int buisness;
@@ -64,7 +64,7 @@ public class Demand
 }
 
 [Serializable]
-public class LineInfoAgenda {
+public partial class LineInfoAgenda {
 	public bool available;
 	public bool reachable;
 	

@@ -175,7 +175,7 @@ public class VolLigneUpdater : AMPopup {
         Flights.Clear();
     }
 
-	void AM_API_Lines_OnShowFlightEnded (APIJSON.FLIGHT.FLIGHT_DETAIL_1_17.Line_ShowFlightsResult json)
+	void AM_API_Lines_OnShowFlightEnded (APIJSON.FLIGHT.FlightDetail.Line_ShowFlightsResult json)
 	{
         loadingDay = false;
 		pageCount = json.paging.pageCount;

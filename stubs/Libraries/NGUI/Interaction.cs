@@ -187,13 +187,8 @@ public class UIButton : UIButtonColor
     }
 }
 
-public class UIButtonScale : MonoBehaviour
-{
-    public Transform tweenTarget;
-    public Vector3 hover = new Vector3(1.1f, 1.1f, 1.1f);
-    public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
-    public float duration = 0.2f;
-}
+/// <summary>Scales a button when pressed: no pointer here, so it only exists for the code that looks it up.</summary>
+public class UIButtonScale : MonoBehaviour { }
 
 public class UIToggle : MonoBehaviour
 {
@@ -202,7 +197,6 @@ public class UIToggle : MonoBehaviour
 
     public int group;
     public UIWidget activeSprite;
-    public bool startsActive;
     public bool optionCanBeNone;
     public List<EventDelegate> onChange = new List<EventDelegate>();
     [SerializeField] bool mIsActive;

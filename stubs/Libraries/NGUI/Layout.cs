@@ -221,12 +221,6 @@ public class UIScrollView : MonoBehaviour
         UpdateScrollbars();
     }
 
-    public void MoveAbsolute(Vector3 absolute)
-    {
-        Transform parent = transform.parent;
-        MoveRelative(parent != null ? transform.InverseTransformPoint(absolute) - transform.InverseTransformPoint(Vector3.zero) : absolute);
-    }
-
     /// <summary>Bounds of the content widgets in the panel's space.</summary>
     public Bounds bounds
     {
@@ -438,17 +432,11 @@ public class UIAnchor : MonoBehaviour
     public Side side = Side.Center;
     public Vector2 relativeOffset = Vector2.zero;
     public Vector2 pixelOffset = Vector2.zero;
-    public bool runOnlyOnce = true;
 }
 
 public class UIStretch : MonoBehaviour
 {
-    public enum Style { None, Horizontal, Vertical, Both, BasedOnHeight, FillKeepingRatio, FitInternalKeepingRatio }
-
-    public Camera uiCamera;
     public GameObject container;
-    public Style style = Style.None;
-    public Vector2 relativeSize = Vector2.one;
     public Vector2 borderPadding = Vector2.zero;
 }
 
@@ -457,12 +445,7 @@ public class UIRoot : MonoBehaviour
     public enum Scaling { Flexible, Constrained, ConstrainedOnMobiles }
 
     public Scaling scalingStyle = Scaling.Flexible;
-    public int manualWidth = 1280;
     public int manualHeight = 720;
-    public int minimumHeight = 320;
-    public int maximumHeight = 1536;
-
-    public int activeHeight => scalingStyle == Scaling.Flexible ? Mathf.Clamp(Screen.height, minimumHeight, maximumHeight) : manualHeight;
 }
 
 /// <summary>Sizes its widget to cover the widgets of a target object, with padding.</summary>

@@ -52,25 +52,11 @@ public static class NGUITools
         return go;
     }
 
-    public static T AddChild<T>(GameObject parent) where T : Component
-    {
-        GameObject go = AddChild(parent);
-        go.name = typeof(T).Name;
-        return go.AddComponent<T>();
-    }
-
     public static void SetActive(GameObject go, bool on) => SetActive(go, on, true);
 
     public static void SetActive(GameObject go, bool on, bool compatibilityMode)
     {
         if (go != null) go.SetActive(on);
-    }
-
-    public static void SetActiveChildren(GameObject go, bool state)
-    {
-        if (go == null) return;
-        Transform t = go.transform;
-        for (int i = 0; i < t.childCount; i++) t.GetChild(i).gameObject.SetActive(state);
     }
 
     public static bool GetActive(Behaviour mb) => mb != null && mb.enabled && mb.gameObject.activeInHierarchy;
@@ -82,11 +68,6 @@ public static class NGUITools
         if (obj == null) return;
         if (obj is GameObject go) go.transform.SetParent(null, true);
         Object.Destroy(obj);
-    }
-
-    public static void DestroyImmediate(Object obj)
-    {
-        if (obj != null) Object.DestroyImmediate(obj);
     }
 
     /// <summary>Destroys every child of the transform (they leave it at once).</summary>
@@ -104,8 +85,6 @@ public static class NGUITools
     public static T FindInParents<T>(GameObject go) where T : Component => go != null ? go.GetComponentInParent<T>() : null;
 
     public static T FindInParents<T>(Transform t) where T : Component => t != null ? t.GetComponentInParent<T>() : null;
-
-    public static GameObject GetRoot(GameObject go) => go != null ? go.transform.root.gameObject : null;
 
     /// <summary>The camera that shows a layer: an NGUI camera on that layer, else any camera on it, else the first camera.</summary>
     public static Camera FindCameraForLayer(int layer)
@@ -201,7 +180,6 @@ public class UIAtlas : MonoBehaviour
 public class UIFont : MonoBehaviour
 {
     public UIFont replacement;
-    public int defaultSize = 16;
 }
 
 /// <summary>Holds a floating hint: its text, the object it points at and whether it shows.</summary>
@@ -241,8 +219,6 @@ public class UI2DSpriteAnimation : MonoBehaviour
     float mUpdate;
     bool mPlaying;
 
-    public bool isPlaying => mPlaying;
-
     public void Play()
     {
         if (frames == null || frames.Length == 0) return;
@@ -251,8 +227,6 @@ public class UI2DSpriteAnimation : MonoBehaviour
         mUpdate = 0f;
         UpdateSprite();
     }
-
-    public void Pause() => mPlaying = false;
 
     void Update()
     {

@@ -97,11 +97,8 @@ public abstract class UITweener : MonoBehaviour
         else Sample(mFactor, false);
     }
 
-    public void SetOnFinished(EventDelegate.Callback del) => EventDelegate.Set(onFinished, del);
-    public void SetOnFinished(EventDelegate del) => EventDelegate.Set(onFinished, del);
     public void AddOnFinished(EventDelegate.Callback del) => EventDelegate.Add(onFinished, del);
     public void AddOnFinished(EventDelegate del) => EventDelegate.Add(onFinished, del);
-    public void RemoveOnFinished(EventDelegate del) => EventDelegate.Remove(onFinished, del);
 
     /// <summary>Applies the tween at a factor (0 = from, 1 = to), through the method or the curve.</summary>
     public void Sample(float factor, bool isFinished)
@@ -222,15 +219,6 @@ public class TweenColor : UITweener
     protected override void OnUpdate(float factor, bool isFinished) => value = Color.Lerp(from, to, factor);
     public override void SetStartToCurrentValue() => from = value;
     public override void SetEndToCurrentValue() => to = value;
-
-    public static TweenColor Begin(GameObject go, float duration, Color color)
-    {
-        TweenColor comp = Begin<TweenColor>(go, duration);
-        comp.from = comp.value;
-        comp.to = color;
-        if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-        return comp;
-    }
 }
 
 public class TweenPosition : UITweener
@@ -248,15 +236,6 @@ public class TweenPosition : UITweener
     protected override void OnUpdate(float factor, bool isFinished) => value = from * (1f - factor) + to * factor;
     public override void SetStartToCurrentValue() => from = value;
     public override void SetEndToCurrentValue() => to = value;
-
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
-    {
-        TweenPosition comp = Begin<TweenPosition>(go, duration);
-        comp.from = comp.value;
-        comp.to = pos;
-        if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-        return comp;
-    }
 }
 
 public class TweenScale : UITweener
@@ -269,15 +248,6 @@ public class TweenScale : UITweener
     protected override void OnUpdate(float factor, bool isFinished) => value = from * (1f - factor) + to * factor;
     public override void SetStartToCurrentValue() => from = value;
     public override void SetEndToCurrentValue() => to = value;
-
-    public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-    {
-        TweenScale comp = Begin<TweenScale>(go, duration);
-        comp.from = comp.value;
-        comp.to = scale;
-        if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-        return comp;
-    }
 }
 
 public class TweenRotation : UITweener

@@ -45,8 +45,6 @@ public abstract class UIRect : MonoBehaviour
         ResetAndUpdateAnchors();
     }
 
-    public void SetAnchor(Transform t) => SetAnchor(t != null ? t.gameObject : null, 0, 0, 0, 0);
-
     /// <summary>Fits the rectangle to its anchor targets that are widgets (no layout engine beyond that).</summary>
     public virtual void ResetAndUpdateAnchors()
     {
@@ -322,7 +320,6 @@ public class UIPanel : UIRect
     [SerializeField] Vector2 mClipOffset;
     public Clipping clipping = Clipping.None;
     public int depth;
-    public int sortingOrder;
     public readonly List<UIWidget> widgets = new List<UIWidget>();
 
     public override float alpha { get => mAlpha; set => mAlpha = Mathf.Clamp01(value); }

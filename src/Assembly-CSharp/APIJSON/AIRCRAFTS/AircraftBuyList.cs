@@ -52,6 +52,7 @@ namespace APIJSON.AIRCRAFTS
         public int contractDurationMax;
         public int[] rentalSteps;
 		public bool rentalIsPermanent;
+		public float wear; public string mark; public float wearSpeed; public APIJSON.MAINTENANCE.MaintenanceCost maintenanceCost;
     }
 
 	[System.Serializable]
@@ -70,6 +71,7 @@ namespace APIJSON.AIRCRAFTS
 		public Price price;
 		public Manufacturer manufacturer;
 		public int category;
+		public float modelWearSpeed;
 		public int range;
 		public int speed;
 		public double consumption;
@@ -117,6 +119,7 @@ namespace APIJSON.AIRCRAFTS
         public int bus;
         public int first;
         public int business;
+        public int GetBusiness() { return business != 0 ? business : bus; }
     }
 
     [System.Serializable]
@@ -126,6 +129,7 @@ namespace APIJSON.AIRCRAFTS
         public string medium;
         public string big;
         public string hd;
+        public string GetDefaultResolution() { return UnityEngine.SystemInfo.systemMemorySize <= 1500 ? medium : big; }
     }
 
     [System.Serializable]
@@ -165,6 +169,7 @@ namespace APIJSON.AIRCRAFTS
     [System.Serializable]
     public class BoughtAircraft : BaseMessage
     {
+        public string modelName;
         public APIJSON.EVENT.Event[] events;
     }
 
@@ -177,6 +182,7 @@ namespace APIJSON.AIRCRAFTS
     [System.Serializable]
     public class SoldAircraft : BaseMessage
     {
+        public APIJSON.IATA.IATAIdleWorker iata;
     }
 
     [System.Serializable]

@@ -37,6 +37,13 @@ namespace APIJSON.AIRLINE
 
         // 1.8
         public Flights[] lines;
+        public int maxRank;
+        public int registerMailGift;
+        public string secretaryPicture;
+        public Reporting reporting;
+        public RankingsTycoon[] rankingsTycoon;
+        public Badge[] badges;
+        public int badgeId;
     }
 
     [System.Serializable]
@@ -47,6 +54,7 @@ namespace APIJSON.AIRLINE
         public int payloadCarried;
         public string flightsBenefSince;
         public DateTime sinceWhen;
+        public int nbOfIncident;
     }
 
     [System.Serializable]
@@ -59,6 +67,7 @@ namespace APIJSON.AIRLINE
         public int comfort;
         public int auxiliary;
         public int fee;
+        public int paxDemand;
 
         public int[] GetValues()
         {

@@ -17,6 +17,7 @@ namespace APIJSON.ALERTS
         public string message;
         public string image;
         public string link;
+        public bool read;
 
         public WordOfTheDay()
         {

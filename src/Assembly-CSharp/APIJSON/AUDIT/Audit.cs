@@ -6,6 +6,7 @@ namespace APIJSON.AUDIT
     public class AuditWithString : Audit
     {
         public string reliability;
+        public APIJSON.HUBS.AuditPercentiles demandPercentiles;
     }
 
     [System.Serializable]

@@ -71,19 +71,25 @@ namespace APIJSON.COCKPITASOUS
 		public ExceptionalEvent exceptionalEvent;
 		public int[] lots;
 		public int maxGameByDay;
+		public AmCoinExchangesOptions[] amCoinExchangeOptions;
+		public int nbRemainingGames;
+		public bool isVip;
+		public int vipBonus;
 	}
 
 	[System.Serializable]
 	public class Winnings
 	{
 		public int[] lots;
-		public Label label;
+		public string label;
+		public Gains[] gains;
 	}
 
 	[System.Serializable]
 	public class ExceptionalEvent
 	{
 		public string label;
+		public DateTime startDate;
 		public DateTime endDate;
 	}
 
@@ -92,6 +98,7 @@ namespace APIJSON.COCKPITASOUS
 	{
 		public string type;
 		public int amount;
+		public int amountVip;
 	}
 
 }

@@ -150,6 +150,8 @@ namespace APIJSON.FINANCES
         public double cargoBonus;
         public double nextIncomeTax;
         public NextIncomeTaxDetails[] nextIncomeTaxDetails;
+        public TaxeResearch taxeResearch;
+        public SummaryData[] maintenanceCosts;
     }
 
     [System.Serializable]
@@ -182,6 +184,7 @@ namespace APIJSON.FINANCES
         public double amount;
         public double interest;
         public double repayAmount;
+        public double weeklyAmount;
         public SummaryBank bank;
     }
 
@@ -203,6 +206,7 @@ namespace APIJSON.FINANCES
     public class StatementPeriode : BaseMessage
     {
         public Statement[] statements;
+        public Category[] categories;
     }
 
     [System.Serializable]
@@ -214,6 +218,7 @@ namespace APIJSON.FINANCES
         public string name;
         public string categoryname;
         public string categorytype;
+        public long categoryid;
     }
 
     /* STOCK MARKET */

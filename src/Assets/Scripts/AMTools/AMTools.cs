@@ -84,8 +84,8 @@ public static class AMTools
         return (rounded < 0 ? "-" : "") + result;
     }
 
-    // Like FormatNumberWithSpace, with the group and decimal separators of the player's language
-    // (so that long.TryParse(text, NumberStyles.AllowThousands, that culture) reads it back).
+    // Like FormatNumberWithSpace, with the group and decimal separators of the player's language: "1,234,567" in
+    // English, "1 234 567" in French (so that long.TryParse(text, NumberStyles.AllowThousands, that culture) reads it back).
     // colored: the text is wrapped in the NGUI colour of its sign, green "[66ff00]" from 0 up, red "[fe070f]" below.
     public static string FormatNumberWithSeparator(this long number, bool shortenMillions = false, bool shortenBillions = false, bool colored = false)
     {
@@ -217,7 +217,10 @@ public static class AMTools
     private static string FormatWithCulture(double number, bool shortenMillions, bool shortenBillions)
     {
         NumberFormatInfo format = UserCulture().NumberFormat;
-        return Format(number, format.NumberGroupSeparator, format.NumberDecimalSeparator, shortenMillions, shortenBillions);
+        // A blank separator (French: narrow no-break space) is written as a plain space, which the fonts have and
+        // which long.TryParse(..., AllowThousands, that culture) still reads.
+        string group = format.NumberGroupSeparator.Trim('\u00A0', '\u202F', ' ').Length == 0 ? " " : format.NumberGroupSeparator;
+        return Format(number, group, format.NumberDecimalSeparator, shortenMillions, shortenBillions);
     }
 
     private static string Colorize(string text, bool positive, bool colored)

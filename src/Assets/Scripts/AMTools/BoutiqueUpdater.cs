@@ -7,7 +7,6 @@ using DG.Tweening.Plugins;
 using DG.Tweening.Plugins.Options;
 using Facebook.Unity;
 using UnityEngine;
-using APIJSON.FEED;
 using APIJSON.SHOP.CARDHOLDER;
 
 public class BoutiqueUpdater : AMPopup {

@@ -230,7 +230,7 @@ public class API_AM_FINANCE : MonoBehaviour
             OnGlobalAccountingRequestFinished.Invoke(summaryRequest);
     }
 
-    public delegate void OnBankFinishedHandler(BankList banks);
+    public delegate void OnBankFinishedHandler(APIJSON.FINANCES.BankList banks);
     public event OnBankFinishedHandler OnBankRequestFinished;
     private float requestStartBank;
     public void RequestBank()
@@ -254,7 +254,7 @@ public class API_AM_FINANCE : MonoBehaviour
         {
             Debug.Log(response.responseMessage);
 
-            BankList json = JsonUtility.FromJson<BankList>(response.responseMessage); ;
+            APIJSON.FINANCES.BankList json = JsonUtility.FromJson<APIJSON.FINANCES.BankList>(response.responseMessage); ;
             BankRequestFinished(json);
             AM.SendEvent("Bank", Time.time - requestStartBank);
         }
@@ -271,7 +271,7 @@ public class API_AM_FINANCE : MonoBehaviour
         }
     }
 
-    void BankRequestFinished(BankList banks)
+    void BankRequestFinished(APIJSON.FINANCES.BankList banks)
     {
         if (OnBankRequestFinished != null)
             OnBankRequestFinished.Invoke(banks);

@@ -86,7 +86,7 @@ public class API_AM_FLIGHTS : MonoBehaviour
 			OnFlightsRequestFailed.Invoke();
 	}
 
-	public delegate void OnFlightsFromAccountingHandler(APIJSON.FLIGHT.FLIGHT_DETAIL_1_17.FlightFromAccounting currentFlights);
+	public delegate void OnFlightsFromAccountingHandler(APIJSON.FLIGHT.FlightDetail.FlightFromAccounting currentFlights);
 	public event OnFlightsFromAccountingHandler OnFlightsFromAccounting;
 	public void RequestFlightsFromAccounting(long accountingId)
 	{
@@ -113,7 +113,7 @@ public class API_AM_FLIGHTS : MonoBehaviour
 		{
 			Debug.Log(response.responseMessage);
 
-			FlightFromAccounting json = JsonUtility.FromJson<FlightFromAccounting>(response.responseMessage);
+			APIJSON.FLIGHT.FlightDetail.FlightFromAccounting json = JsonUtility.FromJson<APIJSON.FLIGHT.FlightDetail.FlightFromAccounting>(response.responseMessage);
 			FlightsFromAccounting(json);
 			AM.SendEvent("Flights", Time.time - requestStartFlights);
 		}
@@ -130,7 +130,7 @@ public class API_AM_FLIGHTS : MonoBehaviour
 		}
 	}
 
-	void FlightsFromAccounting(FlightFromAccounting currentFlights)
+	void FlightsFromAccounting(APIJSON.FLIGHT.FlightDetail.FlightFromAccounting currentFlights)
 	{
 		if (OnFlightsFromAccounting != null)
 			OnFlightsFromAccounting.Invoke (currentFlights);

@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 public class PopupOpener
 {
-	public static void OpenAccountBook(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenAccountBook(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("Account Book", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("Account Book", closeAllBefore || fromNotification, endLoading);
 	}
 
 	public static void OpenAccountGestion(bool closeAllBefore = false, bool endLoading = true)
@@ -117,14 +117,14 @@ public class PopupOpener
 		AMPopupManager.instance.OpenPopup ("Bank Make Loan Detail", closeAllBefore, endLoading);
 	}
 
-	public static void OpenBobIntro(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenBobIntro(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("Bob Intro", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("Bob Intro", closeAllBefore || fromNotification, endLoading);
 	}
 
-	public static void OpenCarnetMaintenance(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenCarnetMaintenance(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("Carnet Maintenance", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("Carnet Maintenance", closeAllBefore || fromNotification, endLoading);
 	}
 
 	public static void OpenCockpitASous(bool closeAllBefore = false, bool endLoading = true)
@@ -137,9 +137,9 @@ public class PopupOpener
 		AMPopupManager.instance.OpenPopup ("Company Infos", closeAllBefore, endLoading);
 	}
 
-	public static void OpenDailyFlights(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenDailyFlights(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("Daily Flights", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("Daily Flights", closeAllBefore || fromNotification, endLoading);
 	}
 
 	public static void OpenFinanceStatement(bool closeAllBefore = false, bool endLoading = true)
@@ -167,9 +167,9 @@ public class PopupOpener
 		AMPopupManager.instance.OpenPopup ("Flight From Accounting", closeAllBefore, endLoading);
 	}
 
-	public static void OpenGazette(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenGazette(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("Gazette", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("Gazette", closeAllBefore || fromNotification, endLoading);
 	}
 
 	public static void OpenHubAchatCountry(bool closeAllBefore = false, bool endLoading = true)
@@ -287,9 +287,9 @@ public class PopupOpener
 		AMPopupManager.instance.OpenPopup ("Livery Manager Transition", closeAllBefore, endLoading);
 	}
 
-	public static void OpenLiveryMarket(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenLiveryMarket(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("Livery Market", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("Livery Market", closeAllBefore || fromNotification, endLoading);
 	}
 
 	public static void OpenLiverySalesHistory(bool closeAllBefore = false, bool endLoading = true)
@@ -442,9 +442,9 @@ public class PopupOpener
 		AMPopupManager.instance.OpenPopup ("Skins Shop", closeAllBefore, endLoading);
 	}
 
-	public static void OpenSlotCockpit(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenSlotCockpit(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("Slot Cockpit", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("Slot Cockpit", closeAllBefore || fromNotification, endLoading);
 	}
 
 	public static void OpenSponsorship(bool closeAllBefore = false, bool endLoading = true)
@@ -457,9 +457,9 @@ public class PopupOpener
 		AMPopupManager.instance.OpenPopup ("Staff Distribution", closeAllBefore, endLoading);
 	}
 
-	public static void OpenStaffGeneralInformations(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenStaffGeneralInformations(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("Staff General Informations", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("Staff General Informations", closeAllBefore || fromNotification, endLoading);
 	}
 
 	public static void OpenStaffHiring(bool closeAllBefore = false, bool endLoading = true)
@@ -1208,9 +1208,9 @@ public class PopupOpener
 		AMPopupManager.instance.OpenPopupWithParams ("Subsidiary Details Retrieve Recap", hash, closeAllBefore, endLoading, true, true);
 	}
 
-	public static void OpenTCWheel(bool closeAllBefore = false, bool endLoading = true)
+	public static void OpenTCWheel(bool closeAllBefore = false, bool endLoading = true, bool fromNotification = false)
 	{
-		AMPopupManager.instance.OpenPopup ("TC Wheel", closeAllBefore, endLoading);
+		AMPopupManager.instance.OpenPopup ("TC Wheel", closeAllBefore || fromNotification, endLoading);
 	}
 
 	public static void HashOpenTCWheel(Hashtable hash, bool closeAllBefore = false, bool skipToBackward = false, bool withLoadingBegin = true, bool withLoadingEnd = true)
@@ -1429,7 +1429,7 @@ public class PopupOpener
 	public static void OpenOverlayAgenda()
 	{
 		LeftOverlayPanelManager.Instance.Toggle();
-		LeftOverlayPanelManager.Instance.SetDisplayType(Agenda.Instance);
+		LeftOverlayPanelManager.Instance.SetDisplayType(HomePage.Agenda.Instance);
 	}
 
 	public static void OpenOverlayCashflow()

@@ -24,7 +24,7 @@ public class WordOfTheDayReconnectionPopup : MicroPopup
     private const float PlayerFocusTimer = 12f;
     private const float WordOfTheDayWidth = 1520;
     private const float SlideTransitionDuration = 0.8f;
-    private Profile _reconnectionProfile;
+    private APIJSON.AIRLINE.Profile _reconnectionProfile;
     private List<WordOfTheDay> _wordOfTheDayList;
     private List<WebTextureHelper> _webTextureHelperList;
     private List<WordOfTheDayContent> _wordOfTheDayContentList;
@@ -717,7 +717,7 @@ public class WordOfTheDayReconnectionPopup : MicroPopup
         }
     }
     
-    private void OpenStarRewardPopup(Profile profile)
+    private void OpenStarRewardPopup(APIJSON.AIRLINE.Profile profile)
     {
         RewardPopupManager.ShowStarRewardPopup(Math.Max(0, (profile.stars - 1) / 5));
         _starPopupShown = true;

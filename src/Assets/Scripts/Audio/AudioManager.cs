@@ -24,6 +24,8 @@ public class AudioManager : MonoBehaviour
 
     private bool soundState = true;
     private bool musicState = true;
+    public bool MusicActivated => musicState;
+    public bool SoundsActivated => soundState;
 
     private Dictionary<string, KeepLoadedAudioClip> audioClips;
 
@@ -115,6 +117,12 @@ public class AudioManager : MonoBehaviour
     public void PlayOneShot(string eventName)
     {
         RuntimeManager.PlayOneShot(eventName);
+    }
+
+    // The feedback sound of an error (error popups, refused purchases).
+    public void PlayErrorSound()
+    {
+        PlayOneShot("event:/Feedbacks/wrong");
     }
 
     public void PlayOneShot(string eventName, float delay)

@@ -1,6 +1,5 @@
 using System.Collections;
 using AssetBundles;
-using BaroqueUI;
 using UnityEngine;
 
 public class SophiaHelp : MonoBehaviour
@@ -51,7 +50,7 @@ public class SophiaHelp : MonoBehaviour
 		sophiaHead.mainTexture = operation.GetAsset<Texture>() as Texture2D;
 	}
 
-	public void Display(DialogType type, string text, EventDelegate action = null, float effectDuration = 0f,
+	public void Display(DialogType type, string text = "", EventDelegate action = null, float effectDuration = 0f,
 		bool cutSophia = false, bool displayClose = true)
 	{
 		panel.alpha = 1;

@@ -8,7 +8,7 @@ using System.Linq;
 using Vectrosity;
 using TutoSteps;
 
-public class FlightsInit : MonoBehaviour
+public partial class FlightsInit : MonoBehaviour
 {	
 	public List<Line> lines;
 	Line tempLine;
@@ -46,7 +46,7 @@ public class FlightsInit : MonoBehaviour
     bool tooltipOpened = false;
     public TweenScale tweenScaleTooltip;
 
-    private static FlightsInit instance;
+    public static FlightsInit instance;
 
     GameObject lastPlaneSelected;
 

@@ -557,10 +557,10 @@ public class StaffTrainingRetirementDistributonPopup : AMPopupStandard
     private void OpenFiringConfirmationPopup()
     {
         this._retirementConfirmationPopup.Init(workerSelected: this.WorkersSelected,
-                                                    startLevel: this._level,
-                                                    cost: -_salaryDifference,
-                                                    caracArray: this._coursesTree.totalCaracArrayForThisDomain,
-                                                    deltaCaracValues: this.DeltaBonusInt);
+                                                    level: this._level,
+                                                    saving: -_salaryDifference,
+                                                    caracs: this._coursesTree.totalCaracArrayForThisDomain,
+                                                    deltaBonus: this.DeltaBonusInt);
         this._retirementConfirmationPopup.Action1Button.onClick.Clear();
         this._retirementConfirmationPopup.Action2Button.onClick.Clear();
 

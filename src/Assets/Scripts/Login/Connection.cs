@@ -8,6 +8,7 @@ using UnityEngine;
 public static class Connection
 {
     private static API_AM_USER API_AM_USER { get { return AM.API.User; } } // the newer static form, joined to AM.API.User
+    private static API_AM_ACCOUNT API_AM_ACCOUNT { get { return AM.API.Account; } } // the newer static form, joined to AM.API.Account
     private static int _lastID;
     private static string _baseURL;
     private static string _token;

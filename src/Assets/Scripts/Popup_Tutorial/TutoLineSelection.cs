@@ -104,8 +104,9 @@ public class TutoLineSelection : TutoGrid<LinePurchaseElement, APIJSON.LINE.Open
 
     #endregion
 
-    void OnLineOpened(APIJSON.LINE.LineProfileResult json)
+    void OnLineOpened(SimpleJSON.JSONNode node)
     {
+        APIJSON.LINE.LineProfileResult json = JsonUtility.FromJson<APIJSON.LINE.LineProfileResult>(node.ToString());
         AM.API.Lines.OnLineOpened -= OnLineOpened;
         AndroidExit.DoNotClose = false;
 

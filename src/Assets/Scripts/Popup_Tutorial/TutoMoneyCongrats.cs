@@ -53,7 +53,7 @@ public class TutoMoneyCongrats : ATutoElement
 
         RewardPopupManager.ShowReward(RewardPopupManager.RewardType.TutoMoney,
             Advance,
-            descriptionText: LocalizationManager
+            description: LocalizationManager
         	                      .GetTermTranslation("Popup/Tuto/MoneyCongrats/Description")
 	                                .Replace("#AMOUNT", AMTools.FormatNumberWithSeparator(json.list.startingMoneyAmount)));
 

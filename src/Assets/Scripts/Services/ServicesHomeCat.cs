@@ -1,7 +1,6 @@
 using System.Collections;
 using System;
 using UnityEngine;
-using static APIJSON.SERVICES.Utils;
 
 public class ServicesHomeCat : AMPopupCat
 {

@@ -141,8 +141,9 @@ public class ServicesPopup : AMPopupWithCat
         AM.API.Services.RequestServices();
     }
 
-    private void OnServicesRequestFinished(APIJSON.SERVICES.ServicesDashboardResult json)
+    private void OnServicesRequestFinished(SimpleJSON.JSONNode node)
     {
+        APIJSON.SERVICES.ServicesDashboardResult json = JsonUtility.FromJson<APIJSON.SERVICES.ServicesDashboardResult>(node.ToString());
 
         _totalBonus = json.servicesDashboard.totalBonuses;
         _serviceCategoryListForBonus = json.servicesDashboard.serviceCategoryList;

@@ -81,7 +81,7 @@ public class Article : MonoBehaviour
 
             if (transform.parent.gameObject.activeSelf)
             {
-                CacheHandler.AddToCache(url, fileName, forceDelete: false, resize: true);
+                CacheHandler.AddToCache(url, fileName, false, true);
                 CacheHandler.OnTextureCached += CheckForArticleTexture;
             }
             else
@@ -95,7 +95,7 @@ public class Article : MonoBehaviour
     {
         if(loadTextureOnEnable)
         {
-            CacheHandler.AddToCache(url, fileName, forceDelete: false, resize: true);
+            CacheHandler.AddToCache(url, fileName, false, true);
             CacheHandler.OnTextureCached += CheckForArticleTexture;
             loadTextureOnEnable = false;
         }

@@ -40,9 +40,9 @@ public class GameNotificationHandler : MonoBehaviour
         AM.API.Messages.HasUnreadMessages();
     }
 
-    private void Messages_OnHasUnreadMessagesRequestFinished(APIJSON.MESSAGES.UnreadMessageResult json)
+    private void Messages_OnHasUnreadMessagesRequestFinished(SimpleJSON.JSONNode json)
     {
-        notification.messages.unread = json.messages.unread;
+        notification.messages.unread = json["messages"]["unread"].AsInt;
         BadgesManager.RefreshBadges();
         AM.API.Messages.OnHasUnreadMessagesRequestFinished -= Messages_OnHasUnreadMessagesRequestFinished;
     }

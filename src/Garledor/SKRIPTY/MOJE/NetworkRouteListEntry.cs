@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using static APIJSON.BFA_HUBS;
+using APIJSON.BFA_HUBS;
 
 public class NetworkRouteListEntry : MonoBehaviour
 {

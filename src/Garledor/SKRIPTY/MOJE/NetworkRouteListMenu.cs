@@ -5,7 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static APIJSON.BFA_HUBS;
+using APIJSON.BFA_HUBS;
 
 public class NetworkRouteListMenu : AMPopupStandard
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using static APIJSON.BFA_HUBS;
+using APIJSON.BFA_HUBS;
 
 public class NewHubSelector : MonoBehaviour
 {

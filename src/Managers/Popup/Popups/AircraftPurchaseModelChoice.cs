@@ -5,6 +5,7 @@ using System.Linq;
 using APIJSON.AIRCRAFTS;
 using APIJSON.BFA_HUBS;
 using APIJSON.BFA_LINE;
+using Hub = APIJSON.BFA_HUBS.Hub;
 using I2.Loc;
 using UnityEngine;
 

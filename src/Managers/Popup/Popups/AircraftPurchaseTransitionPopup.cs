@@ -2,7 +2,7 @@
 using UnityEngine;
 using System.Collections;
 using APIJSON.BFA_LINE;
-using APIJSON.BFA_DLC;
+// using APIJSON.BFA_DLC; (no such namespace in this version)
 using I2.Loc;
 using UnityEngine.UI;
 using APIJSON.BFA_HUBS;

@@ -27,6 +27,8 @@ public class CacheHandler : MonoBehaviour
 	static string lastItemNameRequested;
 	static List<SQLiteAPIRow> lastRowsGetted;
 	public static Dictionary<string, Texture2D> texturesPool;
+	// The textures downloaded during this session, shared by the screens that show them (WebTextureHelper)
+	public static List<Helper.TextureData> SessionTextureCache;
 	static int _maxPoolSize;
 	static string lastItemName;
 	

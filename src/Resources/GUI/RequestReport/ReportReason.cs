@@ -8,7 +8,7 @@ public class ReportReason : MonoBehaviour
     private string name;
     public bool isChecked { get; private set; }
 
-    public void Init(Options options)
+    public void Init(APIJSON.AIRLINE.Options options)
     {
         label.text = options.label;
         name = options.name;

@@ -14,6 +14,7 @@ namespace APIJSON.GLOBAL
         public DateTime inGameDateTime;
         public DateTime irlDateTime;
         public Pagination paging;
+        public Resources resources;
 
         public BaseMessage() { }
 

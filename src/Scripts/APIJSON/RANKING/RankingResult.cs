@@ -35,5 +35,7 @@ namespace APIJSON.RANKING
     { 
         public int id;
         public string name;
+        public string isBannedName;
+        public string isFromSameAlliance;
     }
 }

@@ -7,6 +7,7 @@ namespace APIJSON.RESEARCH
     public class ResearchTreeSlug : BaseMessage
     {
         public ResearchTree[] researchTree;
+        public ResearchEffect[] researchEffects;
     }
 
     [Serializable]
@@ -15,6 +16,7 @@ namespace APIJSON.RESEARCH
         public string name;
         public string slug;
         public Level[] lvls;
+        public int unlockedSteps;
     }
 
     [Serializable]
@@ -25,6 +27,7 @@ namespace APIJSON.RESEARCH
         public string slug;
         public bool isAvailable;
         public Item[] items;
+        public int nbStepToUnlock;
     }
 
     [Serializable]
@@ -39,6 +42,7 @@ namespace APIJSON.RESEARCH
         public string subtitle;
         public string description;
         public Step[] steps;
+        public bool isNotImplemented;
     }
 
     [Serializable]
@@ -52,6 +56,9 @@ namespace APIJSON.RESEARCH
         public string name;
         public int price;
         public float duration;
+        public string researchType;
+        public int researchCode;
+        public Effect[] effects;
     }
 
     #region MAFIABOSS

@@ -17,6 +17,7 @@ namespace APIJSON.SERVICES
         public string label;
         public string picto;
         public ServiceList[] serviceList;
+        public Carac[] caracList;
     }
 
     [Serializable]

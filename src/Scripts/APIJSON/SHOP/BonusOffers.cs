@@ -12,6 +12,7 @@ namespace APIJSON.SHOP
         public DateTime endDate;
         public int remainingCount;
         public string bonusEffectType;
+        public bool isRealTime;
     }
 
     [Serializable]

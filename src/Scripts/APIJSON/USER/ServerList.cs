@@ -56,5 +56,6 @@ namespace APIJSON.USER
     {
         public int id;
         public string name;
+        public bool recommanded;
     }
 }

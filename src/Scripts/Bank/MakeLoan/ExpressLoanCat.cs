@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using APIJSON.FINANCES;
-using Database;
+// using Database;
 using I2.Loc;
 using UnityEngine;
 

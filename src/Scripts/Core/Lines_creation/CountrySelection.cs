@@ -1,13 +1,14 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using API_SERVICES;
-using APIJSON.AIRPORT;
+// using API_SERVICES;
+// using APIJSON.AIRPORT;
 using APIJSON;
 using APIJSON.COUNTRY;
 using System.Linq;
 using APIJSON.BFA_HUBS;
 using APIJSON.BFA_AIRCRAFT;
+using Country = APIJSON.COUNTRY.Country;
 using I2.Loc;
 using DG.Tweening;
 

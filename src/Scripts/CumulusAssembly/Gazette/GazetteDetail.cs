@@ -5,7 +5,6 @@ using System.Globalization;
 using APIJSON.GAZETTE;
 using Helper;
 using I2.Loc;
-using TPCommon;
 using UnityEngine;
 
 public class GazetteDetail : MonoBehaviour

@@ -1,7 +1,6 @@
 using System.Globalization;
 using APIJSON.GAZETTE;
 using I2.Loc;
-using TPCommon;
 using UnityEngine;
 
 public class GazetteElement : MonoBehaviour

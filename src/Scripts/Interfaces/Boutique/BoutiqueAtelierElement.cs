@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SocialPoint.SoftCurrency;
 using APIJSON.SHOP.WORKSHOP;
 using System.Collections.Generic;
 

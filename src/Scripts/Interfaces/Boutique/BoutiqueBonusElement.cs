@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SocialPoint.SoftCurrency;
 using APIJSON.SHOP;
 using System;
 using System.Collections.Generic;

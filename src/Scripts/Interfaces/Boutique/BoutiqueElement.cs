@@ -1,6 +1,5 @@
 using UnityEngine;
 using APIJSON.SHOP;
-using SocialPoint.SocialNetworkSharing;
 using System;
 
 public class BoutiqueElement : MonoBehaviour

@@ -237,7 +237,8 @@ public class ResearchCenterResearchUpgradeElement : MonoBehaviour {
         AM.API.Research.SendResearchToBuy(_item.id.ToString());
     }
 
-    private void HandleOnSendResearchToBuyFinished(APIJSON.GLOBAL.BaseMessage node) {
+    private void HandleOnSendResearchToBuyFinished(SimpleJSON.JSONNode json) {
+        APIJSON.GLOBAL.BaseMessage node = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(json.ToString());
         if (node.status == 0) {
             var message = node.message;
             AM.RequestFailed("OnSendResearchToBuyFinished", message);

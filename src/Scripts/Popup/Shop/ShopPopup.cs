@@ -58,7 +58,7 @@ public class ShopPopup : AMPopupWithCat
 
 	private static Dictionary<BonusEffectOrigin, CurrentBonus[]> _currentBonusEffects;
 
-	private static List<CardHolderBonus> _currentCardsCollection;
+	private static List<APIJSON.SHOP.CARDHOLDER.CardHolderBonus> _currentCardsCollection;
 
 	private ShopCategory _currentShopCategory;
 
@@ -771,11 +771,11 @@ public class ShopPopup : AMPopupWithCat
 		return _currentBonusEffects[origin];
 	}
 
-	private static List<CardHolderBonus> GetCardsCollection()
+	private static List<APIJSON.SHOP.CARDHOLDER.CardHolderBonus> GetCardsCollection()
 	{
 		if (_currentCardsCollection == null)
 		{
-			_currentCardsCollection = new List<CardHolderBonus>();
+			_currentCardsCollection = new List<APIJSON.SHOP.CARDHOLDER.CardHolderBonus>();
 			_currentCardsCollection.AddRange(((CardHolderList)_categoryDataCache[4]).cardHolderList[3].bonusList);
 		}
 		return _currentCardsCollection;
@@ -885,7 +885,7 @@ public class ShopPopup : AMPopupWithCat
 			Hashtable hashtable = new Hashtable();
 			hashtable.Add("currentShopCategory", _currentShopCategory.ToString());
 			hashtable.Add("inGameDateTime", offers.GetInGameDateTime());
-			PopupOpener.HashOpenShopBonusEffectsPopup(hashtable, pushInList: false, center: false, addBlocker: true, animated: true);
+			PopupOpener.HashOpenShopBonusEffectsPopup(hashtable);
 		}
 		else
 		{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using APIJSON.FEED;
 using APIJSON.SHOP.CARDHOLDER;
 using DG.Tweening;
 using UnityEngine;

@@ -125,7 +125,7 @@ public class TycoonRanking : AMPopupStandard
 		return 1;
 	}
 
-	private void RankingTycoonSeason_OnRankingTycoonSeasonFinished(RANKINGTYCOONSEASON.RankingResult result)
+	private void RankingTycoonSeason_OnRankingTycoonSeasonFinished(APIJSON.RANKINGTYCOONSEASON.RankingResult result)
 	{
 		if (result.status == 0)
 		{

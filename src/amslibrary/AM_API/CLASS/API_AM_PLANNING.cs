@@ -10,7 +10,7 @@ public class API_AM_PLANNING : MonoBehaviour
 
 
     public event OnAircraftPlanningFinishedHandler OnAircraftPlanningFinished;
-    public delegate void OnAircraftPlanningFinishedHandler(SimpleJSON.JSONNode json);
+    public delegate void OnAircraftPlanningFinishedHandler(APIJSON.PLANNING.AircraftPlanning json);
 
     public event OnAircraftPlanningSavedHandler OnAircraftPlanningSaved;
     public delegate void OnAircraftPlanningSavedHandler(APIJSON.PLANNING.PlanningAdd planningAdd, FlightInfo flight);
@@ -111,7 +111,7 @@ public class API_AM_PLANNING : MonoBehaviour
     {
         if (response.state == ResponseState.SUCCESS)
         {
-            var n = SimpleJSON.JSON.Parse(response.responseMessage);
+            var n = JsonUtility.FromJson<APIJSON.PLANNING.AircraftPlanning>(response.responseMessage);
 
             API_AM_Info.currentPlaneDisplayedInPlanning = passedParams["aircraftID"].ToString();
             AircraftPlanningFinished( n );
@@ -137,7 +137,7 @@ public class API_AM_PLANNING : MonoBehaviour
         }
     }
 
-    private void AircraftPlanningFinished(SimpleJSON.JSONNode json)
+    private void AircraftPlanningFinished(APIJSON.PLANNING.AircraftPlanning json)
     {
         if (OnAircraftPlanningFinished != null)
         {
@@ -477,7 +477,7 @@ public class API_AM_PLANNING : MonoBehaviour
     public delegate void OnAircraftPlanningSetManyHandler(APIJSON.GLOBAL.BaseMessage response);
     public event OnAircraftPlanningSetManyHandler OnAircraftPlanningSetMany;
 
-    public void MoveAircraftPlanning(string aircraftID, object takeOffTime, int flightID, FlightInfo flight)
+    public void MoveAircraftPlanning(string aircraftID, int takeOffTime, int flightID, FlightInfo flight)
     {
 		float start = Time.time;
 		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/planning/move/" + aircraftID + "?access_token=");

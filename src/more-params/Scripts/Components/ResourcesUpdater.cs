@@ -192,4 +192,68 @@ public class ResourcesUpdater : MonoBehaviour
         
         resourcesReady = true;
     }
+
+    public delegate void OnMissingAmountUpdatedHandler(int value);
+    public static event OnMissingAmountUpdatedHandler OnMissingAmcoinAmountUpdated;
+    public static event OnMissingAmountUpdatedHandler OnMissingTCAmountUpdated;
+    public static event System.Action OnAmPlusStatusUpdated;
+
+    private static int _missingAmcoinsToBuy;
+    private static int _missingTCToBuy;
+
+    // What the player lacks for a purchase, shown by the missing-amount labels
+    public static int MissingAmcoinsToBuy
+    {
+        get { return _missingAmcoinsToBuy; }
+        set { _missingAmcoinsToBuy = value; OnMissingAmcoinAmountUpdated?.Invoke(value); }
+    }
+
+    public static int MissingTCToBuy
+    {
+        get { return _missingTCToBuy; }
+        set { _missingTCToBuy = value; OnMissingTCAmountUpdated?.Invoke(value); }
+    }
+
+    // Keeps the amounts that an answer of the server carries (those it sent) and shows them
+    public static void SaveResources(APIJSON.GLOBAL.BaseMessage message)
+    {
+        APIJSON.GLOBAL.Resources sent = message?.resources;
+        if (sent != null)
+        {
+            if (sent.dollar != long.MinValue) dollars = sent.dollar;
+            if (sent.researchDollars != long.MinValue) researchDollars = sent.researchDollars;
+            if (sent.amCoins != long.MinValue) amCoins = sent.amCoins;
+            if (sent.travelCards != long.MinValue) travelCards = sent.travelCards;
+            resourcesReady = true;
+            if (Instance) Instance.ShowAmounts();
+        }
+        var loading2 = message as APIJSON.LOADING.Loading2;
+        if (loading2 != null && loading2.premium != null)
+        {
+            API_AM_Info._premiumStatus = loading2.premium.status;
+            API_AM_Info.PremiumStatus = System.Enum.IsDefined(typeof(API_AM_Info.PremiumSubscriptionStatus), loading2.premium.status)
+                ? (API_AM_Info.PremiumSubscriptionStatus)loading2.premium.status : API_AM_Info.PremiumSubscriptionStatus.NONE;
+            API_AM_Info.EndOfPremiumDate = loading2.premium.limitDate;
+            OnAmPlusStatusUpdated?.Invoke();
+        }
+    }
+
+    // Asks the server for the amounts again (after a purchase or a gain)
+    public static void UpdateResources()
+    {
+        AM.API.Finance.RequestResources();
+    }
+
+    public void Show(bool show)
+    {
+        gameObject.SetActive(show);
+    }
+
+    private void ShowAmounts()
+    {
+        AMCoins.text = AMTools.FormatNumberWithSpace(amCoins, false, false);
+        Dollars.text = AMTools.FormatNumberWithSpace(dollars, false, false);
+        R_Dollars.text = AMTools.FormatNumberWithSpace(researchDollars, false, false);
+        TravelCards.text = AMTools.FormatNumberWithSpace(travelCards, false, false);
+    }
 }

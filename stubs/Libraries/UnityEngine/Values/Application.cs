@@ -27,15 +27,12 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static RuntimePlatform platform =>
             RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
             RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
         public static string identifier => "com.airlinesmanager.standin";
-        public static string version => "1.0";
         public static SystemLanguage systemLanguage
         {
             get
@@ -49,7 +46,6 @@ namespace UnityEngine
         /// <summary>Stand-in: settable so that a host or test can cut the network.</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = 60;
-        public static bool runInBackground { get; set; } = true;
         /// <summary>Stand-in only: every address given to OpenURL, in order.</summary>
         public static readonly List<string> openedURLs = new List<string>();
         public static void OpenURL(string url) { lock (openedURLs) openedURLs.Add(url); }
@@ -72,11 +68,9 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static float dpi => 96f;
-        public static bool fullScreen { get; set; }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     public static class SystemInfo

@@ -7,14 +7,7 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        /// <summary>The first enabled camera tagged MainCamera.</summary>
-        public static Camera main { get { foreach (var c in FindObjectsOfType<Camera>()) if (c.isActiveAndEnabled && c.CompareTag("MainCamera")) return c; return null; } }
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 1f;
-        public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
-        public float nearClipPlane { get; set; } = -10f;
-        public float farClipPlane { get; set; } = 10f;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect => (float)pixelWidth / pixelHeight;
@@ -29,8 +22,6 @@ namespace UnityEngine
             float unit = orthographicSize * 2f / pixelHeight; Vector3 o = transform.position;
             return new Vector3((p.x - o.x) / unit + pixelWidth / 2f, (p.y - o.y) / unit + pixelHeight / 2f, p.z - o.z);
         }
-        public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0f)), transform.rotation * Vector3.forward);
-        public void Render() { }
         public void RenderDontRestore() { }
     }
 
@@ -42,7 +33,7 @@ namespace UnityEngine
         public Material sharedMaterial { get => material; set => m_Material = value; }
     }
     public class MeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } public Color color { get; set; } = Color.white; }
+    public class SpriteRenderer : Renderer { }
     public class LineRenderer : Renderer { }
     public class ParticleSystemRenderer : Renderer { }
     public class TrailRenderer : Renderer
@@ -54,10 +45,9 @@ namespace UnityEngine
         public void Clear() { }
     }
 
-    public class Collider : Component { public bool enabled { get; set; } = true; public bool isTrigger { get; set; } }
+    public class Collider : Component { public bool enabled { get; set; } = true; }
     public class BoxCollider : Collider { public Vector3 center { get; set; } public Vector3 size { get; set; } = Vector3.one; }
-    public class Collider2D : Behaviour { public bool isTrigger { get; set; } }
-    public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public Vector2 offset { get; set; } }
+    public class Collider2D : Behaviour { }
     public class Collision2D { public Collider2D collider { get; internal set; } public GameObject gameObject => collider?.gameObject; }
     public class Rigidbody2D : Component
     {
@@ -69,16 +59,12 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider?.transform;
     }
     public struct RaycastHit2D
     {
-        public Vector2 point { get; set; }
         public Collider2D collider { get; set; }
-        public Transform transform => collider?.transform;
     }
     /// <summary>No physics is simulated: rays hit nothing.</summary>
     public static class Physics2D
@@ -91,9 +77,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
-        public int value { get; set; }
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName)
         {
             lock (names)
@@ -104,8 +87,6 @@ namespace UnityEngine
                 names.Add(layerName); return names.Count - 1;
             }
         }
-        public static string LayerToName(int layer) { lock (names) return layer >= 0 && layer < names.Count ? names[layer] ?? "" : ""; }
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
     public class Font : Object { }

@@ -4,6 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
+
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Debug
@@ -12,7 +13,6 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: the file the messages go to, Player.log under Application.persistentDataPath.</summary>
         public static string logFile => Path.Combine(Application.persistentDataPath, "Player.log");
-        public static bool isDebugBuild => true;
 
         static void Write(LogType type, object message, Object context = null)
         {
@@ -28,14 +28,5 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
         public static void LogException(Exception e) => Write(LogType.Exception, e);
         public static void LogException(Exception e, Object context) => Write(LogType.Exception, e, context);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 }

@@ -71,16 +71,13 @@ namespace UnityEngine.Networking
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isDone => done;
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
         /// <summary>Unity 2017's name for isNetworkError.</summary>
         public bool isError => isNetworkError;
         public float downloadProgress => done ? 1f : 0f;
-        public float uploadProgress => done ? 1f : 0f;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
         public static UnityWebRequest Post(string uri, WWWForm formData)
@@ -90,9 +87,7 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out string v) ? v : null;
         public Dictionary<string, string> GetResponseHeaders() => done && responseHeaders != null ? new Dictionary<string, string>(responseHeaders) : null;
-        public string GetResponseHeader(string name) => GetResponseHeaders()?.FirstOrDefault(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -152,7 +147,7 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             cancel?.Cancel(); cancel = null;
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
+            downloadHandler?.Dispose();
             uploadHandler?.Dispose();
         }
 
@@ -212,13 +207,10 @@ namespace UnityEngine
         public WWW(string url) { request = UnityWebRequest.Get(url); request.SendWebRequest(); }
         public WWW(string url, WWWForm form) { request = UnityWebRequest.Post(url, form); request.SendWebRequest(); }
         public override bool keepWaiting => !request.isDone;
-        public string url => request.url;
         public bool isDone => request.isDone;
-        public float progress => request.downloadProgress;
         public string error => !request.isDone ? null : request.isNetworkError ? request.error : request.responseCode >= 400 ? request.error.Substring("HTTP/1.1 ".Length) : null;
         public byte[] bytes => request.isDone ? request.downloadHandler.data ?? new byte[0] : new byte[0];
         public string text => request.isDone ? request.downloadHandler.text ?? "" : "";
-        public Dictionary<string, string> responseHeaders => request.GetResponseHeaders() ?? new Dictionary<string, string>();
         public Texture2D texture { get { if (m_Texture == null) { m_Texture = new Texture2D(2, 2); m_Texture.LoadImage(bytes); } return m_Texture; } }
         public void Dispose() => request.Dispose();
 

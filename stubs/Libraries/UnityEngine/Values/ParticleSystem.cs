@@ -13,15 +13,12 @@ namespace UnityEngine
         MinMaxCurve m_Rate = new MinMaxCurve(10f), m_StartSize = new MinMaxCurve(1f);
 
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
-        public int particleCount => particles.Count;
         public EmissionModule emission => new EmissionModule(this);
         public MainModule main => new MainModule(this);
 
         public void Play() => isPlaying = true;
         public void Play(bool withChildren) => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Stop(bool withChildren) => isPlaying = false;
         public void Clear() => particles.Clear();
         public void Clear(bool withChildren) => particles.Clear();
         public void Emit(int count) { for (int i = 0; i < count; i++) particles.Add(new Particle { startSize = m_StartSize.constant, size = m_StartSize.constant, startColor = new Color32(255, 255, 255, 255), startLifetime = 5f, remainingLifetime = 5f }); }
@@ -39,7 +36,6 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
             public MinMaxCurve rate { get => ps.m_Rate; set => ps.m_Rate = value; }
-            public MinMaxCurve rateOverTime { get => ps.m_Rate; set => ps.m_Rate = value; }
         }
         public struct MainModule
         {

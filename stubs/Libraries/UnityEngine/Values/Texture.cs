@@ -1,5 +1,4 @@
 // Stand-in for Unity's Texture, Texture2D, TextureFormat, ImageConversion, Sprite and Material: textures hold a size and
-// (on demand) their pixels; LoadImage reads the size of a PNG or JPEG; EncodeToPNG/EncodeToJPG write the pixels as a PNG.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -46,10 +45,7 @@ namespace UnityEngine
         }
         public void SetPixels32(Color32[] colors) => SetPixels(Array.ConvertAll(colors, c => (Color)c));
         public bool Resize(int width, int height) { base.width = width; base.height = height; pixels = null; return true; }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         /// <summary>Nothing is drawn, so the screen has nothing to read: the pixels stay as they are.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
 
@@ -116,11 +112,8 @@ namespace UnityEngine
     public static class ImageConversion
     {
         public static bool LoadImage(this Texture2D tex, byte[] data) => tex.Load(data);
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable) => tex.Load(data);
-        public static byte[] EncodeToPNG(this Texture2D tex) => tex.Png();
         /// <summary>No JPEG encoder in the stand-in: the same pixels come out PNG-encoded.</summary>
         public static byte[] EncodeToJPG(this Texture2D tex) => tex.Png();
-        public static byte[] EncodeToJPG(this Texture2D tex, int quality) => tex.Png();
     }
 
     public class Sprite : Object

@@ -61,7 +61,7 @@ public class API_AM_WELCOME : MonoBehaviour {
 
 	// etape 1 : SEND
 
-	public delegate void OnWelcomeStep1CompanyFinishedHandler(JSONNode json);
+	public delegate void OnWelcomeStep1CompanyFinishedHandler(APIJSON.WELCOME.Company json);
 	public event OnWelcomeStep1CompanyFinishedHandler OnWelcomeStep1CompanySendFinished;
 
 	public void SendWelcomeStep1Company(string _name)
@@ -103,7 +103,7 @@ public class API_AM_WELCOME : MonoBehaviour {
 	{
 		if (OnWelcomeStep1CompanySendFinished != null)
 		{
-			OnWelcomeStep1CompanySendFinished(json);
+			OnWelcomeStep1CompanySendFinished(JsonUtility.FromJson<APIJSON.WELCOME.Company>(json.ToString()));
 		}
 	}
 
@@ -213,7 +213,7 @@ public class API_AM_WELCOME : MonoBehaviour {
 	// STEP 2
 
 
-	public delegate void OnWelcomeStep2FinishedHandler(JSONNode json);
+	public delegate void OnWelcomeStep2FinishedHandler(APIJSON.WELCOME.Step2 json);
 	public event OnWelcomeStep2FinishedHandler OnWelcomeStep2RequestFinished;
 
 	public void RequestWelcomeStep2()
@@ -255,7 +255,7 @@ public class API_AM_WELCOME : MonoBehaviour {
 	{
 		if (OnWelcomeStep2RequestFinished != null)
 		{
-			OnWelcomeStep2RequestFinished(json);
+			OnWelcomeStep2RequestFinished(JsonUtility.FromJson<APIJSON.WELCOME.Step2>(json.ToString()));
 		}
 	}
 
@@ -263,7 +263,7 @@ public class API_AM_WELCOME : MonoBehaviour {
     // STEP 9 
     // similar to end
 
-    public delegate void OnWelcomeStep9FinishedHandler(JSONNode json);
+    public delegate void OnWelcomeStep9FinishedHandler(APIJSON.WELCOME.Step9 json);
 	public event OnWelcomeStep9FinishedHandler OnWelcomeStep9RequestFinished;
 
 	public void RequestWelcomeStep9()
@@ -308,13 +308,13 @@ public class API_AM_WELCOME : MonoBehaviour {
 	{
 		if (OnWelcomeStep9RequestFinished != null)
 		{
-			OnWelcomeStep9RequestFinished(json);
+			OnWelcomeStep9RequestFinished(JsonUtility.FromJson<APIJSON.WELCOME.Step9>(json.ToString()));
 		}
 	}
 
 	// END ------------------------
 
-	public delegate void OnWelcomeEndFinishedHandler(JSONNode json);
+	public delegate void OnWelcomeEndFinishedHandler(APIJSON.GLOBAL.BaseMessage json);
 	public event OnWelcomeEndFinishedHandler OnWelcomeEndRequestFinished;
 
 	public void RequestWelcomeEnd()
@@ -359,7 +359,7 @@ public class API_AM_WELCOME : MonoBehaviour {
 	{
 		if (OnWelcomeEndRequestFinished != null)
 		{
-			OnWelcomeEndRequestFinished(json);
+			OnWelcomeEndRequestFinished(JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(json.ToString()));
 		}
 	}
 }

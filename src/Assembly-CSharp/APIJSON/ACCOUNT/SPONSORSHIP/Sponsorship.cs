@@ -25,6 +25,7 @@ namespace APIJSON.ACCOUNT.SPONSORSHIP
 		public DateTime endToBeSponsored;
 		public SponsorGain sponsorGain;
 		public SponsorGain sponseeGain;
+		public News news;
 	}
 
 	[System.Serializable]

@@ -31,7 +31,7 @@ public class API_AM_LINES : MonoBehaviour
     public delegate void OnLineClosedHandler(JSONNode json);
     public event OnLineClosedHandler OnLineClosed;
 
-    public delegate void OnShowFlightEndedHandler(APIJSON.FLIGHT.FLIGHT_DETAIL_1_17.Line_ShowFlightsResult json);
+    public delegate void OnShowFlightEndedHandler(APIJSON.FLIGHT.FlightDetail.Line_ShowFlightsResult json);
     public event OnShowFlightEndedHandler OnShowFlightEnded;
 
     float requestStartLines = 0, requestStartLine = 0, requestStartOpenLine = 0, requestStartLineFlights = 0;
@@ -584,7 +584,7 @@ public class API_AM_LINES : MonoBehaviour
     {
         if (response.state == API_Response.State.OK)
         {
-            APIJSON.FLIGHT.FLIGHT_DETAIL_1_17.Line_ShowFlightsResult showFlightsResult = JsonUtility.FromJson<APIJSON.FLIGHT.FLIGHT_DETAIL_1_17.Line_ShowFlightsResult>(response.responseMessage);
+            APIJSON.FLIGHT.FlightDetail.Line_ShowFlightsResult showFlightsResult = JsonUtility.FromJson<APIJSON.FLIGHT.FlightDetail.Line_ShowFlightsResult>(response.responseMessage);
             ShowFLightEnded(showFlightsResult);
             AM.SendEvent("ShowFlightsOnLine", Time.time - requestStartLineFlights);
         }
@@ -601,7 +601,7 @@ public class API_AM_LINES : MonoBehaviour
         }
     }
 
-    void ShowFLightEnded(APIJSON.FLIGHT.FLIGHT_DETAIL_1_17.Line_ShowFlightsResult json)
+    void ShowFLightEnded(APIJSON.FLIGHT.FlightDetail.Line_ShowFlightsResult json)
     {
         if (OnShowFlightEnded != null) OnShowFlightEnded(json);
     }

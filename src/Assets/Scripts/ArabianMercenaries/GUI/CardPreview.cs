@@ -9,10 +9,10 @@ public class CardPreview : MonoBehaviour {
     public UISprite sprite;
     public UISprite EffectSprite;
     public UILabel AircraftTypeLabel;
-    private CardHolderBonus _CardBonus;
+    private APIJSON.SHOP.CARDHOLDER.CardHolderBonus _CardBonus;
     private static Dictionary<string, int> apk;
 
-	public void Init (CardHolderBonus CardBonus)
+	public void Init (APIJSON.SHOP.CARDHOLDER.CardHolderBonus CardBonus)
 	{
 	    _CardBonus = CardBonus;
         label.text = _CardBonus.labelShort;

@@ -3,8 +3,8 @@ using APIJSON.FINANCES;
 using Bank.Loan;
 using Bank.MakeLoan;
 using I2.Loc;
-using NewAssets.Script;
-using NewAssets.Script.Windows.Bank.LoanList;
+// using NewAssets.Script;
+// using NewAssets.Script.Windows.Bank.LoanList;
 using UnityEngine;
 
 namespace Bank.LoanDetail

@@ -2,11 +2,11 @@ using System;
 using System.Collections;
 using APIJSON;
 using APIJSON.FINANCES;
-using Database;
+// using Database;
 using Helper;
 using I2.Loc;
-using NewAssets.Script;
-using NewAssets.Script.Windows.Bank.LoanList;
+// using NewAssets.Script;
+// using NewAssets.Script.Windows.Bank.LoanList;
 using UnityEngine;
 using LocalizationManager = I2.Loc.LocalizationManager;
 

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using I2.Loc;
-using NewAssets.Script;
-using NewAssets.Script.Windows.Bank.LoanList;
+// using NewAssets.Script;
+// using NewAssets.Script.Windows.Bank.LoanList;
 using UnityEngine;
 
 namespace Bank.LoanListNamespace

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using APIJSON.FINANCES;
-using Database;
+// using Database;
 using Helper;
 using I2.Loc;
 using UnityEngine;

@@ -363,12 +363,9 @@ public class CompanyInfoUpdater : AMPopup
         MainRouter.ErrorHandler.OpenError(hash);
     }
 
-    void OnRequestFinished(string json)
+    void OnRequestFinished(APIJSON.AIRLINE.Airline parsed)
     {
-        Debug.Log(json);
-
         //Deactivate all plane elements
-        APIJSON.AIRLINE.Airline parsed = JsonUtility.FromJson<APIJSON.AIRLINE.Airline>(json);
 
         UnPopulatePills();
         UnPopulatePlanes();
@@ -728,7 +725,7 @@ public class CompanyInfoUpdater : AMPopup
             yield break;
         }
 
-        Profile airline = node.profile;
+        APIJSON.AIRLINE.Profile airline = node.profile;
 
         APIJSON.AIRLINE.Flights[] linesInfo = airline.lines;
 
@@ -761,14 +758,14 @@ public class CompanyInfoUpdater : AMPopup
             arrival.IATA = endingIATA;
 
             FlyPath newFlyPath = new FlyPath();
-            listPoint = newFlyPath.CalculateTrajectory(departure.coord, arrival.coord, precision, listPoint);
+            listPoint = newFlyPath.CalculateTrajectory(departure.coord, arrival.coord, (int)precision, listPoint);
 
             lines.Add(new Line(departure, arrival));
             listLineRenderer.Add(newFlyPath);
             
 
             newFlyPath = new FlyPath();
-            bigListPoint = newFlyPath.CalculateTrajectory(departure.coord, arrival.coord, bigPrecision, bigListPoint);
+            bigListPoint = newFlyPath.CalculateTrajectory(departure.coord, arrival.coord, (int)bigPrecision, bigListPoint);
 
             bigLines.Add(new Line(departure, arrival));
             bigListLineRenderer.Add(newFlyPath);

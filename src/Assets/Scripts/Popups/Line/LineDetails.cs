@@ -48,7 +48,7 @@ public class LineDetails : AMPopupStandard {
         InitLineRequest();
     }
 
-    private void InitDemand(Demand remainingDemand) {
+    private void InitDemand(APIJSON.BFA_LINE.Demand remainingDemand) {
         economy.text = remainingDemand.eco.FormatNumberWithSeparator();
         economy.color = remainingDemand.eco >= 0 ? AMColors.PositiveNumberColor : AMColors.NegativeNumberColor;
         business.text = remainingDemand.bus.FormatNumberWithSeparator();
@@ -214,7 +214,8 @@ public class LineDetails : AMPopupStandard {
         AM.API.Lines.CloseLine(_route.id.ToString());
     }
 
-    private void OnLineClosedFinished(LineClose lineClose) {
+    private void OnLineClosedFinished(SimpleJSON.JSONNode node) {
+        LineClose lineClose = JsonUtility.FromJson<LineClose>(node.ToString());
         AM.API.Lines.OnLineClosed -= OnLineClosedFinished;
         AndroidExit.DoNotClose = false;
         FullScreenLoader.InfiniteLoader.StaticEndLoading();

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using APIJSON.ACCOUNT.SPONSORSHIP;
 using System;
-using DarkTonic.MasterAudio;
 
 public class SponsorshipUpdater : AMPopup
 {

@@ -7,7 +7,7 @@ using APIJSON.FINANCES;
 public class BankDetail : AMPopup
 {
 	private static BankDetail _instance;
-	private Bank _save;
+	private APIJSON.FINANCES.Bank _save;
 	private AirlineScoresInStockMarket _saveNote;
 
 	[SerializeField] private Transform _express, _marche, _estim, _carac;
@@ -128,7 +128,7 @@ public class BankDetail : AMPopup
 	public override void InitWithParams(Hashtable hash)
 	{
 		BugHandler.SetCurrentPosition ("Banque (detail)");
-		_save = hash ["bank"] as Bank;
+		_save = hash ["bank"] as APIJSON.FINANCES.Bank;
 		_saveNote = hash ["note"] as AirlineScoresInStockMarket;
 		base.InitWithParams(hash);
 	}
@@ -170,7 +170,7 @@ public class BankDetail : AMPopup
 		AMPopupManager.instance.OpenPopupWithParams("Bank List", hash, false);
 	}
 
-	void ReloadBankInfos(Bank bank)
+	void ReloadBankInfos(APIJSON.FINANCES.Bank bank)
 	{
 		_save = bank;
 		Transform carac = transform.Find ("Top/Carac");
@@ -189,7 +189,7 @@ public class BankDetail : AMPopup
 		BankUpdater.BankInfosList (bank);
 	}
 
-	public static void BankInfos (Bank bank)
+	public static void BankInfos (APIJSON.FINANCES.Bank bank)
 	{
 		if (_instance != null)
 		{

@@ -1,4 +1,3 @@
-using BaroqueUI;
 using UnityEngine;
 
 public class TutoHomepageLayout : MonoBehaviour

@@ -8,6 +8,8 @@ using UnityEngine;
 
 public class ChangeAccountSettingsHandler : MonoBehaviour
 {
+    // The account settings are reached from the tutorial's end (the company name step sets it).
+    public static bool fromTutorial;
     public GameObject submitButton;
     public GameObject laterButton;
     public GameObject loaderObject;

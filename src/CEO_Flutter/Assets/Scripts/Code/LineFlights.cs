@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using APIJSON.LINE;
 using Helper;
-using Helper.Extensions;
+// using Helper.Extensions;
 using I2.Loc;
 using UnityEngine;
 

@@ -12,6 +12,7 @@ using UnityEngine.UI;
 using Object = System.Object;
 using APIJSON.BFA_AIRCRAFT;
 using APIJSON.BFA_LINE;
+using Country = APIJSON.COUNTRY.Country;
 
 public class LinePurchaseRecap : PurchaseRecap
 {
@@ -182,8 +183,9 @@ public class LinePurchaseRecap : PurchaseRecap
         AM.API.Lines.OpenLine(_hub.id, _line.iata);
     }
 
-    private void OnPurchaseRequestFinished(LineProfileResult json)
+    private void OnPurchaseRequestFinished(SimpleJSON.JSONNode node)
     {
+        LineProfileResult json = JsonUtility.FromJson<LineProfileResult>(node.ToString());
         AM.API.Lines.OnLineOpened -= OnPurchaseRequestFinished;
         AndroidExit.DoNotClose = false;
         if (json.status == 0)
@@ -202,7 +204,7 @@ public class LinePurchaseRecap : PurchaseRecap
             airportOne = new APIJSON.BFA_LINE.Airport(_hub.airport),
             airportTwo = new APIJSON.BFA_LINE.Airport(_line, _country),
             incidents = new Incidents(),
-            remainingDemand = new Demand()
+            remainingDemand = new APIJSON.BFA_LINE.Demand()
 
         };
 

@@ -6,7 +6,7 @@ public class BankEmprunt : AMPopup
 {
     private static BankEmprunt _instance;
 
-    Bank            _save;
+    APIJSON.FINANCES.Bank            _save;
     AirlineScoresInStockMarket _saveNote;
 
     [SerializeField] Transform _express;
@@ -117,7 +117,7 @@ public class BankEmprunt : AMPopup
         else
         {
             CacheHandler.OnTextureCached += CheckForBankLogo;
-            CacheHandler.AddToCache(url, test, disableUnUsed: true);
+            CacheHandler.AddToCache(url, test);
         }
     }
     public void CheckForBankLogo(string name, Texture2D texture)
@@ -137,7 +137,7 @@ public class BankEmprunt : AMPopup
 
     public override void InitWithParams(Hashtable hash)
     {
-        _save = hash["bank"] as Bank;
+        _save = hash["bank"] as APIJSON.FINANCES.Bank;
         _saveNote =  hash["note"] as APIJSON.FINANCES.AirlineScoresInStockMarket;
 
         base.InitWithParams(hash);
@@ -551,7 +551,7 @@ public class BankEmprunt : AMPopup
     }
 
     #endregion
-    void ReloadBankInfos(Bank bank)
+    void ReloadBankInfos(APIJSON.FINANCES.Bank bank)
     {
         _save = bank;
         carac.transform.Find("Taux/Label").GetComponent<UILabel>().text = _save.currentRate + "%";
@@ -567,7 +567,7 @@ public class BankEmprunt : AMPopup
         BankUpdater.BankInfosList(bank);
     }
 
-    public static void BankInfos(Bank bank)
+    public static void BankInfos(APIJSON.FINANCES.Bank bank)
     {
         if (_instance != null)
         {

@@ -49,7 +49,7 @@ public class ShopPurchasableOffer : ShopPurchasable
     string apiRequestDateTime,
     ConfirmationPopup confirmationPopupRef,
     ShopPopup shopPopupRef,
-    bool isSpecialOffer,
+    bool special,
     UIGrid uiGridRef = null,
     bool forceFullInitialization = false)
   {
@@ -57,7 +57,7 @@ public class ShopPurchasableOffer : ShopPurchasable
     this._apiRequestDateTime = apiRequestDateTime;
     this._confirmationPopup = confirmationPopupRef;
     this._shopPopup = shopPopupRef;
-    this._isSpecialOffer = isSpecialOffer;
+    this._isSpecialOffer = special;
     if ((UnityEngine.Object) uiGridRef != (UnityEngine.Object) null)
       this._uiGridReference = uiGridRef;
     if (this._initialized && !forceFullInitialization)

@@ -3,21 +3,12 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 using static AM; // AM is the API root class
-using AM.Franchises;
 using APIJSON;
 using DG.Tweening;
-using Functions;
 using System.Collections.Generic;
-using AM.Bundles;
 using I2.Loc;
-using TMPro;
-using AM.Special;
-using AM.Tools;
-using Radar;
-using TimeHub;
 using Helper;
 using Airline = APIJSON.AIRLINE.Airline;
-using Profile = APIJSON.AIRLINE.Profile;
 using Badge = APIJSON.AIRLINE.Badge;
 using Fleet = APIJSON.AIRLINE.Fleet;
 using AircraftProfile = APIJSON.AIRLINE.AircraftProfile;
@@ -102,7 +93,7 @@ public class UserProfile : SideOverlayCat
     private void SetValues(Airline airline)
     {
         if (_uiScrollView != null) _uiScrollView.ResetPosition();
-        Profile profile = airline.profile;
+        APIJSON.AIRLINE.Profile profile = airline.profile;
 
         DestroyLines();
 
@@ -127,7 +118,7 @@ public class UserProfile : SideOverlayCat
         return companyName.text;
     }
 
-    void SetProfilePicture(Profile profile)
+    void SetProfilePicture(APIJSON.AIRLINE.Profile profile)
     {
         profilePicture.Initialize(profile.stars, profile.picture);
     }
@@ -235,7 +226,7 @@ public class UserProfile : SideOverlayCat
         _paxDemand.SetGaugeFill(Mathf.Abs(value / max) * 100, isPositive, value + "% / " + max + "%");
     }
 
-    private void InitAlliance(Profile profile)
+    private void InitAlliance(APIJSON.AIRLINE.Profile profile)
     {
         if (profile.alliance != null && profile.alliance.id != -1)
         {
@@ -251,7 +242,7 @@ public class UserProfile : SideOverlayCat
         }
     }
 
-    private void InitCompany(Profile profile)
+    private void InitCompany(APIJSON.AIRLINE.Profile profile)
     {
         companyName.text = profile.name;
         userName.text = profile.pseudo;
@@ -265,7 +256,7 @@ public class UserProfile : SideOverlayCat
             .Replace("#DATE", AMTools.GetStringFormatedFromDateWithFormat("d", profile.createdAt.GetDateTime()));
     }
 
-    public IEnumerator LoadFlights(Profile profile)
+    public IEnumerator LoadFlights(APIJSON.AIRLINE.Profile profile)
     {
         Flights[] linesInfo = profile.lines;
         float coef = (float) FlightsInit.planisphereStatic.width / earthMap.width;

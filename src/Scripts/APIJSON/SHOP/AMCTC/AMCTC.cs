@@ -8,5 +8,6 @@ namespace APIJSON.SHOP.AMCTC
     {
         public Offer[] list;
         public Offer specialOffer;
+        public Offer newSpecialOffer;
     }
 }

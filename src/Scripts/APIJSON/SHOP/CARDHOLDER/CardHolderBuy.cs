@@ -6,6 +6,7 @@ namespace APIJSON.SHOP.CARDHOLDER
     public class CardHolderBuy : BaseMessage
     {
         public BonusesActivated[] bonusesActivated;
+        public BonusesActivated[] gift20BonusesActivated;
     }
 
     [System.Serializable]
@@ -20,5 +21,6 @@ namespace APIJSON.SHOP.CARDHOLDER
         public string aircraftPath;
         public string tooltip;
         public string slug;
+        public APIJSON.BFA_SKINS.Skin skin;
     }
 }

@@ -9,6 +9,7 @@ namespace APIJSON.SHOP.CARDHOLDER
     {
         public CardHolder[] cardHolderList;
         public CurrentBonus[] currentBonuses;
+        public int currentPointsGift;
         
         public static CardHolderList Instance;
 
@@ -33,6 +34,10 @@ namespace APIJSON.SHOP.CARDHOLDER
         public CardByRarity[] minCardNbByRarity;
         public CardHolderBonus[] bonusList;
         public CardHolderBonus[] bonusExample;
+        public int pointsGift20;
+        public bool isAvailable;
+        public DateTime availableAfterDate;
+        public int waitingTimeForFree;
 
         public System.DateTime GetFreeAfterDate()
         {
@@ -55,6 +60,7 @@ namespace APIJSON.SHOP.CARDHOLDER
         public string labelShort;
         public string aircraftPath = string.Empty;
         public string tooltip;
+        public string slug;
     }
 
     [Serializable]

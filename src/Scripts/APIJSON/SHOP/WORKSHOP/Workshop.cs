@@ -24,6 +24,7 @@ namespace APIJSON.SHOP.WORKSHOP
         public DateTime previousDateTime;
         public WorkshopBonus[] specialBonusProfiles;
         public CurrentBonus[] currentBonuses;
+        public CurrentBonus[] currentCardHolderBonuses;
         public DateTime workshopEndDate;
         public DateTime specialWorkshopEndDate;
     }
@@ -39,5 +40,8 @@ namespace APIJSON.SHOP.WORKSHOP
         public PicturePath picturesPath;
         public DateTime endDate;
         public string tooltip;
+        public bool isVipOnly;
+        public string effectType;
+        public AircraftDetails aircraftDetails;
     }
 }

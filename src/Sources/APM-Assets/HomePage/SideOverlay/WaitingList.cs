@@ -7,9 +7,7 @@ using UnityEngine;
 using static AM; // AM is the API root class
 using System.Collections.Generic;
 using Helper;
-using AM.THEME.GenericInputs;
-using GA;
-using WaitingList;
+using SimpleJSON;
 using Event = APIJSON.EVENT.Event;
 
 
@@ -313,8 +311,9 @@ namespace HomePage.SideOverlay
 			}
 		}
 		
-		private static void AM_API_WaitingList_OnWaitingListValidateSingle(ValidatedEvent validatedEvent)
+		private static void AM_API_WaitingList_OnWaitingListValidateSingle(JSONNode json)
 		{
+			ValidatedEvent validatedEvent = JsonUtility.FromJson<ValidatedEvent>(json.ToString());
 			ResourcesUpdater.UpdateResources();
 			AM.API.Agenda.RequestAgendaObjectiveList();
 			API.WaitingList.OnWaitingListValidateMultiple -= AM_API_WaitingList_OnWaitingListValidateSingle;
@@ -470,8 +469,9 @@ namespace HomePage.SideOverlay
 			API.WaitingList.ValidateAllTasks();
 		}
 		
-		private static void AM_API_WaitingList_OnWaitingListValidateAll(ValidateAllEvent validateAllEvent)
+		private static void AM_API_WaitingList_OnWaitingListValidateAll(JSONNode json)
 		{
+			ValidateAllEvent validateAllEvent = JsonUtility.FromJson<ValidateAllEvent>(json.ToString());
 			ResourcesUpdater.UpdateResources();
 			AM.API.Agenda.RequestAgendaObjectiveList();
 			API.WaitingList.OnWaitingListValidateAll -= AM_API_WaitingList_OnWaitingListValidateAll;

@@ -8,7 +8,10 @@ public class UIStateSwitcher : MonoBehaviour
         Normal,
         Active,
         Locked,
-        Detail
+        Detail,
+        State01,
+        State03,
+        Default, Low, OctasSkinFirstState, ThirdState
     }
 
     [SerializeField]

@@ -318,8 +318,9 @@ public class SlotCockpit : AMPopupStandard
         AM.API.CockpitASous.RequestCockpitASousRules();
     }
 
-    private void OnCockpitASousRulesRequestFinished(RulesResult rulesResult)
+    private void OnCockpitASousRulesRequestFinished(SimpleJSON.JSONNode json)
     {
+        RulesResult rulesResult = JsonUtility.FromJson<RulesResult>(json.ToString());
         AM.API.CockpitASous.OnCockpitASousRulesRequestFinished -= OnCockpitASousRulesRequestFinished;
 
         FullScreenLoader.InfiniteLoader.StaticEndLoading(0f);
@@ -706,7 +707,7 @@ public class SlotCockpit : AMPopupStandard
         FullScreenLoader.InfiniteLoader.StaticEndLoading(0f);
         CleanFetchAdRequest();
         AndroidExit.DoNotClose = false;
-        ErrorPopup.DisplayConnectionError();
+        ErrorPopup.DisplayConnectionError(RetryAction);
     }
 
     private void AdHandler_OnRewardedVideoShowError(string adTag)

@@ -68,6 +68,11 @@ public class HDAtlasSwitcher : MonoBehaviour
 	}
 
 
+	// The sprite name changed: find its atlas again.
+	public void ForceUpdate() {
+		StartCoroutine(AwakeRoutine ());
+	}
+
 	void Start() {
 		if (sprite == null) {
 			sprite = GetComponent<UISprite>(); 

@@ -51,8 +51,8 @@ public class GameSettings : SideOverlayCat
         _aircraftsOnMapCheckbox .AddAction(AircraftsDisplay.Instance.ToggleAircraftsVisibility);
         _routesOnMapCheckbox    .AddAction(RoutesDisplay.Instance.ToggleRoutesVisibility);
         
-        _musicCheckbox.AddAction(AudioManager.Instance.ChangeMusicState);
-        _soundsCheckbox.AddAction(AudioManager.Instance.ChangeSoundsState);
+        _musicCheckbox.AddAction(() => AudioManager.Instance.ChangeMusicState());
+        _soundsCheckbox.AddAction(() => AudioManager.Instance.ChangeSoundState());
         
         foreach (var languageSelector in _languageSelectors)
         {

@@ -19,16 +19,16 @@ public class ShopCardsCollectionPopup : AMPopupStandard {
     [SerializeField] ButtonSelector _bronzeCardsButtonSelector;
     [SerializeField] ButtonSelector _greenCardsButtonSelector;
 
-    static Dictionary<CardRarity, List<CardHolderBonus>> _allCardsDictionary = null;
+    static Dictionary<CardRarity, List<APIJSON.SHOP.CARDHOLDER.CardHolderBonus>> _allCardsDictionary = null;
 
     List<GameObject> _allPopupObjects;
     #endregion
 
     #region Set Cards Objects
     #region Initialization
-    public static void SetCardsLists(List<CardHolderBonus> allCardsList) {
+    public static void SetCardsLists(List<APIJSON.SHOP.CARDHOLDER.CardHolderBonus> allCardsList) {
         if (_allCardsDictionary == null) {
-            _allCardsDictionary = new Dictionary<CardRarity, List<CardHolderBonus>>(allCardsList.Count);
+            _allCardsDictionary = new Dictionary<CardRarity, List<APIJSON.SHOP.CARDHOLDER.CardHolderBonus>>(allCardsList.Count);
             _allCardsDictionary.Add(CardRarity.Common, allCardsList.FindAll(x => x.rarity == CardRarity.Common));
             _allCardsDictionary.Add(CardRarity.Bronze, allCardsList.FindAll(x => x.rarity == CardRarity.Bronze));
             _allCardsDictionary.Add(CardRarity.Silver, allCardsList.FindAll(x => x.rarity == CardRarity.Silver));

@@ -8,7 +8,7 @@ using UnityEngine.Serialization;
 
 namespace Bank.LoanListNamespace {
     public class ExpressLoanEntry : MonoBehaviour {
-        private Loan _loan;
+        private APIJSON.FINANCES.Loan _loan;
         private string _logoPicturePath;
         private string _bankName;
         
@@ -19,7 +19,7 @@ namespace Bank.LoanListNamespace {
         
         public Button SelectButton;
 
-        public void SetLoan(Loan loan, string logoPicturePath, string bankName) {
+        public void SetLoan(APIJSON.FINANCES.Loan loan, string logoPicturePath, string bankName) {
             _loan = loan;
             _logoPicturePath = logoPicturePath;
             _bankName = bankName;

@@ -17,18 +17,18 @@ namespace Bank.LoanListNamespace {
         public override AMPopupCat Display(AMPopupWithCat parent, Hashtable catParams, bool withLoading = true) {
             _logoPicturePath = catParams["logoPicturePath"].ToString();
             _bankName = catParams["bankName"].ToString();
-            CreateList(catParams["loans"] as Loan[]);
+            CreateList(catParams["loans"] as APIJSON.FINANCES.Loan[]);
             HeaderMenuInfo.HeaderMainCategoryTranslationKey = _bankName;
             HeaderMenuInfo.HeaderTitleTranslationKey = "Popup/PopupBankLoanList/Express/Title";
             return base.Display(parent, catParams);
         }
 
-        private void CreateList(Loan[] loans) {
+        private void CreateList(APIJSON.FINANCES.Loan[] loans) {
             if (loans.Length == 0) {
                 NoLoansPopup.SetActive(true);
                 NoLoansText.text = LocalizationManager.GetTermTranslation("Popup/PopupBankLoanList/Empty").Replace("#BANK", _bankName);
             } else {
-                foreach (Loan loan in loans) {
+                foreach (APIJSON.FINANCES.Loan loan in loans) {
                     var entry = Grid.AddGameObject<ExpressLoanEntry>(LoanPrefab);
                     entry.Key.SetLoan(loan, _logoPicturePath, _bankName);
                 }

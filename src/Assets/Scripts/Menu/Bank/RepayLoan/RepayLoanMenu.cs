@@ -28,7 +28,7 @@ namespace Bank.RepayLoan {
         [FormerlySerializedAs("DurationSeperatorPrefab")]
         public GameObject DurationSeparatorPrefab;
         
-        private Loan _loan;
+        private APIJSON.FINANCES.Loan _loan;
         private string _logoPicturePath;
         private string _bankName;
         private static readonly List<ReduceLoanDurationEntry> _loanDurationEntries = new List<ReduceLoanDurationEntry>();
@@ -43,7 +43,7 @@ namespace Bank.RepayLoan {
 
         public override void InitWithParams(Hashtable hash) {
             base.InitWithParams(hash);
-            _loan = hash["loan"] as Loan;
+            _loan = hash["loan"] as APIJSON.FINANCES.Loan;
             _logoPicturePath = hash["logoPicturePath"].ToString();
             _bankName = hash["bankName"].ToString();
             SetData();

@@ -158,7 +158,7 @@ public class LineTypicalDayFlightElement : MonoBehaviour
             data.Add("aircraft", simpleProfile);
             data.Add("lines", allLines);
             data.Add("planning", new Planning(plannings, allLines, selectedLine));
-            PopupOpener.HashOpenPlanningWeeklyFlights(data, reasonDismiss: true);
+            PopupOpener.HashOpenPlanningWeeklyFlights(data);
         }
     }
 

@@ -75,8 +75,7 @@ public class LineTypicalWeekPlaneElement : MonoBehaviour
         data.Add("lines", _lineInfoAgendas);
         data.Add("planning", _planning);
 
-        PopupOpener.HashOpenPlanningWeeklyFlights(data,
-                                                  reasonDismiss: true);
+        PopupOpener.HashOpenPlanningWeeklyFlights(data);
     }
     
     public void GoToPlaneDetail()

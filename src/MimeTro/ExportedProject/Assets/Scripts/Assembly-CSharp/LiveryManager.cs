@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using APIJSON.BFA_MODEL;
 using APIJSON.SKINSSHOP;
-using Gameplay;
+// using Gameplay; (no such namespace in this version)
 using Helper;
 using I2.Loc;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using APIJSON.AIRLINE;
 using Helper;
 using I2.Loc;
-using Objectives;
 using UnityEngine;
 
 public class OtherProfile : UserProfile

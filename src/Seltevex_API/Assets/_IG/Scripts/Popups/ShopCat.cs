@@ -6,7 +6,6 @@ using I2.Loc;
 using OnePF;
 using SimpleJSON;
 using UnityEngine;
-using TT;
 
 public class ShopCat : AMPopupCat {
 	public GameObject _grid;
@@ -533,13 +532,13 @@ public class ShopCat : AMPopupCat {
 		((BoutiqueUpdater)parent)._errorPopup.SetActive(false);
 	}
 
-	void OnShopOfferPurchaseRequestFinished(SimpleJSON.JSONNode json, bool isSwitch) {
+	void OnShopOfferPurchaseRequestFinished(APIJSON.GLOBAL.BaseMessage json, bool isSwitch) {
 		Debug.Log(json);
 		Debug.Log((_currentIndex + 1) + " sur un total de: " + _nbrWaiting);
 		AM.API.User.OnBadConnection -= HandleOnBadPurchaseConnection;
         AM.API.Shop.OnShopOfferPurchaseRequestFinished -= OnShopOfferPurchaseRequestFinished;
 		AM.API.Shop.OnShopPurchaseTimedOut -= Shop_OnShopPurchaseTimedOut;
-		if (json["status"].AsInt != 0 ) {
+		if (json.status != 0 ) {
 			if(_currentIndex >= 0 && _currentIndex + 1 < _nbrWaiting){
 				_olds[_currentIndex] = null;
 				Debug.Log("achat n°" + _currentIndex);
@@ -558,7 +557,7 @@ public class ShopCat : AMPopupCat {
                 StartCoroutine(((BoutiqueUpdater)parent).DisableBuyingPopupBeforeIllus(((BoutiqueUpdater)parent)._buyPopup.GetComponent<UITweener>().duration, true));
             }
 		}
-		else if(isSwitch && json["errorCode"].Value == "108") {
+		else if(isSwitch && json.errorCode == 108) {
 			((BoutiqueUpdater)parent)._buyPopup.transform.Find("NotEnoughtAMCoins").gameObject.SetActive(true);
 			((BoutiqueUpdater)parent)._buyPopup.transform.Find("Label").gameObject.SetActive(false);
 		} else {
@@ -572,7 +571,7 @@ public class ShopCat : AMPopupCat {
 			} else {
 				contactTeam.parameters[0] = new EventDelegate.Parameter("Achat Boutique : Switch");
 			}
-			((BoutiqueUpdater)parent)._errorPopup.transform.Find("Label").GetComponent<UILabel>().text = json["fullErrorMessage"].Value;
+			((BoutiqueUpdater)parent)._errorPopup.transform.Find("Label").GetComponent<UILabel>().text = json.fullErrorMessage;
 			EventDelegate.Add(((BoutiqueUpdater)parent)._errorPopup.GetComponentInChildren<UIEventTrigger>().onClick, contactTeam);
 			((BoutiqueUpdater)parent)._errorPopup.GetComponent<TweenScale>().ResetToBeginning();
 			((BoutiqueUpdater)parent)._errorPopup.GetComponent<TweenScale>().PlayForward();

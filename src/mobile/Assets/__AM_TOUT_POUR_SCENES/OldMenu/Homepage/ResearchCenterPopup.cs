@@ -199,8 +199,9 @@ public class ResearchCenterPopup : AMPopupWithCat
         API.Research.RequestResearch();
     }
 
-    private void OnResearchRequestFinished(ResearchRequest researchRequest)
+    private void OnResearchRequestFinished(SimpleJSON.JSONNode json)
     {
+        ResearchRequest researchRequest = JsonUtility.FromJson<ResearchRequest>(json.ToString());
         API.Research.OnResearchRequestFinished -= OnResearchRequestFinished;
 
         if (researchRequest.status == 0)

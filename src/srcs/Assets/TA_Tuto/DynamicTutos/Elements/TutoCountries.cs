@@ -11,7 +11,7 @@ public class TutoCountries : ATutoElement
     {
         base.Init();
         _popupStep = TutoManager.Instance._currentStep;
-        _countrySelection.Initialize(null, _myManager._selectedSlug);
+        _countrySelection.Initialize(null, _myManager._selectedSlug, null);
         _countrySelection.OnCountrySelected += OnCountrySelected;
     }
 

@@ -7,7 +7,7 @@ public class BankElement : MonoBehaviour
 	private GameObject _title, _carac, _texture;
 
 	public int _id;
-	private Bank _save;
+	private APIJSON.FINANCES.Bank _save;
 
 	private string itemName;
 
@@ -18,7 +18,7 @@ public class BankElement : MonoBehaviour
 		_texture = transform.FindChild ("Texture").gameObject;
 	}
 
-	IEnumerator Init(Bank bank)
+	IEnumerator Init(APIJSON.FINANCES.Bank bank)
 	{
 		_id = bank.id;
 		_save = bank;
@@ -78,7 +78,7 @@ public class BankElement : MonoBehaviour
 		CacheHandler.OnTextureCached -= CheckForBankLogo;
 	}
 
-	public void UpdateInfos(Bank bank)
+	public void UpdateInfos(APIJSON.FINANCES.Bank bank)
 	{
 		_carac.transform.Find ("Taux").GetChild (0).GetComponentInChildren<UILabel> ().text = bank.currentRate.ToString() + "%";
 		_carac.transform.Find ("Express").GetChild (0).GetComponentInChildren<UILabel> ().text = AMTools.FormatNumberWithSpace (bank.expressLoanMaxAmountAvailable, false) + " $";
@@ -86,7 +86,7 @@ public class BankElement : MonoBehaviour
 		_save = bank;
 	}
 
-	public void Initialisation(Bank bank)
+	public void Initialisation(APIJSON.FINANCES.Bank bank)
 	{
 		gameObject.SetActive (true);
 		StartCoroutine (Init (bank));

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using APIJSON.BFA_HUBS;
 using APIJSON.HUBS;
-using APIJSON.UNITS;
+// using APIJSON.UNITS;
 using Helper;
 using UnityEngine;
 

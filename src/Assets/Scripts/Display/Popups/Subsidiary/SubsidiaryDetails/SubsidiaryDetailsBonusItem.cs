@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using I2.Loc;
 using APIJSON.HUBS;
-using APIJSON.UNITS;
+// using APIJSON.UNITS;
 using UnityEngine;
 
 public class SubsidiaryDetailsBonusItem : MonoBehaviour

@@ -1,4 +1,4 @@
-using APIJSON.UNITS;
+// using APIJSON.UNITS;
 using UnityEngine;
 
 public class SubsidiaryDetailsCarac : MonoBehaviour

@@ -4,7 +4,7 @@ using System.Linq;
 using APIJSON.BFA_HUBS;
 using APIJSON.GLOBAL;
 using APIJSON.HUBS;
-using APIJSON.UNITS;
+// using APIJSON.UNITS;
 using Helper;
 using I2.Loc;
 using UnityEngine;

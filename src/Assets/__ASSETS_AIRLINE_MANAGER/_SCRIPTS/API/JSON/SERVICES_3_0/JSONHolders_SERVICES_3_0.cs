@@ -88,7 +88,7 @@ namespace APIJSON.SERVICES_3_0
 
     public static class Utils
     {
-        public static Bonus GetBonus(ServicesFullTreeResult servicesFullTree, int researchCode)
+        public static Bonus GetBonus(this ServicesFullTreeResult servicesFullTree, int researchCode)
         {
             foreach (ServiceCategory category in servicesFullTree.serviceCategory)
             {
@@ -103,7 +103,7 @@ namespace APIJSON.SERVICES_3_0
             }
             return null;
         }
-        public static CaracFull GetCaracFull(CaracLight caracLight, Carac[] caracList)
+        public static CaracFull GetCaracFull(this CaracLight caracLight, Carac[] caracList)
         {
             foreach (Carac carac in caracList)
             {

@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Country = APIJSON.COUNTRY.Country;
 
 public class HubPurchaseHubSelection : AMPopupWithBigList<HubPurchaseHubElement, HubToBuyHub, SortableHubToBuyHub>
 {

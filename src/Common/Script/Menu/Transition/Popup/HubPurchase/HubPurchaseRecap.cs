@@ -129,7 +129,7 @@ public class HubPurchaseRecap : PurchaseRecap
 
 		// Hub update
 		var hubList = LoadingHandler.Hubs.hubList.ToList();
-		var newHub = hubBuy.hub;
+		var newHub = new Hub(_hub, hubBuy.hub, hubBuy.inGameDateTime);
 		hubList.Add(newHub);
 
 		LoadingHandler.Hubs.hubList = hubList.ToArray();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using APIJSON;
+using BFA_HUBS = APIJSON.BFA_HUBS;
 
 public class AircraftsListFilterHandler: FilterHandler<SortableAircraftItem>
 {

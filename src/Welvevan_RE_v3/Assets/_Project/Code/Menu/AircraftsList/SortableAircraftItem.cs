@@ -1,4 +1,5 @@
 using APIJSON;
+using BFA_AIRCRAFT = APIJSON.BFA_AIRCRAFT;
 
 public class SortableAircraftItem : SortableContent
 {

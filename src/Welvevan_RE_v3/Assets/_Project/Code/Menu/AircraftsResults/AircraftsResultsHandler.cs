@@ -12,6 +12,7 @@ public class AircraftsResultsFilterHandler : FilterHandler<SortableAircraft>
         Longhaul,
         Cargo,
     }
+    public new enum CategoryFilter { All, SmallSingleEngine, LargeSingleEngine, TwinEngine, Cargo }
 
     public AircraftsResultsFilterHandler()
     {

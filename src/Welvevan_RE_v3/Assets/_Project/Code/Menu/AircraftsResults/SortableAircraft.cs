@@ -1,4 +1,5 @@
 using APIJSON;
+using SKINSSHOP = APIJSON.SKINSSHOP;
 
 public class SortableAircraft : SortableContent
 {

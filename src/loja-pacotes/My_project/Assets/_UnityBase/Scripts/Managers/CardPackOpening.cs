@@ -313,8 +313,8 @@ public class CardPackOpening : MonoBehaviour
             _myPanel.alpha = 1f;
             DOTween.To(() => _myPanel.alpha, x => _myPanel.alpha = x, 0f, .5f);
         }
-        Agenda.RequestAgendaObjectiveList();
-        Agenda.RequestAgendaEndedObjectives();
+        API.Agenda.RequestAgendaObjectiveList();
+        API.Agenda.RequestAgendaEndedObjectives();
     }
     #endregion
 }

@@ -6,7 +6,6 @@ using Facebook.Unity;
 using Helper;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.Windows;
 using Ease = DG.Tweening.Ease;
 
 public class CardReward : MonoBehaviour

@@ -69,7 +69,7 @@ public class ResumeCompagnie : MonoBehaviour {
 		AM.API.Airline.OnAirlineInfoRequestFinished -= HandleOnAirlineInfoRequestFinished;
 	}
 
-	private void HandleOnAirlineInfoRequestFinished(string json)
+	private void HandleOnAirlineInfoRequestFinished(APIJSON.AIRLINE.Airline node)
 	{
 		Debug.Log("Test");
         if (AMPopupManager.instance.GetLoadedPopup("Company Infos") != null)
@@ -78,8 +78,6 @@ public class ResumeCompagnie : MonoBehaviour {
             return;
         }
 		AM.API.Agenda.RequestEndedAgendaEvents();
-		Debug.Log("JSON COMPAGNIE:" + json);
-		APIJSON.AIRLINE.Airline node = JsonUtility.FromJson<APIJSON.AIRLINE.Airline>(json);
 		nodeTemp = node;
 		ClockUpdater.Instance.SetDate(node.GetInGameDateTime());
 		if(node.profile.alliance == null)

@@ -227,7 +227,7 @@ public class StaffHiringPopup : AMPopupStandard
 			string footer = LocalizationManager.GetTermTranslation(StaffRewardFooterKey);
 			RewardPopupManager.ShowRewardPopupWithDelay(RewardPopupManager.RewardType.Hiring,
 				RewardPopupManager.CloseSmallReward, CloseRewardAndGoToStaffHomePage, description: desc,
-				specialDescriptionAlignement: true, footer:footer);
+				footerButtonText: footer);
 			ResourcesUpdater.UpdateResources();
 			AM.API.Agenda.RequestAgendaEndedObjectives();
 		}

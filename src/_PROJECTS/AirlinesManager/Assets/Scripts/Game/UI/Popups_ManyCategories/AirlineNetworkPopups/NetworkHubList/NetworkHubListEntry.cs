@@ -1,5 +1,5 @@
 using System.Collections;
-using APIJSON.BFA;
+// using APIJSON.BFA;
 using APIJSON.BFA_HUBS;
 using UnityEngine;
 

@@ -4,7 +4,7 @@ using static AM; // AM is the API root class
 using APIJSON.BFA_HUBS;
 using APIJSON.IATA;
 using APIJSON.HUBS;
-using GameLib;
+// using GameLib;
 using Helper;
 using UnityEngine;
 using UnityEngine.Events;
@@ -30,7 +30,7 @@ public class NetworkHubListMenu : AMPopupWithBigList<NetworkHubListEntry, Hub, S
 
     private void InitializeFilters()
     {
-        _filter.typeFilter = FilterHandler<SortableNetworkHubItem>.eTypeOfFilter.ALL;
+        _filter.typeFilter = 0; // eTypeOfFilter.ALL: the footer list's first choice
         _filter.nameFilter = string.Empty;
     }
 
@@ -59,8 +59,9 @@ public class NetworkHubListMenu : AMPopupWithBigList<NetworkHubListEntry, Hub, S
         FullScreenLoader.InfiniteLoader.StaticBeginLoading();
     }
 
-    void AM_API_Hubs_OnGetHubPricesFinished(HubSellPrices json)
+    void AM_API_Hubs_OnGetHubPricesFinished(SimpleJSON.JSONNode node)
     {
+        HubSellPrices json = JsonUtility.FromJson<HubSellPrices>(node.ToString());
         API.Hubs.OnGetHubPricesFinished -= AM_API_Hubs_OnGetHubPricesFinished;
         FullScreenLoader.InfiniteLoader.StaticEndLoading();
 
@@ -91,8 +92,9 @@ public class NetworkHubListMenu : AMPopupWithBigList<NetworkHubListEntry, Hub, S
         API.Hubs.SellHub(_hubId.ToString(), SellHubPopup.HubToMoveId.ToString());
     }
 
-    private void HandlerOnSellHubFinished(HubSell hubSell)
+    private void HandlerOnSellHubFinished(SimpleJSON.JSONNode node)
     {
+        HubSell hubSell = JsonUtility.FromJson<HubSell>(node.ToString());
         API.Hubs.OnSellHubFinished -= HandlerOnSellHubFinished;
         FullScreenLoader.InfiniteLoader.StaticEndLoading();
         AndroidExit.DoNotClose = false;

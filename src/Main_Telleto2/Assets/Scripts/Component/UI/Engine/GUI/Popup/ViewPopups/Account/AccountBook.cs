@@ -141,8 +141,9 @@ public class AccountBook : AMPopupStandard
         AM.API.Finance.RequestAccounting(_accountBookData.Parameters.typeAccounting, _accountBookData.Parameters.periodAccounting);
     }
 
-    private void OnAccountingRequestFinished(AccountingBookResult accountingBook)
+    private void OnAccountingRequestFinished(LitJson.JsonData json, string jsonString)
     {
+        AccountingBookResult accountingBook = JsonUtility.FromJson<AccountingBookResult>(jsonString);
         AM.API.Finance.OnAccountingRequestFinished -= OnAccountingRequestFinished;
         if (accountingBook.status != 0)
         {

@@ -1,0 +1,151 @@
+// Stand-in for the SQLite plug-in (SQLiteAPI, SQLiteAPIData, SQLiteAPIRow, SQLiteDB): hands on to Microsoft.Data.Sqlite,
+// the database file under Application.persistentDataPath. The game shipped the file with its two tables, made here empty.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.Data.Sqlite;
+using UnityEngine;
+
+public class SQLiteAPIData
+{
+	public string column;
+	public object value;
+
+	public SQLiteAPIData(string column, object value)
+	{
+		this.column = column;
+		this.value = value;
+	}
+}
+
+public class SQLiteDB
+{
+	public class ArrayRow
+	{
+		private readonly Dictionary<string, object> _data = new Dictionary<string, object>();
+
+		internal void Add(string column, object value)
+		{
+			_data[column] = value;
+		}
+
+		// The value of a column of this row (integers that fit come back as int), null if the row has no such column
+		public object FindData(string column)
+		{
+			object value;
+			return _data.TryGetValue(column, out value) ? value : null;
+		}
+	}
+}
+
+public class SQLiteAPIRow : SQLiteDB.ArrayRow
+{
+}
+
+public class SQLiteAPI
+{
+	private readonly string _connectionString;
+
+	public SQLiteAPI(string databaseName)
+	{
+		string path = Path.Combine(Application.persistentDataPath, databaseName);
+		_connectionString = new SqliteConnectionStringBuilder { DataSource = path }.ToString();
+		Execute("CREATE TABLE IF NOT EXISTS " + DatabaseHandler._PARAMS + " (key TEXT, value TEXT)", null);
+		Execute("CREATE TABLE IF NOT EXISTS " + DatabaseHandler._CACHE + " (" + API_AM_Info.CACHE_ID + " INTEGER PRIMARY KEY AUTOINCREMENT, "
+			+ API_AM_Info.ITEM_NAME + " TEXT, " + API_AM_Info.FILE_NAME + " TEXT, " + API_AM_Info.VALIDITY + " INTEGER DEFAULT 86400, "
+			+ API_AM_Info.LAST_REQUESTED + " TEXT)", null);
+	}
+
+	public List<SQLiteAPIRow> SelectAllFromTable(string table, string where, int limit = -1)
+	{
+		return SelectItemFromTable(table, "*", where, limit);
+	}
+
+	public List<SQLiteAPIRow> SelectItemFromTable(string table, string columns, string where, int limit = -1)
+	{
+		var rows = new List<SQLiteAPIRow>();
+		string sql = "SELECT " + columns + " FROM " + table + Where(where) + (limit > 0 ? " LIMIT " + limit : "");
+		Run(sql, null, command =>
+		{
+			using (var reader = command.ExecuteReader())
+			{
+				while (reader.Read())
+				{
+					var row = new SQLiteAPIRow();
+					for (int i = 0; i < reader.FieldCount; i++)
+					{
+						object value = reader.IsDBNull(i) ? null : reader.GetValue(i);
+						if (value is long l && l >= int.MinValue && l <= int.MaxValue) value = (int)l;
+						row.Add(reader.GetName(i), value);
+					}
+					rows.Add(row);
+				}
+			}
+		});
+		return rows;
+	}
+
+	public int CountLinesFromTable(string table, string column, string where, int limit = -1)
+	{
+		return SelectItemFromTable(table, column, where, limit).Count;
+	}
+
+	public void InsertValues(string table, List<SQLiteAPIData> values)
+	{
+		Execute("INSERT INTO " + table + " (" + string.Join(", ", values.Select(v => v.column)) + ") VALUES ("
+			+ string.Join(", ", values.Select((v, i) => "$p" + i)) + ")", values);
+	}
+
+	public void InsertValues(string table, List<List<SQLiteAPIData>> rows)
+	{
+		foreach (List<SQLiteAPIData> row in rows)
+		{
+			InsertValues(table, row);
+		}
+	}
+
+	public void UpdateTable(string table, List<SQLiteAPIData> values, string where)
+	{
+		Execute("UPDATE " + table + " SET " + string.Join(", ", values.Select((v, i) => v.column + " = $p" + i)) + Where(where), values);
+	}
+
+	public void DeleteFromWhere(string table, string where)
+	{
+		Execute("DELETE FROM " + table + Where(where), null);
+	}
+
+	private static string Where(string where)
+	{
+		return string.IsNullOrEmpty(where) ? "" : " WHERE " + where;
+	}
+
+	private void Execute(string sql, List<SQLiteAPIData> values)
+	{
+		Run(sql, values, command => command.ExecuteNonQuery());
+	}
+
+	private void Run(string sql, List<SQLiteAPIData> values, Action<SqliteCommand> action)
+	{
+		try
+		{
+			using (var connection = new SqliteConnection(_connectionString))
+			{
+				connection.Open();
+				using (var command = connection.CreateCommand())
+				{
+					command.CommandText = sql;
+					for (int i = 0; values != null && i < values.Count; i++)
+					{
+						command.Parameters.AddWithValue("$p" + i, values[i].value ?? DBNull.Value);
+					}
+					action(command);
+				}
+			}
+		}
+		catch (SqliteException e)
+		{
+			Debug.LogError("SQLite: " + e.Message + " in: " + sql);
+		}
+	}
+}

@@ -1,0 +1,82 @@
+// J01 and J02: the start, from the launch screen to the home page, signing in or creating a company; a refused login.
+using System;
+using System.Linq;
+using Xunit;
+
+namespace AirlineManager.Tests
+{
+    public class StartTests
+    {
+        // The path of the shown button, input or label whose path ends with the given name
+        static string PathOf(TestGame game, string name)
+        {
+            string line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
+            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
+            return line!.Split("  ")[0];
+        }
+
+        static void LogIn(TestGame game, string email, string password)
+        {
+            game.WaitFor("_loginButton");
+            game.Click(PathOf(game, "_loginButton"));
+            game.Type(PathOf(game, "mailInput"), email);
+            game.Type(PathOf(game, "passwordInput"), password);
+            game.Click(PathOf(game, "loginButton"));
+        }
+
+        [Fact]
+        public void J01_LogIn_ReachesTheHomePageWithTheAirlineFromTheServer()
+        {
+            using var game = TestGame.Start("start");
+            LogIn(game, "Ada@Example.com", "secret1");
+
+            game.WaitFor("420 000");   // the reconnection popup of the home page: income since the last login
+            var login = game.RequestsTo("/oauth/token").Single(r => r.Method == "POST");
+            Assert.Equal("ada@example.com", login.Form["username"]);
+            Assert.Equal("secret1", login.Form["password"]);
+            Assert.Equal("password", login.Form["grant_type"]);
+            Assert.Contains(game.Requests, r => r.Path == "/1/loading/1");
+            Assert.Contains(game.Requests, r => r.Path == "/1/loading/2");
+            Assert.Contains(game.Requests, r => r.Path == "/1/airline");
+            Assert.DoesNotContain("_loginButton", game.Show());   // the launch screen is gone
+        }
+
+        [Fact]
+        public void J01_EmptyEmail_ShowsTheMissingMessageAndSendsNothing()
+        {
+            using var game = TestGame.Start("start");
+            LogIn(game, "", "secret1");
+
+            game.WaitFor("LaunchScreen/LoginPopup/MissingEmail");
+            Assert.Empty(game.RequestsTo("/oauth/token"));
+        }
+
+        [Fact]
+        public void J02_NewCompany_ListsTheServersCreatesAGuestAndReachesTheHomePage()
+        {
+            using var game = TestGame.Start("start");
+            game.WaitFor("_newCompanyButton");
+            game.Click(PathOf(game, "_newCompanyButton"));
+            game.Wait(1f);
+            Assert.Single(game.RequestsTo("/server/list"));
+            game.Click(PathOf(game, "_proButton"));
+
+            game.WaitFor("420 000");
+            var register = game.RequestsTo("/register").Single();
+            Assert.True(register.Form.ContainsKey("data"));    // the encrypted RegisterData
+            var login = game.RequestsTo("/oauth/token").Single(r => r.Method == "POST");
+            Assert.EndsWith("@guestplayer.example", login.Form["username"]);
+        }
+
+        [Fact]
+        public void J01_RefusedLogin_ShowsTheServersErrorOnTheLaunchScreen()
+        {
+            using var game = TestGame.Start("start-refused");
+            LogIn(game, "nobody@example.com", "secret1");
+
+            game.WaitFor("No account matches this email");
+            Assert.Single(game.RequestsTo("/oauth/token"));
+            Assert.Empty(game.RequestsTo("/1/loading/1"));
+        }
+    }
+}
