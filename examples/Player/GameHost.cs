@@ -23,6 +23,7 @@ namespace Player
             "RightOverlayPanelManager", "FlightsInit", "FullScreenLoader.InfiniteLoader", "WordOfTheDayReconnectionPopup",
             "AirlineInfo", "GameNotificationHandler", "ExternalAppDeepLinkingManager", "PopupBackgroundHandler",
             "GuidedTourManager", "BobGameCreator", "EnableGameMaintenance", "AMPopupManagerLink",
+            "TutoManager", "SophiaHelp", "AndroidExit", "BugHandler",
         };
 
         /// <summary>Seconds of game time run after each command.</summary>
@@ -46,9 +47,46 @@ namespace Player
         {
             EngineHost.RegisterScene(0, "Loading", Resolve(LoadingScene));
             EngineHost.RegisterScene(1, "Main", Resolve(MainScene));
+            RegisterPopups();
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
             EngineHost.Step();
             if (seconds > 0) EngineHost.RunFor(seconds);
+        }
+
+        /// <summary>Popups.txt: each popup's prefab holds its class; AMPopupManager's popup list names them (scene data).</summary>
+        void RegisterPopups()
+        {
+            var types = GameTypes();
+            var popups = new List<(string name, Type type)>();
+            using (var reader = new StreamReader(typeof(GameHost).Assembly.GetManifestResourceStream("Popups.txt")!))
+                for (string? line; (line = reader.ReadLine()) != null;)
+                {
+                    int eq = line.IndexOf('=');
+                    if (line.StartsWith("#") || eq < 0) continue;
+                    Type? type = types.FirstOrDefault(t => t.FullName == line.Substring(eq + 1)) ?? types.FirstOrDefault(t => t.Name == line.Substring(eq + 1));
+                    if (type == null) { _missing.Add(line.Substring(eq + 1)); continue; }
+                    Resources.RegisterPrefab(line.Substring(0, eq), type);
+                    popups.Add((line.Substring(0, eq), type));
+                }
+            Type? manager = types.FirstOrDefault(t => t.Name == "AMPopupManager"), data = manager?.Assembly.GetType("AMPopupData");
+            if (manager == null || data == null) return;
+            void Fill()
+            {
+                var instance = manager.GetField("instance")?.GetValue(null);
+                if (instance == null || (instance is UnityEngine.Object o && o == null)) return;
+                var list = (System.Collections.IList)manager.GetField("popupList")!.GetValue(instance)!;
+                foreach (var (name, _) in popups)
+                {
+                    var entry = Activator.CreateInstance(data)!;
+                    data.GetField("name")!.SetValue(entry, name);
+                    data.GetField("canOpenInTuto")!.SetValue(entry, name.StartsWith("Tuto"));
+                    data.GetField("assetBundleName")!.SetValue(entry, "popups");
+                    data.GetField("assetsData")!.SetValue(entry, new AssetBundles.AssetData(name, "GameObject"));
+                    list.Add(entry);
+                }
+                EngineHost.FrameUpdate -= Fill;
+            }
+            EngineHost.FrameUpdate += Fill;
         }
 
         Type[] Resolve(string[] names)

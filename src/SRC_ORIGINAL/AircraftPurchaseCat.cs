@@ -28,7 +28,7 @@ public class AircraftPurchaseCat : AMPopupCat
 	public override void SetParams()
 	{
 		base.SetParams();
-		if (PlaneAcquisitionTypeStaticHandler.planeAcquisitionType == PlaneAcquisitionType.Buy)
+		if (PlaneAcquisitionTypeStaticHandler.planeAcquisitionType == PlaneAcquisitionTypeStaticHandler.PlaneAcquisitionType.Buy)
 		{
 			HeaderMenuInfo = HeaderMenuInfoBuy;
 		}

@@ -7,6 +7,7 @@ using System.Globalization;
 public class ClockUpdater : MonoBehaviour {
 
   private DateTime date;
+  public DateTime Date => date;
 
   private static ClockUpdater instance;
   public static ClockUpdater Instance { get { return instance ?? (instance = Resources.FindObjectsOfTypeAll<ClockUpdater>()[0]); } }

@@ -4,7 +4,7 @@ using System.Linq;
 using DG.Tweening;
 using SimpleJSON;
 
-public class PlanningFlight : MonoBehaviour {
+public partial class PlanningFlight : MonoBehaviour {
 
 
     public UITooltip tooltipDelete;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using APIJSON.USER;
-using APIJSON.AM;
+// using APIJSON.AM; (no such namespace in this version)
 
 public class TimerScriptNextPlane : MonoBehaviour {
   public UILabel label;

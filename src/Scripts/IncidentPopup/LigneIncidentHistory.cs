@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using DG.Tweening;
-using API_SERVICES;
+// using API_SERVICES; (no such namespace in this version)
 using APIJSON.LINE;
 using APIJSON.MAINTENANCE;
 using APIJSON.USER;

@@ -6,7 +6,7 @@ public partial class Planning
 {
     private WeekFlights _weekFlights;
 
-    // The week's flights by day (the same lists as weekFlights).
+    // The week's flights by day (the same lists as weekFlights; a new WeekFlights given replaces them).
     public WeekFlights WeekFlights
     {
         get
@@ -18,6 +18,15 @@ public partial class Planning
                     _weekFlights.Add(day.Key, day.Value);
             }
             return _weekFlights;
+        }
+        set
+        {
+            _weekFlights = value;
+            weekFlights.Clear();
+            if (value == null)
+                return;
+            foreach (DayFlights day in value.dayFlights)
+                weekFlights[day.day] = day.flights;
         }
     }
 
@@ -45,6 +54,13 @@ public partial class Planning
         WeekFlights.AddFlight(day, flight);
         if (!weekFlights.ContainsKey(day))
             weekFlights.Add(day, WeekFlights[day]);
+    }
+
+    public void RemoveFlight(DAYS day, FlightInfo flight)
+    {
+        List<FlightInfo> flights = WeekFlights[day];
+        if (flights != null)
+            flights.Remove(flight);
     }
 
     public static DayOfWeek DaysToDayOfWeek(DAYS day)

@@ -234,6 +234,7 @@ namespace APIJSON.AIRCRAFTS
     {
         public int aircraftId;
         public string picturePath;
+        public bool isCargo;
         public Model model;
         public APIJSON.LINE.CurrentFlightLine line;
         public Flight flight;

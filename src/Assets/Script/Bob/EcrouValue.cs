@@ -36,15 +36,15 @@ public class EcrouValue : MonoBehaviour
 			{
 				if (valueName.Contains("1"))
 				{
-					AudioManager.PlaySoundWithoutSaveWithParam("event:/Specials/maintenance_game_reward", "reward", 1);
+					AudioManager.Instance.PlaySoundWithoutSaveWithParam("event:/Specials/maintenance_game_reward", "reward", 1);
 				}
 				else if (valueName.Contains("2"))
 				{
-					AudioManager.PlaySoundWithoutSaveWithParam("event:/Specials/maintenance_game_reward", "reward", 2);
+					AudioManager.Instance.PlaySoundWithoutSaveWithParam("event:/Specials/maintenance_game_reward", "reward", 2);
 				}
 				else if (valueName.Contains("4"))
 				{
-					AudioManager.PlaySoundWithoutSaveWithParam("event:/Specials/maintenance_game_reward", "reward", 4);
+					AudioManager.Instance.PlaySoundWithoutSaveWithParam("event:/Specials/maintenance_game_reward", "reward", 4);
 				}
 			}
 		}

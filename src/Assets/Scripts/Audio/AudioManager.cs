@@ -31,6 +31,11 @@ public class AudioManager : MonoBehaviour
 
     public static AudioManager Instance;
 
+    // The mini-game being played (set when the Bob game or the slot machine starts) and the Bob game's own audio.
+    public enum MiniGamePlaying { Bob, SlotCockpit }
+    public MiniGamePlaying CurrentMiniGamePlayed;
+    public BobAudioManager BobAudioManager;
+
     private bool currentLobbyMusicModeIsLower;
 
     private void Awake()

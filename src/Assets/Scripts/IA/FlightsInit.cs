@@ -1,12 +1,12 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UITools;
+// using UITools; (no such namespace in this version)
 using APIJSON.FLIGHT;
 using System;
 using System.Linq;
 using Vectrosity;
-using TutoSteps;
+// using TutoSteps; (no such namespace in this version)
 
 public partial class FlightsInit : MonoBehaviour
 {	

@@ -39,7 +39,7 @@ public class BobAudioManager : MonoBehaviour
 
     public void PlayRewardSound(int value)
     {
-        AudioManager.PlaySoundWithoutSaveWithParam(_rewardSound, "reward", value);
+        AudioManager.Instance.PlaySoundWithoutSaveWithParam(_rewardSound, "reward", value);
     }
 
     public void PlayCollectSound()

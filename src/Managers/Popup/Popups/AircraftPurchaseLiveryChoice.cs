@@ -190,7 +190,7 @@ public class AircraftPurchaseLiveryChoice : AMPopupStandard
             grid.GetChild(i).GetComponent<AircraftPurchaseLivery>().Select(false);
         }
 
-        skin.Select();
+        skin.Select(true);
     }
 
     public void GoToConfirmation()

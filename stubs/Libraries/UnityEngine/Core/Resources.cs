@@ -12,7 +12,17 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: a prefab-like asset (not in a scene, no messages) made by the lazy scene; Instantiate makes live copies.
         /// Used for Resources and asset bundles.</summary>
-        public static GameObject MakeSceneObject(string name) => new GameObject(name, true, true);
+        public static GameObject MakeSceneObject(string name)
+        {
+            var go = new GameObject(name, true, true);
+            if (prefabs.TryGetValue(name, out var types)) foreach (var t in types) go.GetComponent(t);
+            return go;
+        }
+
+        static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
+
+        /// <summary>Stand-in only: the host says which components the prefab of that name holds (what Unity reads from the prefab file).</summary>
+        public static void RegisterPrefab(string name, params Type[] components) => prefabs[name] = components;
 
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

@@ -27,7 +27,7 @@ public class CardHolderCat : AMPopupCat
 		((BoutiqueUpdater)this.parent).PopupTitle.text = ScriptLocalization.Get("Popup/PopupBoutique/Sprite/Title4");
 		
 		AM.API.User.OnBadConnection += HandleOnBadCardHolderConnection;
-		Shop.SendCardHolderRequest();
+		API.Shop.SendCardHolderRequest();
 
 	}
 	
@@ -120,16 +120,16 @@ public class CardHolderCat : AMPopupCat
 	{
 		base.AddListeners();
 		
-		Shop.OnCardHolderRequestFinished += OnCardHolderRequestFinished;
-		Shop.OnCardHolderBuyRequestFinished += OnBuyCardHolderRequestFinished;
+		API.Shop.OnCardHolderRequestFinished += OnCardHolderRequestFinished;
+		API.Shop.OnCardHolderBuyRequestFinished += OnBuyCardHolderRequestFinished;
 	}
 	
 	public override void RemoveListeners()
 	{
 		base.RemoveListeners();
 
-		Shop.OnCardHolderRequestFinished -= OnCardHolderRequestFinished;
-		Shop.OnCardHolderBuyRequestFinished -= OnBuyCardHolderRequestFinished;
+		API.Shop.OnCardHolderRequestFinished -= OnCardHolderRequestFinished;
+		API.Shop.OnCardHolderBuyRequestFinished -= OnBuyCardHolderRequestFinished;
 
 	}
 }

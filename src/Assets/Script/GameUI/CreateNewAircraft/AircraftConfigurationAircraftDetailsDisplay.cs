@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using APIJSON;
-using static Helper;
+using Helper;
 using APIJSON.BFA_HUBS;
 using I2.Loc;
 using UnityEngine;

@@ -71,6 +71,8 @@ public class API_AM_MAINTENANCE : APIHandler
 			HandleResponse<IncidentHistoryResult>(response, passedParams, r => OnIncidentsLoaded?.Invoke(r), () => GetIncidentsHistory(page, lineId, date), "IncidentsHistory", requestStartIncidents));
 	}
 
+	public void GetIncidentsHistory(int page, int lineId, System.DateTime? date, int aircraftId) { StartGetRequest("/maintenance/incidents/" + lineId + "/" + page + "?aircraftId=" + aircraftId + (date.HasValue ? "&date=" + date.Value.ToString("yyyy-MM-dd") : ""), ref requestStartIncidents, API_NAME + "Incidents", (response, passedParams) => HandleResponse<IncidentHistoryResult>(response, passedParams, r => OnIncidentsLoaded?.Invoke(r), () => GetIncidentsHistory(page, lineId, date, aircraftId), "IncidentsHistory", requestStartIncidents)); }
+
 	public void GetMaintenanceAuto()
 	{
 		StartGetRequest("/maintenance/auto", ref requestStartMaintenanceAuto, API_NAME + "Auto", (response, passedParams) =>

@@ -5,7 +5,7 @@ public class AircraftListModeData : ListData
 {
     public enum OwnMode
     {
-        Buy,
+        Buy, Purchase = Buy,
         Rental
     }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using APIJSON.AIRCRAFTS;
 using APIJSON.LINE;
+using Aircraft = APIJSON.AIRCRAFTS.Aircraft;
 
 public class AircraftBuyingList : AMPopup
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using DG.Tweening;
 using Helper;
 using I2.Loc;
-using DTUnityHelper;
+// using DTUnityHelper; (no such namespace in this version)
 using UnityEngine;
 using APIJSON.USER;
 using Screen = AMTools.Screen;

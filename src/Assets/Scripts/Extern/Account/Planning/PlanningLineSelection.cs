@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using APIJSON;
 using APIJSON.BFA_AIRCRAFT;
+using PLANNING = APIJSON.PLANNING;
 using UnityEngine;
 
 public class PlanningLineSelection : AMPopupStandard

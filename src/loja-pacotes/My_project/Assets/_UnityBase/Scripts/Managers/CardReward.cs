@@ -162,19 +162,19 @@ public class CardReward : MonoBehaviour
         switch (_myCard.rarity)
         {
             case APIJSON.SHOP.CARDHOLDER.CardRarity.Common:
-                AudioManager.PlaySoundWithoutSaveWithParam(RevealCardSound, Rarity, 1);
+                AudioManager.Instance.PlaySoundWithoutSaveWithParam(RevealCardSound, Rarity, 1);
                 break;
             
             case APIJSON.SHOP.CARDHOLDER.CardRarity.Bronze:
-                AudioManager.PlaySoundWithoutSaveWithParam(RevealCardSound, Rarity, 2);
+                AudioManager.Instance.PlaySoundWithoutSaveWithParam(RevealCardSound, Rarity, 2);
                 break;
  
             case APIJSON.SHOP.CARDHOLDER.CardRarity.Silver: 
-                AudioManager.PlaySoundWithoutSaveWithParam(RevealCardSound, Rarity, 3);
+                AudioManager.Instance.PlaySoundWithoutSaveWithParam(RevealCardSound, Rarity, 3);
                 break;
             
             case APIJSON.SHOP.CARDHOLDER.CardRarity.Gold:
-                AudioManager.PlaySoundWithoutSaveWithParam(RevealCardSound, Rarity, 4);
+                AudioManager.Instance.PlaySoundWithoutSaveWithParam(RevealCardSound, Rarity, 4);
                 break;
             
             default:
