@@ -4,7 +4,6 @@ using UnityEngine;
 using Header;
 
 public class AMPopupWithCat : AMPopup {
-    public AMPopupCat[] popupCategories;    
 
     protected AMPopupCat _currentCategory;
     public AMPopupCat CurrentCategory

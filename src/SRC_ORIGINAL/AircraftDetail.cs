@@ -161,7 +161,7 @@ public class AircraftDetail
 	private void SetUtilizationAndResult(double result, float utilization)
 	{
 		BenefitsLabel.text = AMTools.AddCurrencyAndFormat(result);
-		AMTools.UpdateAircraftUtilizationInformation(UtilizationGauge, utilization);
+		AMTools.UpdateAircraftUtilizationInformation(UtilizationGauge, Mathf.RoundToInt(utilization));
 	}
 
 	private void SetReport()
@@ -361,7 +361,7 @@ public class AircraftDetail
 		float num = (float)_profile.seats.eco * 0.1f + (float)_profile.seats.business * 0.125f + (float)_profile.seats.first * 0.15f + (float)_profile.payload;
 		float num2 = num / (float)_profile.model.payload;
 		string labelText = num.ToString("0.##") + "/" + _profile.model.payload.ToString("0.##");
-		PayloadGauge.SetGaugeFill(num2 * 100f, labelText, lerp: false);
+		PayloadGauge.SetGaugeFill(num2 * 100f, labelText);
 	}
 
 	private void SetROI()
@@ -480,7 +480,7 @@ public class AircraftDetail
 		else
 		{
 			ResourcesUpdater.UpdateResources();
-			RewardPopupManager.ShowRewardPopupWithDelay(_profile.isRental ? RewardPopupManager.RewardType.RentOfferBack : RewardPopupManager.RewardType.AircraftSold);
+			RewardPopupManager.ShowRewardPopupWithDelay(_profile.isRental ? RewardPopupManager.RewardType.GiveAircraft : RewardPopupManager.RewardType.SellAircraft);
 			if (soldaircraft.iata.idleWorkers > 0)
 			{
 				OpenExcessStaffPopup(soldaircraft.iata);

@@ -352,12 +352,12 @@ public class API_AM_Init : MonoBehaviour {
 		AM.API.User.OnPasswordRegenFailedWithInfos -= AM_API_User_OnPasswordRegenFailedWithInfos;
 	}
 
-	private void AM_API_User_OnPasswordRegenFailedWithInfos (SimpleJSON.JSONNode message)
+	private void AM_API_User_OnPasswordRegenFailedWithInfos (APIJSON.GLOBAL.BaseMessage message)
 	{
 		MissingPasswordLoading.SetActive (false);
 		MissingPasswordResultPanel.SetActive (true);
-		MissingPasswordResultPanel.transform.Find ("Label").GetComponent<UILabel> ().text = message ["message"].Value;
-		if (!string.IsNullOrEmpty (message ["fullErrorMessage"].Value)) {
+		MissingPasswordResultPanel.transform.Find ("Label").GetComponent<UILabel> ().text = message.message;
+		if (!string.IsNullOrEmpty (message.fullErrorMessage)) {
 			//Open an inApp panel to display the maintenance page.
 			InAppBrowser.DisplayOptions options;
 			options = new InAppBrowser.DisplayOptions ();
@@ -366,7 +366,7 @@ public class API_AM_Init : MonoBehaviour {
 			options.pageTitle = "Maintenance";
 			options.barBackgroundColor = "#ff9e4e";
 			options.textColor = "#000000";
-			InAppBrowser.OpenURL ("https://" + message ["fullErrorMessage"].Value, options);
+			InAppBrowser.OpenURL ("https://" + message.fullErrorMessage, options);
 		}
 		//Dispose before leaving
 		AM.API.User.OnPasswordRegen -= AM_API_User_OnPasswordRegen;
@@ -374,16 +374,16 @@ public class API_AM_Init : MonoBehaviour {
 		AM.API.User.OnPasswordRegenFailedWithInfos -= AM_API_User_OnPasswordRegenFailedWithInfos;
 	}
 
-	private void AM_API_User_OnPasswordRegen (SimpleJSON.JSONNode message)
+	private void AM_API_User_OnPasswordRegen (APIJSON.GLOBAL.BaseMessage message)
 	{
-		if (message ["status"].AsInt == 1) {
+		if (message.status == 1) {
 			MissingPasswordLoading.SetActive (false);
 			MissingPasswordResultPanel.SetActive (true);
-			MissingPasswordResultPanel.transform.Find ("Label").GetComponent<UILabel> ().text = message ["message"].Value;
+			MissingPasswordResultPanel.transform.Find ("Label").GetComponent<UILabel> ().text = message.message;
 		} else {
 			MissingPasswordLoading.SetActive (false);
 			MissingPasswordResultPanel.SetActive (true);
-			MissingPasswordResultPanel.transform.Find ("Label").GetComponent<UILabel> ().text = message ["fullErrorMessage"].Value;
+			MissingPasswordResultPanel.transform.Find ("Label").GetComponent<UILabel> ().text = message.fullErrorMessage;
 		}
 
 		//Dispose before leaving

@@ -53,6 +53,11 @@ public class GuidedTour : MonoBehaviour {
 
 	public List<Step> steps;
 
+	// The agenda objective (appName) that the newer guided tours follow.
+	public string ObjectiveId;
+
+	public List<Step> Steps { get { return steps; } }
+
     [Header("Events Next/Exit")]
 
     public List<UIEventTrigger> lastTriggerNext;

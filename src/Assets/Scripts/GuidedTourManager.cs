@@ -106,6 +106,77 @@ public class GuidedTourManager : MonoBehaviour {
 		}
 	}
 
+	// The newer guided tours: screens (GuidedTourScreen) follow the tour in progress step by step.
+	GuidedTourScreen currentGuidedTourScreen;
+	public UnityEngine.GameObject highLightParticlesPrefab;
+	UnityEngine.GameObject highLightParticles;
+
+	// Starts the tour that follows an agenda objective; from the home screen the agenda's pointer hides.
+	public void StartGuidedTour(string objectiveId, bool fromHomeScreen) {
+		foreach (KeyValuePair<string, GuidedTour> tGuidedTour in guidedTours) {
+			if (tGuidedTour.Value.ObjectiveId == objectiveId) {
+				StartGuidedTour(fromHomeScreen ? agendaUpdater : null, tGuidedTour.Key);
+				return;
+			}
+		}
+	}
+
+	public GuidedTour CurrentGuidedTour { get { return currentGuidedTour; } }
+
+	public GuidedTourScreen CurrentGuidedTourScreen { get { return currentGuidedTourScreen; } }
+
+	public void SetCurrentGuidedTourScreen(GuidedTourScreen screen) {
+		currentGuidedTourScreen = screen;
+	}
+
+	public static int CurrentStep {
+		get { return instance.currentGuidedTour.stepIndex; }
+		set { instance.currentGuidedTour.stepIndex = value; }
+	}
+
+	public static bool IsGuidedScreenActive(GuidedTourScreen screen) {
+		return screen != null && instance.isGuidedVisiteInProgress && instance.currentGuidedTourScreen == screen;
+	}
+
+	public static bool StepIsAlreadyDone(int step) {
+		return CurrentStep > step;
+	}
+
+	public static void JumpToStepOnSameScreen(int step) {
+		instance.currentGuidedTourScreen.JumpToStep(instance.currentGuidedTour, step);
+	}
+
+	public static void EndGuidedTour() {
+		if (instance.isGuidedVisiteInProgress) {
+			instance.Stop();
+		}
+		instance.currentGuidedTourScreen = null;
+	}
+
+	// Sophia's box shows the text of the current step.
+	public static void DisplayGuidedTourSophia() {
+		instance.currentGuidedTour.InitBox();
+		instance.currentGuidedTour.ShowGuidedTour();
+	}
+
+	// The pointers show while a tour is in progress.
+	public void RefreshGuidedTourTrackers() {
+		foreach (UnityEngine.GameObject arrow in arrows) {
+			arrow.SetActive(isGuidedVisiteInProgress);
+		}
+	}
+
+	// One highlight effect, moved under the object it points at.
+	public UnityEngine.GameObject HighLightParticlesInstance(Transform parent) {
+		if (highLightParticles == null && highLightParticlesPrefab != null) {
+			highLightParticles = Instantiate(highLightParticlesPrefab);
+		}
+		if (highLightParticles != null) {
+			highLightParticles.transform.SetParent(parent, true);
+		}
+		return highLightParticles;
+	}
+
 	public static void StopAll() {
 		instance.StopAllVisiteGuided();
 	}

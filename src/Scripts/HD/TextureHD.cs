@@ -26,7 +26,7 @@ public class TextureHD : MonoBehaviour
 
     private IEnumerator LoadAsset()
     {
-        while (!Splash.bundleInitialize)
+        while (!LoadingScreen.BundleInitialized)
         {
             yield return false;
         }

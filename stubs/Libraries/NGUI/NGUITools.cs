@@ -28,7 +28,7 @@ public static class NGUITools
     }
 
     /// <summary>A copy of the prefab under the parent, at the parent's origin, unit scale, on the parent's layer.</summary>
-    public static GameObject AddChild(GameObject parent, GameObject prefab) => AddChild(parent, prefab, false);
+    public static GameObject AddChild(this GameObject parent, GameObject prefab) => AddChild(parent, prefab, false);
 
     public static GameObject AddChild(Transform parent, GameObject prefab) => AddChild(parent != null ? parent.gameObject : null, prefab, false);
 

@@ -55,10 +55,21 @@ namespace APIJSON.AGENDA
         public string rewardType;
         public int rewardAmount;
         public int displayOrder;
+        public string appName;
+        public Step[] stepList;
 
         public Achievement()
         {
             UnityEngine.Debug.Log("Achievement Created");
+        }
+
+        // A just-completed objective (from BaseMessage.objective) shown in the reward popup
+        public Achievement(APIJSON.GLOBAL.Objective objective)
+        {
+            appName = objective.appName;
+            objectiveName = objective.label;
+            rewardType = objective.rewardType;
+            rewardAmount = objective.rewardAmount;
         }
     }
 

@@ -1,6 +1,6 @@
 using JetBrains.Annotations;
 using UnityEngine;
-using AM.Pool;
+// using AM.Pool; (a namespace of a newer version; nothing in this file uses it)
 using Facebook.Unity;
 using UnityEngine.Networking;
 

@@ -4,8 +4,9 @@ using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
-/// "Line Agenda" (older planning flow): the lines an aircraft can fly, from its planning. Choosing a line opens
-/// that aircraft's week on it ("Planning Agenda"). The lines stay known to the planning screens that follow.
+/// "Line Agenda" (older planning flow): the lines an aircraft can fly, from its planning. Choosing a line (or the
+/// line it was opened for) opens that aircraft's week on it ("Planning Agenda"). The lines stay known to the
+/// planning screens that follow.
 /// </summary>
 public class LineAgendaProgUpdater : AMPopup
 {
@@ -15,10 +16,12 @@ public class LineAgendaProgUpdater : AMPopup
 	public GameObject lineItemPrefab;
 
 	private JSONNode _planningNode;
+	private int _lineToOpen = -1;
 
 	public override void InitWithParams(Hashtable hash)
 	{
 		base.InitWithParams(hash);
+		_lineToOpen = hash.ContainsKey("lineId") ? (int)hash["lineId"] : -1;
 		AM.API.Planning.OnAircraftPlanningFinished += OnAircraftPlanningFinished;
 		AM.API.Planning.RequestAircraftPlanning(hash["planeId"].ToString());
 	}
@@ -45,6 +48,11 @@ public class LineAgendaProgUpdater : AMPopup
 			EventDelegate.Add(item.GetComponent<UIButton>().onClick, () => OpenPlanning(chosen));
 		}
 		grid.Reposition();
+
+		// Opened for a given line: its planning straight away.
+		LineInfoAgenda lineToOpen = lines.Find(l => l.id == _lineToOpen);
+		if (lineToOpen != null)
+			OpenPlanning(lineToOpen);
 	}
 
 	public void OpenPlanning(LineInfoAgenda line)

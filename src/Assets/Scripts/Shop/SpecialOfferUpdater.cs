@@ -1,5 +1,5 @@
 using DG.Tweening;
-using FGUnity.Utils;
+// using FGUnity.Utils; (a plug-in of a newer version; nothing in this file uses it)
 using I2.Loc;
 using SimpleJSON;
 using System;
@@ -172,14 +172,14 @@ public class SpecialOfferUpdater : MonoBehaviour
         InAppPurchaseHandler.OnPurchaseProcessFailed -= new InAppPurchaseHandler.PurchaseProcessFailedDelegate(InAppPurchaseFailed);
     }
 
-    private void OnShopOfferPurchaseRequestFinished(JSONNode json, bool isSwitch)
+    private void OnShopOfferPurchaseRequestFinished(APIJSON.GLOBAL.BaseMessage json, bool isSwitch)
     {
         Debug.Log(json);
         Debug.Log(ShopCat._instance._currentIndex + 1 + " sur un total de: " + ShopCat._instance._nbrWaiting);
         AM.API.User.OnBadConnection -= new API_AM_USER.OnBadConnectionHandler(HandleOnBadPurchaseConnection);
         AM.API.Shop.OnShopOfferPurchaseRequestFinished -= new API_AM_SHOP.OnShopOfferPurchaseFinishedHandler(OnShopOfferPurchaseRequestFinished);
         AM.API.Shop.OnShopPurchaseTimedOut -= new API_AM_SHOP.OnShopPurchaseTimedOutHandler(Shop_OnShopPurchaseTimedOut);
-        if (json["status"].AsInt != 0)
+        if (json.status != 0)
         {
             if (ShopCat._instance._currentIndex >= 0 && ShopCat._instance._currentIndex + 1 < ShopCat._instance._nbrWaiting)
             {
@@ -209,7 +209,7 @@ public class SpecialOfferUpdater : MonoBehaviour
             EventDelegate eventDelegate = new EventDelegate(this, "SubmitInAppError");
             eventDelegate.parameters[0].value = "Achat Boutique : " + (ShopCat._instance._objId ?? "Order ID is NULL");
             EventDelegate.Add(_errorPopup.GetComponentInChildren<UIEventTrigger>().onClick, eventDelegate);
-            _errorPopup.transform.Find("Label").GetComponent<UILabel>().text = json["fullErrorMessage"].Value;
+            _errorPopup.transform.Find("Label").GetComponent<UILabel>().text = json.fullErrorMessage;
             _errorPopup.GetComponent<TweenScale>().ResetToBeginning();
             _errorPopup.GetComponent<TweenScale>().PlayForward();
             if (ShopCat._instance._currentIndex != -1)

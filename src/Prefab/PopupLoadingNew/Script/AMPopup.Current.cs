@@ -1,4 +1,5 @@
 // Members of the newer AMPopup that its callers use: the retry action shown by the connection-error popup, the back key.
+using System.Collections;
 public partial class AMPopup
 {
 	private EventDelegate.Callback _retryAction;
@@ -11,6 +12,12 @@ public partial class AMPopup
 		_retryAction = retryAction;
 	}
 
+	// The guided-tour screen of this popup (a popup with categories answers its current category's).
+	protected virtual GuidedTourScreen GetCurrentGuidedTourScreen()
+	{
+		return GetComponent<GuidedTourScreen>();
+	}
+
 	// The back key on this popup: closes it (popups with their own back behaviour override this).
 	public virtual void ReturnButtonUse()
 	{
@@ -20,6 +27,29 @@ public partial class AMPopup
 
 public partial class AMPopupCat
 {
+	// The header that the menu bar shows while this category is displayed.
+	public Header.HeaderMenuInfo HeaderMenuInfo;
+
+	// The newer form: displays the category in its popup and answers it; without loading no loading indicator shows.
+	public virtual AMPopupCat Display(AMPopupWithCat parent, Hashtable catParams, bool withLoading = true)
+	{
+		if (withLoading)
+		{
+			Display((AMPopup)parent, catParams);
+			return this;
+		}
+		this.parent = parent;
+		isActive = true;
+		SetParams();
+		DisplayCategory();
+		return this;
+	}
+
+	public GuidedTourScreen GetCurrentGuidedTourScreen()
+	{
+		return rootObject != null ? rootObject.GetComponent<GuidedTourScreen>() : null;
+	}
+
 	// A category's request is retried through its popup.
 	public void SetRetryAction(EventDelegate.Callback retryAction)
 	{

@@ -15,6 +15,7 @@ namespace APIJSON.GLOBAL
         public DateTime irlDateTime;
         public Pagination paging;
         public Resources resources;
+        public Objective[] objective;
 
         public BaseMessage() { }
 

@@ -43,6 +43,7 @@ namespace APIJSON.RESEARCH
         public string description;
         public Step[] steps;
         public bool isNotImplemented;
+        public string effectName;
     }
 
     [Serializable]

@@ -483,7 +483,7 @@ public class PlanningWeeklyFlights : MonoBehaviour
         AM.API.Planning.DeleteAircraftPlanningSingle(API_AM_Info.currentPlaneDisplayedInPlanning, flight.flightID, flight);
     }
 
-    private void OnFlightDeleted(APIJSON.GLOBAL.BaseMessage json, FlightInfo flight)
+    private void OnFlightDeleted(SimpleJSON.JSONNode json, FlightInfo flight)
     {
         PlanningFlight planningFlight = _weeklyFlights.Find(x => x.Flight.takeOffTime == flight.takeOffTime);
         var removedFlight = planningFlight.Flight;
@@ -510,7 +510,7 @@ public class PlanningWeeklyFlights : MonoBehaviour
         OperationInProgress = false;
     }
 
-    private void OnFlightDeletedFailed(APIJSON.GLOBAL.BaseMessage json, FlightInfo flight)
+    private void OnFlightDeletedFailed(SimpleJSON.JSONNode json, FlightInfo flight)
     {
         PlanningFlight planningFlight = _weeklyFlights.Find(x => x.Flight.takeOffTime == flight.takeOffTime);
         planningFlight.GetComponent<UIWidget>().alpha = 1f;
@@ -1185,7 +1185,7 @@ public class PlanningWeeklyFlights : MonoBehaviour
         AM.API.Planning.DeleteAircraftPlanningAll(Aircraft.id.ToString());
     }
 
-    private void OnPlanningDeletedFailed(APIJSON.GLOBAL.BaseMessage json)
+    private void OnPlanningDeletedFailed(SimpleJSON.JSONNode json)
     {
         MainRouter.InGameNotifHandler.NotifyFailed(InGameNotifHandler.Type.PLANNING_DELETE_PLANNING);
         FullScreenLoader.InfiniteLoader.StaticEndLoading();
@@ -1194,7 +1194,7 @@ public class PlanningWeeklyFlights : MonoBehaviour
         OperationInProgress = false;
     }
 
-    private void OnPlanningDeleted(APIJSON.GLOBAL.BaseMessage json)
+    private void OnPlanningDeleted(SimpleJSON.JSONNode json)
     {
         MainRouter.InGameNotifHandler.NotifySuccess(InGameNotifHandler.Type.PLANNING_DELETE_PLANNING);
         FullScreenLoader.InfiniteLoader.StaticEndLoading();

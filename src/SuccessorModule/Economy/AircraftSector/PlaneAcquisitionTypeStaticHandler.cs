@@ -160,7 +160,7 @@ public static class PlaneAcquisitionTypeStaticHandler
         rentPerWeek = rentAmount;
         guarantee = guaranteeAmount;
         contractSlider = slider;
-        if (API_AM_Info._premiumStatus == API_AM_Info.PremiumStatus.Enterprise)
+        if (API_AM_Info.IsAMPlus)
             contractSlider.numberOfSteps = maxDurationContract + 2;
         else
             contractSlider.numberOfSteps = maxDurationContract + 1;
@@ -173,7 +173,7 @@ public static class PlaneAcquisitionTypeStaticHandler
     static void OnWeekSliderChange()
     {
         contractSlider.value = Mathf.Clamp(contractSlider.value, 1.0f / maxDurationContractStatic, 1.0f);
-        if (API_AM_Info._premiumStatus == API_AM_Info.PremiumStatus.Enterprise)
+        if (API_AM_Info.IsAMPlus)
         {
             if (contractSlider.numberOfSteps - 1 < Mathf.RoundToInt(contractSlider.value * contractSlider.numberOfSteps))
             {
@@ -223,7 +223,7 @@ public static class PlaneAcquisitionTypeStaticHandler
         contractSlider = slider;
         dayLeftRent = dayLeft;
         possibleRentSteps = steps;
-        if(API_AM_Info._premiumStatus == API_AM_Info.PremiumStatus.Enterprise)
+        if(API_AM_Info.IsAMPlus)
             contractSlider.numberOfSteps = steps.Length+1;
         else
             contractSlider.numberOfSteps = steps.Length;
@@ -235,7 +235,7 @@ public static class PlaneAcquisitionTypeStaticHandler
 
     static void OnDaySliderChange()
     {
-        if (API_AM_Info._premiumStatus == API_AM_Info.PremiumStatus.Enterprise)
+        if (API_AM_Info.IsAMPlus)
         {
             if(contractSlider.value >= 1.0f)
             {

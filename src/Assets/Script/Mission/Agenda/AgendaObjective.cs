@@ -1,7 +1,8 @@
 using APIJSON.AGENDA;
-using DarkTonic.MasterAudio;
+// using DarkTonic.MasterAudio;
 using DG.Tweening;
-using GameJsonEnums;
+// using GameJsonEnums;
+using HomePage;
 using I2.Loc;
 using System;
 using System.Collections;

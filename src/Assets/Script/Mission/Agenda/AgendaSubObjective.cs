@@ -1,6 +1,6 @@
 using System;
 using APIJSON.AGENDA;
-using APIJSON.GETPLAYERCACHESERVERSINFO;
+// using APIJSON.GETPLAYERCACHESERVERSINFO; (a namespace of a newer version; nothing in this file uses it)
 using UnityEngine;
 
 public class AgendaSubObjective : MonoBehaviour

@@ -1,5 +1,5 @@
 using System.Collections;
-using Rewards;
+// using Rewards; (a namespace of a newer version; nothing in this file uses it)
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -110,8 +110,8 @@ public class AircraftDetailUpdater : AMPopup {
 	public override void InitWithParams (Hashtable hash){
         base.InitWithParams(hash);
 
-        if(hash["intid"]!=null)
-            this.OpenAircraftDetail(((int)hash["intid"]));
+        if((hash["intid"] ?? hash["id"])!=null)
+            this.OpenAircraftDetail(((int)(hash["intid"] ?? hash["id"])));
         else if(hash["stringid"]!=null)
         {
             if (hash["lineID"] == null)
@@ -340,7 +340,7 @@ public class AircraftDetailUpdater : AMPopup {
 		//Charge utile
 		child = this.chargeUtile.transform.Find("Background");
 		float totalLoadedWeight = this.currentAircraft.seats.eco*0.1f + this.currentAircraft.seats.business*0.125f + this.currentAircraft.seats.first*0.15f  + (float)this.currentAircraft.payload;
-		float maxLoadable = this.currentAircraft.model.payload;
+		float maxLoadable = (float)this.currentAircraft.model.payload;
 		float value1 = totalLoadedWeight/maxLoadable;
 		child.GetComponent<UIProgressBar>().value = value1;
 		child.GetComponentInChildren<UILabel>().text = totalLoadedWeight.ToString("00.00");
@@ -409,7 +409,7 @@ public class AircraftDetailUpdater : AMPopup {
 			this.cargo.SetActive(false);
 		} else {
 			this.cargo.SetActive(true);
-			value1 = this.currentAircraft.payload/maxLoadable;
+			value1 = (float)this.currentAircraft.payload/maxLoadable;
 			child = this.cargo.transform;
 			child.Find("BackgroundCargo").GetComponent<UIProgressBar>().value = value1;
 			child.Find("BackgroundCargo").GetComponentInChildren<UILabel>().text = this.currentAircraft.payload.ToString();

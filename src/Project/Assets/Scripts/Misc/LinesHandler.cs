@@ -20,6 +20,18 @@ public class LinesHandler : MonoBehaviour
 	private readonly List<RouteData> _routes = new List<RouteData>();
 	private readonly List<VectorLine> _drawnLines = new List<VectorLine>();
 
+	// The routes added so far.
+	public List<Line> Lines
+	{
+		get
+		{
+			List<Line> lines = new List<Line>(_routes.Count);
+			foreach (RouteData route in _routes)
+				lines.Add(route.line);
+			return lines;
+		}
+	}
+
 	public void AddLine(Airport departure, Airport arrival, WorldCoordinate departureCoord, WorldCoordinate arrivalCoord, float precision, int thickness = 1)
 	{
 		Airport start = new Airport(departure.id, departureCoord) { IATA = departure.IATA };

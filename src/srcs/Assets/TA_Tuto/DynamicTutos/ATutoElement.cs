@@ -10,13 +10,32 @@ public abstract class ATutoElement : AMPopup
 	// The footer that the step shows (a footer style of Footer), none when empty.
 	protected string tutoFooterStyle;
 
-	public abstract void Advance();
+	// The older steps' place in the server's welcome steps and in the tutorial (they override both).
+	public virtual int _serverStep => 0;
+	public virtual int _positionStep => _myManager._currentStep;
 
-	public abstract void SetSophia();
+	// Goes on to the next step.
+	public virtual void Advance()
+	{
+		_myManager.GoToNextSlide();
+	}
+
+	// The older steps' validation: goes on unless the step does more.
+	public virtual void Action()
+	{
+		Advance();
+	}
+
+	// A step without Sophia's dialog shows none.
+	public virtual void SetSophia()
+	{
+		SophiaHelp.Instance.Hide();
+	}
 
 	public override void Init()
 	{
 		_myManager = TutoManager.Instance;
+		TutoManager.CurrentTutoPanel = gameObject;
 		AMPopupData opened = AMPopupManager.instance.popupOpenList.Count > 0
 			? AMPopupManager.instance.popupOpenList[AMPopupManager.instance.popupOpenList.Count - 1] : null;
 		if (opened != null && opened.popupObject == gameObject)

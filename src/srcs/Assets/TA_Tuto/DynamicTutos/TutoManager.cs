@@ -17,6 +17,10 @@ public class TutoManager : MonoBehaviour
 	// AM coins that the server gave for the first aircraft (welcome step 9).
 	public static int _amCoins;
 
+	// The step's popup shown and a loader over it: a logout during the tutorial destroys them (API_AM_Init).
+	public static GameObject CurrentTutoPanel;
+	public static GameObject CurrentLoadingPanel;
+
 	// The steps in order, when the scene gives no TutoList asset: the popups of the dynamic tutorial as their
 	// analytics events number them (hub, line, aircraft delivery, planning, stars, then the company's name).
 	private static readonly string[] DefaultSteps =
@@ -182,6 +186,16 @@ public class TutoManager : MonoBehaviour
 		SophiaHelp.Instance.Hide();
 		AMPopupManager.CloseAllPopup(true, true);
 		StartCoroutine(ShowHomePageWhenClosed());
+	}
+
+	// A logout during the tutorial: the tutorial stops and its layout leaves the home page.
+	public static void HideLogout()
+	{
+		if (Instance != null)
+		{
+			Instance._currentStep = 0;
+			Instance._homepageLayout.SetTutoLayout(false);
+		}
 	}
 
 	private IEnumerator ShowHomePageWhenClosed()

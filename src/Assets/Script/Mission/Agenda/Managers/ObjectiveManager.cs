@@ -1,16 +1,17 @@
 using APIJSON.AGENDA;
 using APIJSON.GLOBAL;
-using GameEventsManager;
+// using GameEventsManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static Helper;
+// using static Helper;
 using static GuidedTourManager;
 using I2.Loc;
-using GameJsonEnums;
-using static AMDataSender.Reporting;
+// using GameJsonEnums;
+// using static AMDataSender.Reporting;
+using Objective = APIJSON.GLOBAL.Objective;
 
 public class ObjectiveManager : MonoBehaviour
 {

@@ -249,7 +249,7 @@ public class PlanningLineSelection : AMPopupStandard
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("hub", _aircraft.hub);
 		hashtable.Add("aircraft", _aircraft);
-		PopupOpener.HashOpenLineCreationContinentSelection(hashtable, predispachFlow: false, isSecondary: false, secondaryCanvas: true);
+		PopupOpener.HashOpenLineCreationContinentSelection(hashtable);
 	}
 
 	public void OpenPlanning(LineInfoAgenda line)

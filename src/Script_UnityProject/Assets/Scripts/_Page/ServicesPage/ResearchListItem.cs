@@ -13,7 +13,7 @@ public class ResearchListItem : MonoBehaviour
 		return _id;
 	}
 	private string _id;
-	private RESEARCH.Item _save;
+	private APIJSON.RESEARCH.Item _save;
 	string stepId = string.Empty;
 
 	void Start()
@@ -21,7 +21,7 @@ public class ResearchListItem : MonoBehaviour
 		_texture = gameObject;
 	}
 
-	public void Initialisation(RESEARCH.Item item, AIRCRAFTS.ResearchIds researchIds = null)
+	public void Initialisation(APIJSON.RESEARCH.Item item, APIJSON.AIRCRAFTS.ResearchIds researchIds = null)
 	{
 		Dictionary<string, object> dicoAction = new Dictionary<string, object> ();
 		dicoAction.Add ("_save", _save);
@@ -81,7 +81,7 @@ public class ResearchListItem : MonoBehaviour
 		});
 	}
 
-	public void InitNotImplemented(RESEARCH.Item item)
+	public void InitNotImplemented(APIJSON.RESEARCH.Item item)
 	{
 		LoadTexture(item.picturePath);
 	}

@@ -35,7 +35,7 @@ public class ResearchListLvl : MonoBehaviour
 	}
 
 	IEnumerator initCoroutine;
-	private IEnumerator Init(RESEARCH.Level level, string slug, AIRCRAFTS.ResearchIds researchIds = null)
+	private IEnumerator Init(APIJSON.RESEARCH.Level level, string slug, APIJSON.AIRCRAFTS.ResearchIds researchIds = null)
 	{
 		yield return null;
 		string labelLvl = string.Empty;
@@ -91,7 +91,7 @@ public class ResearchListLvl : MonoBehaviour
 		}
 	}
 
-	public void Initialisation(RESEARCH.Level level, string slug, AIRCRAFTS.ResearchIds researchIds = null)
+	public void Initialisation(APIJSON.RESEARCH.Level level, string slug, APIJSON.AIRCRAFTS.ResearchIds researchIds = null)
 	{
 		gameObject.SetActive(true);
 		initCoroutine = Init(level, slug, researchIds);

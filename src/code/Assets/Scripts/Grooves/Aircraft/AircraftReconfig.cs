@@ -65,8 +65,8 @@ public class AircraftReconfig : AMPopup
 		_currentInfos[0] = aircraft.seats.eco;
 		_currentInfos[1] = aircraft.seats.business;
 		_currentInfos[2] = aircraft.seats.first;
-		_currentInfos[3] = aircraft.payload;
-		_poidMax = aircraft.model.payload;
+		_currentInfos[3] = (float)aircraft.payload;
+		_poidMax = (float)aircraft.model.payload;
 		if(!API_AM_Info.HasCargo)
 		{
 			sliders[3].gameObject.SetActive(false);

@@ -2,8 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using SimpleJSON;
-using API = AM.API;
-using APIJSON = AM.APIjson;
+using static AM; // AM is the API root class
 
 public class TutoElement14 : ATutoElement
 {
@@ -70,16 +69,16 @@ public class TutoElement14 : ATutoElement
     }
 
     //Requete Step 9
-    void OnStep9Finished(SimpleJSON.JSONNode node)
+    void OnStep9Finished(APIJSON.WELCOME.Step9 node)
     {
         Debug.Log(node);
-        if (node["status"].AsInt == 0)
+        if (node.status == 0)
         {
             Debug.Log("Error stauts 0 on tuto15 step9:" + node.ToString());
         }
         else
         {
-            _amCoins = node["list"]["amCoinsAmount"].AsInt;
+            _amCoins = node.list.amCoinsAmount;
             _myManager.GoToNextSlide(true);
 
         }
