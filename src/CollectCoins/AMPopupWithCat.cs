@@ -85,7 +85,23 @@ public class AMPopupWithCat : AMPopup {
         {
             _currentCategory.CloseCategory();
         }
+        Clean();
+        SetExitSystem();
         base.Close();
+    }
+
+    public UILabel PopupTitle;
+
+    // Unsubscribes what the popup listened to when it closes; here it forgets its footer buttons.
+    protected virtual void Clean()
+    {
+        savedFooter.Clear();
+    }
+
+    // What the popup forgets on leaving: its category (it opens again on the one asked for).
+    protected virtual void SetExitSystem()
+    {
+        _currentCategory = null;
     }
 
     protected override GuidedTourScreen GetCurrentGuidedTourScreen()

@@ -142,6 +142,7 @@ public class LoadingHandler : MonoBehaviour
 		yield return LoadBFA();
 		LoadingScreen.UpdateLoadingInfo(0.95f, LocalizationManager.GetTermTranslation("Start/LoaderPrefabFullScreen/Bot/Error1"));
 
+		gameNotificationHandler.isLoading = false; // a request of before the login belongs to no account
 		gameNotificationHandler.Initialize();
 		yield return WaitAtMost(() => gameNotificationHandler.isLoaded, API_Request.TIMEOUT);
 		AirlineInfo.RefreshAirlineInfo(true);

@@ -25,6 +25,7 @@ public class UIPopupListCustom : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public bool isLocalized;
 	public OpenOn openOn = OpenOn.ClickOrTap;
+	public Position position = Position.Auto;
 
 	private string _value;
 	private object _data;

@@ -1,5 +1,6 @@
 // Members of the newer AMPopup that its callers use: the retry action shown by the connection-error popup, the back key.
 using System.Collections;
+using System.Collections.Generic;
 public partial class AMPopup
 {
 	private EventDelegate.Callback _retryAction;
@@ -22,6 +23,40 @@ public partial class AMPopup
 	public virtual void ReturnButtonUse()
 	{
 		AMPopupManager.ClosePopup();
+	}
+
+	// The newer code names the middle place "CENTER".
+	public static class PopupPositioning
+	{
+		public const Position CENTER = Position.Middle;
+	}
+
+	// The footer buttons this popup's footer shows (kept from the footer loaded for it).
+	protected List<FooterButtonBehaviour> savedFooter = new List<FooterButtonBehaviour>();
+
+	public List<FooterButtonBehaviour> GetFooters()
+	{
+		return savedFooter;
+	}
+
+	protected void UpdateSavedFooters(List<FooterButtonBehaviour> footers)
+	{
+		savedFooter = new List<FooterButtonBehaviour>(footers);
+	}
+
+	private PopupAnimation _animation;
+
+	// The newer sliding animation of this popup: its categories listen to where it stands.
+	public PopupAnimation _popupAnimation
+	{
+		get
+		{
+			if (_animation == null)
+			{
+				_animation = new PopupAnimationSliding(gameObject);
+			}
+			return _animation;
+		}
 	}
 }
 

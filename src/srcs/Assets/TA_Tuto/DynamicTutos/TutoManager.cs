@@ -11,6 +11,12 @@ public class TutoManager : MonoBehaviour
 {
 	public static TutoManager Instance;
 
+	// The older code's name of the instance.
+	public static TutoManager _instance => Instance;
+
+	// The planning step's aircraft has its planning set (the older tutorial then skips the planning explanation).
+	public bool _isPlanningSet;
+
 	// The home page is reached from the tutorial's end (the agenda button and the first popups look at it).
 	public static bool IsFromTutoEnd;
 
@@ -122,6 +128,29 @@ public class TutoManager : MonoBehaviour
 			FullScreenLoader.InfiniteLoader.StaticBeginLoading("");
 		}
 		AMPopupManager.instance.OpenPopup(TutoList.List[_currentStep - 1].PopupName, false, withLoadingEnd);
+	}
+
+	public static void SetPlanningState(bool planningSet)
+	{
+		Instance._isPlanningSet = planningSet;
+	}
+
+	// The current step's popup closes while the player does what it asked; OpenNextTuto goes on afterwards.
+	public static void CloseCurrent()
+	{
+		SophiaHelp.Instance.Hide();
+		AMPopupManager.CloseTutoPopup();
+	}
+
+	// The step's popup is set up: the loader shown while it opened ends.
+	public void HideLoading()
+	{
+		FullScreenLoader.InfiniteLoader.StaticEndLoading(0f);
+	}
+
+	public static void OpenNextTuto()
+	{
+		Instance.GoToNextSlide();
 	}
 
 	// Back to the step before: the current step's popup closes and shows the one below it again.
