@@ -23,7 +23,10 @@ namespace Player
             "RightOverlayPanelManager", "FlightsInit", "FullScreenLoader.InfiniteLoader", "WordOfTheDayReconnectionPopup",
             "AirlineInfo", "GameNotificationHandler", "ExternalAppDeepLinkingManager", "PopupBackgroundHandler",
             "GuidedTourManager", "BobGameCreator", "EnableGameMaintenance", "AMPopupManagerLink",
-            "TutoManager", "SophiaHelp", "AndroidExit", "BugHandler",
+            "TutoManager", "SophiaHelp", "AndroidExit", "BugHandler", "WaitingListButton", "SettingsButton",
+            "Options", "RatingPopupManager",
+            "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
+            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge",
         };
 
         /// <summary>Seconds of game time run after each command.</summary>
@@ -63,6 +66,13 @@ namespace Player
                 {
                     int eq = line.IndexOf('=');
                     if (line.StartsWith("#") || eq < 0) continue;
+                    if (line.StartsWith("array "))   // "array Class.field=A,B": the elements a scene object holds in that array
+                    {
+                        var elements = line.Substring(eq + 1).Split(',').Select(n => types.FirstOrDefault(t => t.FullName == n.Trim()) ?? types.FirstOrDefault(t => t.Name == n.Trim())).ToArray();
+                        if (elements.Contains(null)) { _missing.Add(line); continue; }
+                        Resources.RegisterArray(line.Substring(6, eq - 6), elements!);
+                        continue;
+                    }
                     Type? type = types.FirstOrDefault(t => t.FullName == line.Substring(eq + 1)) ?? types.FirstOrDefault(t => t.Name == line.Substring(eq + 1));
                     if (type == null) { _missing.Add(line.Substring(eq + 1)); continue; }
                     Resources.RegisterPrefab(line.Substring(0, eq), type);

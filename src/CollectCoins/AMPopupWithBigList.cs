@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Utility;
+// using Utility;
 
 public abstract class AMPopupWithBigList<TElement, TApiObject, TSortableElement> : AMPopupStandard
     where TElement : ListElement where TSortableElement : SortableContent

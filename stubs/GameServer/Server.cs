@@ -30,7 +30,7 @@ namespace GameServer
     {
         readonly HttpListener _listener = new HttpListener();
         readonly List<Request> _requests = new List<Request>();
-        readonly string _data;
+        readonly string[] _data;
 
         public int Port { get; }
         public string Address => "127.0.0.1:" + Port;
@@ -40,7 +40,8 @@ namespace GameServer
 
         public Server(string dataFolder, int port = 0)
         {
-            _data = Path.GetFullPath(dataFolder);
+            // several folders, separated as in PATH: the first that holds a file answers (a test's data over the shared start data)
+            _data = dataFolder.Split(Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries).Select(Path.GetFullPath).ToArray();
             Port = port != 0 ? port : FreePort();
             _listener.Prefixes.Add(BaseAddress + "/");
             _listener.Start();
@@ -128,12 +129,13 @@ namespace GameServer
             string relative = path.Trim('/');
             if (relative.Length == 0) return null;
             var candidates = method == "GET" ? new[] { relative } : new[] { method + "/" + relative, relative };
-            foreach (var candidate in candidates)
-            {
-                string full = Path.GetFullPath(Path.Combine(_data, candidate + ".json"));
-                if (full.StartsWith(_data + Path.DirectorySeparatorChar, StringComparison.Ordinal) && File.Exists(full))
-                    return full;
-            }
+            foreach (var data in _data)
+                foreach (var candidate in candidates)
+                {
+                    string full = Path.GetFullPath(Path.Combine(data, candidate + ".json"));
+                    if (full.StartsWith(data + Path.DirectorySeparatorChar, StringComparison.Ordinal) && File.Exists(full))
+                        return full;
+                }
             return null;
         }
 

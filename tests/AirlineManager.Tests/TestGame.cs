@@ -11,7 +11,7 @@ using Xunit;
 namespace AirlineManager.Tests
 {
     /// <summary>
-    /// One game run: the server stand-in answers from tests/data/&lt;dataName&gt;; the device data (PlayerPrefs, database,
+    /// One game run: the server stand-in answers from tests/data/&lt;dataName&gt;, then from tests/data/start; the device data (PlayerPrefs, database,
     /// log: AM_DATA) starts empty in a temporary folder, removed at the end.
     /// <code>using var game = TestGame.Start("start"); game.Click("..."); Assert.Contains("...", game.Show());</code>
     /// </summary>
@@ -27,7 +27,7 @@ namespace AirlineManager.Tests
             _device = Path.Combine(Path.GetTempPath(), "am-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_device);
             Environment.SetEnvironmentVariable("AM_DATA", _device);
-            Host = new GameHost(DataFolder(dataName));
+            Host = new GameHost(dataName == "start" ? DataFolder("start") : DataFolder(dataName) + Path.PathSeparator + DataFolder("start"));
             Host.Start(startSeconds);
         }
 

@@ -4,9 +4,7 @@ using static AM; // AM is the API root class
 using static AM; // AM is the API root class
 using DG.Tweening;
 using APIJSON.BFA_HUBS;
-using Tracking;
 using UnityEngine;
-using Event = Tracking.Event;
 
 public class ConfirmationPopupWithHubSelection : ConfirmationPopup
 {

@@ -3,9 +3,7 @@ using static AM; // AM is the API root class
 using static AM; // AM is the API root class
 using DG.Tweening;
 using APIJSON.SHOP.WORKSHOP;
-using Tracking;
 using UnityEngine;
-using Event = Tracking.Event;
 
 public class ConfirmationPopupWithTexture : ConfirmationPopup
 {

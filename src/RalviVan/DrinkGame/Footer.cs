@@ -40,6 +40,7 @@ public class Footer : MonoBehaviour
         try
         {
 	        FooterData footer = instance.footers.Find(x => x.key == footerStyle);
+	        if (footer == null) return; // a style the scene holds no data for: no buttons
 
         	float totalOffset = 0;
             for (int i = 0; i < footer.FooterButtons.Count; i++)

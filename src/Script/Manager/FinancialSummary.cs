@@ -125,7 +125,7 @@ public class FinancialSummary : AMPopupStandard
     {
         for (int i = 0; i < summary.flights.daily.Length; i++)
         {
-            Helper.GridWithScrollView.GridElementAccess<FinancialSummaryListElement> access = flightProfitsGrid.AddGameObject<FinancialSummaryListElement>(flightProfitsGridElement);
+            var access = flightProfitsGrid.AddGameObject<FinancialSummaryListElement>(flightProfitsGridElement);
 
             access.Key.Init(summary.flights.daily[i].amount, AMTools.GetStringFormatedFromDateWithFormat("d", summary.flights.daily[i].date.GetDateTime()));
         }
@@ -158,7 +158,7 @@ public class FinancialSummary : AMPopupStandard
     {
         for (int i = 0; i < summary.maintenanceCosts.Length; i++)
         {
-            Helper.GridWithScrollView.GridElementAccess<FinancialSummaryListElement> access = maintenanceGrid.AddGameObject<FinancialSummaryListElement>(maintenanceGridElement);
+            var access = maintenanceGrid.AddGameObject<FinancialSummaryListElement>(maintenanceGridElement);
 
             access.Key.Init(summary.maintenanceCosts[i].amount, AMTools.GetStringFormatedFromDateWithFormat("d", summary.maintenanceCosts[i].date.GetDateTime()));
         }
@@ -224,7 +224,7 @@ public class FinancialSummary : AMPopupStandard
 
         for (int i = 0; i < summaryTaxes.nextIncomeTaxDetails.Length; i++)
         {
-            Helper.GridWithScrollView.GridElementAccess<FinancialSummaryTaxDetailElement> access = taxDetailsGrid.AddGameObject<FinancialSummaryTaxDetailElement>(taxDetailsGridElement);
+            var access = taxDetailsGrid.AddGameObject<FinancialSummaryTaxDetailElement>(taxDetailsGridElement);
 
             access.Key.Init(summaryTaxes.nextIncomeTaxDetails[i]);
         }
@@ -251,14 +251,14 @@ public class FinancialSummary : AMPopupStandard
                              select x).ToArray();
         for (int i = 0; i < summary.loan.list.Length; i++)
         {
-            Helper.GridWithScrollView.GridElementAccess<FinancialSummaryListElement> access = loansGrid.AddGameObject<FinancialSummaryListElement>(loansGridElement);
+            var access = loansGrid.AddGameObject<FinancialSummaryListElement>(loansGridElement);
 
             access.Key.Init(summary.loan.list[i].weeklyAmount, summary.loan.list[i].bank.name);
         }
 
         for (int i = 0; i < summary.salary.Length; i++)
         {
-            Helper.GridWithScrollView.GridElementAccess<FinancialSummaryListElement> access = salaryGrid.AddGameObject<FinancialSummaryListElement>(salaryGridElement);
+            var access = salaryGrid.AddGameObject<FinancialSummaryListElement>(salaryGridElement);
 
             access.Key.Init(summary.salary[i].amount, AMTools.GetStringFormatedFromDateWithFormat("d", summary.salary[i].date.GetDateTime()));
         }
@@ -278,7 +278,7 @@ public class FinancialSummary : AMPopupStandard
         structuralProfit.text = FormatWithDollars(summary.structuralProfit[0].amount);
         foreach (APIJSON.FINANCES.SummaryData f in summary.structuralProfit)
         {
-            Helper.GridWithScrollView.GridElementAccess<FinancialSummaryListElement> access = structuralProfitGrid.AddGameObject<FinancialSummaryListElement>(structuralProfitGridElement);
+            var access = structuralProfitGrid.AddGameObject<FinancialSummaryListElement>(structuralProfitGridElement);
 
             access.Key.Init(f.amount, AMTools.GetStringFormatedFromDateWithFormat("d", f.date.GetDateTime()));
         }

@@ -7,9 +7,9 @@ public abstract class PurchaseGridElement<T> : ListElement
 	public UIButton PurchaseButton;
 
 	// The name the entry shows (the airport's name).
-	protected string title;
+	public string title;
 
-	protected T Source { get; private set; }
+	public T Source { get; private set; }
 
 	public virtual void Init(T source, string flagPath)
 	{

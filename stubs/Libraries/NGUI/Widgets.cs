@@ -73,6 +73,9 @@ public class UIWidget : UIRect
     public bool autoResizeBoxCollider;
     public Vector4 drawRegion = new Vector4(0f, 0f, 1f, 1f);
     public UIPanel panel;
+    UIDrawCall mDrawCall;
+    /// <summary>The draw call of the widget: holds the material it is drawn with (nothing is drawn).</summary>
+    public UIDrawCall drawCall => mDrawCall ??= new UIDrawCall { dynamicMaterial = new Material { mainTexture = mainTexture } };
 
     public Color color { get => mColor; set { mColor = value; } }
     public override float alpha { get => mColor.a; set { mColor.a = value; } }

@@ -174,6 +174,14 @@ public class AudioManager : MonoBehaviour
         return musicState;
     }
 
+    // The sound button: mutes music and sounds together while either plays, else turns both back on.
+    public void MuteOrUnmuteGame()
+    {
+        bool mute = musicState || soundState;
+        if (musicState == mute) ChangeMusicState();
+        if (soundState == mute) ChangeSoundState();
+    }
+
     public void SetLobbyMusicMode(bool lower)
     {
         if (lower && !currentLobbyMusicModeIsLower)

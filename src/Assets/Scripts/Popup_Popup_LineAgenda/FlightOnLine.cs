@@ -33,7 +33,7 @@ public class FlightOnLine : MonoBehaviour {
     public System.DateTime dateDeparture;
     public System.DateTime dateArrival;
     
-    public void InitFlight(APIJSON.FLIGHT.FLIGHT_DETAIL_1_17.ComplexFlightDetail_1_17 node, int indice, string lineID) {   
+    public void InitFlight(APIJSON.FLIGHT.FlightDetail.ComplexFlightDetail node, int indice, string lineID) {   
         if (indice % 2 == 0) Background.SetActive(false);
         aircraftID = node.aircraft.id;      
         int status = node.step;

@@ -36,7 +36,7 @@ namespace APIJSON.LINE
         public int id;
         public string name;
         public Model model;
-        public FlightInfo skin;
+        public AIRCRAFTS.FlightInfo skin;
         public FlightByDay[] flightByDay;
         public Seats seats;
         public int payload;

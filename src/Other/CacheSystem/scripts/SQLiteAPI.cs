@@ -45,16 +45,29 @@ public class SQLiteAPIRow : SQLiteDB.ArrayRow
 
 public class SQLiteAPI
 {
-	private readonly string _connectionString;
+	private readonly string _databaseName;
+	private string _preparedPath;
 
 	public SQLiteAPI(string databaseName)
 	{
-		string path = Path.Combine(Application.persistentDataPath, databaseName);
-		_connectionString = new SqliteConnectionStringBuilder { DataSource = path }.ToString();
-		Execute("CREATE TABLE IF NOT EXISTS " + DatabaseHandler._PARAMS + " (key TEXT, value TEXT)", null);
-		Execute("CREATE TABLE IF NOT EXISTS " + DatabaseHandler._CACHE + " (" + API_AM_Info.CACHE_ID + " INTEGER PRIMARY KEY AUTOINCREMENT, "
-			+ API_AM_Info.ITEM_NAME + " TEXT, " + API_AM_Info.FILE_NAME + " TEXT, " + API_AM_Info.VALIDITY + " INTEGER DEFAULT 86400, "
-			+ API_AM_Info.LAST_REQUESTED + " TEXT)", null);
+		_databaseName = databaseName;
+	}
+
+	// The file under the device's data folder, read at each use (a new game in the same process may have another one);
+	// a new file gets the game's two tables.
+	private string ConnectionString()
+	{
+		string path = Path.Combine(Application.persistentDataPath, _databaseName);
+		string connectionString = new SqliteConnectionStringBuilder { DataSource = path }.ToString();
+		if (_preparedPath != path)
+		{
+			_preparedPath = path;
+			Open(connectionString, "CREATE TABLE IF NOT EXISTS " + DatabaseHandler._PARAMS + " (key TEXT, value TEXT)", null, command => command.ExecuteNonQuery());
+			Open(connectionString, "CREATE TABLE IF NOT EXISTS " + DatabaseHandler._CACHE + " (" + API_AM_Info.CACHE_ID + " INTEGER PRIMARY KEY AUTOINCREMENT, "
+				+ API_AM_Info.ITEM_NAME + " TEXT, " + API_AM_Info.FILE_NAME + " TEXT, " + API_AM_Info.VALIDITY + " INTEGER DEFAULT 86400, "
+				+ API_AM_Info.LAST_REQUESTED + " TEXT)", null, command => command.ExecuteNonQuery());
+		}
+		return connectionString;
 	}
 
 	public List<SQLiteAPIRow> SelectAllFromTable(string table, string where, int limit = -1)
@@ -127,9 +140,14 @@ public class SQLiteAPI
 
 	private void Run(string sql, List<SQLiteAPIData> values, Action<SqliteCommand> action)
 	{
+		Open(ConnectionString(), sql, values, action);
+	}
+
+	private static void Open(string connectionString, string sql, List<SQLiteAPIData> values, Action<SqliteCommand> action)
+	{
 		try
 		{
-			using (var connection = new SqliteConnection(_connectionString))
+			using (var connection = new SqliteConnection(connectionString))
 			{
 				connection.Open();
 				using (var command = connection.CreateCommand())

@@ -66,7 +66,7 @@ public partial class AMPopupCat
 	public Header.HeaderMenuInfo HeaderMenuInfo;
 
 	// The newer form: displays the category in its popup and answers it; without loading no loading indicator shows.
-	public virtual AMPopupCat Display(AMPopupWithCat parent, Hashtable catParams, bool withLoading = true)
+	public virtual AMPopupCat Display(AMPopupWithCat parent, Hashtable catParams = null, bool withLoading = true)
 	{
 		if (withLoading)
 		{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AM.Resouces;
 
 public class MissingAmcoinLabelUpdater : MonoBehaviour 
 {

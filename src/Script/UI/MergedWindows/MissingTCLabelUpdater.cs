@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using AM.Resouces;
 
 public class MissingTCLabelUpdater : MonoBehaviour
 {

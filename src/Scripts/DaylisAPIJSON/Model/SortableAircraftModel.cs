@@ -1,4 +1,3 @@
-using API;
 using APIJSON.AIRCRAFTS;
 
 public class SortableAircraftModel: SortableContent

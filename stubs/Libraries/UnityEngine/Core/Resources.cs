@@ -24,6 +24,10 @@ namespace UnityEngine
         /// <summary>Stand-in only: the host says which components the prefab of that name holds (what Unity reads from the prefab file).</summary>
         public static void RegisterPrefab(string name, params Type[] components) => prefabs[name] = components;
 
+        /// <summary>Stand-in only: the elements a scene or prefab holds in a serialized array ("Class.field"): each a child of
+        /// the element's class name holding that component, in that order (what Unity reads from the scene file).</summary>
+        public static void RegisterArray(string classAndField, params Type[] elements) => LazyScene.arrays[classAndField] = elements;
+
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)

@@ -128,5 +128,9 @@ namespace UnityEngine
         public Material() { }
         public Texture mainTexture { get; set; }
         public Color color { get; set; } = Color.white;
+        readonly System.Collections.Generic.Dictionary<string, Texture> textures = new System.Collections.Generic.Dictionary<string, Texture>();
+        public void SetTexture(string name, Texture value) { if (name == "_MainTex") mainTexture = value; else textures[name] = value; }
+        /// <summary>A texture the shader's art would hold and nobody set is blank (missing art is blank).</summary>
+        public Texture GetTexture(string name) => name == "_MainTex" ? mainTexture : textures.TryGetValue(name, out var t) ? t : textures[name] = new Texture2D(128, 64);
     }
 }

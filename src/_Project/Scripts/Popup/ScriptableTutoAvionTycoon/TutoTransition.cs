@@ -43,7 +43,7 @@ public class TutoTransition : ATutoElement {
 
     private int GetStep(string popupName)
     {
-        return this._tutoList.GetPopupStep(popupName);
+        return this._myManager.TutoList.GetPopupStep(popupName); // the manager's list: the same asset as _tutoList in the scene
     }
 
     #region AMC Request
