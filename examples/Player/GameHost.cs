@@ -23,10 +23,10 @@ namespace Player
             "RightOverlayPanelManager", "FlightsInit", "FullScreenLoader.InfiniteLoader", "WordOfTheDayReconnectionPopup",
             "AirlineInfo", "GameNotificationHandler", "ExternalAppDeepLinkingManager", "PopupBackgroundHandler",
             "GuidedTourManager", "BobGameCreator", "EnableGameMaintenance", "AMPopupManagerLink",
-            "TutoManager", "SophiaHelp", "AndroidExit", "BugHandler", "WaitingListButton", "SettingsButton",
+            "TutoManager", "SophiaHelp", "RewardPopupManager", "AndroidExit", "BugHandler", "WaitingListButton", "SettingsButton",
             "Options", "RatingPopupManager",
             "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
-            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge",
+            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater",
         };
 
         /// <summary>Seconds of game time run after each command.</summary>

@@ -1,5 +1,5 @@
-using System;
-using System.IO;
+// J34 (fleet area): the maintenance book shows the server's figures, or the server's refusal. The other fleet and planning jobs (J06-J09, J16, J33)
+// are not tested yet: their screens need scene data that the host does not give yet (see the fleet report).
 using System.Linq;
 using Xunit;
 
@@ -14,34 +14,40 @@ namespace AirlineManager.Tests
             return line!.Split("  ")[0];
         }
 
-        static void LogIn(TestGame game)
+        static TestGame LoggedIn(string data = "fleet")
         {
+            var game = TestGame.Start(data);
             game.WaitFor("_loginButton");
             game.Click(PathOf(game, "_loginButton"));
             game.Type(PathOf(game, "mailInput"), "ada@example.com");
             game.Type(PathOf(game, "passwordInput"), "secret1");
             game.Click(PathOf(game, "loginButton"));
             game.WaitFor("420,000 :dollars:");
+            // The menu root's camera (scene data the host does not place yet): every AMPopup sizes itself from it.
+            var cam = AMPopupManager.instance.GetComponentInChildren<UICamera>().gameObject;
+            if (cam.GetComponent<UnityEngine.Camera>() == null) cam.AddComponent<UnityEngine.Camera>();
+            return game;
         }
 
         [Fact]
-        public void Explore()
+        public void J34_MaintenanceBook_ShowsTheCostOfTheLastRepairFromTheServer()
         {
-            using var game = TestGame.Start("fleet");
-            LogIn(game);
-            game.Wait(2f);
-            File.WriteAllText("/tmp/h20_home.txt", game.Show());
-            string open = Environment.GetEnvironmentVariable("H20_OPEN") ?? "";
-            var cam = AMPopupManager.instance.GetComponentInChildren<UICamera>().gameObject;
-            if (cam.GetComponent<UnityEngine.Camera>() == null) cam.AddComponent<UnityEngine.Camera>();
-            if (open != "") AMPopupManager.instance.OpenPopup(open, false, true);
-            game.Wait(2f);
-            foreach (var line in (Environment.GetEnvironmentVariable("H20_CMDS") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
-            {
-                try { game.Host.Execute(line); } catch (Exception e) { File.AppendAllText("/tmp/h20_err.txt", line + ": " + e + "\n"); }
-            }
-            File.WriteAllText("/tmp/h20_after.txt", game.Show() + "\nREQUESTS\n" + string.Join("\n", game.Requests));
-            File.Copy(UnityEngine.Debug.logFile, "/tmp/h20_log.txt", true);
+            using var game = LoggedIn();
+            PopupOpener.OpenCarnetMaintenance();   // what the Avions category's CarnetEntretienButton does
+
+            game.WaitFor("Carnet Maintenance/_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
+            Assert.Single(game.RequestsTo("/1/maintenance/book"));
+        }
+
+        [Fact]
+        public void J34_RefusedMaintenanceBook_ShowsTheServersMessageAndNoFigures()
+        {
+            using var game = LoggedIn("fleet-refused");
+            PopupOpener.OpenCarnetMaintenance();
+
+            game.WaitFor("The maintenance book is closed for the night");
+            Assert.DoesNotContain(game.Show().Split('\n'), l => l.Contains("_costOfLastRepairLabel") && l.Contains(":dollars:"));
+            Assert.Single(game.RequestsTo("/1/maintenance/book"));
         }
     }
 }

@@ -10,7 +10,7 @@ namespace AirlineManager.Tests
         readonly ITestOutputHelper _out;
         public NetworkTests(ITestOutputHelper output) { _out = output; }
 
-        static string PathOf(TestGame game, string name)
+        internal static string PathOf(TestGame game, string name)
         {
             string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
             Assert.True(line != null, name + " not on the screen:\n" + game.Show());
@@ -28,6 +28,16 @@ namespace AirlineManager.Tests
             game.Click(PathOf(game, "loginButton"));
             game.WaitFor("420,000 :dollars:");
             return game;
+        }
+
+        // The game's own call behind the menu button that opens the screen (the Transition Popup's categories are prefab
+        // data the host does not give yet). The popup layer's UICamera carries its Camera, as in Unity's scene.
+        internal static void OpenPopupAsItsButtonDoes(TestGame game, System.Action open)
+        {
+            var cam = AMPopupManager.instance.GetComponentInChildren<UICamera>().gameObject;
+            if (cam.GetComponent<UnityEngine.Camera>() == null) cam.AddComponent<UnityEngine.Camera>();
+            open();
+            game.Wait(1f);
         }
 
         [Fact]

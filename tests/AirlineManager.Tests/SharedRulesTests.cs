@@ -85,18 +85,70 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void UnansweredRequest_IsSentOnceMoreAfterTheTimeout_ThenFails()
+        {
+            using var game = StartAtHome();
+            // a game server that takes requests and never answers (the stand-in always answers at once): it keeps each
+            // connection open and notes the request line
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            var received = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            var open = new System.Collections.Concurrent.ConcurrentBag<System.Net.Sockets.TcpClient>();
+            silent.Start();
+            _ = System.Threading.Tasks.Task.Run(async () =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var client = await silent.AcceptTcpClientAsync();
+                        open.Add(client);
+                        var reader = new System.IO.StreamReader(client.GetStream());
+                        received.Enqueue(await reader.ReadLineAsync() ?? "");
+                    }
+                }
+                catch (Exception) { }   // the listener stopped
+            });
+            string rootUrl = API_AM_Info.ROOT_URL;
+            int failures = 0;
+            void OnFailed() => failures++;
+            AM.OnRequestFailed += OnFailed;
+            try
+            {
+                API_AM_Info.ROOT_URL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port;   // as a login answer's gameServer sets it
+                UnityEngine.Time.timeScale = 10f;   // API_Request.TIMEOUT is game time: 18 s twice in under 4 s
+                float sent = UnityEngine.Time.time;
+                AM.API.Finance.RequestResources();
+
+                Assert.True(game.Host.Until(() => failures > 0, 15f), "no failure; requests: " + string.Join(" | ", received));
+                Assert.True(UnityEngine.Time.time - sent >= 2 * API_Request.TIMEOUT);
+                var resources = received.Where(line => line.Contains("/1/airline/ressources")).ToArray();
+                Assert.Equal(2, resources.Length);   // the first attempt and its retry
+                Assert.Equal(1, failures);
+            }
+            finally
+            {
+                UnityEngine.Time.timeScale = 1f;
+                API_AM_Info.ROOT_URL = rootUrl;
+                AM.OnRequestFailed -= OnFailed;
+                silent.Stop();
+                foreach (var client in open) client.Dispose();
+            }
+        }
+
+        [Fact]
         public void BackKey_ClosesTheOpenPopupFirst_ThenTheHomePageAsksToQuit()
         {
             using var game = StartAtHome();
-            var confirmation = HomePopupManager.ConfirmationPopup();
+            const string QuitQuestion = "MenuRoot/ConfirmationPopup/Close/Content";
             // the back key closes the open popups one by one, then asks to quit
-            for (int i = 0; i < 3 && !confirmation.IsOpen(); i++)
+            for (int i = 0; i < 3 && !game.Show().Contains(QuitQuestion); i++)
             {
                 game.Key("Escape");
                 game.Wait(0.5f);
             }
-            Assert.True(confirmation.IsOpen(), "no quit confirmation:\n" + game.Show());
-            Assert.Contains("MenuRoot/ConfirmationPopup/Close/Content", game.Show());
+            Assert.Contains(QuitQuestion, game.Show());
+            var confirmation = HomePopupManager.ConfirmationPopup();
+            Assert.True(confirmation.IsOpen());
 
             game.Key("Escape");   // on the open confirmation: closes it, the game goes on
             game.Wait(1f);

@@ -64,7 +64,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J01_NewCompany_ListsTheServersAndOffersTheGameModes()
+        public void J01_NewCompany_CreatesAGuestAccountAndSignsItIn()
         {
             using var game = TestGame.Start("start");
             game.WaitFor("_newCompanyButton");
@@ -73,8 +73,12 @@ namespace AirlineManager.Tests
             game.WaitFor("_proButton");
             Assert.Single(game.RequestsTo("/server/list"));
             Assert.Contains("_tycoonButton", game.Show());
-            // Choosing a mode creates a guest account (POST /register with RegisterData encrypted by
-            // StringCipher.EncryptRJ256): Rijndael with a 256-bit block does not run on .NET, see the report.
+            game.Click(PathOf(game, "_proButton"));
+
+            game.WaitFor("420,000 :dollars:");
+            Assert.NotEmpty(game.RequestsTo("/register").Single().Form["data"]);   // RegisterData, encrypted (RJ256)
+            var login = game.RequestsTo("/oauth/token").Single(r => r.Method == "POST");
+            Assert.EndsWith("@guestplayer.example", login.Form["username"]);
         }
 
         [Fact]

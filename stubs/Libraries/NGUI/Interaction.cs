@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[RequireComponent(typeof(Camera))]   // NGUI's event camera sits on a Camera (popups under it read its aspect)
 public class UICamera : MonoBehaviour
 {
     public delegate void VoidDelegate(GameObject go);

@@ -67,52 +67,31 @@ namespace EncryptStringSample
 
 		public static string DecryptRJ256(string prm_text_to_decrypt, string prm_key)
 		{
-			RijndaelManaged myRijndael = new RijndaelManaged();
-
-			myRijndael.Padding = PaddingMode.Zeros;
-			myRijndael.Mode = CipherMode.CBC;
-			myRijndael.KeySize = keysize;
-			myRijndael.BlockSize = keysize;
-
 			byte[] encrypted = Convert.FromBase64String(prm_text_to_decrypt);
-			byte[] key = Encoding.ASCII.GetBytes(prm_key);
-
-			ICryptoTransform decryptor = myRijndael.CreateDecryptor(key, initVectorBytes2);
-			
-			byte[] fromEncrypt = new byte[encrypted.Length];
-
-			MemoryStream msDecrypt = new MemoryStream(encrypted);
-			
-			CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read);
-			csDecrypt.Read(fromEncrypt, 0, fromEncrypt.Length);
+			byte[] fromEncrypt = RJ256(false, encrypted, prm_key);
 
 			return System.Text.ASCIIEncoding.ASCII.GetString(fromEncrypt);
 		}
 
 		public static string EncryptRJ256(string prm_text_to_encrypt, string prm_key)
 		{
-			RijndaelManaged myRijndael = new RijndaelManaged();
-
-			myRijndael.Padding = PaddingMode.Zeros;
-			myRijndael.Mode = CipherMode.CBC;
-			myRijndael.KeySize = keysize;
-			myRijndael.BlockSize = keysize;
-
-			byte[] key = Encoding.ASCII.GetBytes(prm_key);
-
-			ICryptoTransform encryptor = myRijndael.CreateEncryptor(key, initVectorBytes2);
-
-			MemoryStream msEncrypt = new MemoryStream();
-			CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write);
-
 			byte[] toEncrypt = Encoding.ASCII.GetBytes(prm_text_to_encrypt);
-
-			csEncrypt.Write(toEncrypt, 0, toEncrypt.Length);
-			csEncrypt.FlushFinalBlock();
-
-			byte[] encrypted = msEncrypt.ToArray();
+			byte[] encrypted = RJ256(true, toEncrypt, prm_key);
 
 			return Convert.ToBase64String(encrypted);
+		}
+
+		// Rijndael with a 256-bit block (which .NET's RijndaelManaged no longer runs) through BouncyCastle: CBC, zero padding,
+		// the key zero-padded to 32 bytes as the server's mcrypt does.
+		private static byte[] RJ256(bool encrypt, byte[] data, string prm_key)
+		{
+			byte[] key = new byte[keysize / 8];
+			Array.Copy(Encoding.ASCII.GetBytes(prm_key), key, Math.Min(key.Length, prm_key.Length));
+			var cipher = new Org.BouncyCastle.Crypto.Paddings.PaddedBufferedBlockCipher(
+				new Org.BouncyCastle.Crypto.Modes.CbcBlockCipher(new Org.BouncyCastle.Crypto.Engines.RijndaelEngine(keysize)),
+				new Org.BouncyCastle.Crypto.Paddings.ZeroBytePadding());
+			cipher.Init(encrypt, new Org.BouncyCastle.Crypto.Parameters.ParametersWithIV(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key), initVectorBytes2));
+			return cipher.DoFinal(data);
 		}
 	}
 }

@@ -1,0 +1,59 @@
+// J39 waiting list, J40 account settings, J43 rating, J44 help: from the home page, by the home-page buttons.
+using System.Linq;
+using Xunit;
+
+namespace AirlineManager.Tests
+{
+    public class AccountTests
+    {
+        const string Deliveries = "LeftOverlayPanelManager/WaitingList/G_GameObject/";
+
+        static string PathOf(TestGame game, string name)
+        {
+            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
+            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
+            return line!.Split("  ")[0];
+        }
+
+        static TestGame LogIn()
+        {
+            var game = TestGame.Start("account");
+            game.WaitFor("_loginButton");
+            game.Click(PathOf(game, "_loginButton"));
+            game.Type(PathOf(game, "mailInput"), "ada@example.com");
+            game.Type(PathOf(game, "passwordInput"), "secret1");
+            game.Click(PathOf(game, "loginButton"));
+            game.WaitFor("420,000 :dollars:");
+            return game;
+        }
+
+        [Fact]
+        public void J39_WaitingList_ListsTheEventsAndDeliversAFinishedOne()
+        {
+            using var game = LogIn();
+            game.Click("WaitingListButton");
+            string screen = game.WaitFor("IATA training: pilots");
+            Assert.Contains(Deliveries + "DeliveryItem/TitleLabel  label  \"A320 delivered to Paris\"", screen);
+            Assert.Contains(Deliveries + "DeliveryItem/RemainingTimeLabel  label  \"MenuRoot/WaitingList/Ended\"", screen);
+            Assert.Contains(Deliveries + "DeliveryItem#1/PriceLabel  label  \"40 :amc:\"", screen);
+            Assert.Contains(Deliveries + "DeliveryItem#2/PriceLabel  label  \"500 :amc:\"", screen);
+
+            game.Click(Deliveries + "DeliveryItem/DeliverButton");   // finished: delivered at once, free
+            game.Wait(1f);
+            var validate = game.RequestsTo("/1/event/validate").Single();
+            Assert.Equal("11", validate.Form["eventId[]"]);
+        }
+
+        [Fact]
+        public void J39_DeliveringEarlyWithoutEnoughAmCoins_OpensTheMissingResourcesPopupAndSendsNothing()
+        {
+            using var game = LogIn();
+            game.Click("WaitingListButton");
+            game.WaitFor("IATA training: pilots");
+
+            game.Click(Deliveries + "DeliveryItem#2/DeliverButton");   // 500 AM coins, the airline has 150
+            game.WaitFor("MissingResources/AMCoins/Description");
+            Assert.Empty(game.RequestsTo("/1/event/validate"));
+        }
+    }
+}

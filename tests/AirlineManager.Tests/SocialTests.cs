@@ -1,0 +1,74 @@
+// J27 and J41: the home page's alliance button and the notifications of the start (unread counts on the badges, word of the day).
+using System.Linq;
+using Xunit;
+
+namespace AirlineManager.Tests
+{
+    public class SocialTests
+    {
+        const string AllianceBadge = "AllianceNotificationBadge/BadgeCountLabel  label  ";
+        const string MailBadge = "MailNotificationBadge/BadgeCountLabel  label  ";
+        const string GazetteBadge = "GazetteNotificationBadge/BadgeCountLabel  label  ";
+
+        // The path of the shown button, input or label whose path ends with the given name
+        static string PathOf(TestGame game, string name)
+        {
+            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
+            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
+            return line!.Split("  ")[0];
+        }
+
+        static void LogIn(TestGame game)
+        {
+            game.WaitFor("_loginButton");
+            game.Click(PathOf(game, "_loginButton"));
+            game.Type(PathOf(game, "mailInput"), "ada@example.com");
+            game.Type(PathOf(game, "passwordInput"), "secret1");
+            game.Click(PathOf(game, "loginButton"));
+            game.WaitFor("420,000 :dollars:");
+        }
+
+        [Fact]
+        public void J41_Notification_ShowsTheUnreadCountsAndTheWordOfTheDay()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+
+            game.WaitFor("Fuel prices fall by 12% this week");   // the word of the day in the reconnection popup
+            string screen = game.WaitFor(MailBadge + "\"4\"");
+            Assert.Contains(AllianceBadge + "\"2\"", screen);
+            Assert.Contains(GazetteBadge + "\"!\"", screen);
+            var notification = game.RequestsTo("/1/loading/notification");
+            Assert.NotEmpty(notification);
+            Assert.Equal("android", notification.Last().Query["mobileOS"]);
+        }
+
+        [Fact]
+        public void J27_AllianceButton_RefreshesTheUnreadAllianceNews()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+            game.WaitFor(AllianceBadge + "\"2\"");
+
+            game.Click("AllianceButton");
+
+            game.WaitFor(AllianceBadge + "\"5\"");
+            Assert.Single(game.RequestsTo("/1/alliance/wall/unread"));
+        }
+
+        [Fact]
+        public void J27_AllNewsRead_HidesTheAllianceBadge()
+        {
+            using var game = TestGame.Start("social-read");
+            LogIn(game);
+            game.WaitFor(AllianceBadge + "\"2\"");
+            var badge = game.Host.Find("AllianceNotificationBadge/BadgeSpriteObject")!;
+            Assert.True(badge.activeSelf);
+
+            game.Click("AllianceButton");
+
+            Assert.True(game.Host.Until(() => !badge.activeSelf, 10f), "the alliance badge is still shown");
+            Assert.Single(game.RequestsTo("/1/alliance/wall/unread"));
+        }
+    }
+}

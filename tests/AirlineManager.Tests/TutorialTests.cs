@@ -1,0 +1,66 @@
+// J03: the tutorial of a new airline: after the login, an airline whose tutorial is unfinished (loading/1 stepTuto) is led
+// through the tutorial's steps instead of reaching the home page.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace AirlineManager.Tests
+{
+    public class TutorialTests
+    {
+        static string PathOf(TestGame game, string name)
+        {
+            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
+            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
+            return line!.Split("  ")[0];
+        }
+
+        static void LogIn(TestGame game)
+        {
+            game.WaitFor("_loginButton");
+            game.Click(PathOf(game, "_loginButton"));
+            game.Type(PathOf(game, "mailInput"), "ada@example.com");
+            game.Type(PathOf(game, "passwordInput"), "secret1");
+            game.Click(PathOf(game, "loginButton"));
+        }
+
+        // The open popup of that name (a popup's object is named after its prefab)
+        static GameObject? Popup(string name)
+        {
+            var stack = new Stack<Transform>(EngineHost.RootObjects.Select(o => o.transform));
+            while (stack.Count > 0)
+            {
+                var t = stack.Pop();
+                if (t.name == name && t.gameObject.activeInHierarchy) return t.gameObject;
+                for (int i = 0; i < t.childCount; i++) stack.Push(t.GetChild(i));
+            }
+            return null;
+        }
+
+        static string PathTo(GameObject go)
+        {
+            var parts = new List<string>();
+            for (var t = go.transform; t != null; t = t.parent) parts.Insert(0, t.name);
+            return string.Join("/", parts);
+        }
+
+        [Fact]
+        public void J03_NewAirline_StartsTheTutorialAndGetsItsStartingMoney()
+        {
+            using var game = TestGame.Start("tutorial");
+            LogIn(game);
+
+            Assert.True(game.Host.Until(() => Popup("Tuto Introduction") != null, 10f), "no tutorial:\n" + game.Show());
+            Assert.DoesNotContain("420,000 :dollars:", game.Show());      // no home page's reconnection popup
+            game.Wait(1f);
+            game.Send(PathTo(Popup("Tuto Introduction")!), "Advance"); // Sophia's button: on to the next step
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/welcome/step2").Length > 0, 10f), "no welcome/step2");
+            game.WaitFor("RewardPopupManager/bigRewardPopup/ContentUILabel  label  \"Popup/Tuto/MoneyCongrats/Description\"");
+            game.Click("RewardPopupManager/bigRewardPopup/button");
+            game.Wait(2f);
+            System.IO.File.WriteAllText("/tmp/h23show.txt", game.Show()); System.IO.File.Copy(System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("AM_DATA")!, "Player.log"), "/tmp/h23test.log", true);
+        }
+    }
+}
