@@ -24,7 +24,7 @@ namespace Player
             "AirlineInfo", "GameNotificationHandler", "ExternalAppDeepLinkingManager", "PopupBackgroundHandler",
             "GuidedTourManager", "BobGameCreator", "EnableGameMaintenance", "AMPopupManagerLink",
             "TutoManager", "SophiaHelp", "RewardPopupManager", "AndroidExit", "BugHandler", "WaitingListButton", "SettingsButton",
-            "Options", "RatingPopupManager",
+            "Options", "RatingPopupManager", "AircraftsDisplay", "RoutesDisplay",
             "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
             "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater",
         };
@@ -65,7 +65,9 @@ namespace Player
                 for (string? line; (line = reader.ReadLine()) != null;)
                 {
                     int eq = line.IndexOf('=');
+                    if (line.StartsWith("wire ")) { Resources.RegisterWired(line.Substring(5).Trim()); continue; }   // "wire Class.field": a library field the scenes wire
                     if (line.StartsWith("#") || eq < 0) continue;
+                    if (line.StartsWith("value ")) { Resources.RegisterValue(line.Substring(6, eq - 6), line.Substring(eq + 1)); continue; }   // "value Class.field=text"
                     if (line.StartsWith("array "))   // "array Class.field=A,B": the elements a scene object holds in that array
                     {
                         var elements = line.Substring(eq + 1).Split(',').Select(n => types.FirstOrDefault(t => t.FullName == n.Trim()) ?? types.FirstOrDefault(t => t.Name == n.Trim())).ToArray();

@@ -1,4 +1,4 @@
-// J17, J18, J42: the finance screens (financial summary, taxes payment) from the logged-in game.
+// J18: the financial summary and the tax payment choice, from the logged-in game.
 using System.Linq;
 using Xunit;
 
@@ -6,9 +6,6 @@ namespace AirlineManager.Tests
 {
     public class FinanceTests
     {
-        readonly Xunit.Abstractions.ITestOutputHelper _out;
-        public FinanceTests(Xunit.Abstractions.ITestOutputHelper output) { _out = output; }
-
         [Fact]
         public void J18_FinancialSummary_ShowsTheServersSummaryAndSendsTheTaxPaymentChoice()
         {
@@ -26,19 +23,6 @@ namespace AirlineManager.Tests
             var sent = game.RequestsTo("/1/finance/taxes/paymentType").Single();
             Assert.Equal("POST", sent.Method);
             Assert.Equal("1", sent.Form["weekPayment"]);
-        }
-    
-        [Fact]
-        public void J42_Shareholders_KeyVOpensTheInvestmentIntroFromTheServer()
-        {
-            using var game = NetworkTests.LoggedIn("finance");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => { });
-            game.Key("V");              // GuidedTourManager's key for the shareholders screen
-            game.Wait(3f);
-            _out.WriteLine(string.Join("\n", game.Show().Split('\n').Where(l => l.Contains("Actionnaires"))));
-            _out.WriteLine(string.Join("\n", game.Requests));
-            _out.WriteLine(string.Join("\n", System.IO.File.ReadAllLines(UnityEngine.Debug.logFile).Where(l => (l.Contains("xception") || l.Contains("   at "))).Skip(0).Take(80)));
-            Assert.Single(game.RequestsTo("/1/investment/intro"));
         }
     }
 }

@@ -23,9 +23,6 @@ namespace AirlineManager.Tests
             game.Type(PathOf(game, "passwordInput"), "secret1");
             game.Click(PathOf(game, "loginButton"));
             game.WaitFor("420,000 :dollars:");
-            // The menu root's camera (scene data the host does not place yet): every AMPopup sizes itself from it.
-            var cam = AMPopupManager.instance.GetComponentInChildren<UICamera>().gameObject;
-            if (cam.GetComponent<UnityEngine.Camera>() == null) cam.AddComponent<UnityEngine.Camera>();
             return game;
         }
 

@@ -23,6 +23,7 @@ namespace AirlineManager.Tests
             if (what == "bob") PopupOpener.OpenBobIntro(fromNotification: true);
             game.Wait(3f);
             if (what == "slot") { game.Send("AMPopupManager/Slot Cockpit", "Play"); game.Wait(5f); }
+            if (what == "bob") { game.Send("AMPopupManager/Bob Intro", "PlayBobWithoutAdd"); game.Wait(5f); }
             if (what == "wheel") { game.Send("AMPopupManager/TC Wheel", "Play"); game.Wait(8f); }
             System.IO.File.WriteAllText("/tmp/h22/show.txt", game.Show() + "\n" + string.Join("\n", game.Requests));
             System.IO.File.Copy(UnityEngine.Debug.logFile, "/tmp/h22/log.txt", true);

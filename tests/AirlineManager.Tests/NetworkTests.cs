@@ -1,15 +1,11 @@
-// J10-J15: the network screens (hub list, hub sale, hub purchase, line creation, line details) from the logged-in game.
+// J14 (and the helpers the finance tests share): a line's details from the logged-in game.
 using System.Linq;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace AirlineManager.Tests
 {
     public class NetworkTests
     {
-        readonly ITestOutputHelper _out;
-        public NetworkTests(ITestOutputHelper output) { _out = output; }
-
         internal static string PathOf(TestGame game, string name)
         {
             string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
@@ -41,17 +37,25 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void Explore()
+        public void J14_LineDetails_ShowsTheRouteAndAsksTheServerForTheLine()
         {
-            using var game = LoggedIn(System.Environment.GetEnvironmentVariable("H11_DATA") ?? "network");
-            var cam = AMPopupManager.instance.GetComponentInChildren<UICamera>().gameObject;
-            if (cam.GetComponent<UnityEngine.Camera>() == null) cam.AddComponent<UnityEngine.Camera>();
-            string open = System.Environment.GetEnvironmentVariable("H11_OPEN") ?? "Network Hub List";
-            AMPopupManager.instance.OpenPopup(open, false, true);
-            game.Wait(3f);
-            _out.WriteLine(string.Join("\n", game.Show().Split('\n').Where(l => !l.StartsWith("GuidedTourManager") && !l.StartsWith("EnableGameMaintenance"))));
-            _out.WriteLine(string.Join("\n", game.Requests));
-            _out.WriteLine(string.Join("\n", System.IO.File.ReadAllLines(UnityEngine.Debug.logFile).Where(l => (l.Contains("xception") || l.Contains("   at ")) && !l.Contains("MethodBaseInvoker") && !l.Contains("Engine.Advance")).SkipWhile(l => !l.Contains("AMPopupManager") && !l.Contains("Popup")).Take(40)));
+            using var game = LoggedIn("network");
+            // What a row of the route list holds (NetworkRouteListEntry.SetLineDetails): the route and its hub.
+            var route = UnityEngine.JsonUtility.FromJson<APIJSON.BFA_LINE.Route>(
+                "{\"id\":301,\"distance\":465,\"ca\":250000,\"benefits\":80000,\"performance\":1," +
+                "\"airportOne\":{\"iata\":\"CDG\",\"category\":10,\"country\":{\"flagPath\":\"\"}}," +
+                "\"airportTwo\":{\"iata\":\"LYS\",\"city\":\"Lyon\",\"name\":\"Saint-Exupery\",\"category\":6,\"country\":{\"flagPath\":\"\"}}," +
+                "\"incidents\":{\"incidentNb\":2},\"remainingDemand\":{\"eco\":120,\"bus\":-30,\"first\":5,\"cargo\":0}}");
+            var hub = LoadingHandler.Hubs.hubList.Single(h => h.id == 11);
+            OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineDetails(new System.Collections.Hashtable { { "route", route }, { "hub", hub } }));
+
+            string screen = game.WaitFor("CDG / LYS");
+            Assert.Contains("Line Details/airportNames  label  \"Lyon Saint-Exupery\"", screen);
+            Assert.Contains("Line Details/distance  label  \"465 km\"", screen);
+            Assert.Contains("Line Details/category  label  \"6\"", screen);
+            Assert.Contains("Line Details/economy  label  \"120\"", screen);
+            Assert.Contains("Line Details/business  label  \"-30\"", screen);
+            Assert.Single(game.RequestsTo("/1/line/301"));
         }
     }
 }

@@ -88,6 +88,7 @@ namespace AirlineManager.Tests
         public void UnansweredRequest_IsSentOnceMoreAfterTheTimeout_ThenFails()
         {
             using var game = StartAtHome();
+            game.Wait(2f);   // the home page's own requests are answered
             // a game server that takes requests and never answers (the stand-in always answers at once): it keeps each
             // connection open and notes the request line
             var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
@@ -122,6 +123,7 @@ namespace AirlineManager.Tests
                 Assert.True(game.Host.Until(() => failures > 0, 15f), "no failure; requests: " + string.Join(" | ", received));
                 Assert.True(UnityEngine.Time.time - sent >= 2 * API_Request.TIMEOUT);
                 var resources = received.Where(line => line.Contains("/1/airline/ressources")).ToArray();
+                System.IO.File.WriteAllText("/tmp/h24_silent.txt", string.Join("\n", received) + "\nfailures=" + failures + " t=" + (UnityEngine.Time.time - sent));
                 Assert.Equal(2, resources.Length);   // the first attempt and its retry
                 Assert.Equal(1, failures);
             }

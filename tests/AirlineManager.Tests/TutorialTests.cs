@@ -45,22 +45,44 @@ namespace AirlineManager.Tests
             return string.Join("/", parts);
         }
 
+        // Logs in as an airline whose tutorial is unfinished; the tutorial opens its first step instead of the home page.
+        static void StartTutorial(TestGame game)
+        {
+            LogIn(game);
+            Assert.True(game.Host.Until(() => Popup("Tuto Introduction") != null, 10f), "no tutorial:\n" + game.Show());
+            Assert.DoesNotContain("420,000 :dollars:", game.Show());      // the home page's reconnection popup stays closed
+            game.Wait(1f);
+            game.Send(PathTo(Popup("Tuto Introduction")!), "Advance"); // Sophia's button of the introduction: the next step
+        }
+
         [Fact]
         public void J03_NewAirline_StartsTheTutorialAndGetsItsStartingMoney()
         {
             using var game = TestGame.Start("tutorial");
-            LogIn(game);
+            StartTutorial(game);
 
-            Assert.True(game.Host.Until(() => Popup("Tuto Introduction") != null, 10f), "no tutorial:\n" + game.Show());
-            Assert.DoesNotContain("420,000 :dollars:", game.Show());      // no home page's reconnection popup
-            game.Wait(1f);
-            game.Send(PathTo(Popup("Tuto Introduction")!), "Advance"); // Sophia's button: on to the next step
-
-            Assert.True(game.Host.Until(() => game.RequestsTo("/1/welcome/step2").Length > 0, 10f), "no welcome/step2");
+            // Step 2: the starting money, asked of the server and shown in the big reward popup
             game.WaitFor("RewardPopupManager/bigRewardPopup/ContentUILabel  label  \"Popup/Tuto/MoneyCongrats/Description\"");
+            Assert.Single(game.RequestsTo("/1/welcome/step2"));
+            Assert.NotNull(Popup("Tuto Money Congrats"));
             game.Click("RewardPopupManager/bigRewardPopup/button");
-            game.Wait(2f);
-            System.IO.File.WriteAllText("/tmp/h23show.txt", game.Show()); System.IO.File.Copy(System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("AM_DATA")!, "Player.log"), "/tmp/h23test.log", true);
+
+            // Step 3: the transition to the hub's purchase
+            Assert.True(game.Host.Until(() => Popup("Tuto Transition Hub") != null, 10f), "no hub transition:\n" + game.Show());
+        }
+
+        [Fact]
+        public void J03_StartingMoneyRefused_ShowsTheServersMessageAndStaysOnTheIntroduction()
+        {
+            using var game = TestGame.Start("tutorial-refused");
+            StartTutorial(game);
+
+            game.WaitFor("The starting money was already given to this airline");
+            Assert.Single(game.RequestsTo("/1/welcome/step2"));
+            Assert.DoesNotContain("Popup/Tuto/MoneyCongrats/Description", game.Show());
+            game.Click(PathOf(game, "errorButton"));                     // the error closed: back to the step before
+            Assert.True(game.Host.Until(() => Popup("Tuto Money Congrats") == null, 10f), "the money step stays open");
+            Assert.NotNull(Popup("Tuto Introduction"));
         }
     }
 }

@@ -28,6 +28,12 @@ namespace UnityEngine
         /// the element's class name holding that component, in that order (what Unity reads from the scene file).</summary>
         public static void RegisterArray(string classAndField, params Type[] elements) => LazyScene.arrays[classAndField] = elements;
 
+        /// <summary>Stand-in only: the text a scene gives a serialized string field ("Class.field").</summary>
+        public static void RegisterValue(string classAndField, string text) => LazyScene.values[classAndField] = text;
+
+        /// <summary>Stand-in only: a library component's field ("UIScrollView.verticalScrollBar") that the scenes wire.</summary>
+        public static void RegisterWired(string classAndField) => LazyScene.wired.Add(classAndField);
+
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
