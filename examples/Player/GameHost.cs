@@ -23,10 +23,10 @@ namespace Player
             "RightOverlayPanelManager", "FlightsInit", "FullScreenLoader.InfiniteLoader", "WordOfTheDayReconnectionPopup",
             "AirlineInfo", "GameNotificationHandler", "ExternalAppDeepLinkingManager", "PopupBackgroundHandler",
             "GuidedTourManager", "BobGameCreator", "EnableGameMaintenance", "AMPopupManagerLink",
-            "TutoManager", "SophiaHelp", "RewardPopupManager", "AndroidExit", "BugHandler", "WaitingListButton", "SettingsButton",
+            "TutoManager", "SophiaHelp", "RewardPopupManager", "ObjectiveManager", "AgendaButton", "AndroidExit", "BugHandler", "WaitingListButton", "SettingsButton",
             "Options", "RatingPopupManager", "AircraftsDisplay", "RoutesDisplay",
             "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
-            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater",
+            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater",
         };
 
         /// <summary>Seconds of game time run after each command.</summary>
@@ -70,7 +70,8 @@ namespace Player
                     if (line.StartsWith("value ")) { Resources.RegisterValue(line.Substring(6, eq - 6), line.Substring(eq + 1)); continue; }   // "value Class.field=text"
                     if (line.StartsWith("array "))   // "array Class.field=A,B": the elements a scene object holds in that array
                     {
-                        var elements = line.Substring(eq + 1).Split(',').Select(n => types.FirstOrDefault(t => t.FullName == n.Trim()) ?? types.FirstOrDefault(t => t.Name == n.Trim())).ToArray();
+                        var elements = line.Substring(eq + 1).Split(',').Select(n => types.FirstOrDefault(t => t.FullName == n.Trim()) ?? types.FirstOrDefault(t => t.Name == n.Trim())
+                            ?? Assembly.Load("AirlineManager").GetType(n.Trim())).ToArray();   // a component, or a [Serializable] class (ListData)
                         if (elements.Contains(null)) { _missing.Add(line); continue; }
                         Resources.RegisterArray(line.Substring(6, eq - 6), elements!);
                         continue;

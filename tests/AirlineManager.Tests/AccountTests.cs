@@ -39,7 +39,7 @@ namespace AirlineManager.Tests
             Assert.Contains(Deliveries + "DeliveryItem#2/PriceLabel  label  \"500 :amc:\"", screen);
 
             game.Click(Deliveries + "DeliveryItem/DeliverButton");   // finished: delivered at once, free
-            game.Wait(1f);
+            game.Host.Until(() => game.RequestsTo("/1/event/validate").Length > 0, 10f);
             var validate = game.RequestsTo("/1/event/validate").Single();
             Assert.Equal("11", validate.Form["eventId[]"]);
         }
@@ -54,6 +54,37 @@ namespace AirlineManager.Tests
             game.Click(Deliveries + "DeliveryItem#2/DeliverButton");   // 500 AM coins, the airline has 150
             game.WaitFor("MissingResources/AMCoins/Description");
             Assert.Empty(game.RequestsTo("/1/event/validate"));
+        }
+
+        [Fact]
+        public void J40_Settings_OpensOnTheGameSettingsAndLogsOutAfterTheConfirmation()
+        {
+            using var game = LogIn();
+            game.Click("SettingsButton");
+            string screen = game.WaitFor("Options/GameSettings/_musicCheckbox/_toggleButton");
+            Assert.Contains("Options/_logoutButton  button", screen);
+
+            game.Click("Options/_logoutButton");
+            const string confirmation = "HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/";
+            game.WaitFor(confirmation + "ContentUILabel  label  \"MenuRoot/Overlay/SidePanel/Settings/Logout/Desc\"");
+            Assert.Empty(game.RequestsTo("/1/account/delete/tokens"));   // nothing before the player confirms
+
+            game.Click(confirmation + "Action1Button");
+            game.Host.Until(() => game.RequestsTo("/1/account/delete/tokens").Length > 0, 10f);
+            Assert.Single(game.RequestsTo("/1/account/delete/tokens"));
+        }
+
+        [Fact]
+        public void J44_SettingsHelp_OpensTheHelpVideoPageWithTheLanguageAndTheAccountsToken()
+        {
+            using var game = LogIn();
+            game.Click("SettingsButton");
+            game.WaitFor("Options/GameSettings/_helpButton");
+
+            game.Click("Options/GameSettings/_helpButton");
+            // The in-app browser stand-in keeps no page on screen; it logs the page the game asked for.
+            string log = System.IO.File.ReadAllText(UnityEngine.Debug.logFile);
+            Assert.Contains("InAppBrowser: open https://help.example/help_video/?locale=English&token=token-airline-1", log);
         }
     }
 }

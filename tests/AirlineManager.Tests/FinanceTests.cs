@@ -10,7 +10,11 @@ namespace AirlineManager.Tests
         public void J18_FinancialSummary_ShowsTheServersSummaryAndSendsTheTaxPaymentChoice()
         {
             using var game = NetworkTests.LoggedIn("finance");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenFinancialSummary(false, true));
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");   // the home page's menu button
+            game.Wait(1f);
+            game.Click(NetworkTests.PathOf(game, "FinanceButton"));
+            game.WaitFor("FinancesCat/ResumeFinancierButton");
+            game.Click(NetworkTests.PathOf(game, "ResumeFinancierButton"));
 
             string screen = game.WaitFor("48,250,000 :dollars:");                 // valorization
             Assert.Contains("Financial Summary/flightProfits  label  \"1,234,567 :dollars:\"", screen);

@@ -1,5 +1,4 @@
-// J35-J37: the mini-games (Bob the mechanic, slot machine, travel-cards wheel), reached from the word of the day that the
-// home page shows at login (its "go there" button opens the game the server's link names).
+// J35, J36: the mini-games of the games menu (JeuxCat): Bob the mechanic and the slot machine, from the logged-in game.
 using System.Linq;
 using Xunit;
 
@@ -7,51 +6,64 @@ namespace AirlineManager.Tests
 {
     public class MinigamesTests
     {
-        static string PathOf(TestGame game, string name)
+        // The text of the shown label at that path
+        static string Label(TestGame game, string path)
         {
-            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
-            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
-            return line!.Split("  ")[0];
-        }
-
-        // The text of the shown label whose path ends with the name
-        static string Label(TestGame game, string name)
-        {
-            string line = game.Show().Split('\n').First(l => l.Split("  ")[0].EndsWith("/" + name) && l.Contains("  label  "));
-            return line.Substring(line.IndexOf("  label  ") + 10).TrimEnd('"');
-        }
-
-        // Logs in, then opens the word of the day's page (0 slot machine, 1 travel-cards wheel, 2 Bob) and clicks "go there"
-        static void OpenFromWordOfTheDay(TestGame game, int page)
-        {
-            game.WaitFor("_loginButton");
-            game.Click(PathOf(game, "_loginButton"));
-            game.Type(PathOf(game, "mailInput"), "Ada@Example.com");
-            game.Type(PathOf(game, "passwordInput"), "secret1");
-            game.Click(PathOf(game, "loginButton"));
-            game.Wait(6f); System.IO.File.WriteAllText("/tmp/h22/show.txt", game.Show() + "\n" + string.Join("\n", game.Requests)); System.IO.File.Copy(UnityEngine.Debug.logFile, "/tmp/h22/log.txt", true);//DBG
-            game.WaitFor("Popup/WordOfTheDay/Button/GoThere");
-            game.Send("WordOfTheDayReconnectionPopup", "GoToNextPage");      // stops the automatic scrolling
-            game.Send("WordOfTheDayReconnectionPopup", "GoToPreviousPage");
-            for (int i = 0; i < page; i++) game.Send("WordOfTheDayReconnectionPopup", "GoToNextPage");
-            game.Click(PathOf(game, "_mainButton"));
+            string? line = game.Show().Split('\n').FirstOrDefault(l => l.StartsWith(path + "  label  "));
+            Assert.True(line != null, path + " not on the screen:\n" + game.Show());
+            return line!.Substring(path.Length + 9).Trim('"');
         }
 
         [Fact]
         public void J36_SlotMachine_ShowsTheServersRulesAndPlaysATicket()
         {
-            using var game = TestGame.Start("minigames");
-            OpenFromWordOfTheDay(game, 0);
+            using var game = NetworkTests.LoggedIn("minigames");
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenSlotCockpit(false, false));   // JeuxCat's slot machine button
 
-            game.WaitFor("12/20");                                            // games left today / per day
+            game.WaitFor("Slot Cockpit/_remainingGames  label  \"12/20\"");            // games left today / per day
+            Assert.Equal("7", Label(game, "AMPopupManager/Slot Cockpit/_tickets"));
+            Assert.Equal("25 :amc:", Label(game, "AMPopupManager/Slot Cockpit/_costAMCForTicketsMiddle"));
+            Assert.Equal("60 :amc:", Label(game, "AMPopupManager/Slot Cockpit/_costAMCForTicketsRight"));
             Assert.Single(game.RequestsTo("/1/cockpitASous/rules"));
-            Assert.Equal("7", Label(game, "_tickets"));
-            Assert.Equal("25 :amc:", Label(game, "_costAMCForTicketsMiddle"));
 
-            game.Send(PathOf(game, "_remainingGames").Split('/')[0], "Play");
-            game.WaitFor("11/20");
-            Assert.Single(game.RequestsTo("/1/cockpitASous/play"), r => r.Method == "POST");
-            Assert.Equal("250,000 :dollars:", Label(game, "_winnings"));
+            game.Send("AMPopupManager/Slot Cockpit", "Play");                        // the lever
+            game.WaitFor("Slot Cockpit/_remainingGames  label  \"11/20\"");
+            Assert.Equal("POST", game.RequestsTo("/1/cockpitASous/play").Single().Method);
+            Assert.Equal("6", Label(game, "AMPopupManager/Slot Cockpit/_tickets"));   // the server's count after the game
+
+            game.Send("AMPopupManager/Slot Cockpit", "BuyTicketsMiddle");            // 10 tickets for 25 AM coins
+            game.WaitFor("ContentUILabel  label  \"Poup/SlotCockpitPopup/BuyTickets/Desc\"");   // the confirmation
+            game.Click("HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/Action1Button");
+            game.WaitFor("Slot Cockpit/_tickets  label  \"16\"");                   // the server's count after the exchange
+            Assert.Equal("POST", game.RequestsTo("/1/cockpitASous/exchange").Single().Method);
+        }
+
+        [Fact]
+        public void J36_SlotMachine_WithoutTickets_OffersTicketsAndDoesNotPlay()
+        {
+            using var game = NetworkTests.LoggedIn("minigames-notickets");
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenSlotCockpit(false, false));
+            game.WaitFor("Slot Cockpit/_remainingGames  label  \"12/20\"");
+
+            game.Send("AMPopupManager/Slot Cockpit", "Play");
+            game.WaitFor("Popup/SlotCockpitPopup/NoTickets/Description");            // the "not enough tickets" popup
+            Assert.Equal("3", Label(game, "AMPopupManager/Slot Cockpit/_noTicketsPopup/_ticketCount"));   // tickets a video would give
+            Assert.Empty(game.RequestsTo("/1/cockpitASous/play"));
+        }
+
+        [Fact]
+        public void J35_Bob_ShowsTheFreeGameAndStartsItOnTheServer()
+        {
+            using var game = NetworkTests.LoggedIn("minigames");
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenBobIntro(false, false));   // JeuxCat's maintenance game button
+
+            game.WaitFor("Bob Intro/_description  label  \"GameMaintenance/IntroPopup/Description\"");   // the free game's text
+            Assert.Single(game.RequestsTo("/1/maintenance/bob/rules"));
+
+            game.Send("AMPopupManager/Bob Intro", "PlayBobWithoutAdd");               // the play button
+            game.Wait(2f);
+            Assert.Equal("0", game.RequestsTo("/1/maintenance/bob/play").Single().Form["hadAd"]);
+            Assert.Contains("BobGameCreator/_bobGamePrefab(Clone)/", game.Show());    // the game scene is made
         }
     }
 }

@@ -1,4 +1,4 @@
-// J14 (and the helpers the finance tests share): a line's details from the logged-in game.
+// J11, J14 (and the helpers the finance tests share): the hub list and a hub's sale, a line's details.
 using System.Linq;
 using Xunit;
 
@@ -26,14 +26,35 @@ namespace AirlineManager.Tests
             return game;
         }
 
-        // The game's own call behind the menu button that opens the screen (the Transition Popup's categories are prefab
-        // data the host does not give yet). The popup layer's UICamera carries its Camera, as in Unity's scene.
+        // The game's own call behind the menu button that opens the screen (the menu categories that hold those buttons
+        // are scene data the host does not give yet).
         internal static void OpenPopupAsItsButtonDoes(TestGame game, System.Action open)
         {
-            var cam = AMPopupManager.instance.GetComponentInChildren<UICamera>().gameObject;
-            if (cam.GetComponent<UnityEngine.Camera>() == null) cam.AddComponent<UnityEngine.Camera>();
             open();
             game.Wait(1f);
+        }
+
+        [Fact]
+        public void J11_HubList_ListsTheHubsAndSellsOneMovingItsAircraftToAnother()
+        {
+            using var game = LoggedIn("network");
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");   // the home page's network menu button
+            game.Wait(1f);
+            game.Click(PathOf(game, "GestionReseauButton"));
+
+            string screen = game.WaitFor("LYS - Lyon");
+            Assert.Contains("Network Hub List/G_GameObject/0/IataCityLabel  label  \"CDG - Paris\"", screen);
+            Assert.Contains("Network Hub List/G_GameObject/1/BenefitsLabel  label  \"-20,000 :dollars:\"", screen);
+
+            game.Click("AMPopupManager/Network Hub List/G_GameObject/1/uiButton#1");   // LYS's sell button
+            screen = game.WaitFor("_newHubSelector/label  label  \"CDG\"");         // its aircraft go to the other hub
+            Assert.Equal("12", game.RequestsTo("/1/hub/sell/prices").Single().Query["hubId"]);
+
+            game.Send("AMPopupManager/Network Hub List", "OnSellHubButtonPressed");   // the sale popup's confirm button
+            game.Wait(1f);
+            var sale = game.RequestsTo("/1/hub/sell").Single();
+            Assert.Equal("12", sale.Form["hubId"]);
+            Assert.Equal("11", sale.Form["assignAircraftToHubId"]);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
-// J27 and J41: the home page's alliance button and the notifications of the start (unread counts on the badges, word of the day).
+// J26, J27 and J41: the gazette, the home page's alliance button and the notifications of the start (unread counts on the badges,
+// word of the day).
 using System.Linq;
 using Xunit;
 
@@ -69,6 +70,43 @@ namespace AirlineManager.Tests
 
             Assert.True(game.Host.Until(() => !badge.activeSelf, 10f), "the alliance badge is still shown");
             Assert.Single(game.RequestsTo("/1/alliance/wall/unread"));
+        }
+        [Fact]
+        public void J26_GazetteButton_ShowsTheHeadlinesFromTheServer()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+
+            game.Click("GazetteButton");
+
+            string screen = game.WaitFor("GazetteHeadlines/G_GameObject/0/_title  label  \"Pilots strike in Europe\"");
+            Assert.Contains("GazetteHeadlines/G_GameObject/0/_subtitle  label  \"Flights delayed at every hub\"", screen);
+            Assert.Contains("GazetteHeadlines/G_GameObject/1/_title  label  \"Oil price soars\"", screen);
+            Assert.Single(game.RequestsTo("/1/gazette"));
+        }
+        [Fact]
+        public void J26_NewArticle_IsFetchedClearsTheBadgeAndTakesTheReaction()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+            game.WaitFor(GazetteBadge + "\"!\"");
+            game.Click("GazetteButton");
+            game.Click("GazetteManager/_newSelector");
+            game.WaitFor("GazetteComingSoon/G_GameObject/0/_title  label  \"Airport tax reform\"");
+
+            game.Click("GazetteManager/GazetteComingSoon/G_GameObject/0/_button");   // a new article: read from the server first
+
+            string screen = game.WaitFor("GazetteComingSoon/_detail/_description  label  \"A new tax on every departing passenger.\"");
+            Assert.Contains("GazetteComingSoon/_detail/G_GameObject/2/_title  label  \"Raise ticket prices\"", screen);
+            Assert.Single(game.RequestsTo("/1/gazette/article/41"));
+            Assert.False(game.Host.Find("GazetteNotificationBadge/BadgeSpriteObject")!.activeSelf);
+
+            game.Click("GazetteManager/GazetteComingSoon/_detail/G_GameObject/2");
+            Assert.True(game.Host.Until(() => game.Host.Find("GazetteManager/GazetteComingSoon/_detail/G_GameObject/2/_check")!.activeSelf, 10f), "the reaction is not checked");
+            var choice = game.RequestsTo("/1/gazette/reactionChoice").Single();
+            Assert.Equal("POST", choice.Method);
+            Assert.Equal("12", choice.Form["reactionId"]);
+            Assert.False(game.Host.Find("GazetteManager/GazetteComingSoon/_detail/G_GameObject/1/_check")!.activeSelf);
         }
     }
 }

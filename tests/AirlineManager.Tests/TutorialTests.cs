@@ -80,9 +80,26 @@ namespace AirlineManager.Tests
             game.WaitFor("The starting money was already given to this airline");
             Assert.Single(game.RequestsTo("/1/welcome/step2"));
             Assert.DoesNotContain("Popup/Tuto/MoneyCongrats/Description", game.Show());
-            game.Click(PathOf(game, "errorButton"));                     // the error closed: back to the step before
+            game.Send("HomePopupManager/_errorPopupFactory/_popupPrefab(Clone)", "Close");   // its OK button (wired in the prefab): back to the step before
             Assert.True(game.Host.Until(() => Popup("Tuto Money Congrats") == null, 10f), "the money step stays open");
             Assert.NotNull(Popup("Tuto Introduction"));
+        }
+    
+        // J05: the agenda of the home page lists the objectives that came with loading/2: name, description, progress, reward.
+        [Fact]
+        public void J05_AgendaButton_ShowsTheObjectivesOfTheServersAgenda()
+        {
+            using var game = TestGame.Start("tutorial-agenda");
+            LogIn(game);
+            game.WaitFor("420,000 :dollars:");                            // the home page
+            game.Click("AgendaButton");
+
+            string screen = game.WaitFor("_objectiveTitle  label  \"Open 3 routes\"");
+            Assert.Contains("_objectiveTable/_objectiveItemPrefab/_objectiveDescription  label  \"Open routes from your hub\"", screen);
+            Assert.Contains("_objectiveTable/_objectiveItemPrefab/_objectiveProgression/gaugeLabel  label  \"1 / 3\"", screen);
+            Assert.Contains("_objectiveTable/_objectiveItemPrefab/_objectiveReward  label  \"250,000 :dollars:\"", screen);
+            Assert.Contains("_objectiveTable/_objectiveItemPrefab#1/_objectiveTitle  label  \"Buy 2 aircraft\"", screen);
+            Assert.Single(game.RequestsTo("/1/loading/2"));
         }
     }
 }

@@ -138,6 +138,10 @@ public class LoadingHandler : MonoBehaviour
 			yield break;
 		}
 		OnAmPlusStatusUpdated?.Invoke(); // loading/2 told the premium status (ResourcesUpdater.SaveResources kept it)
+		if (ObjectiveManager.Instance != null && !AMTools.IsNullEmpty(second.agenda))
+		{
+			ObjectiveManager.Instance.OnAgendaObjectiveListRequestFinished(second.agenda); // the agenda's objectives (agenda/objectives answers the same shape)
+		}
 
 		yield return LoadBFA();
 		LoadingScreen.UpdateLoadingInfo(0.95f, LocalizationManager.GetTermTranslation("Start/LoaderPrefabFullScreen/Bot/Error1"));

@@ -19,8 +19,12 @@ namespace UnityEngine
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
-        public Transform GetChild(int index) =>
-            index >= 0 && index < m_Children.Count ? m_Children[index] : throw new IndexOutOfRangeException("Transform child out of bounds");
+        // On a scene-made object a child the code reaches by index exists (made, scene-made too, like Find's), as the scene held it.
+        public Transform GetChild(int index)
+        {
+            while (index >= m_Children.Count && gameObject.m_SceneMade) LazyScene.Child(this, m_Children.Count.ToString());
+            return index >= 0 && index < m_Children.Count ? m_Children[index] : throw new IndexOutOfRangeException("Transform child out of bounds");
+        }
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
         public void SetAsFirstSibling() { if (m_Parent == null) return; m_Parent.m_Children.Remove(this); m_Parent.m_Children.Insert(0, this); }
         public void SetAsLastSibling() { if (m_Parent == null) return; m_Parent.m_Children.Remove(this); m_Parent.m_Children.Add(this); }
