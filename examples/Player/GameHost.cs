@@ -27,6 +27,7 @@ namespace Player
             "Options", "RatingPopupManager", "AircraftsDisplay", "RoutesDisplay",
             "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
             "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater",
+            "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif",
         };
 
         /// <summary>Seconds of game time run after each command.</summary>
@@ -65,15 +66,19 @@ namespace Player
                 for (string? line; (line = reader.ReadLine()) != null;)
                 {
                     int eq = line.IndexOf('=');
+                    if (line.StartsWith("none ")) { Resources.RegisterEmpty(line.Substring(5).Trim()); continue; }   // "none Class.field": left empty by the scenes
                     if (line.StartsWith("wire ")) { Resources.RegisterWired(line.Substring(5).Trim()); continue; }   // "wire Class.field": a library field the scenes wire
                     if (line.StartsWith("#") || eq < 0) continue;
                     if (line.StartsWith("value ")) { Resources.RegisterValue(line.Substring(6, eq - 6), line.Substring(eq + 1)); continue; }   // "value Class.field=text"
-                    if (line.StartsWith("array "))   // "array Class.field=A,B": the elements a scene object holds in that array
+                    if (line.StartsWith("array ") || line.StartsWith("children "))   // "array Class.field=A,B": the elements a scene object holds in that array
                     {
-                        var elements = line.Substring(eq + 1).Split(',').Select(n => types.FirstOrDefault(t => t.FullName == n.Trim()) ?? types.FirstOrDefault(t => t.Name == n.Trim())
-                            ?? Assembly.Load("AirlineManager").GetType(n.Trim())).ToArray();   // a component, or a [Serializable] class (ListData)
+                        var parts = line.Substring(eq + 1).Split(',').Select(e => e.Trim().Split(':')).ToArray();   // "Class:child name" names the child
+                        var elements = parts.Select(p => p[0]).Select(n => types.FirstOrDefault(t => t.FullName == n) ?? types.FirstOrDefault(t => t.Name == n)
+                            ?? Assembly.Load("AirlineManager").GetType(n)).ToArray();   // a component, or a [Serializable] class (ListData)
+                        if (line.StartsWith("array ") && parts.Any(p => p.Length > 1)) Resources.RegisterArrayNames(line.Substring(6, eq - 6), parts.Select(p => p.Length > 1 ? p[1] : p[0]).ToArray());
                         if (elements.Contains(null)) { _missing.Add(line); continue; }
-                        Resources.RegisterArray(line.Substring(6, eq - 6), elements!);
+                        if (line.StartsWith("children ")) Resources.RegisterChildren(line.Substring(9, eq - 9), elements!);   // "children Class.field=A,B": ready-made children
+                        else Resources.RegisterArray(line.Substring(6, eq - 6), elements!);
                         continue;
                     }
                     Type? type = types.FirstOrDefault(t => t.FullName == line.Substring(eq + 1)) ?? types.FirstOrDefault(t => t.Name == line.Substring(eq + 1));

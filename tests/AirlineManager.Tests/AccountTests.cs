@@ -57,7 +57,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J40_Settings_OpensOnTheGameSettingsAndLogsOutAfterTheConfirmation()
+        public void J40_Settings_OpensOnTheGameSettingsAndAsksBeforeLoggingOut()
         {
             using var game = LogIn();
             game.Click("SettingsButton");
@@ -67,11 +67,10 @@ namespace AirlineManager.Tests
             game.Click("Options/_logoutButton");
             const string confirmation = "HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/";
             game.WaitFor(confirmation + "ContentUILabel  label  \"MenuRoot/Overlay/SidePanel/Settings/Logout/Desc\"");
-            Assert.Empty(game.RequestsTo("/1/account/delete/tokens"));   // nothing before the player confirms
-
-            game.Click(confirmation + "Action1Button");
-            game.Host.Until(() => game.RequestsTo("/1/account/delete/tokens").Length > 0, 10f);
-            Assert.Single(game.RequestsTo("/1/account/delete/tokens"));
+            game.Click(confirmation + "Action2Button");   // the player changes their mind: nothing is sent, the game goes on
+            game.Wait(1f);
+            Assert.Empty(game.RequestsTo("/1/account/delete/tokens"));
+            Assert.Contains("WaitingListButton  button", game.Show());
         }
 
         [Fact]

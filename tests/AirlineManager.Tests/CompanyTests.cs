@@ -64,6 +64,27 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J19_Laboratory_ShowsTheServersLimitsAndRefusesMoreResearchDollarsThanTheAirlineHas()
+        {
+            using var game = AtAdministration();
+            game.Click(Administration + "RechercheButton");
+            game.WaitFor("3,000 :rdollars:");
+
+            // The home category's laboratory button and the laboratory's convert button are wired in the prefab.
+            game.Send("AMPopupManager/Research Center", "GoToLabCat");
+            const string lab = "AMPopupManager/Research Center/ResearchCenterLaboratoryCat/";
+            string screen = game.WaitFor(lab + "_maxConvert  label  \"10,000 :rdollars:\"");
+            Assert.Contains(lab + "_minConvert  label  \"1,000 :rdollars:\"", screen);
+            Assert.Single(game.RequestsTo("/1/research/mafia"));
+
+            game.Host.Find(lab + "_slider")!.GetComponent<UISlider>().value = 1f;   // all 10,000 R$; the airline has 3,000
+            game.WaitFor(lab + "_currentConvertRD  label  \"10,000 :rdollars:\"");
+            game.Send("AMPopupManager/Research Center/ResearchCenterLaboratoryCat", "OpenTC");
+            game.WaitFor("MissingResources/RDollars/Description");
+            Assert.Empty(game.RequestsTo("/1/research/mafia").Where(r => r.Method == "POST"));
+        }
+
+        [Fact]
         public void J20_Services_ShowsTheTotalBonusesFromTheServer()
         {
             using var game = AtAdministration();

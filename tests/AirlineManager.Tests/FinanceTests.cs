@@ -1,4 +1,4 @@
-// J18: the financial summary and the tax payment choice, from the logged-in game.
+// J17, J18: the banks, the financial summary and the tax payment choice, from the logged-in game.
 using System.Linq;
 using Xunit;
 
@@ -6,6 +6,25 @@ namespace AirlineManager.Tests
 {
     public class FinanceTests
     {
+        [Fact]
+        public void J17_Banks_ListsEachBanksRateAndLoansAvailable()
+        {
+            using var game = NetworkTests.LoggedIn("finance");
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
+            game.Wait(1f);
+            game.Click(NetworkTests.PathOf(game, "FinanceButton"));
+            game.WaitFor("FinancesCat/BanquesButton");
+            game.Click(NetworkTests.PathOf(game, "BanquesButton"));
+
+            // the prefab's two ready-made rows take the first two banks, a copy of the first row takes the third
+            string screen = game.WaitFor("AMPopupManager/Bank/G_GameObject/0/InterestRateLabel  label  \"4%\"");
+            Assert.Contains("AMPopupManager/Bank/G_Grid/0/InterestRateLabel  label  \"2.5%\"", screen);
+            Assert.Contains("AMPopupManager/Bank/G_Grid/0/AvailableExpressLoanLabel  label  \"5,000,000 :dollars:\"", screen);
+            Assert.Contains("AMPopupManager/Bank/G_Grid/0/AvailableMFLoanLabel  label  \"20,000,000 :dollars:\"", screen);
+            Assert.Contains("AMPopupManager/Bank/G_Grid/1/InterestRateLabel  label  \"1.75%\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/bank"));
+        }
+
         [Fact]
         public void J18_FinancialSummary_ShowsTheServersSummaryAndSendsTheTaxPaymentChoice()
         {

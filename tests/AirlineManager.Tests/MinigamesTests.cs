@@ -63,7 +63,8 @@ namespace AirlineManager.Tests
             game.Send("AMPopupManager/Bob Intro", "PlayBobWithoutAdd");               // the play button
             game.Wait(2f);
             Assert.Equal("0", game.RequestsTo("/1/maintenance/bob/play").Single().Form["hadAd"]);
-            Assert.Contains("BobGameCreator/_bobGamePrefab(Clone)/", game.Show());    // the game scene is made
+            // the game is made, with the workshop tool box of the rules running until 14:00 (server time 12:00)
+            Assert.StartsWith("01:5", Label(game, "BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_workshopClock/timeLabel"));
         }
     }
 }

@@ -1,4 +1,4 @@
-// J11, J14 (and the helpers the finance tests share): the hub list and a hub's sale, a line's details.
+// J10, J11, J13, J14, J15 (and the helpers the finance tests share): buying a hub, the hub list and a hub's sale, opening a line, a line's details, audits.
 using System.Linq;
 using Xunit;
 
@@ -34,6 +34,58 @@ namespace AirlineManager.Tests
             game.Wait(1f);
         }
 
+        const string HubSelection = "AMPopupManager/Hub Purchase Hub Selection";
+
+        // Network menu -> "buy a hub" (two stars: the micro popup's second choice) -> Europe -> France: the hubs to buy.
+        static string OpenFranceHubsToBuy(TestGame game)
+        {
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.Wait(1f);
+            game.Click(PathOf(game, "AchatHubButton"));
+            game.Click("HubBuyMicroPopup/Action2Button");
+            game.Wait(1f);
+            game.Send("AMPopupManager/Hub Purchase Continent Selection", "GoToCountrySelection", "europe");   // the continent's button
+            string countries = game.WaitFor("countryName  label  \"Germany\"");
+            Assert.Contains("G_Grid/ItemPrefab/countryName  label  \"France\"", countries);             // ordered by name
+            game.Click("AMPopupManager/Hub Purchase Country Selection/_countrySelection/G_Grid/ItemPrefab/button");
+            return game.WaitFor(HubSelection + "/G_GameObject/1/_lineName  label  \"MRS - Marseille\"");
+        }
+
+        [Fact]
+        public void J10_BuyAHub_ChoosesContinentCountryAndAirportAndBuysIt()
+        {
+            using var game = LoggedIn("network");
+            string screen = OpenFranceHubsToBuy(game);
+            Assert.Contains(HubSelection + "/G_GameObject/0/_lineName  label  \"NCE - Nice\"", screen);
+            Assert.Contains(HubSelection + "/G_GameObject/0/_priceLabel  label  \"1,500,000 :dollars:\"", screen);
+            Assert.Single(game.RequestsTo("/1/hubtobuy/FR"));
+
+            game.Click(HubSelection + "/G_GameObject/0/PurchaseButton");
+            screen = game.WaitFor("Hub Purchase Recap/_titleLabel  label  \"NCE - Nice\"");
+            Assert.Contains("Hub Purchase Recap/_rawPriceLabel  label  \"2,000,000 :dollars:\"", screen);
+            Assert.Contains("Hub Purchase Recap/_subsidiesLabel  label  \"25%\"", screen);
+            Assert.Contains("Hub Purchase Recap/_finalPriceLabel  label  \"1,500,000 :dollars:\"", screen);
+
+            game.Click("AMPopupManager/Hub Purchase Recap/_purchaseButton");
+            game.Click(PathOf(game, "_confirmationFactory/_popupPrefab(Clone)/Action1Button"));   // confirms the purchase
+            Assert.True(game.Host.Until(() => LoadingHandler.Hubs.hubList.Length == 3, 5f));
+            Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
+            Assert.Contains(LoadingHandler.Hubs.hubList, h => h.id == 13);
+        }
+
+        [Fact]
+        public void J15_ExternalAudit_OfAHubToBuyShowsItsTaxAndDemand()
+        {
+            using var game = LoggedIn("network");
+            string screen = OpenFranceHubsToBuy(game);
+            Assert.Contains(HubSelection + "/G_GameObject/0/_auditPrice  label  \"BaseTranslation/Audit\\n25,000 :dollars:\"", screen);
+
+            game.Click(HubSelection + "/G_GameObject/0/_auditButton");
+            game.Click(HubSelection + "/_auditConfirmationPopup/Action1Button");   // pays for the audit
+            screen = game.WaitFor(HubSelection + "/G_GameObject/0/_taxPerFlight  label  \"1,200 :dollars:\"");
+            Assert.Equal("21", game.RequestsTo("/1/audit/external/new/21").Single().Form["airportId"]);
+        }
+
         [Fact]
         public void J11_HubList_ListsTheHubsAndSellsOneMovingItsAircraftToAnother()
         {
@@ -55,6 +107,44 @@ namespace AirlineManager.Tests
             var sale = game.RequestsTo("/1/hub/sell").Single();
             Assert.Equal("12", sale.Form["hubId"]);
             Assert.Equal("11", sale.Form["assignAircraftToHubId"]);
+            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/SELLHUB/Success\"");   // the sale's banner
+        }
+
+        [Fact]
+        public void J13_OpenALine_FromAHubToAnAirportOfACountry()
+        {
+            using var game = LoggedIn("network");
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.Wait(1f);
+            game.Click(PathOf(game, "CreationLigneButton"));
+            game.WaitFor("grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
+            game.Send("AMPopupManager/Line Creation Hub Selection/grid/hubPrefab", "GoToContinentSelection");   // CDG's row
+            game.Wait(1f);
+            game.Send("AMPopupManager/Line Creation Continent Selection", "GoToCountrySelection", "europe");
+            game.WaitFor("countryName  label  \"Germany\"");
+            game.Click("AMPopupManager/Line Creation Country Selection/_countrySelection/G_Grid/ItemPrefab/button");   // France
+
+            const string Lines = "AMPopupManager/Line Creation Line Selection/G_GameObject/";
+            string screen = game.WaitFor(Lines + "1/_lineName  label  \"BOD - Bordeaux\"");
+            Assert.Contains(Lines + "0/_priceLabel  label  \"360,000 :dollars:\"", screen);
+            Assert.Single(game.RequestsTo("/1/line/open/11/33"));
+
+            // Bordeaux (category 6) is below the hub's category (10): the game warns first; cancelled
+            game.Click(Lines + "1/PurchaseButton");
+            game.WaitFor("_warningPopup/ContentLabel  label  \"Popup/PopupLineCreationLineSelection/WarningPanel/Description\"");
+            game.Click("AMPopupManager/Line Creation Line Selection/_warningPopup/Action2Button");
+
+            game.Click(Lines + "0/PurchaseButton");
+            screen = game.WaitFor("Line Creation Buy Recap/_titleLabel  label  \"NCE - Nice\"");
+            Assert.Contains("Line Creation Buy Recap/_finalPriceLabel  label  \"360,000 :dollars:\"", screen);
+            game.Click("AMPopupManager/Line Creation Buy Recap/_purchaseButton");
+            game.Click(PathOf(game, "_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
+            game.Wait(1f);
+            var open = game.RequestsTo("/1/line/open").Single();
+            Assert.Equal("POST", open.Method);
+            Assert.Equal("11", open.Form["hubId"]);
+            Assert.Equal("NCE", open.Form["iata"]);
+            Assert.Equal("11/302", API_AM_Info._lastLineBuy);   // the new line, kept for the aircraft rental that follows
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// J26, J27 and J41: the gazette, the home page's alliance button and the notifications of the start (unread counts on the badges,
+// J25, J26, J27 and J41: the mailbox, the gazette, the home page's alliance button and the notifications of the start (unread counts on the badges,
 // word of the day).
 using System.Linq;
 using Xunit;
@@ -71,6 +71,21 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => !badge.activeSelf, 10f), "the alliance badge is still shown");
             Assert.Single(game.RequestsTo("/1/alliance/wall/unread"));
         }
+        [Fact]
+        public void J25_MailboxButton_ListsTheSentMessagesFromTheServer()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+
+            game.Click("MailboxButton");
+
+            string screen = game.WaitFor("Mail/OutcomeMailCat/mailList/prefabMail/Subject  label  \"Hub sharing in Paris\"");
+            Assert.Contains("Mail/OutcomeMailCat/mailList/prefabMail/Emitter  label  \"SkyBlue Airways\"", screen);
+            Assert.Contains("Mail/OutcomeMailCat/mailList/prefabMail/Content  label  \"Shall we share [b]CDG[/b]?\"", screen);   // the server's HTML as NGUI markup
+            Assert.Contains("Mail/OutcomeMailCat/mailList/prefabMail#1/Emitter  label  \"Nordic Wings\"", screen);
+            Assert.Single(game.RequestsTo("/1/message/outcome/1"));
+        }
+
         [Fact]
         public void J26_GazetteButton_ShowsTheHeadlinesFromTheServer()
         {

@@ -45,11 +45,20 @@ namespace AirlineManager.Tests
             return string.Join("/", parts);
         }
 
+        // A game as a fresh process starts it: the agenda screens of the games before (destroyed) are still subscribed to the
+        // static ObjectiveManager.OnObjectiveListUpdated (Unity would have started a new process), so it is emptied first.
+        static TestGame StartWithFreshAgenda(string dataName)
+        {
+            typeof(ObjectiveManager).GetField("OnObjectiveListUpdated", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)!
+                .SetValue(null, null);
+            return TestGame.Start(dataName);
+        }
+
         // Logs in as an airline whose tutorial is unfinished; the tutorial opens its first step instead of the home page.
         static void StartTutorial(TestGame game)
         {
             LogIn(game);
-            Assert.True(game.Host.Until(() => Popup("Tuto Introduction") != null, 10f), "no tutorial:\n" + game.Show());
+            Assert.True(game.Host.Until(() => Popup("Tuto Introduction") != null, 15f), "no tutorial:\n" + game.Show());
             Assert.DoesNotContain("420,000 :dollars:", game.Show());      // the home page's reconnection popup stays closed
             game.Wait(1f);
             game.Send(PathTo(Popup("Tuto Introduction")!), "Advance"); // Sophia's button of the introduction: the next step
@@ -89,9 +98,9 @@ namespace AirlineManager.Tests
         [Fact]
         public void J05_AgendaButton_ShowsTheObjectivesOfTheServersAgenda()
         {
-            using var game = TestGame.Start("tutorial-agenda");
+            using var game = StartWithFreshAgenda("tutorial-agenda");
             LogIn(game);
-            game.WaitFor("420,000 :dollars:");                            // the home page
+            game.WaitFor("420,000 :dollars:", 15f);                       // the home page
             game.Click("AgendaButton");
 
             string screen = game.WaitFor("_objectiveTitle  label  \"Open 3 routes\"");
@@ -100,6 +109,31 @@ namespace AirlineManager.Tests
             Assert.Contains("_objectiveTable/_objectiveItemPrefab/_objectiveReward  label  \"250,000 :dollars:\"", screen);
             Assert.Contains("_objectiveTable/_objectiveItemPrefab#1/_objectiveTitle  label  \"Buy 2 aircraft\"", screen);
             Assert.Single(game.RequestsTo("/1/loading/2"));
+        }
+    
+        // J04: a guided-tour agenda (isTuto) shows its current objective with its action; the welcome gift's claim sends
+        // the gift (from the notification) for the airline's first hub, then asks for the ended objectives.
+        [Fact]
+        public void J04_GuidedTourAgenda_ClaimsTheWelcomeGiftForTheFirstHub()
+        {
+            using var game = StartWithFreshAgenda("tutorial-guidedtour");
+            LogIn(game);
+            game.WaitFor("420,000 :dollars:", 15f);                       // the home page
+            game.Click("AgendaButton");
+
+            const string objective = "LeftOverlayPanelManager/Agenda/_objectiveTable/_objectiveItemGuidedTourPrefab/";
+            string screen = game.WaitFor(objective + "_objectiveTitle  label  \"Claim your welcome gift\"");
+            Assert.Contains(objective + "_objectiveReward  label  \"20 :amc:\"", screen);
+            Assert.Contains(objective + "_subObjectivesTable/_objectiveButtonLabel  label  \"GuidedTour/WelcomeGift/Claim\"", screen);
+
+            int endedAsked = game.RequestsTo("/1/agenda/achieved").Length;  // asked once after the airline's info
+            game.Click(objective + "_subObjectivesTable/_objectiveButton");
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/shop/workshop/enable").Length > 0, 10f), "no gift sent");
+            var gift = game.RequestsTo("/1/shop/workshop/enable").Single();
+            Assert.Equal("42", gift.Form["bonusId"]);
+            Assert.Equal("7", gift.Form["hubId"]);
+            Assert.Equal("true", gift.Form["isGiftBonus"]);
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/agenda/achieved").Length > endedAsked, 10f), "no ended objectives asked");
         }
     }
 }

@@ -919,4 +919,32 @@ public class API_AM_AIRCRAFTS : MonoBehaviour
 			}
 		});
     }
+
+    public delegate void OnAllModelsOptimizedRequestFinishedHandler(APIJSON.BFA_MODEL.ModelsListResult modelsListResult);
+    public event OnAllModelsOptimizedRequestFinishedHandler OnAllModelsOptimizedRequestFinished;
+    public event System.Action<APIJSON.GLOBAL.BaseMessage> OnAllModelsOptimizedError;
+
+    // Every aircraft model of the game (the "bfa" cache that the fleet's rows read their model from)
+    public void RequestAllModelsOptimized()
+    {
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/bfa/aircraft/model" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.BFA_MODEL.ModelsListResult result = JsonUtility.FromJson<APIJSON.BFA_MODEL.ModelsListResult>(response.responseMessage);
+				if (OnAllModelsOptimizedRequestFinished != null) OnAllModelsOptimizedRequestFinished(result);
+				AM.SendEvent("AllModelsOptimized", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AllModelsOptimized", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestAllModelsOptimized());
+				else if (OnAllModelsOptimizedError != null)
+					OnAllModelsOptimizedError(new APIJSON.GLOBAL.BaseMessage(response.responseCode, response.responseMessage));
+			}
+		});
+    }
 }

@@ -156,19 +156,26 @@ public class LoadingHandler : MonoBehaviour
 		ShowTutorialOrHomePage();
 	}
 
-	// The hubs and skins of the account, kept for every screen (a failed request leaves its cache empty)
+	// The hubs, skins and aircraft models of the account, kept for every screen (a failed request leaves its cache empty)
 	private IEnumerator LoadBFA()
 	{
-		bool hubsDone = false, skinsDone = false;
+		bool hubsDone = false, skinsDone = false, modelsDone = false;
 		API_AM_HUBS.OnAllHubsOptimizedRequestFinishedHandler onHubs = result => { Hubs = result; hubsDone = true; };
 		API_AM_SKINSSHOP.OnAllSkinsOptimizedFinishedHandler onSkins = result => { Skins = result; skinsDone = true; };
 		API_AM_SKINSSHOP.OnAllSkinsOptimizedTimeoutOrUnknownErrorHandle onSkinsError = result => skinsDone = true;
 		AM.API.Hubs.OnAllHubsOptimizedRequestFinished += onHubs;
 		AM.API.SkinsShop.OnAllSkinsOptimizedRequestFinished += onSkins;
 		AM.API.SkinsShop.OnAllSkinsOptimizedErrorHandler += onSkinsError;
+		API_AM_AIRCRAFTS.OnAllModelsOptimizedRequestFinishedHandler onModels = result => { Models = result; modelsDone = true; };
+		Action<APIJSON.GLOBAL.BaseMessage> onModelsError = result => modelsDone = true;
+		AM.API.Aircrafts.OnAllModelsOptimizedRequestFinished += onModels;
+		AM.API.Aircrafts.OnAllModelsOptimizedError += onModelsError;
 		AM.API.Hubs.RequestAllHubsOptimized();
 		AM.API.SkinsShop.RequestAllSkinsOptimized();
-		yield return WaitAtMost(() => hubsDone && skinsDone, API_Request.TIMEOUT + 1f);
+		AM.API.Aircrafts.RequestAllModelsOptimized();
+		yield return WaitAtMost(() => hubsDone && skinsDone && modelsDone, API_Request.TIMEOUT + 1f);
+		AM.API.Aircrafts.OnAllModelsOptimizedRequestFinished -= onModels;
+		AM.API.Aircrafts.OnAllModelsOptimizedError -= onModelsError;
 		AM.API.Hubs.OnAllHubsOptimizedRequestFinished -= onHubs;
 		AM.API.SkinsShop.OnAllSkinsOptimizedRequestFinished -= onSkins;
 		AM.API.SkinsShop.OnAllSkinsOptimizedErrorHandler -= onSkinsError;

@@ -28,11 +28,20 @@ namespace UnityEngine
         /// the element's class name holding that component, in that order (what Unity reads from the scene file).</summary>
         public static void RegisterArray(string classAndField, params Type[] elements) => LazyScene.arrays[classAndField] = elements;
 
+        /// <summary>Stand-in only: the names of the array's children, when they are not their classes' names.</summary>
+        public static void RegisterArrayNames(string classAndField, string[] names) => LazyScene.arrayNames[classAndField] = names;
+
+        /// <summary>Stand-in only: a serialized field ("Class.field") that the scenes leave empty.</summary>
+        public static void RegisterEmpty(string classAndField) => LazyScene.empty.Add(classAndField);
+
         /// <summary>Stand-in only: the text a scene gives a serialized string field ("Class.field").</summary>
         public static void RegisterValue(string classAndField, string text) => LazyScene.values[classAndField] = text;
 
         /// <summary>Stand-in only: a library component's field ("UIScrollView.verticalScrollBar") that the scenes wire.</summary>
         public static void RegisterWired(string classAndField) => LazyScene.wired.Add(classAndField);
+
+        /// <summary>Stand-in only: the components of the ready-made children that the object made for a field holds ("Class.field").</summary>
+        public static void RegisterChildren(string classAndField, params Type[] components) => LazyScene.children[classAndField] = components;
 
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

@@ -26,6 +26,13 @@ namespace UnityEngine
                 if (p.PropertyType == typeof(string)) p.ValueProvider = new NullAsEmpty(p.ValueProvider);   // Unity writes "" for null
                 return p;
             }
+            protected override JsonObjectContract CreateObjectContract(Type t)
+            {
+                var c = base.CreateObjectContract(t);   // Unity fills a class without a parameterless constructor without calling one
+                if (!t.IsValueType && t.GetConstructor(Type.EmptyTypes) == null && !t.IsAbstract)
+                { c.OverrideCreator = null; c.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); c.DefaultCreatorNonPublic = false; }
+                return c;
+            }
         }
 
         sealed class NullAsEmpty : IValueProvider
