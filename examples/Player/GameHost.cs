@@ -30,6 +30,12 @@ namespace Player
             "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif",
         };
 
+        /// <summary>Scene 2, the hop between scenes (SceneLoader.LoadScene("UnloadingScene", parameters with "nextScene")).</summary>
+        public static readonly string[] UnloadScene = { "UnloadingScene" };
+
+        /// <summary>Scene 3, "Valises": the luggage mini-game (GameCreator.LaunchMiniGame); QuitMiniGameHandler leads back.</summary>
+        public static readonly string[] LuggageScene = { "LuggagesGenerator", "QuitMiniGameHandler" };
+
         /// <summary>Seconds of game time run after each command.</summary>
         public float SecondsPerCommand { get; set; } = 0.5f;
         public GameServer.Server Server { get; }
@@ -51,6 +57,8 @@ namespace Player
         {
             EngineHost.RegisterScene(0, "Loading", Resolve(LoadingScene));
             EngineHost.RegisterScene(1, "Main", Resolve(MainScene));
+            EngineHost.RegisterScene(2, "UnloadingScene", Resolve(UnloadScene));
+            EngineHost.RegisterScene(3, "Valises", Resolve(LuggageScene));
             RegisterPopups();
             UnityEngine.SceneManagement.SceneManager.LoadScene(0);
             EngineHost.Step();
@@ -74,7 +82,7 @@ namespace Player
                     {
                         var parts = line.Substring(eq + 1).Split(',').Select(e => e.Trim().Split(':')).ToArray();   // "Class:child name" names the child
                         var elements = parts.Select(p => p[0]).Select(n => types.FirstOrDefault(t => t.FullName == n) ?? types.FirstOrDefault(t => t.Name == n)
-                            ?? Assembly.Load("AirlineManager").GetType(n)).ToArray();   // a component, or a [Serializable] class (ListData)
+                            ?? Assembly.Load("AirlineManager").GetType(n) ?? typeof(GameObject).Assembly.GetType(n)).ToArray();   // a component (the game's or a library's: UILabel), or a [Serializable] class (ListData)
                         if (line.StartsWith("array ") && parts.Any(p => p.Length > 1)) Resources.RegisterArrayNames(line.Substring(6, eq - 6), parts.Select(p => p.Length > 1 ? p[1] : p[0]).ToArray());
                         if (elements.Contains(null)) { _missing.Add(line); continue; }
                         if (line.StartsWith("children ")) Resources.RegisterChildren(line.Substring(9, eq - 9), elements!);   // "children Class.field=A,B": ready-made children

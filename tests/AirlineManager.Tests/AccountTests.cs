@@ -85,5 +85,31 @@ namespace AirlineManager.Tests
             string log = System.IO.File.ReadAllText(UnityEngine.Debug.logFile);
             Assert.Contains("InAppBrowser: open https://help.example/help_video/?locale=English&token=token-airline-1", log);
         }
+
+        [Fact]
+        public void J43_AfterABigWheelWin_ClosingTheWheelAsksWhetherThePlayerLikesTheGameThenToRateIt()
+        {
+            using var game = LogIn();
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // the games menu's wheel button
+            game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");
+            game.Send("AMPopupManager/TC Wheel", "Play");
+            game.WaitFor("TC Wheel/_rewardTotal  label  \"1,500 :tc:\"", 12f);   // more than the 1,000 that makes the game ask
+
+            game.Key("Escape");   // the back key closes the popup
+            const string step1 = "RatingPopupManager/_ratingStep1Factory/_popupPrefab(Clone)/";
+            game.WaitFor(step1 + "Action1Button");
+            Assert.DoesNotContain("_ratingStep2Factory", game.Show());
+
+            game.Click(step1 + "Action1Button");   // "I like the game"
+            const string step2 = "RatingPopupManager/_ratingStep2Factory/_popupPrefab(Clone)/";
+            game.WaitFor(step2 + "Action1Button");
+            Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("LoveAPP"));
+            Assert.False(UnityEngine.PlayerPrefs.HasKey("RatingAsked"));
+
+            game.Click(step2 + "Action1Button");   // "Rate it": the store page; the game will not ask again
+            Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("RatingAsked"));
+            Assert.Equal(30070, UnityEngine.PlayerPrefs.GetInt("LastRatedVersion"));
+            Assert.Contains("https://play.google.com/store/apps/details?id=com.Zendara.AirlinesManager2", UnityEngine.Application.openedURLs);
+        }
     }
 }

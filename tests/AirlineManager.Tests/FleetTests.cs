@@ -89,5 +89,65 @@ namespace AirlineManager.Tests
             game.Click(NetworkTests.PathOf(game, "_noPlanePopup/button"));
             game.WaitFor("Aircraft Purchase Transition Popup/AircraftPurchaseCat/courtCourriersButton");
         }
+
+        [Fact]
+        public void J08_MyAircraft_ListsTheOwnedAircraftWithTheirModelFromTheModelsCache()
+        {
+            using var game = NetworkTests.LoggedIn("fleet-owned");
+            OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");
+
+            const string row = "Aircrafts List/AircraftListModeData/G_GameObject/0/";
+            string screen = game.WaitFor(row + "AircraftNameLabel  label  \"ATR 72-600 - Blue...\"");   // model name (bfa/aircraft/model) - aircraft name
+            Assert.Contains(row + "AircraftCategoryLabel  label  \"2\"", screen);                         // from the model's takeoff distance
+            Assert.Contains(row + "AircraftHubLabel  label  \"CDG\"", screen);
+            Assert.Contains(row + "AircraftSeatConfigLabel  label  \"74(70/4/0)\"", screen);
+            Assert.Contains(row + "AircraftBenefitsLabel  label  \"1.25 M :dollars:\"", screen);
+            Assert.DoesNotContain("Red Two", screen);                                                         // the leased one is in the other list
+            Assert.Single(game.RequestsTo("/1/bfa/aircraft/model"));                                         // loaded once, at the start
+            Assert.Single(game.RequestsTo("/1/bfa/aircraft"));
+        }
+
+        [Fact]
+        public void J06_BuyAircraft_ListsTheShortHaulModelsForSaleWithTheirPrices()
+        {
+            using var game = NetworkTests.LoggedIn("fleet");
+            OpenFromTransitionPopup(game, "Avions", "AchatAvionButton");
+            game.Click(NetworkTests.PathOf(game, "AircraftPurchaseCat/courtCourriersButton"));
+
+            const string list = "Aircraft Purchase Model Choice/AircraftListModeData/G_GameObject/";
+            string screen = game.WaitFor(list + "0/AircraftNameLabel  label  \"ATR ATR 72-600\"");
+            Assert.Contains(list + "0/PriceLabel  label  \"24,500,000:dollars:\"", screen);
+            Assert.Contains(list + "0/AircraftSeatsLabel  label  \"74\"", screen);
+            Assert.Contains(list + "1/PriceLabel  label  \"31,000,000:dollars:\"", screen);
+            Assert.Contains("Footer/buttonsParent/button/label  label  \"Prefab/Lines_Button/ReferenceLine\"", screen);   // the footer's line filter
+            Assert.Single(game.RequestsTo("/1/aircraft/buy/list/short"));
+            Assert.Single(game.RequestsTo("/1/lines/all"));   // the footer's lines, asked before the list is shown
+        }
+
+        [Fact]
+        public void J07_LeaseAircraft_SendsTheOfferTheNameTheWeeksAndTheHubThenShowsTheDelivery()
+        {
+            using var game = NetworkTests.LoggedIn("fleet");
+            OpenFromTransitionPopup(game, "Avions", "LocationAvionButton");
+            game.Click(NetworkTests.PathOf(game, "AircraftPurchaseCat/courtCourriersButton"));
+
+            const string list = "AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/";
+            string screen = game.WaitFor(list + "0/PriceLabel  label  \"620,000:dollars:\"");   // deposit + first week
+            Assert.Contains(list + "1/UnavailableLabel  label  \"Popup/PopupAircraftPurchaseModelChoice/UnavailableForRent\"", screen);
+            game.Send(list + "0", "OpenAircraftConfiguration");   // the row's lease button, as its prefab wires it
+
+            const string lease = "AMPopupManager/Aircraft Lease Configuration/";
+            game.WaitFor(lease + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
+            game.Type(lease + "_detailDisplay/_nameInput", "Sky Three");
+            game.Send("AMPopupManager/Aircraft Lease Configuration", "OpenConfirmationPopup");   // the popup's lease button
+            game.Click(lease + "_confirmationPopup/Action1Button");
+
+            game.WaitFor("deliveryOverlay/TitleLabel  label  \"ATR 72-600\"");   // the waiting list opens on the delivery
+            var form = game.RequestsTo("/1/aircraft/rent").Single().Form;
+            Assert.Equal("55", form["aircraftRetailerOfferId"]);
+            Assert.Equal("Sky Three", form["name"]);
+            Assert.Equal("12", form["weeks"]);   // the longest lease the offer allows
+            Assert.Equal("12", form["hubId"]);
+        }
     }
 }

@@ -1,4 +1,4 @@
-// J35, J36: the mini-games of the games menu (JeuxCat): Bob the mechanic and the slot machine, from the logged-in game.
+// J35, J36, J37: the mini-games of the games menu (JeuxCat): Bob the mechanic, the slot machine and the travel-cards wheel, from the logged-in game.
 using System.Linq;
 using Xunit;
 
@@ -65,6 +65,25 @@ namespace AirlineManager.Tests
             Assert.Equal("0", game.RequestsTo("/1/maintenance/bob/play").Single().Form["hadAd"]);
             // the game is made, with the workshop tool box of the rules running until 14:00 (server time 12:00)
             Assert.StartsWith("01:5", Label(game, "BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_workshopClock/timeLabel"));
+        }
+
+        [Fact]
+        public void J37_TCWheel_ShowsTheServersWheelAndSpinsIt()
+        {
+            using var game = NetworkTests.LoggedIn("minigames");
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // JeuxCat's travel-cards wheel button
+
+            game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");                        // the rules' winnings on the wheel
+            Assert.Equal("100 :tc:", Label(game, "AMPopupManager/TC Wheel/Gain4"));
+            Assert.Equal("x1.5", Label(game, "AMPopupManager/TC Wheel/_multipliers/Multiplier#1/_multiplierLabel"));   // this week's multipliers
+            Assert.Single(game.RequestsTo("/1/wheelTCGame/rules"));
+
+            game.Send("AMPopupManager/TC Wheel", "Play");                            // the play button (no ad to show: plays without)
+            game.WaitFor("TC Wheel/_rewardTotal  label  \"150 :tc:\"", 12f);           // after the spin: the server's gain
+            Assert.Equal("100 :tc: x1.5", Label(game, "AMPopupManager/TC Wheel/_rewardAndMultiplier"));
+            Assert.Equal("pong", game.RequestsTo("/1/wheelTCGame/play").Single().Form["ping"]);
+            game.Wait(1f);
+            Assert.Contains(game.RequestsTo("/1/agenda/route"), r => r.Form["route"] == "tcwheel_play");   // the agenda objective
         }
     }
 }

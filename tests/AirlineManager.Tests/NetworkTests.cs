@@ -74,6 +74,20 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J10_BuyAHub_InACountryWhoseHubsAreAllBought_SaysSoInsteadOfAList()
+        {
+            using var game = LoggedIn("network");
+            OpenFranceHubsToBuy(game);
+            game.Key("Escape");   // back to the countries
+            game.Wait(1f);
+            game.Click("AMPopupManager/Hub Purchase Country Selection/_countrySelection/G_Grid/ItemPrefab#1/button");   // Germany
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/hubtobuy/DE").Length == 1, 5f));
+            game.Wait(1f);
+            Assert.True(game.Host.Find(HubSelection + "/_allHubsAlreadyPurchasedPopup")!.activeSelf);
+            Assert.DoesNotContain("_lineName", game.Show());
+        }
+
+        [Fact]
         public void J15_ExternalAudit_OfAHubToBuyShowsItsTaxAndDemand()
         {
             using var game = LoggedIn("network");

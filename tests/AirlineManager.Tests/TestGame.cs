@@ -27,6 +27,7 @@ namespace AirlineManager.Tests
             _device = Path.Combine(Path.GetTempPath(), "am-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_device);
             Environment.SetEnvironmentVariable("AM_DATA", _device);
+            ResetGameStatics();
             Host = new GameHost(dataName == "start" ? DataFolder("start") : DataFolder(dataName) + Path.PathSeparator + DataFolder("start"));
             Host.Start(startSeconds);
         }
@@ -57,6 +58,24 @@ namespace AirlineManager.Tests
             if (!Host.Until(() => Host.Show().Contains(text), timeoutSeconds))
                 Assert.Fail($"\"{text}\" not on the screen after {timeoutSeconds} s:\n{Show()}\nrequests:\n{string.Join("\n", Requests)}");
             return Show();
+        }
+
+        /// <summary>
+        /// Each test is a new start of the game, as a new process would be: the game's static events lose the handlers
+        /// of the previous game's destroyed objects.
+        /// </summary>
+        static void ResetGameStatics()
+        {
+            Type[] types;
+            try { types = typeof(AMTools).Assembly.GetTypes(); }
+            catch (System.Reflection.ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray()!; }
+            const System.Reflection.BindingFlags Statics = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+            foreach (var type in types.Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (var field in type.GetFields(Statics).Where(f => !f.IsLiteral && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                    field.SetValue(null, null);
+            }
         }
 
         /// <summary>The requests received for a path (e.g. "/oauth/v2").</summary>

@@ -1,5 +1,5 @@
-// J03: the tutorial of a new airline: after the login, an airline whose tutorial is unfinished (loading/1 stepTuto) is led
-// through the tutorial's steps instead of reaching the home page.
+// J03, J04, J05: the tutorial of a new airline (after the login, an airline whose tutorial is unfinished in loading/1 is led
+// through the tutorial's steps instead of reaching the home page), the guided-tour agenda and the agenda's objectives.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -43,15 +43,6 @@ namespace AirlineManager.Tests
             var parts = new List<string>();
             for (var t = go.transform; t != null; t = t.parent) parts.Insert(0, t.name);
             return string.Join("/", parts);
-        }
-
-        // A game as a fresh process starts it: the agenda screens of the games before (destroyed) are still subscribed to the
-        // static ObjectiveManager.OnObjectiveListUpdated (Unity would have started a new process), so it is emptied first.
-        static TestGame StartWithFreshAgenda(string dataName)
-        {
-            typeof(ObjectiveManager).GetField("OnObjectiveListUpdated", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)!
-                .SetValue(null, null);
-            return TestGame.Start(dataName);
         }
 
         // Logs in as an airline whose tutorial is unfinished; the tutorial opens its first step instead of the home page.
@@ -98,7 +89,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J05_AgendaButton_ShowsTheObjectivesOfTheServersAgenda()
         {
-            using var game = StartWithFreshAgenda("tutorial-agenda");
+            using var game = TestGame.Start("tutorial-agenda");
             LogIn(game);
             game.WaitFor("420,000 :dollars:", 15f);                       // the home page
             game.Click("AgendaButton");
@@ -116,7 +107,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J04_GuidedTourAgenda_ClaimsTheWelcomeGiftForTheFirstHub()
         {
-            using var game = StartWithFreshAgenda("tutorial-guidedtour");
+            using var game = TestGame.Start("tutorial-guidedtour");
             LogIn(game);
             game.WaitFor("420,000 :dollars:", 15f);                       // the home page
             game.Click("AgendaButton");

@@ -735,6 +735,11 @@ public class GuidedTour : MonoBehaviour {
 		}
 	}
 
+    // A next step on the trigger and an exit step without its own trigger.
+    protected IEnumerator SetNextRoutine(UIEventTrigger nextEventTrigger, int indexExitStep) {
+        return SetNextRoutine(nextEventTrigger, indexExitStep, (UIEventTrigger)null);
+    }
+
     protected IEnumerator SetNextRoutine(UIEventTrigger nextEventTrigger) {
         yield return null;
 

@@ -66,6 +66,7 @@ public static class NGUITools
     public static void Destroy(Object obj)
     {
         if (obj == null) return;
+        if (obj is Transform t) obj = t.gameObject;   // a transform given (GetChild): its object leaves the parent and goes
         if (obj is GameObject go) go.transform.SetParent(null, true);
         Object.Destroy(obj);
     }

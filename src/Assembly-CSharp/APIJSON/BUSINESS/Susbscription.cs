@@ -8,6 +8,7 @@ namespace APIJSON.BUSINESS
         public Offers offers;
     }
 
+    [System.Serializable]
     public class Offers
     {
         public int id;

@@ -62,7 +62,7 @@ public class OpenLineGuidedTour : GuidedTour
 	private void OpenReseauMenuStep()
 	{
 		StartCoroutine( SetStopButtonOnMenu(reseauMenuButton.transform,lineCreationMenuButton.transform) );
-		StartCoroutine( SetNextRoutine(reseauMenuButton, -1, null) ); 
+		StartCoroutine( SetNextRoutine(reseauMenuButton, -1, (UIEventTrigger)null) ); 
 	}
 
 	private void OpenLineCreationStep()

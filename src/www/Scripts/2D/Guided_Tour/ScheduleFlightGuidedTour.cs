@@ -55,7 +55,7 @@ public class ScheduleFlightGuidedTour : GuidedTour
 	private void OpenScheduleMenuStep()
 	{
 		StartCoroutine( SetStopButtonOnMenu(scheduleMenuButton.transform,scheduleMenuButton.transform) );
-		StartCoroutine( SetNextRoutine(scheduleMenuButton, -1, null) ); 
+		StartCoroutine( SetNextRoutine(scheduleMenuButton, -1, (UIEventTrigger)null) ); 
 	}
 
 

@@ -41,7 +41,7 @@ public class SponsorshipGuidedTour : GuidedTour
 
 	private void OpenSponsorship()
 	{
-		StartCoroutine( SetNextRoutineEnd(sponsorshipButton, -1, null) ); 
+		StartCoroutine( SetNextRoutineEnd(sponsorshipButton, -1, (UIEventTrigger)null) ); 
 	}
 
 	#endregion

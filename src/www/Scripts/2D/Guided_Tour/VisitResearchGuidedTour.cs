@@ -45,7 +45,7 @@ public class VisitResearchGuidedTour : GuidedTour
 	private void OpenRandDMenuStep()
 	{
 		StartCoroutine( SetStopButtonOnMenu(randDMenuButton.transform,researchAndDevelopmentMenuButton.transform) );
-		StartCoroutine( SetNextRoutine(randDMenuButton, -1, null) ); 
+		StartCoroutine( SetNextRoutine(randDMenuButton, -1, (UIEventTrigger)null) ); 
 	}
 
 	private void OpenResearchAndDevelopmentStep()

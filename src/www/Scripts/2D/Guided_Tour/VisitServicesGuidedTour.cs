@@ -46,7 +46,7 @@ public class VisitServicesGuidedTour : GuidedTour
 	private void OpenRandDMenuStep()
 	{
 		StartCoroutine( SetStopButtonOnMenu(randDMenuButton.transform, servicesMenuButton.transform ) );
-		StartCoroutine( SetNextRoutine(randDMenuButton, -1, null) ); 
+		StartCoroutine( SetNextRoutine(randDMenuButton, -1, (UIEventTrigger)null) ); 
 	}
 
 	private void OpenResearchAndDevelopmentStep()

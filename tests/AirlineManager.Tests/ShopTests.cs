@@ -1,0 +1,110 @@
+// J28-J32: the shop (offers, AM+ and ads, workshop, cards wallet, gifts) from the logged-in game. The store stand-in answers
+// unpaid (no product, no ad): what shows is the game's own handling of that; what the server grants works from its answers.
+using System.Collections;
+using System.Linq;
+using Xunit;
+
+namespace AirlineManager.Tests
+{
+    public class ShopTests
+    {
+        const string Shop = "AMPopupManager/Shop Popup/";
+
+        // The home page's shop button (ShopPopupButton) with the category its scene gives it
+        static TestGame OpenShop(string data, string category)
+        {
+            var game = NetworkTests.LoggedIn(data);
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenShopPopup(new Hashtable { { "catName", category } }));
+            return game;
+        }
+
+        [Fact]
+        public void J31_CardsWallet_ShowsThePacksAndBuysOneWithTravelCards()
+        {
+            using var game = OpenShop("shop", "CardsWallet");                               // the wallet is on (loading/1 cardHolderStatus)
+            const string packs = Shop + "CardsWallet/ShopPurchasableCardPack";
+            game.WaitFor(packs + "#1/_buyPrice  label  \"12 :tc:\"");
+            string screen = game.Show();
+            Assert.Contains(packs + "/_buyPrice  label  \"BaseTranslation/Free\"", screen);  // the free pack of the day
+            Assert.Contains(packs + "#2/_buyPrice  label  \"60 :tc:\"", screen);
+            Assert.Contains(packs + "#3/_buyPrice  label  \"Popup/PopupBoutique/CardHolder/ComeBack\"", screen);   // not available yet
+            Assert.Single(game.RequestsTo("/1/shop/cardHolder"));
+
+            game.Click(packs + "#1/_buyButton");                                            // the pack's details
+            game.WaitFor("_cardPackDetails/_titleLabel  label  \"FINANCIAL PACK\"");
+            Assert.Contains("_cardPackDetails/_buyButtonLabel  label  \"12 :tc:\"", game.Show());
+            game.Click(Shop + "_cardPackDetails/_buyButton");                               // 12 of the player's 20 travel cards
+            game.Wait(1f);
+            Assert.Equal("6", game.RequestsTo("/1/shop/cardHolder/buy").Single().Form["cardHolderId"]);
+        }
+
+        [Fact]
+        public void J29_AmPlus_NotSubscribedShowsTheOfferAndSubscribesWithAmCoins()
+        {
+            using var game = OpenShop("shop", "AmPlus");
+            const string amPlus = Shop + "AmPlus/ShopPurchasableAmPlus";
+            game.WaitFor(amPlus + "/_buyPrice  label  \"30 BaseTranslation/Days = 120 :amc:\"");   // the server's 30-day price
+            Assert.Single(game.RequestsTo("/1/subscription"));
+            Assert.False(API_AM_Info.IsAMPlus);                                               // not subscribed: the classic account's skin
+
+            game.Click(amPlus + "/_buyButton");
+            game.WaitFor("_confirmationPopup/ContentLabel  label  \"Popup/PopupShop/AmPlus/SubscribeNowConfirmationText\"");
+            game.Click(Shop + "_confirmationPopup/Action1Button");                            // 120 of the player's 150 AM coins
+            game.Wait(1f);
+            var payment = game.RequestsTo("/1/subscription/validate").Single();
+            Assert.Equal("5", payment.Form["id"]);
+            Assert.Equal("120", payment.Form["amount"]);
+        }
+
+        [Fact]
+        public void J28_Offers_HidesRealMoneyPacksAndSwapsAmCoinsForTravelCards()
+        {
+            using var game = OpenShop("shop", "Packs");
+            const string tiles = Shop + "Packs/container/_purchasablePackItemPrefab";
+            game.WaitFor(tiles + "#1/_title  label  \"Card swap\"");
+            string screen = game.Show();
+            Assert.DoesNotContain("Starter pack", screen);                                   // a real-money pack: the store has no product for it
+            Assert.Contains(tiles + "#1/_buyPrice  label  \"30 :amc:\"", screen);
+            Assert.Contains(tiles + "#2/_title  label  \"Big card swap\"", screen);
+            Assert.Single(game.RequestsTo("/1/shop/offers/all"));
+
+            game.Click(tiles + "#2/_buyButton");                                            // 500 AM coins, the player has 150
+            game.WaitFor("_confirmationPopup/TitleLabel  label  \"Popup/PopupShop/SwapTitle\"");
+            game.Click(Shop + "_confirmationPopup/Action1Button");
+            game.Wait(1f);
+            Assert.Empty(game.RequestsTo("/1/shop/offer/purchase"));                         // refused on the device: not enough AM coins
+
+            game.Click(tiles + "#1/_buyButton");                                            // 30 AM coins for 25 travel cards
+            game.WaitFor("_confirmationPopup/TitleLabel  label  \"Popup/PopupShop/SwapTitle\"");
+            game.Click(Shop + "_confirmationPopup/Action1Button");
+            game.Wait(1f);
+            var purchase = game.RequestsTo("/1/shop/offer/purchase").Single();
+            Assert.Equal("12", purchase.Form["offerId"]);
+            game.WaitFor("Popup/PopupShop/TransactionSuccess");                             // the server's answer: paid, the reward shows
+        }
+
+        [Fact]
+        public void J30_Workshop_ListsTheServersOffersAndBuysOneWithTravelCards()
+        {
+            using var game = OpenShop("shop", "Workshop");
+            const string offers = Shop + "Workshop/container/UIGrid/_workshopPurchasablePrefab";
+            game.WaitFor(offers + "/_title  label  \"Fuel saver\"");
+            string screen = game.Show();
+            Assert.Contains(offers + "/_buyPrice  label  \"15 :tc:\"", screen);
+            Assert.Contains(offers + "#1/_title  label  \"Extra aircraft\"", screen);
+            Assert.Contains(offers + "/_countdownLabel  label  \"02:00:00\"", screen);        // until the offer's end (server time 12:00)
+            Assert.Contains(Shop + "Workshop/container/UIGrid#1/_workshopGiftPrefab/_title  label  \"Daily gift\"", screen);   // the free one among the gifts
+            Assert.Single(game.RequestsTo("/1/shop/workshop/offers"));
+
+            game.Click(offers + "/_buyButton");                                              // 15 of the player's 20 travel cards
+            game.WaitFor("_confirmationPopupWithTexture/_titleLabel  label  \"Fuel saver\"");
+            Assert.Contains("_confirmationPopupWithTexture/Button1Label  label  \"15 :tc:\"", game.Show());
+            game.Click(Shop + "_confirmationPopupWithTexture/Action1Button");
+            game.Wait(1f);
+            var purchase = game.RequestsTo("/1/shop/workshop/enable").Single();
+            Assert.Equal("71", purchase.Form["bonusId"]);
+            Assert.Equal("false", purchase.Form["isGiftBonus"]);
+            Assert.Equal(2, game.RequestsTo("/1/shop/workshop/offers").Length);               // the workshop reloaded from the server
+        }
+    }
+}
