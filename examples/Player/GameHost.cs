@@ -248,14 +248,23 @@ namespace Player
             var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) { RunCommandFrames(); return true; }
             string Arg(int i) => words.Length > i ? words[i] : throw new ArgumentException("usage: " + Usage);
+            string PathAndRest(out string after)   // a PATH with spaces is written in quotes
+            {
+                string args = line.Trim().Substring(words[0].Length).TrimStart();
+                int end = args.StartsWith("\"") ? args.IndexOf('"', 1) : args.IndexOf(' ');
+                if (end < 0) end = args.Length;
+                after = end < args.Length ? args.Substring(end + 1).TrimStart() : "";
+                return args.StartsWith("\"") ? args.Substring(1, end - 1) : args.Substring(0, end);
+            }
             switch (words[0])
             {
                 case "show": RunCommandFrames(); break;
-                case "click": Click(line.Trim().Substring(6)); break;
-                case "type": Type(Arg(1), words.Length > 2 ? words[2] : ""); break;
+                case "click": Click(line.Trim().Substring(6).Trim().Trim('"')); break;
+                case "type": Type(PathAndRest(out string text), text); break;
                 case "send":
-                    var rest = Arg(2).Split(' ', 2);
-                    Send(words[1], rest[0], rest.Length > 1 ? rest[1] : null); break;
+                    string path = PathAndRest(out string after);
+                    var rest = after.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                    Send(path, rest.Length > 0 ? rest[0] : Arg(2), rest.Length > 1 ? rest[1] : null); break;
                 case "key": Key(Arg(1)); break;
                 case "wait": Wait(float.Parse(Arg(1), CultureInfo.InvariantCulture)); break;
                 case "quit": return false;
@@ -264,7 +273,7 @@ namespace Player
             return true;
         }
 
-        public const string Usage = "show | click PATH | type PATH TEXT | send PATH METHOD [ARG] | key NAME | wait SECONDS | quit";
+        public const string Usage = "show | click PATH | type PATH TEXT | send PATH METHOD [ARG] | key NAME | wait SECONDS | quit (a PATH with spaces in quotes)";
 
         /// <summary>Ends the game (every object destroyed, scenes forgotten) and stops the server.</summary>
         public void Dispose()

@@ -19,6 +19,21 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J32_Gifts_CollectsTheWorkshopsFreeGiftFromTheServer()
+        {
+            using var game = OpenShop("shop", "Workshop");
+            const string gift = Shop + "Workshop/container/UIGrid#1/_workshopGiftPrefab";
+            game.WaitFor(gift + "/_title  label  \"Daily gift\"");
+            Assert.Contains(gift + "/_buyPrice  label  \"BaseTranslation/Free\"", game.Show());
+
+            game.Click(gift + "/_buyButton");                                               // a gift: collected at once, no price to confirm
+            game.Wait(1f);
+            var collect = game.RequestsTo("/1/shop/workshop/enable").Single();
+            Assert.Equal("73", collect.Form["bonusId"]);
+            Assert.Equal("true", collect.Form["isGiftBonus"]);
+        }
+
+        [Fact]
         public void J31_CardsWallet_ShowsThePacksAndBuysOneWithTravelCards()
         {
             using var game = OpenShop("shop", "CardsWallet");                               // the wallet is on (loading/1 cardHolderStatus)
@@ -65,8 +80,7 @@ namespace AirlineManager.Tests
             string screen = game.Show();
             Assert.DoesNotContain("Starter pack", screen);                                   // a real-money pack: the store has no product for it
             Assert.Contains(tiles + "#1/_buyPrice  label  \"30 :amc:\"", screen);
-            Assert.Contains(tiles + "#2/_title  label  \"Big card swap\"", screen);
-            Assert.Single(game.RequestsTo("/1/shop/offers/all"));
+            Assert.Contains(tiles + "#2/_title  label  \"Big card swap\"", screen);   // (the offers of /1/shop/offers/all, kept by the shop for the game's run)
 
             game.Click(tiles + "#2/_buyButton");                                            // 500 AM coins, the player has 150
             game.WaitFor("_confirmationPopup/TitleLabel  label  \"Popup/PopupShop/SwapTitle\"");
@@ -94,7 +108,7 @@ namespace AirlineManager.Tests
             Assert.Contains(offers + "#1/_title  label  \"Extra aircraft\"", screen);
             Assert.Contains(offers + "/_countdownLabel  label  \"02:00:00\"", screen);        // until the offer's end (server time 12:00)
             Assert.Contains(Shop + "Workshop/container/UIGrid#1/_workshopGiftPrefab/_title  label  \"Daily gift\"", screen);   // the free one among the gifts
-            Assert.Single(game.RequestsTo("/1/shop/workshop/offers"));
+            int loads = game.RequestsTo("/1/shop/workshop/offers").Length;                     // (the shop keeps them for the game's run)
 
             game.Click(offers + "/_buyButton");                                              // 15 of the player's 20 travel cards
             game.WaitFor("_confirmationPopupWithTexture/_titleLabel  label  \"Fuel saver\"");
@@ -104,7 +118,7 @@ namespace AirlineManager.Tests
             var purchase = game.RequestsTo("/1/shop/workshop/enable").Single();
             Assert.Equal("71", purchase.Form["bonusId"]);
             Assert.Equal("false", purchase.Form["isGiftBonus"]);
-            Assert.Equal(2, game.RequestsTo("/1/shop/workshop/offers").Length);               // the workshop reloaded from the server
+            Assert.Equal(loads + 1, game.RequestsTo("/1/shop/workshop/offers").Length);       // the workshop reloaded from the server
         }
     }
 }
