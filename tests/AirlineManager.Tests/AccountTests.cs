@@ -8,21 +8,10 @@ namespace AirlineManager.Tests
     {
         const string Deliveries = "LeftOverlayPanelManager/WaitingList/G_GameObject/";
 
-        static string PathOf(TestGame game, string name)
-        {
-            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
-            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
-            return line!.Split("  ")[0];
-        }
-
         static TestGame LogIn()
         {
             var game = TestGame.Start("account");
-            game.WaitFor("_loginButton");
-            game.Click(PathOf(game, "_loginButton"));
-            game.Type(PathOf(game, "mailInput"), "ada@example.com");
-            game.Type(PathOf(game, "passwordInput"), "secret1");
-            game.Click(PathOf(game, "loginButton"));
+            game.LogIn("ada@example.com", "secret1");
             game.WaitFor("420,000 :dollars:");
             return game;
         }

@@ -8,22 +8,11 @@ namespace AirlineManager.Tests
     {
         const string Administration = "AMPopupManager/Transition Popup/AdministrationCat/";
 
-        static string PathOf(TestGame game, string name)
-        {
-            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
-            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
-            return line!.Split("  ")[0];
-        }
-
         // Logs in, then opens the Administration category as the home page's transition button does (TransitionPopupButton).
         static TestGame AtAdministration()
         {
             var game = TestGame.Start("company");
-            game.WaitFor("_loginButton");
-            game.Click(PathOf(game, "_loginButton"));
-            game.Type(PathOf(game, "mailInput"), "ada@example.com");
-            game.Type(PathOf(game, "passwordInput"), "secret1");
-            game.Click(PathOf(game, "loginButton"));
+            game.LogIn("ada@example.com", "secret1");
             game.WaitFor("420,000 :dollars:");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
             game.WaitFor(Administration + "RechercheButton");

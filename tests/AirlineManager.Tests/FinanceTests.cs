@@ -12,9 +12,9 @@ namespace AirlineManager.Tests
             using var game = NetworkTests.LoggedIn("finance");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
             game.Wait(1f);
-            game.Click(NetworkTests.PathOf(game, "FinanceButton"));
+            game.Click(game.PathOf("FinanceButton"));
             game.WaitFor("FinancesCat/BanquesButton");
-            game.Click(NetworkTests.PathOf(game, "BanquesButton"));
+            game.Click(game.PathOf("BanquesButton"));
 
             // the prefab's two ready-made rows take the first two banks, a copy of the first row takes the third
             string screen = game.WaitFor("AMPopupManager/Bank/G_GameObject/0/InterestRateLabel  label  \"4%\"");
@@ -31,9 +31,9 @@ namespace AirlineManager.Tests
             using var game = NetworkTests.LoggedIn("finance");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");   // the home page's menu button
             game.Wait(1f);
-            game.Click(NetworkTests.PathOf(game, "FinanceButton"));
+            game.Click(game.PathOf("FinanceButton"));
             game.WaitFor("FinancesCat/ResumeFinancierButton");
-            game.Click(NetworkTests.PathOf(game, "ResumeFinancierButton"));
+            game.Click(game.PathOf("ResumeFinancierButton"));
 
             string screen = game.WaitFor("48,250,000 :dollars:");                 // valorization
             Assert.Contains("Financial Summary/flightProfits  label  \"1,234,567 :dollars:\"", screen);

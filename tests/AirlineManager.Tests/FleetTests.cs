@@ -12,7 +12,7 @@ namespace AirlineManager.Tests
         {
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", category);
             game.Wait(1f);
-            game.Click(NetworkTests.PathOf(game, category + "Cat/" + button));
+            game.Click(game.PathOf(category + "Cat/" + button));
             game.Wait(1f);
         }
 
@@ -55,7 +55,7 @@ namespace AirlineManager.Tests
         {
             using var game = NetworkTests.LoggedIn("fleet");
             OpenFromTransitionPopup(game, "Avions", "GestionLivreesButton");
-            game.Click(NetworkTests.PathOf(game, "LiveryManagerCat/SalesHistoryButton"));
+            game.Click(game.PathOf("LiveryManagerCat/SalesHistoryButton"));
 
             string screen = game.WaitFor("\"Sunset Stripes\"");
             Assert.Contains("Livery Sales History/start  label  \"10\"", screen);
@@ -86,7 +86,7 @@ namespace AirlineManager.Tests
 
             string screen = game.WaitFor("_noPlanePopup/desc  label  \"Popup/PopupListeAvions/NoPlanes/Desc\"");
             Assert.Single(game.RequestsTo("/1/bfa/aircraft"));   // the fleet, answered empty
-            game.Click(NetworkTests.PathOf(game, "_noPlanePopup/button"));
+            game.Click(game.PathOf("_noPlanePopup/button"));
             game.WaitFor("Aircraft Purchase Transition Popup/AircraftPurchaseCat/courtCourriersButton");
         }
 
@@ -112,7 +112,7 @@ namespace AirlineManager.Tests
         {
             using var game = NetworkTests.LoggedIn("fleet");
             OpenFromTransitionPopup(game, "Avions", "AchatAvionButton");
-            game.Click(NetworkTests.PathOf(game, "AircraftPurchaseCat/courtCourriersButton"));
+            game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
 
             const string list = "Aircraft Purchase Model Choice/AircraftListModeData/G_GameObject/";
             string screen = game.WaitFor(list + "0/AircraftNameLabel  label  \"ATR ATR 72-600\"");
@@ -129,7 +129,7 @@ namespace AirlineManager.Tests
         {
             using var game = NetworkTests.LoggedIn("fleet");
             OpenFromTransitionPopup(game, "Avions", "LocationAvionButton");
-            game.Click(NetworkTests.PathOf(game, "AircraftPurchaseCat/courtCourriersButton"));
+            game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
 
             const string list = "AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/";
             string screen = game.WaitFor(list + "0/PriceLabel  label  \"620,000:dollars:\"");   // deposit + first week

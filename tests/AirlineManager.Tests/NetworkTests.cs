@@ -6,22 +6,12 @@ namespace AirlineManager.Tests
 {
     public class NetworkTests
     {
-        internal static string PathOf(TestGame game, string name)
-        {
-            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
-            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
-            return line!.Split("  ")[0];
-        }
 
         // Signs in with the start data's account and waits for the home page.
         internal static TestGame LoggedIn(string data)
         {
             var game = TestGame.Start(data);
-            game.WaitFor("_loginButton");
-            game.Click(PathOf(game, "_loginButton"));
-            game.Type(PathOf(game, "mailInput"), "Ada@Example.com");
-            game.Type(PathOf(game, "passwordInput"), "secret1");
-            game.Click(PathOf(game, "loginButton"));
+            game.LogIn("Ada@Example.com", "secret1");
             game.WaitFor("420,000 :dollars:");
             return game;
         }
@@ -41,7 +31,7 @@ namespace AirlineManager.Tests
         {
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
             game.Wait(1f);
-            game.Click(PathOf(game, "AchatHubButton"));
+            game.Click(game.PathOf("AchatHubButton"));
             game.Click("HubBuyMicroPopup/Action2Button");
             game.Wait(1f);
             game.Send("AMPopupManager/Hub Purchase Continent Selection", "GoToCountrySelection", "europe");   // the continent's button
@@ -67,7 +57,7 @@ namespace AirlineManager.Tests
             Assert.Contains("Hub Purchase Recap/_finalPriceLabel  label  \"1,500,000 :dollars:\"", screen);
 
             game.Click("AMPopupManager/Hub Purchase Recap/_purchaseButton");
-            game.Click(PathOf(game, "_confirmationFactory/_popupPrefab(Clone)/Action1Button"));   // confirms the purchase
+            game.Click(game.PathOf("_confirmationFactory/_popupPrefab(Clone)/Action1Button"));   // confirms the purchase
             Assert.True(game.Host.Until(() => LoadingHandler.Hubs.hubList.Length == 3, 5f));
             Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
             Assert.Contains(LoadingHandler.Hubs.hubList, h => h.id == 13);
@@ -106,7 +96,7 @@ namespace AirlineManager.Tests
             using var game = LoggedIn("network");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");   // the home page's network menu button
             game.Wait(1f);
-            game.Click(PathOf(game, "GestionReseauButton"));
+            game.Click(game.PathOf("GestionReseauButton"));
 
             string screen = game.WaitFor("LYS - Lyon");
             Assert.Contains("Network Hub List/G_GameObject/0/IataCityLabel  label  \"CDG - Paris\"", screen);
@@ -130,7 +120,7 @@ namespace AirlineManager.Tests
             using var game = LoggedIn("network");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
             game.Wait(1f);
-            game.Click(PathOf(game, "CreationLigneButton"));
+            game.Click(game.PathOf("CreationLigneButton"));
             game.WaitFor("grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
             game.Send("AMPopupManager/Line Creation Hub Selection/grid/hubPrefab", "GoToContinentSelection");   // CDG's row
             game.Wait(1f);
@@ -152,7 +142,7 @@ namespace AirlineManager.Tests
             screen = game.WaitFor("Line Creation Buy Recap/_titleLabel  label  \"NCE - Nice\"");
             Assert.Contains("Line Creation Buy Recap/_finalPriceLabel  label  \"360,000 :dollars:\"", screen);
             game.Click("AMPopupManager/Line Creation Buy Recap/_purchaseButton");
-            game.Click(PathOf(game, "_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
+            game.Click(game.PathOf("_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
             game.Wait(1f);
             var open = game.RequestsTo("/1/line/open").Single();
             Assert.Equal("POST", open.Method);

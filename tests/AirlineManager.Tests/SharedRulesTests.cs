@@ -10,22 +10,12 @@ namespace AirlineManager.Tests
 {
     public class SharedRulesTests
     {
-        static string PathOf(TestGame game, string name)
-        {
-            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
-            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
-            return line!.Split("  ")[0];
-        }
 
         // Logs in like StartTests and waits for the home page
         static TestGame StartAtHome()
         {
             var game = TestGame.Start("rules");
-            game.WaitFor("_loginButton");
-            game.Click(PathOf(game, "_loginButton"));
-            game.Type(PathOf(game, "mailInput"), "Ada@Example.com");
-            game.Type(PathOf(game, "passwordInput"), "secret1");
-            game.Click(PathOf(game, "loginButton"));
+            game.LogIn("Ada@Example.com", "secret1");
             game.WaitFor("420,000 :dollars:");
             return game;
         }
@@ -72,7 +62,7 @@ namespace AirlineManager.Tests
                 Assert.Equal(408, game.RequestsTo("/1/ranking/tycoon/3").Single().Status);
                 Assert.Contains("Retry", game.WaitFor("BaseTranslation/LostConnection"));   // the connection-error popup
 
-                game.Click(PathOf(game, "errorButton"));   // Retry
+                game.Click(game.PathOf("errorButton"));   // Retry
 
                 Assert.True(game.Host.Until(() => badConnections == 2, 10f), "no replay:\n" + string.Join("\n", game.Requests));
                 Assert.Equal(2, game.RequestsTo("/1/ranking/tycoon/3").Length);

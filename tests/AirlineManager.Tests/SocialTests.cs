@@ -11,21 +11,9 @@ namespace AirlineManager.Tests
         const string MailBadge = "MailNotificationBadge/BadgeCountLabel  label  ";
         const string GazetteBadge = "GazetteNotificationBadge/BadgeCountLabel  label  ";
 
-        // The path of the shown button, input or label whose path ends with the given name
-        static string PathOf(TestGame game, string name)
-        {
-            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
-            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
-            return line!.Split("  ")[0];
-        }
-
         static void LogIn(TestGame game)
         {
-            game.WaitFor("_loginButton");
-            game.Click(PathOf(game, "_loginButton"));
-            game.Type(PathOf(game, "mailInput"), "ada@example.com");
-            game.Type(PathOf(game, "passwordInput"), "secret1");
-            game.Click(PathOf(game, "loginButton"));
+            game.LogIn("ada@example.com", "secret1");
             game.WaitFor("420,000 :dollars:");
         }
 

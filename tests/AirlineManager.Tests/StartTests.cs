@@ -7,28 +7,11 @@ namespace AirlineManager.Tests
 {
     public class StartTests
     {
-        // The path of the shown button, input or label whose path ends with the given name
-        static string PathOf(TestGame game, string name)
-        {
-            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
-            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
-            return line!.Split("  ")[0];
-        }
-
-        static void LogIn(TestGame game, string email, string password)
-        {
-            game.WaitFor("_loginButton");
-            game.Click(PathOf(game, "_loginButton"));
-            game.Type(PathOf(game, "mailInput"), email);
-            game.Type(PathOf(game, "passwordInput"), password);
-            game.Click(PathOf(game, "loginButton"));
-        }
-
         [Fact]
         public void J01_LogIn_SendsTheCredentialsAndLeavesTheLaunchScreen()
         {
             using var game = TestGame.Start("start");
-            LogIn(game, "Ada@Example.com", "secret1");
+            game.LogIn("Ada@Example.com", "secret1");
 
             game.WaitFor("420,000 :dollars:");
             game.Wait(1f);
@@ -44,7 +27,7 @@ namespace AirlineManager.Tests
         public void J02_AfterLogin_LoadsTheAccountAndShowsTheHomePageFiguresFromTheServer()
         {
             using var game = TestGame.Start("start");
-            LogIn(game, "Ada@Example.com", "secret1");
+            game.LogIn("Ada@Example.com", "secret1");
 
             string screen = game.WaitFor("420,000 :dollars:");   // the reconnection popup: income since the last login
             Assert.Contains("412 / 5,000", screen);                // ranking
@@ -57,7 +40,7 @@ namespace AirlineManager.Tests
         public void J01_EmptyEmail_ShowsTheMissingMessageAndSendsNothing()
         {
             using var game = TestGame.Start("start");
-            LogIn(game, "", "secret1");
+            game.LogIn("", "secret1");
 
             game.WaitFor("LaunchScreen/LoginPopup/MissingEmail");
             Assert.Empty(game.RequestsTo("/oauth/token"));
@@ -68,12 +51,12 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.Start("start");
             game.WaitFor("_newCompanyButton");
-            game.Click(PathOf(game, "_newCompanyButton"));
+            game.Click(game.PathOf("_newCompanyButton"));
 
             game.WaitFor("_proButton");
             Assert.Single(game.RequestsTo("/server/list"));
             Assert.Contains("_tycoonButton", game.Show());
-            game.Click(PathOf(game, "_proButton"));
+            game.Click(game.PathOf("_proButton"));
 
             game.WaitFor("420,000 :dollars:");
             Assert.NotEmpty(game.RequestsTo("/register").Single().Form["data"]);   // RegisterData, encrypted (RJ256)
@@ -85,7 +68,7 @@ namespace AirlineManager.Tests
         public void J01_RefusedLogin_ShowsTheServersErrorOnTheLaunchScreen()
         {
             using var game = TestGame.Start("start-refused");
-            LogIn(game, "nobody@example.com", "secret1");
+            game.LogIn("nobody@example.com", "secret1");
 
             game.WaitFor("No account matches this email");
             Assert.Single(game.RequestsTo("/oauth/token"));

@@ -78,6 +78,24 @@ namespace AirlineManager.Tests
             }
         }
 
+        /// <summary>The path of the shown button, input or label whose path ends with the given name.</summary>
+        public string PathOf(string name)
+        {
+            string? line = Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
+            Assert.True(line != null, name + " not on the screen:\n" + Show());
+            return line!.Split("  ")[0];
+        }
+
+        /// <summary>Fills the launch screen's login popup and confirms it.</summary>
+        public void LogIn(string email = "ada@example.com", string password = "secret1")
+        {
+            WaitFor("_loginButton");
+            Click(PathOf("_loginButton"));
+            Type(PathOf("mailInput"), email);
+            Type(PathOf("passwordInput"), password);
+            Click(PathOf("loginButton"));
+        }
+
         /// <summary>The requests received for a path (e.g. "/oauth/v2").</summary>
         public GameServer.Request[] RequestsTo(string path) => Requests.Where(r => r.Path == path).ToArray();
 

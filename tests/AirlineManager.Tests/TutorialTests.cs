@@ -9,22 +9,6 @@ namespace AirlineManager.Tests
 {
     public class TutorialTests
     {
-        static string PathOf(TestGame game, string name)
-        {
-            string? line = game.Show().Split('\n').FirstOrDefault(l => l.Split("  ")[0].EndsWith("/" + name) || l.Split("  ")[0] == name);
-            Assert.True(line != null, name + " not on the screen:\n" + game.Show());
-            return line!.Split("  ")[0];
-        }
-
-        static void LogIn(TestGame game)
-        {
-            game.WaitFor("_loginButton");
-            game.Click(PathOf(game, "_loginButton"));
-            game.Type(PathOf(game, "mailInput"), "ada@example.com");
-            game.Type(PathOf(game, "passwordInput"), "secret1");
-            game.Click(PathOf(game, "loginButton"));
-        }
-
         // The open popup of that name (a popup's object is named after its prefab)
         static GameObject? Popup(string name)
         {
@@ -48,7 +32,7 @@ namespace AirlineManager.Tests
         // Logs in as an airline whose tutorial is unfinished; the tutorial opens its first step instead of the home page.
         static void StartTutorial(TestGame game)
         {
-            LogIn(game);
+            game.LogIn();
             Assert.True(game.Host.Until(() => Popup("Tuto Introduction") != null, 15f), "no tutorial:\n" + game.Show());
             Assert.DoesNotContain("420,000 :dollars:", game.Show());      // the home page's reconnection popup stays closed
             game.Wait(1f);
@@ -90,7 +74,7 @@ namespace AirlineManager.Tests
         public void J05_AgendaButton_ShowsTheObjectivesOfTheServersAgenda()
         {
             using var game = TestGame.Start("tutorial-agenda");
-            LogIn(game);
+            game.LogIn();
             game.WaitFor("420,000 :dollars:", 15f);                       // the home page
             game.Click("AgendaButton");
 
@@ -108,7 +92,7 @@ namespace AirlineManager.Tests
         public void J04_GuidedTourAgenda_ClaimsTheWelcomeGiftForTheFirstHub()
         {
             using var game = TestGame.Start("tutorial-guidedtour");
-            LogIn(game);
+            game.LogIn();
             game.WaitFor("420,000 :dollars:", 15f);                       // the home page
             game.Click("AgendaButton");
 
