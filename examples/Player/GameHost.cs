@@ -27,14 +27,15 @@ namespace Player
             "Options", "RatingPopupManager", "AircraftsDisplay", "RoutesDisplay",
             "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
             "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater",
-            "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif",
+            "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
+            "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
         };
 
         /// <summary>Scene 2, the hop between scenes (SceneLoader.LoadScene("UnloadingScene", parameters with "nextScene")).</summary>
         public static readonly string[] UnloadScene = { "UnloadingScene" };
 
         /// <summary>Scene 3, "Valises": the luggage mini-game (GameCreator.LaunchMiniGame); QuitMiniGameHandler leads back.</summary>
-        public static readonly string[] LuggageScene = { "LuggagesGenerator", "QuitMiniGameHandler" };
+        public static readonly string[] LuggageScene = { "CameraFade", "LuggagesGenerator", "QuitMiniGameHandler" };
 
         /// <summary>Seconds of game time run after each command.</summary>
         public float SecondsPerCommand { get; set; } = 0.5f;
@@ -70,13 +71,18 @@ namespace Player
         {
             var types = GameTypes();
             var popups = new List<(string name, Type type)>();
+            var tutoPopups = new HashSet<string>();   // "tuto Name": a popup that may open during the tutorial (AMPopupData.canOpenInTuto)
             using (var reader = new StreamReader(typeof(GameHost).Assembly.GetManifestResourceStream("Popups.txt")!))
                 for (string? line; (line = reader.ReadLine()) != null;)
                 {
                     int eq = line.IndexOf('=');
                     if (line.StartsWith("none ")) { Resources.RegisterEmpty(line.Substring(5).Trim()); continue; }   // "none Class.field": left empty by the scenes
+                    if (line.StartsWith("tuto ")) { tutoPopups.Add(line.Substring(5).Trim()); continue; }
                     if (line.StartsWith("wire ")) { Resources.RegisterWired(line.Substring(5).Trim()); continue; }   // "wire Class.field": a library field the scenes wire
                     if (line.StartsWith("#") || eq < 0) continue;
+                    if (line.StartsWith("depth ")) { Resources.RegisterDepth(line.Substring(6, eq - 6), int.Parse(line.Substring(eq + 1))); continue; }   // "depth Class=N": filled at least N levels deep
+                    if (line.StartsWith("ref ")) { Resources.RegisterReference(line.Substring(4, eq - 4), line.Substring(eq + 1).Trim()); continue; }   // "ref Class.field=name": an existing object of that name
+                    if (line.StartsWith("position ")) { var xy = line.Substring(eq + 1).Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray(); Resources.RegisterPosition(line.Substring(9, eq - 9), new Vector3(xy[0], xy[1], 0f)); continue; }   // "position name=x,y": where the scene places it
                     if (line.StartsWith("value ")) { Resources.RegisterValue(line.Substring(6, eq - 6), line.Substring(eq + 1)); continue; }   // "value Class.field=text"
                     if (line.StartsWith("array ") || line.StartsWith("children "))   // "array Class.field=A,B": the elements a scene object holds in that array
                     {
@@ -105,7 +111,7 @@ namespace Player
                 {
                     var entry = Activator.CreateInstance(data)!;
                     data.GetField("name")!.SetValue(entry, name);
-                    data.GetField("canOpenInTuto")!.SetValue(entry, name.StartsWith("Tuto"));
+                    data.GetField("canOpenInTuto")!.SetValue(entry, name.StartsWith("Tuto") || tutoPopups.Contains(name));
                     data.GetField("assetBundleName")!.SetValue(entry, "popups");
                     data.GetField("assetsData")!.SetValue(entry, new AssetBundles.AssetData(name, "GameObject"));
                     list.Add(entry);

@@ -100,5 +100,74 @@ namespace AirlineManager.Tests
             Assert.Equal(30070, UnityEngine.PlayerPrefs.GetInt("LastRatedVersion"));
             Assert.Contains("https://play.google.com/store/apps/details?id=com.Zendara.AirlinesManager2", UnityEngine.Application.openedURLs);
         }
+
+        [Fact]
+        public void J40_SettingsLanguage_SwitchesTheGamesLanguageAndTellsTheServer()
+        {
+            using var game = LogIn();
+            game.Click("SettingsButton");
+            game.WaitFor("Options/GameSettings/French/Selector/_selectButton  button");
+
+            game.Click("Options/GameSettings/French/Selector/_selectButton");
+            game.WaitFor("ContentUILabel  label  \"MenuRoot/Overlay/SidePanel/Settings/LanguageSettings/Confirmation\"");
+            Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/account/update/locale").Length == 1, 10f));
+            Assert.Equal("fr", game.RequestsTo("/1/account/update/locale")[0].Form["locale"]);
+
+            game.Click("Options/GameSettings/English/Selector/_selectButton");   // and back
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/account/update/locale").Length == 2, 10f));
+            Assert.Equal("en", game.RequestsTo("/1/account/update/locale")[1].Form["locale"]);
+            Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
+        }
+
+        [Fact]
+        public void J40_Sponsorship_ShowsThePlayersCodeRefusesAnEmptySponsorCodeAndSendsAGivenOne()
+        {
+            using var game = LogIn();
+            const string sponsorship = "AMPopupManager/Sponsorship/";
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => AMPopupManager.instance.OpenPopup("Sponsorship", true));   // the shop's gift category's sponsorship button
+            game.WaitFor(sponsorship + "promoCodeLabel  label  \"ADA-7Q2\"");   // the code the player gives friends
+            Assert.Single(game.RequestsTo("/1/account/sponsorship"));
+
+            game.Click(sponsorship + "validateCodeButton");                      // no sponsor's code typed
+            game.WaitFor(sponsorship + "labelInfoCode  label  \"Popup/PopupSponsorship/Error\"");
+            Assert.Empty(game.RequestsTo("/1/account/codeCoupon"));
+
+            game.Host.Find(sponsorship + "parrainCode")!.GetComponent<UILabel>().text = "BOB-123";   // the code input's text
+            game.Click(sponsorship + "validateCodeButton");
+            game.WaitFor(sponsorship + "labelInfoCode  label  \"Code accepted\"");   // the server's answer
+            Assert.Equal("BOB-123", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
+            Assert.Contains(sponsorship + "alreadySponserLabel  label  \"Popup/PopupSponsorship/AlreadySponsor\"", game.Show());
+        }
+
+        [Fact]
+        public void J40_CouponCode_FromTheWordOfTheDaysLink_IsSentAndTheServersAnswerShown()
+        {
+            using var game = LogIn();
+            int resources = game.RequestsTo("/1/airline/ressources").Length;
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PromoCodeHandlerFromScheme.UsePromoCode("PILOT50"));   // a word of the day's "code=PILOT50" link
+            game.WaitFor("PromoCodeHandlerFromScheme/InfoText  label  \"Code accepted\"");
+            Assert.Equal("PILOT50", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/ressources").Length > resources, 10f));   // the gift's resources
+        }
+
+        [Fact]
+        public void J44_PopupHeadersInfo_ShowsTheHelpPanelWhichLeadsToMoreHelpAndToABugReportMail()
+        {
+            using var game = LogIn();
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // any popup: its header has the info button
+            game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");
+
+            game.Click("MenuHeaderHandler/InfoButton");
+            const string help = "HomePopupManager/_helpPanelFactory/_popupPrefab(Clone)/";
+            game.WaitFor(help + "_helpLabel  label  \"Info/Placeholder\"");      // the wheel gives no help text of its own
+
+            game.Click(help + "_moreHelpButton");
+            Assert.Contains("InAppBrowser: open https://help.support-portal.example?lang=en", System.IO.File.ReadAllText(UnityEngine.Debug.logFile));
+
+            game.Send(help.TrimEnd('/'), "ReportBug");
+            game.Click(help + "_reportBugMicroPopup/Action2Button");               // without a screenshot: the player's mail app
+            Assert.Contains(UnityEngine.Application.openedURLs, u => u.StartsWith("mailto:") && u.Contains("TC%20Wheel"));   // the screen the bug is on
+        }
     }
 }

@@ -19,6 +19,14 @@ namespace AirlineManager.Tests
             return game;
         }
 
+        // The one POST the game sent to the path, waited for; the screen and the requests otherwise.
+        static GameServer.Request Posted(TestGame game, string path)
+        {
+            if (!game.Host.Until(() => game.RequestsTo(path).Any(r => r.Method == "POST"), 10f))
+                Assert.Fail($"no POST {path}:\n{game.Show()}\nrequests:\n{string.Join("\n", game.Requests)}");
+            return game.RequestsTo(path).Single(r => r.Method == "POST");
+        }
+
         [Fact]
         public void J19_ResearchCenter_ShowsTheResearchBudgetFromTheServer()
         {
@@ -32,6 +40,37 @@ namespace AirlineManager.Tests
             Assert.Contains(home + "_dailyConversionLabel  label  \"30,000 :rdollars:\"", screen);   // budget x rate
             foreach (var path in new[] { "/1/research", "/1/research/tree", "/1/services/tree" })
                 Assert.Single(game.RequestsTo(path));
+        }
+
+        [Fact]
+        public void J19_ResearchList_RefusesAResearchTooDearAndBuysTheNextStepOfAnother()
+        {
+            using var game = AtAdministration();
+            game.Click(Administration + "RechercheButton");
+            game.WaitFor("3,000 :rdollars:");
+            const string center = "AMPopupManager/Research Center/";
+            game.Click(center + "ServicesMenu/GameObject");   // the left menu's services tree, level 1 open, 2 to 5 locked
+            const string list = center + "ResearchCenterListCat/";
+            string screen = game.WaitFor(list + "Level1/Research1/_title  label  \"Comfort\"");
+            Assert.Contains(list + "Level1/Research1/_stepLabel  label  \"1/2\"", screen);
+            Assert.Contains(list + "Level1/Research2/_stepLabel  label  \"0/1\"", screen);
+            Assert.Contains(list + "Level2/_lockedProgressBar/gaugeLabel  label  \"1/8\"", screen);
+
+            // The chef (5,000 R$) is more than the airline's 3,000 R$. The elements' access buttons are wired in the prefab.
+            const string details = center + "ResearchCenterResearchDetailsCat/";
+            game.Send(list + "Level1/Research2", "GoToDetailPopup");
+            game.WaitFor(details + "Step1/_nameLabel  label  \"1/1 - Chef\"");
+            game.Click(details + "Step1/_upgradeButton");
+            game.WaitFor("MissingResources/RDollars/Description");
+
+            // The leather seats (2,500 R$), the next step of the comfort research, unlock the services' gourmet meal (+9).
+            game.Send(list + "Level1/Research1", "GoToDetailPopup");
+            screen = game.WaitFor(details + "Step2/_nameLabel  label  \"2/2 - Leather seats\"");
+            Assert.Contains(details + "Step2/Bonus1/_valueLabel  label  \"+9\"", screen);
+            game.Click(details + "Step2/_upgradeButton");
+            game.WaitFor(details + "Step2/_confirmPopup/ContentUILabel  label  \"Popup/ResearchCenterPopup/Details/ResearchPurshaseConfirmText\"");
+            game.Click(details + "Step2/_confirmPopup/Action1Button");
+            Assert.Equal("21", Posted(game, "/1/research/buy").Form["itemId"]);
         }
 
         [Fact]
@@ -53,7 +92,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J19_Laboratory_ShowsTheServersLimitsAndRefusesMoreResearchDollarsThanTheAirlineHas()
+        public void J19_Laboratory_RefusesMoreResearchDollarsThanTheAirlineHasAndSendsTheConversion()
         {
             using var game = AtAdministration();
             game.Click(Administration + "RechercheButton");
@@ -70,7 +109,17 @@ namespace AirlineManager.Tests
             game.WaitFor(lab + "_currentConvertRD  label  \"10,000 :rdollars:\"");
             game.Send("AMPopupManager/Research Center/ResearchCenterLaboratoryCat", "OpenTC");
             game.WaitFor("MissingResources/RDollars/Description");
-            Assert.Empty(game.RequestsTo("/1/research/mafia").Where(r => r.Method == "POST"));
+            Assert.DoesNotContain(game.RequestsTo("/1/research/mafia"), r => r.Method == "POST");
+
+            // 2,800 R$ rounds to the 500 R$ step: 3,000, all the airline has; converted without travel cards.
+            game.Host.Find(lab + "_slider")!.GetComponent<UISlider>().value = 0.2f;
+            game.WaitFor(lab + "_currentConvertRD  label  \"3,000 :rdollars:\"");
+            game.Send("AMPopupManager/Research Center/ResearchCenterLaboratoryCat", "OpenTC");
+            game.WaitFor(lab + "_popup/_currentConvertTC  label  \"1 :tc:\"");
+            game.Click(lab + "_popup/Action2Button");
+            var sent = Posted(game, "/1/research/mafia");
+            Assert.Equal("3000", sent.Form["researchDollars"]);
+            Assert.Equal("0", sent.Form["travelCards"]);
         }
 
         [Fact]
@@ -84,6 +133,54 @@ namespace AirlineManager.Tests
             Assert.Contains("\"-3\"", screen);
             Assert.Single(game.RequestsTo("/1/services"));
             Assert.Single(game.RequestsTo("/1/services/tree"));
+        }
+
+        const string Services = "AMPopupManager/Services/";
+        const string Meals = Services + "ServicesListCat/Service1/";
+
+        // Opens the on-board services category of the Services popup: its menu button is in the popup's prefab.
+        static TestGame AtOnBoardServices()
+        {
+            var game = AtAdministration();
+            game.Click(Administration + "ServicesButton");
+            game.WaitFor("\"+12\"");
+            game.Click(Services + "OnBoardServices/EventTrigger");
+            game.WaitFor(Meals + "_titleLabel  label  \"Meals\"");
+            return game;
+        }
+
+        [Fact]
+        public void J20_ServicesList_ActivatesTheChosenBonusOnTheServer()
+        {
+            using var game = AtOnBoardServices();
+            Assert.Contains(Services + "ServicesListCat/Service2/_titleLabel  label  \"Entertainment\"", game.Show());
+
+            game.Click(Meals + "Bonus2/_button");   // the hot meal, unlocked, not the current bonus
+            const string detail = Meals + "Bonus2/_activationPopup/";
+            string screen = game.WaitFor(detail + "_titleLabel  label  \"Hot meal\"");
+            Assert.Contains(detail + "_confirmButtonLabel  label  \"Popup/ServicesPopup/Details/Confirm\"", screen);
+
+            game.Send(Meals + "Bonus2/_activationPopup", "ActivateBonus");   // the confirm button, wired in the prefab
+            game.WaitFor(detail + "_confirmationPopup/ContentUILabel  label  \"Popup/ServicesPopup/Details/AreYouSureToActivate\"");
+            game.Click(detail + "_confirmationPopup/Action1Button");
+            Assert.Equal("1002", Posted(game, "/1/services/bonus").Form["serviceBonusId"]);
+            game.WaitFor("\"Popup/ServicesPopup/Details/ConfirmActivationDescription\"");
+        }
+
+        [Fact]
+        public void J20_AServiceInItsCoolDown_ShowsTheTimeLeftAndALockedBonusOffersResearchInstead()
+        {
+            using var game = AtOnBoardServices();
+            const string entertainment = Services + "ServicesListCat/Service2/";
+            game.Click(entertainment + "Bonus1/_button");   // the service was changed lately: 1h30 left before another change
+            game.WaitFor(entertainment + "Bonus1/_activationPopup/_titleLabel  label  \"Magazines\"");
+            Assert.Contains(entertainment + "Bonus1/_activationPopup/_confirmButtonLabel  label  \"01:30:00\"", game.Show());
+
+            game.Click(Meals + "Bonus3/_button");   // the gourmet meal is not researched yet: the R&D button instead of confirm
+            string screen = game.WaitFor(Meals + "Bonus3/_activationPopup/_titleLabel  label  \"Gourmet meal\"");
+            Assert.Contains(Meals + "Bonus3/_activationPopup/_rdButton  button", screen);
+            Assert.DoesNotContain(Meals + "Bonus3/_activationPopup/_confirmButton  button", screen);
+            Assert.Empty(game.RequestsTo("/1/services/bonus"));
         }
 
         [Fact]
@@ -121,8 +218,102 @@ namespace AirlineManager.Tests
             game.Click(hiring + "/_hiringButton");
             game.WaitFor(hiring + "/_confirmationPopup/ContentUILabel  label  \"Popup/StaffHiringPopup/ConfirmationPopup/Description\"");
             game.Click(hiring + "/_confirmationPopup/Action1Button");
-            game.Host.Until(() => game.RequestsTo("/1/staff/iata/hire").Length > 0, 10f);
-            Assert.Equal("50", game.RequestsTo("/1/staff/iata/hire").Single().Form["totalWorkersToHire"]);
+            Assert.Equal("50", Posted(game, "/1/staff/iata/hire").Form["totalWorkersToHire"]);
+        }
+    
+        const string Training = "AMPopupManager/Staff Training Retirement Distribution/";
+
+        // The staff dashboard's IATA training button opens the training home on the first domain; a course row's button
+        // opens its training or retirement.
+        static TestGame AtTrainingHomeRow(int row, string button)
+        {
+            var game = AtAdministration();
+            game.Click(Administration + "PersonnelButton");
+            game.WaitFor("_totalPositionsLabel  label  \"1,200\"");
+            game.Click("AMPopupManager/Staff General Informations/_formationIATAButton");
+            const string home = "AMPopupManager/Staff Training Home/";
+            string screen = game.WaitFor(home + "_domainLabel  label  \"Pilots\"");
+            Assert.Contains(home + "_grid/_courseRowPrefab#1/Workers  label  \"200\"", screen);
+            Assert.DoesNotContain(home + "_grid/_courseRowPrefab#2/TrainButton", screen);   // managers are trained no further
+            game.Click(home + "_grid/_courseRowPrefab" + (row == 0 ? "" : "#" + row) + "/" + button);
+            game.WaitFor(Training + "_rightPanelTitle  label  \"Pilots\"");
+            return game;
+        }
+
+        [Fact]
+        public void J21_Training_SendsTheProfessionalsChosenForTheManagersCourseAfterTheConfirmation()
+        {
+            using var game = AtTrainingHomeRow(1, "TrainButton");   // the 200 professionals of "Pilot 2"
+            const string element = Training + "StaffTrainingRetirementDistributionListElement/";
+            Assert.Contains(element + "_courseLabel  label  \"Pilot 3\"", game.Show());
+
+            game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.5f;
+            string screen = game.WaitFor(element + "_workersLabel  label  \"100 / 200\"");
+            Assert.Contains(Training + "_costAmountLabel  label  \"800,000 :dollars:\"", screen);   // 100 x the 8,000 course
+
+            game.Send(Training.TrimEnd('/'), "OnTrainButtonClicked");   // the train button, wired in the prefab
+            game.Click(Training + "_trainingConfirmationPopup/Action1Button");
+            var sent = Posted(game, "/1/staff/iata/training");
+            Assert.Equal("41", sent.Form["courseId"]);
+            Assert.Equal("{\"31\":100}", System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(sent.Form["workerToBeTrained"])));
+        }
+
+        [Fact]
+        public void J21_TrainingMoreManagersThanTheStaffNeeds_ShowsTheExcessWarning()
+        {
+            using var game = AtTrainingHomeRow(1, "TrainButton");
+            const string element = Training + "StaffTrainingRetirementDistributionListElement/";
+
+            // 600 beginners + 200 professionals need 800 / 25 = 32 managers; 30 are there: 2 more are fine, 3 are one too many.
+            game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.01f;
+            game.WaitFor(element + "_workersLabel  label  \"2 / 200\"");
+            Assert.DoesNotContain("TrainingTooManyManagers", game.Show());
+            game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.015f;
+            game.WaitFor(element + "_workersLabel  label  \"3 / 200\"");
+            Assert.Contains(Training + "_warningLabel  label  \"Popup/StaffTrainingRetirementDistributionPopup/TrainingTooManyManagers\"", game.Show());
+        }
+
+        [Fact]
+        public void J21_Retirement_SendsTheManagersChosenAfterTheConfirmation()
+        {
+            using var game = AtTrainingHomeRow(2, "RetireButton");   // the 30 managers of "Pilot 3"
+            const string element = Training + "StaffTrainingRetirementDistributionListElement/";
+            Assert.Contains(Training + "_trainButtonLabel  label  \"BaseTranslation/Retire\"", game.Show());
+
+            game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.5f;
+            game.WaitFor(element + "_workersLabel  label  \"15 / 30\"");
+            game.Send(Training.TrimEnd('/'), "OnTrainButtonClicked");
+            game.Click(Training + "_retirementConfirmationPopup/Action2Button");
+            var sent = Posted(game, "/1/staff/iata/retire");
+            Assert.Equal("41", sent.Form["courseId"]);
+            Assert.Equal("15", sent.Form["staffToBeRetired"]);
+        }
+
+        [Fact]
+        public void J21_DistributionAndSalaryBonus_ShowTheServersData()
+        {
+            using var game = AtAdministration();
+            game.Click(Administration + "PersonnelButton");
+            game.WaitFor("_totalPositionsLabel  label  \"1,200\"");
+            const string staff = "AMPopupManager/Staff General Informations/";
+
+            // The staff per hub, then per line (the prefab's filter buttons call ChangeBaseFilter).
+            game.Click(staff + "_jobDistributionButton");
+            const string distribution = "AMPopupManager/Staff Distribution/";
+            string screen = game.WaitFor(distribution + "grid/workerReparitionPrefab#1/desc1  label  \"Lyon\"");
+            Assert.Contains(distribution + "grid/workerReparitionPrefab/desc5  label  \"420\"", screen);
+            game.Send(distribution.TrimEnd('/'), "ChangeBaseFilter", "Lines");
+            screen = game.WaitFor(distribution + "grid/workerReparitionPrefab/desc1  label  \"CDG - JFK\"");
+            Assert.Contains(distribution + "grid/workerReparitionPrefab/desc5  label  \"250\"", screen);
+            Assert.Single(game.RequestsTo("/1/staff/iata/workers/hub/repartition/1"));
+            Assert.Single(game.RequestsTo("/1/staff/iata/workers/line/repartition/1"));
+
+            // The salary bonus grid: a row per level; two bonuses for the professionals, none for the managers.
+            game.Send(distribution.TrimEnd('/'), "ReturnButtonUse");   // the popup's back button
+            game.Click(staff + "_moreInfoButton");
+            const string bonus = "AMPopupManager/Staff Salary Bonus/StaffBonusSystemCat/";
+            screen = game.WaitFor(bonus + "Managers/_bonusLabel  label  \"Popup/StaffSalaryBonus/Bonus/NoBonus\"");
+            Assert.Contains(bonus + "Professionals/_bonusLabel  label  \"Popup/StaffSalaryBonus/Bonus/BonusDescription\\nPopup/StaffSalaryBonus/Bonus/BonusDescription\"", screen);
         }
     }
 }

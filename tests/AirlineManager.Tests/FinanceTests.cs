@@ -1,5 +1,7 @@
-// J17, J18: the banks, the financial summary and the tax payment choice, from the logged-in game.
+// J17, J18, J42: the banks, a loan taken and repaid, the financial summary and the tax payment choice, from the logged-in game;
+// the shareholders' introduction during the tutorial.
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace AirlineManager.Tests
@@ -25,6 +27,92 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/finance/bank"));
         }
 
+        // The finance menu's banks, then the first bank's row (its prefab button calls BankEntry.OpenBankDetail).
+        static void OpenRichBank(TestGame game)
+        {
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
+            game.Wait(1f);
+            game.Click(game.PathOf("FinanceButton"));
+            game.WaitFor("FinancesCat/BanquesButton");
+            game.Click(game.PathOf("BanquesButton"));
+            game.WaitFor("AMPopupManager/Bank/G_Grid/0/InterestRateLabel  label  \"2.5%\"");
+            game.Send("AMPopupManager/Bank/G_Grid/0", "OpenBankDetail");
+            game.WaitFor("MenuHeaderHandler/HeaderMainCategoryLabel  label  \"Rich Bank\"");
+        }
+
+        [Fact]
+        public void J17_ExpressLoan_AskingMoreThanTheBankLendsIsCutToItsMaximumThenTaken()
+        {
+            using var game = NetworkTests.LoggedIn("finance");
+            OpenRichBank(game);
+            game.Click("AMPopupManager/Bank Detail/ExpressLoanButton");
+            const string loan = "AMPopupManager/Bank Emprunt/ExpressLoanCat/";
+            string screen = game.WaitFor(loan + "MaximumLoanLabel  label  \"5,000,000 :dollars:\"");
+            Assert.Contains(loan + "MinimumLoanLabel  label  \"100,000 :dollars:\"", screen);
+            Assert.Contains(loan + "SelectedDurationLabel  label  \"4 WeekDays/Weeks\"", screen);
+
+            // 7 million asked of a bank that lends 5 at most: the estimate is asked for 5
+            game.Type(loan + "NeededAmountInput", "7,000,000");
+            game.Click(loan + "uiButton");
+            const string detail = "AMPopupManager/Bank Make Loan Detail/";
+            screen = game.WaitFor(detail + "AskedLoanAmountLabel  label  \"5,000,000 :dollars:\"");
+            Assert.Contains(detail + "HebdoInterestRateLabel  label  \"3.1%\"", screen);          // the server's rate
+            Assert.Contains(detail + "LoanTotalCostLabel  label  \"5,125,000 :dollars:\"", screen);  // 2.5% charges for 4 weeks
+            Assert.Contains(detail + "HebdoPaymentsLabel  label  \"1,281,250 :dollars:\"", screen);
+            var estimate = game.RequestsTo("/1/finance/bank/1/expressLoan/estimation").Single();
+            Assert.Equal("5000000", estimate.Form["amount"]);
+            Assert.Equal("4", estimate.Form["duration"]);
+
+            game.Click(detail + "uiButton");
+            screen = game.WaitFor("ResourcesUpdater/Dollars  label  \"17 500 000\"");
+            Assert.DoesNotContain("Bank Make Loan Detail", screen);
+            var taken = game.RequestsTo("/1/finance/bank/expressLoan").Single();
+            Assert.Equal("POST", taken.Method);
+            Assert.Equal("1", taken.Form["bankId"]);
+            Assert.Equal("5000000", taken.Form["amount"]);
+            Assert.Equal("4", taken.Form["duration"]);
+        }
+
+        [Fact]
+        public void J17_LoanList_ALoanTooRecentCannotBeRepaidAnOlderOneIsPartlyRepaid()
+        {
+            using var game = NetworkTests.LoggedIn("finance");
+            OpenRichBank(game);
+            game.Click("AMPopupManager/Bank Detail/ExpressLoanListButton");
+            string screen = game.WaitFor("RepayAmountLabel  label  \"5,155,000 :dollars:\"");
+            Assert.Contains("RepayAmountLabel  label  \"512,500 :dollars:\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/bank/1/loan"));
+            string Row(string toRepay) => game.Show().Split('\n').First(l => l.Contains("RepayAmountLabel  label  \"" + toRepay))
+                .Split("  ")[0].Replace("RepayAmountLabel", "uiButton");
+
+            // the loan taken today: repaying opens only after a week
+            game.Click(Row("5,155,000"));
+            const string made = "AMPopupManager/Bank Made Loan Detail/";
+            screen = game.WaitFor(made + "CantRepayLabel  label  \"Popup/PopupMadeLoanDetail/CantRepay\"");
+            Assert.DoesNotContain(made + "uiButton", screen);
+            game.Key("Escape");
+            game.Wait(1f);
+
+            game.Click(Row("512,500"));
+            screen = game.WaitFor(made + "ToRepayLabel  label  \"512,500 :dollars:\"");
+            Assert.Contains(made + "AlreadyRepayedLabel  label  \"512,500 :dollars:\"", screen);
+            game.Click(made + "uiButton");
+            const string repay = "AMPopupManager/Bank Loan Repay/";
+            screen = game.WaitFor(repay + "ToRepayLabel  label  \"512,500 :dollars:\"");
+            Assert.Contains("/PriceLabel  label  \"256,250 :dollars:\"", screen);      // one week less
+            Assert.Contains("/PriceLabel  label  \"512,500 :dollars:\"", screen);      // the whole rest
+
+            game.Type(repay + "RepayAmountInput", "200,000");
+            game.Click(repay + "uiButton");
+            game.Wait(1f);
+            var sent = game.RequestsTo("/1/finance/bank/expressLoan/repay").Single();
+            Assert.Equal("POST", sent.Method);
+            Assert.Equal("3", sent.Form["loanId"]);
+            Assert.Equal("amount", sent.Form["paymentType"]);
+            Assert.Equal("200000", sent.Form["amount"]);
+            Assert.DoesNotContain("Bank Loan Repay", game.Show());
+        }
+
         [Fact]
         public void J18_FinancialSummary_ShowsTheServersSummaryAndSendsTheTaxPaymentChoice()
         {
@@ -46,6 +134,34 @@ namespace AirlineManager.Tests
             var sent = game.RequestsTo("/1/finance/taxes/paymentType").Single();
             Assert.Equal("POST", sent.Method);
             Assert.Equal("1", sent.Form["weekPayment"]);
+        }
+    
+
+        [Fact]
+        public void J42_Shareholders_TheirIntroductionDuringTheTutorialTellsTheServersScenario()
+        {
+            using var game = TestGame.Start("finance-tuto");     // an airline whose tutorial is unfinished
+            game.LogIn();
+            Assert.True(game.Host.Until(() => GameObject.Find("Tuto Introduction") != null, 15f), "no tutorial:\n" + game.Show());
+            game.Wait(1f);
+            game.Key("V");    // GuidedTourManager's key for the shareholders' popup (its only opener)
+            const string popup = "AMPopupManager/Actionnaires/";
+            void Continue()
+            {
+                Assert.True(game.Host.Until(() => GameObject.Find("continueButton") != null, 5f), "no continue button:\n" + game.Show());
+                game.Click(popup + "continueButton");
+            }
+
+            game.WaitFor(popup + "bulleWriterEffect  label  \"Your shareholders are here.\"");   // the secretary
+            Assert.Single(game.RequestsTo("/1/investment/intro"));
+            Continue();
+            string screen = game.WaitFor(popup + "bulleWriterEffect  label  \"We put 10,000,000 $ in Sky Test Air.\"");   // a shareholder
+            Assert.Contains(popup + "chequeLabel  label  \"10 000 000\"", screen);
+            Continue();
+            screen = game.WaitFor(popup + "bulleWriterEffect  label  \"Make it grow!\"");
+            Assert.Contains(popup + "chequeLabel  label  \"\"", screen);
+            Continue();   // the scenario's end: the tutorial goes on with its next step (the starting money)
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/welcome/step2").Length == 1, 5f), "the tutorial did not go on");
         }
     }
 }

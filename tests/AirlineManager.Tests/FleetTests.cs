@@ -1,4 +1,4 @@
-// Fleet and planning (J16, J33, J34): from the home page's transition buttons (AMPopupManagerLink.OpenTransitionPopup, what
+// Fleet and planning (J06, J07, J08, J09, J33, J34): from the home page's transition buttons (AMPopupManagerLink.OpenTransitionPopup, what
 // a TransitionPopupButton does) through the Transition Popup's categories, to each screen and the server's data it shows.
 using System.Linq;
 using Xunit;
@@ -38,16 +38,73 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J16_PlanningHubSelection_ListsTheAirlinesHubsWithTheirTaxes()
+        public void J34_AutomaticMaintenance_ShowsEachHaulsWearThresholdAndSendsTheChoice()
+        {
+            using var game = NetworkTests.LoggedIn("fleet-amplus");
+            OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
+            game.WaitFor("_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
+            game.Send("AMPopupManager/Carnet Maintenance", "OpenAutomaticMaintenance");   // the book's button (AM+ only)
+
+            const string auto = "AMPopupManager/Automatic Maintenance/";
+            string screen = game.WaitFor(auto + "ShortHaul/_thumb  label  \"40%\"");
+            Assert.Contains(auto + "MediumHaul/_thumb  label  \"55%\"", screen);
+            Assert.Contains(auto + "LongHaul/_thumb  label  \"20%\"", screen);   // 10 % asked: raised to the 20 % minimum
+            game.Click(auto + "MediumHaul/_checkButton");                           // medium haul switched on
+            game.Send("AMPopupManager/Automatic Maintenance", "Confirm");             // the popup's validate button
+
+            game.WaitFor("MicroPopup/RewardPopup/MaintenanceAuto/Title");
+            var form = game.RequestsTo("/1/maintenance/auto").Single(r => r.Method == "POST").Form;
+            Assert.Equal(("40", "1"), (form["checkA"], form["checkAEnabled"]));
+            Assert.Equal(("55", "1"), (form["checkC"], form["checkCEnabled"]));
+            Assert.Equal(("20", "1"), (form["checkD"], form["checkDEnabled"]));
+        }
+
+        [Fact]
+        public void J33_LiveryMarket_ListsTheLiveriesOfTheOwnedModelsAndBuysOne()
         {
             using var game = NetworkTests.LoggedIn("fleet");
-            OpenFromTransitionPopup(game, "Planning", "PlannifierVolsButton");
+            OpenFromTransitionPopup(game, "Avions", "GestionLivreesButton");
+            game.Click(game.PathOf("LiveryManagerCat/LiveryMarketButton"));
 
-            string screen = game.WaitFor("\"CDG - Paris\"");
-            Assert.Contains("ItemPrefab/airportName  label  \"Paris Charles de Gaulle\"", screen);
-            Assert.Contains("ItemPrefab/tax  label  \"1,250 :dollars: BaseTranslation/PerFlight\"", screen);
-            Assert.Contains("ItemPrefab#1/hubName  label  \"LYS - Lyon\"", screen);
-            Assert.NotEmpty(game.RequestsTo("/1/bfa/hubs"));   // the hubs come from the start's cache: no request of its own
+            const string market = "AMPopupManager/Livery Market/";
+            string screen = game.WaitFor(market + "G_GameObject#1/1/_priceLabel  label  \"25 :amc:\"");
+            Assert.Contains(market + "G_GameObject/1/_name  label  \"ATR 72-600\"", screen);                       // the owned model, after "all models"
+            Assert.Contains(market + "G_GameObject#1/0/_name  label  \"ATR 72-600 /\\nATR 72-600 - Sunrise\"", screen);
+            Assert.Contains(market + "G_GameObject#1/0/_priceLabel  label  \"40 :amc:\"", screen);
+            Assert.Equal("7", game.RequestsTo("/1/shop/skin/getSkins/1").Single().Query["aircraftIds"]);          // the liveries of the owned models
+            game.Click(market + "G_GameObject#1/1/_purchaseButton");   // "Ocean"
+            game.WaitFor("_popupPrefab(Clone)/_liveryName  label  \"ATR 72-600 / ATR 72-600 - Ocean\"");
+            game.Click(game.PathOf("_buyLiveryPopupFactory/_popupPrefab(Clone)/Action1Button"));
+
+            game.WaitFor("smallRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/LiveryBuy/Description\"");
+            Assert.Equal("303", game.RequestsTo("/1/shop/skin/buy").Single().Form["skin_id"]);
+            Assert.Equal(2, game.RequestsTo("/1/shop/skin/getSkins/1").Length);   // the market asked again
+        }
+
+        [Fact]
+        public void J33_ApplyLivery_ListsTheAircraftOfItsModelAndAppliesItToTheChosenOne()
+        {
+            using var game = NetworkTests.LoggedIn("fleet");
+            OpenFromTransitionPopup(game, "Avions", "GestionLivreesButton");
+            game.Click(game.PathOf("LiveryManagerCat/LiveryMarketButton"));
+            string market = game.WaitFor("G_GameObject#1/2/_name  label  \"ATR 72-600 /\\nATR 72-600 - Classic\"");
+            Assert.DoesNotContain("G_GameObject#1/2/_purchaseButton", market);   // owned: to apply, not to buy
+            game.Click("AMPopupManager/Livery Market/G_GameObject#1/2/_applyButton");
+
+            const string apply = "AMPopupManager/Apply Liveries/";
+            string screen = game.WaitFor(apply + "G_GameObject/1/_aircraftName  label  \"Blue Three\"");
+            Assert.Contains(apply + "G_GameObject/0/_aircraftName  label  \"Blue One\"", screen);
+            Assert.Contains(apply + "G_GameObject/0/_modelName  label  \"ATR 72-600\"", screen);   // from the models cache
+            Assert.Single(game.RequestsTo("/1/shop/skin/getAircraftsForId/7/1"));                     // the airline's aircraft of the livery's model
+            game.Send(apply + "G_GameObject/1", "Select");   // the row's button: its prefab checks the row, then tells the popup
+            game.Click(apply + "G_GameObject/1/_selectButton");
+            game.Send("AMPopupManager/Apply Liveries", "RequestApplyLiveries");   // the popup's apply button
+
+            game.WaitFor("MicroPopup/RewardPopup/LiveryApply/Description");
+            var form = game.RequestsTo("/1/shop/skin/apply").Single().Form;
+            Assert.Equal("304", form["skin_id"]);
+            Assert.Equal("0", form["apply_to_all"]);   // one of the two
+            Assert.Equal("103", form["aircraft_ids[0]"]);
         }
 
         [Fact]
@@ -67,11 +124,30 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J09_DailyFlights_ShowsEachAircraftsFlightsOfTheDayNamingOnlyTheLongOnes()
+        public void J09_FollowFlights_TheMapFliesTheServersPlanesATapShowsOnesFlightAndTheDailyFlightsNameTheLongOnes()
         {
             using var game = NetworkTests.LoggedIn("fleet");
-            OpenFromTransitionPopup(game, "Planning", "PlanningJourButton");
 
+            // The home map: one plane per aircraft of the server's current flights (GET planning/current), on its route
+            var particles = new UnityEngine.ParticleSystem.Particle[4];
+            Assert.True(game.Host.Until(() => FlightsInit.instance.planesSystem.GetParticles(particles) == 2                // a particle a plane
+                && FlightsInit.Flights[0].particlePosition != UnityEngine.Vector2.zero, 10f));                            // placed on its route
+            FlightHandler blue = FlightsInit.Flights[0], red = FlightsInit.Flights[1];
+            Assert.Equal(("Blue One", "ATR 72-600", "CDG", "LYS", true), (blue.flight.immat, blue.flight.model, blue.line.departure.IATA, blue.line.arrival.IATA, blue.run));
+            Assert.Equal(("Red Two", "CMN", false), (red.flight.immat, red.line.arrival.IATA, red.run));     // 100 %: landed, an inactive plane
+            Assert.Contains(FlightsInit.instance.transform.Cast<UnityEngine.Transform>(), t => t.name == "Flight");        // the routes' vector line
+            Assert.Single(game.RequestsTo("/1/planning/current"));
+
+            // A tap on the flying plane (the company summary closed first): its flight, from GET aircraft/41/currentFlight
+            game.Send("StartupNotif", "SimpleClose");
+            UICamera.lastHit = new UnityEngine.RaycastHit { point = FlightsInit.instance.transform.TransformPoint(blue.particlePosition) };
+            game.Send("FlightsInit", "PlanisphereClicked");
+            string details = game.WaitFor("prefabDetails/Panel/Bot/Aircraft/Name  label  \"Blue One\"");
+            Assert.Contains("prefabDetails/Panel/Middle/AirportEnd/Name  label  \"Lyon\"", details);
+            Assert.Equal("501", Assert.Single(game.RequestsTo("/1/aircraft/41/currentFlight")).Query["flightId"]);
+
+            // The day's flights (Transition Popup, Planning)
+            OpenFromTransitionPopup(game, "Planning", "PlanningJourButton");
             string screen = game.WaitFor("\"Blue One\\nATR 72-600\"");
             Assert.Contains("ItemPrefab#1/_aircraftName  label  \"Red Two\\nDash 8-400\"", screen);
             Assert.Contains("ItemPrefab/_flightPrefab/_nameLabel  label  \"CDG - LYS\"", screen);   // 2 h 30: named
@@ -108,7 +184,111 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J06_BuyAircraft_ListsTheShortHaulModelsForSaleWithTheirPrices()
+        public void J08_AircraftDetails_ShowsTheServersReportAndSendsTheACheck()
+        {
+            using var game = NetworkTests.LoggedIn("fleet-owned");
+            string screen = OpenFirstAircraftsDetails(game);
+
+            const string details = "AMPopupManager/Aircraft Details/";
+            Assert.Contains(details + "HubIATALabel  label  \"CDG \"", screen);
+            Assert.Contains(details + "WearLabel  label  \"4.5%\"", screen);
+            Assert.Contains(details + "AgeLabel  label  \"1 Duration/Year 2 Duration/Month\"", screen);   // 14 months
+            Assert.Contains(details + "PayloadGauge/gaugeLabel  label  \"7.5/7.5\"", screen);              // 70 eco and 4 business seats weigh the model's payload
+            Assert.Contains(details + "ACheckPriceLabel  label  \"BaseTranslation/CheckA: 150,000 :dollars:\"", screen);
+            Assert.Single(game.RequestsTo("/1/aircraft/101"));
+
+            game.Click(details + "ACheckButton");
+            game.Click(game.PathOf("_popupPrefab(Clone)/Action1Button"));   // the check's confirmation
+            string overlay = game.WaitFor("deliveryOverlay/TitleLabel  label  \"BaseTranslation/CheckA\"");
+            Assert.Contains("deliveryOverlay/DescriptionLabel  label  \"Blue One\"", overlay);   // the check, in the waiting list
+            Assert.Equal("A", game.RequestsTo("/1/aircraft/101/repair").Single().Form["checkType"]);
+        }
+
+        // The fleet list's first aircraft, its detail button, the details the server sends
+        static string OpenFirstAircraftsDetails(TestGame game)
+        {
+            OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");
+            game.Click(game.PathOf("Aircrafts List/AircraftListModeData/G_GameObject/0/DetailButton"));
+            return game.WaitFor("Aircraft Details/NameLabel  label  \"ATR ATR 72-600 / Blue One\"");   // model / name (aircraft/101)
+        }
+
+        [Fact]
+        public void J08_SellAircraft_SendsTheAircraftAndShowsTheReward()
+        {
+            using var game = NetworkTests.LoggedIn("fleet-owned");
+            OpenFirstAircraftsDetails(game);
+            game.Click("AMPopupManager/Aircraft Details/SellOrGiveBackButton");
+            game.WaitFor("ContentUILabel  label  \"MicroPopup/AircraftDetail/Sell/Content\"");
+            game.Click(game.PathOf("_popupPrefab(Clone)/Action1Button"));
+
+            game.WaitFor("MicroPopup/RewardPopup/SellAircraft/Title");
+            Assert.Equal("101", game.RequestsTo("/1/aircraft/sellOrStopRent").Single().Form["aircraftId"]);
+            Assert.DoesNotContain("Aircraft Details/NameLabel", game.Show());   // every popup closed
+        }
+
+        [Fact]
+        public void J08_SellingAnAircraftInFlight_ShowsTheInFlightMessageAndKeepsTheDetails()
+        {
+            using var game = NetworkTests.LoggedIn("fleet-inflight");
+            OpenFirstAircraftsDetails(game);
+            game.Click("AMPopupManager/Aircraft Details/SellOrGiveBackButton");
+            game.Click(game.PathOf("_popupPrefab(Clone)/Action1Button"));
+
+            string screen = game.WaitFor("MicroPopup/AircraftDetail/Sell/Error");   // error 51201: not the server's own text
+            Assert.DoesNotContain("Aircraft in flight", screen);
+            Assert.DoesNotContain("MicroPopup/RewardPopup/SellAircraft/Title", screen);
+            Assert.Contains("Aircraft Details/NameLabel", screen);
+            Assert.Single(game.RequestsTo("/1/aircraft/sellOrStopRent"));
+        }
+
+        [Fact]
+        public void J08_ReconfigureAircraft_SendsTheNewSeatsAndNameThenShowsTheDetailsAgain()
+        {
+            using var game = NetworkTests.LoggedIn("fleet-owned");
+            OpenFirstAircraftsDetails(game);
+            game.Click("AMPopupManager/Aircraft Details/ConfigurationOrRentDurationButton");
+
+            const string config = "AMPopupManager/Aircraft Purchase Reconfiguration/";
+            game.WaitFor(config + "_seatDistributionManager/_businessSlider/_seatInput  input  \"4\"");   // the aircraft's seats
+            SetSeats(game, config + "_seatDistributionManager/_ecoSlider/_seatInput", "60");
+            SetSeats(game, config + "_seatDistributionManager/_businessSlider/_seatInput", "7");
+            game.Type(config + "_detailDisplay/_nameInput", "Blue Prime");
+            game.Send("AMPopupManager/Aircraft Purchase Reconfiguration", "OpenConfirmationPopup");   // the popup's validate button
+            game.Click(config + "_confirmationPopup/Action1Button");
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/aircraft/101").Length == 2   // back to the details, asked again
+                && !game.Show().Contains("Aircraft Purchase Reconfiguration/"), 10f));
+            Assert.Contains("Aircraft Details/NameLabel", game.Show());
+            var form = game.RequestsTo("/1/aircraft/reconfigure").Single().Form;
+            Assert.Equal("101", form["aircraftId"]);
+            Assert.Equal("Blue Prime", form["name"]);
+            Assert.Equal("60", form["seatsEco"]);
+            Assert.Equal("7", form["seatsBus"]);
+            Assert.Equal("0", form["seatsFirst"]);
+        }
+
+        [Fact]
+        public void J08_ExtendLease_SendsTheFirstStepsDaysThenShowsTheDetailsAgain()
+        {
+            using var game = NetworkTests.LoggedIn("fleet-owned");
+            // the leased list's detail button (the footer's switch to that list is scene data the host does not give)
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenAircraftDetails(new System.Collections.Hashtable { { "id", 102 } }, false, false, true, false));
+            game.WaitFor("Aircraft Details/NameLabel  label  \"De Havilland Dash 8-400 / Red Two\"");
+            game.Click("AMPopupManager/Aircraft Details/ConfigurationOrRentDurationButton");
+
+            const string lease = "AMPopupManager/Aircraft Lease Reconfiguration/";
+            game.WaitFor(lease + "_configDisplay/_ecoLabel");
+            game.Send("AMPopupManager/Aircraft Lease Reconfiguration", "OpenConfirmationPopup");   // the popup's validate button
+            game.WaitFor(lease + "_confirmationPopup/ContentUILabel  label  \"Popup/PopupReconfigAvion/ConfirmPanel/Rental\"");
+            game.Click(lease + "_confirmationPopup/Action1Button");
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/aircraft/102").Length == 2   // back to the details, asked again
+                && !game.Show().Contains("Aircraft Lease Reconfiguration/"), 10f));
+            Assert.Equal("14", game.RequestsTo("/1/aircraft/102/extendRent").Single().Form["days"]);   // the slider's first step: the shortest the server allows
+        }
+
+        [Fact]
+        public void J06_BuyAircraft_ListsTheModelsConfiguresTwoPicksALiveryAndSendsThePurchase()
         {
             using var game = NetworkTests.LoggedIn("fleet");
             OpenFromTransitionPopup(game, "Avions", "AchatAvionButton");
@@ -122,6 +302,72 @@ namespace AirlineManager.Tests
             Assert.Contains("Footer/buttonsParent/button/label  label  \"Prefab/Lines_Button/ReferenceLine\"", screen);   // the footer's line filter
             Assert.Single(game.RequestsTo("/1/aircraft/buy/list/short"));
             Assert.Single(game.RequestsTo("/1/lines/all"));   // the footer's lines, asked before the list is shown
+
+            game.Send("AMPopupManager/" + list + "0", "OpenAircraftConfiguration");   // the row's buy button, as its prefab wires it
+            const string config = "AMPopupManager/Aircraft Purchase Configuration/";
+            game.WaitFor(config + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
+            SetSeats(game, config + "_seatDistributionManager/_ecoSlider/_seatInput", "60");
+            SetSeats(game, config + "_seatDistributionManager/_businessSlider/_seatInput", "5");
+            game.Type(config + "_detailDisplay/_nameInput", "Sky Four");
+            game.Type(config + "_quantityInput", "2");
+            game.WaitFor(config + "_priceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 48,701,100:dollars:\"");   // 0.61 % off for 2
+            game.Send("AMPopupManager/Aircraft Purchase Configuration", "GoToLiveryChoice");   // the popup's next button
+
+            const string liveries = "AMPopupManager/Aircraft Purchase Livery Choice/grid/";
+            game.WaitFor(liveries + "skinPrefab#1/priceLabel  label  \"Popup/PopupAircraftPurchaseLiveryChoice/Unlock\"");   // the liveries of the model
+            game.Click(liveries + "skinPrefab#1/button");   // "Sunrise", 40 AM coins
+            game.Send("AMPopupManager/Aircraft Purchase Livery Choice", "GoToConfirmation");
+
+            const string confirmation = "AMPopupManager/Aircraft Purchase Confirmation/";
+            screen = game.WaitFor(confirmation + "aircraftNameLabel  label  \"ATR 72-600 - Sky Four - Sunrise\"");
+            Assert.Contains(confirmation + "ecoCountLabel  label  \"60\"", screen);
+            Assert.Contains(confirmation + "affCountLabel  label  \"5\"", screen);
+            Assert.Contains(confirmation + "totalPriceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 48,701,100:dollars: + 40:amc:\"", screen);
+            game.Send("AMPopupManager/Aircraft Purchase Confirmation", "OpenMicroPopup");   // the popup's buy button
+            game.Click(confirmation + "buyPopup/Action1Button");
+
+            game.WaitFor("deliveryOverlay/TitleLabel  label  \"MenuRoot/HomePage/DeliveryOverlay/AircraftPurchase\"");
+            var form = game.RequestsTo("/1/aircraft/buy").Single().Form;
+            Assert.Equal("7", form["aircraftId"]);
+            Assert.Equal("2", form["quantity"]);
+            Assert.Equal("Sky Four", form["name"]);
+            Assert.Equal("60", form["seatsEco"]);
+            Assert.Equal("5", form["seatsBus"]);
+            Assert.Equal("0", form["seatsFirst"]);
+            Assert.Equal("12", form["hubId"]);
+            Assert.Equal("302", form["skinId"]);
+            Assert.Single(game.RequestsTo("/1/shop/skin/7/getSkins"));
+        }
+
+        // A seat input of the configuration, typed and confirmed
+        static void SetSeats(TestGame game, string input, string seats)
+        {
+            game.Type(input, seats);
+            game.Send(input, "Submit");
+        }
+
+        [Fact]
+        public void J06_MoreAircraftThanTheCashAllows_CapsTheNumberAndTheDiscountAndSendsNoPurchase()
+        {
+            using var game = NetworkTests.LoggedIn("fleet");
+            OpenFromTransitionPopup(game, "Avions", "AchatAvionButton");
+            game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
+            game.WaitFor("0/PriceLabel  label  \"24,500,000:dollars:\"");
+            game.Send("AMPopupManager/Aircraft Purchase Model Choice/AircraftListModeData/G_GameObject/0", "OpenAircraftConfiguration");
+
+            const string config = "AMPopupManager/Aircraft Purchase Configuration/";
+            game.WaitFor(config + "_quantityInput  input  \"1\"");
+            game.Type(config + "_quantityInput", "50");
+            game.WaitFor(config + "_quantityInput  input  \"30\"");   // 30 at most
+            game.WaitFor(config + "_priceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 698,250,000:dollars:\"");   // 5 %: the list's maximum
+            game.Send("AMPopupManager/Aircraft Purchase Configuration", "GoToLiveryChoice");
+            game.WaitFor("skinPrefab/nameLabel  label  \"ATR 72-600 - Standard\"");
+            game.Send("AMPopupManager/Aircraft Purchase Livery Choice", "GoToConfirmation");
+            game.WaitFor("Aircraft Purchase Confirmation/aircraftNameLabel  label  \"ATR 72-600 - Standard\"");
+            game.Send("AMPopupManager/Aircraft Purchase Confirmation", "OpenMicroPopup");
+            game.Click("AMPopupManager/Aircraft Purchase Confirmation/buyPopup/Action1Button");
+            game.WaitFor("ContentLabel  label  \"MissingResources/Dollars/Description\"");   // 698 M asked, 60 M in cash
+            Assert.Empty(game.RequestsTo("/1/aircraft/buy"));
         }
 
         [Fact]

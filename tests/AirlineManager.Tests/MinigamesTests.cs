@@ -1,4 +1,6 @@
-// J35, J36, J37: the mini-games of the games menu (JeuxCat): Bob the mechanic, the slot machine and the travel-cards wheel, from the logged-in game.
+// J35, J36, J37: the mini-games of the games menu (JeuxCat): Bob the mechanic, the slot machine and the travel-cards wheel, from the logged-in game;
+// J38: the luggage mini-game of the shop's gift category.
+using System.Collections;
 using System.Linq;
 using Xunit;
 
@@ -84,6 +86,49 @@ namespace AirlineManager.Tests
             Assert.Equal("pong", game.RequestsTo("/1/wheelTCGame/play").Single().Form["ping"]);
             game.Wait(1f);
             Assert.Contains(game.RequestsTo("/1/agenda/route"), r => r.Form["route"] == "tcwheel_play");   // the agenda objective
+        }
+
+        const string LuggageButton = "AMPopupManager/Shop/GiftCat/rootObject/Games/Valise/NoClip/PriceButton";
+
+        // The shop's gift category, as the word of the day's "cadeau" link opens it
+        static void OpenShopGifts(TestGame game)
+        {
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenShop(new Hashtable { { "catName", "cadeau" } }));
+            game.WaitFor("AMPopupManager/Shop/PopupTitle  label  \"Popup/PopupBoutique/Sprite/Title5\"");
+        }
+
+        [Fact]
+        public void J38_Luggage_OpenToday_LaunchesTheLuggageSceneAndShowsTheServersGain()
+        {
+            using var game = NetworkTests.LoggedIn("minigames");
+            Assert.True(game.Host.Until(() => GameCreator.isAvailable, 10f));          // asked once the home page is up
+            Assert.Single(game.RequestsTo("/1/minigame/available"));
+            OpenShopGifts(game);
+
+            game.Click(LuggageButton);                                               // the luggage game's button: fade, then the "Valises" scene
+            game.WaitFor("LuggagesGenerator/bigLuggageHandler/tableauAffichageLabel  label  \"\"");
+            Assert.DoesNotContain("AMPopupManager", game.Show());                    // the main scene is left behind
+            game.Click("LuggagesGenerator/Luggage12");                               // a luggage on the belt
+            game.WaitFor("bigLuggageHandler/Mask/giftObject  label  \"25 000 $\"");      // the server's gain (CMN10: dollars)
+            Assert.Equal("Valise/BigLuggageContainer/BigLuggage/Gain1", Label(game, "LuggagesGenerator/bigLuggageHandler/messageSecretaire"));
+            Assert.Equal("Valise/TableauAffichage/Label2", Label(game, "LuggagesGenerator/bigLuggageHandler/tableauAffichageLabel"));
+            Assert.Single(game.RequestsTo("/1/minigame/30070"));
+        }
+
+        [Fact]
+        public void J38_Luggage_ClosedToday_TheShopsButtonLaunchesNothing()
+        {
+            using var game = NetworkTests.LoggedIn("minigames-noluggage");
+            game.Host.Until(() => game.RequestsTo("/1/minigame/available").Length > 0, 10f);
+            game.Wait(1f);
+            OpenShopGifts(game);
+            Assert.False(GameCreator.isAvailable);
+
+            game.Click(LuggageButton);
+            game.Wait(2f);
+            Assert.Contains("AMPopupManager/Shop/PopupTitle", game.Show());         // still in the shop
+            Assert.DoesNotContain("LuggagesGenerator", game.Show());
+            Assert.Empty(game.RequestsTo("/1/minigame/30070"));
         }
     }
 }

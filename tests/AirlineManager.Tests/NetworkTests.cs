@@ -1,4 +1,5 @@
-// J10, J11, J13, J14, J15 (and the helpers the finance tests share): buying a hub, the hub list and a hub's sale, opening a line, a line's details, audits.
+// J10, J11, J12, J13, J14, J15 (and the helpers the finance tests share): buying a hub, the hub list and a hub's sale, a subsidiary
+// (frozen hub) and its retrieval, opening a line, a line's details, audits.
 using System.Linq;
 using Xunit;
 
@@ -112,6 +113,63 @@ namespace AirlineManager.Tests
             Assert.Equal("12", sale.Form["hubId"]);
             Assert.Equal("11", sale.Form["assignAircraftToHubId"]);
             game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/SELLHUB/Success\"");   // the sale's banner
+        }
+
+        const string Subsidiary = "AMPopupManager/Subsidiary Details";
+
+        // Network menu -> hub list -> a frozen hub's row (row 1: FRA, row 2: MUC): the subsidiary's details.
+        static string OpenSubsidiary(TestGame game, int row)
+        {
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.Wait(1f);
+            game.Click(game.PathOf("GestionReseauButton"));
+            game.WaitFor("MUC - Munich");
+            game.Click("AMPopupManager/Network Hub List/G_GameObject/" + row + "/uiButton");
+            return game.WaitFor(Subsidiary + "/_lineDistance");
+        }
+
+        [Fact]
+        public void J12_Subsidiary_ShowsTheFrozenHubAndRetrievesIt()
+        {
+            using var game = LoggedIn("network-subsidiary");
+            string screen = OpenSubsidiary(game, 1);
+            Assert.Contains(Subsidiary + "/_iataCode  label  \"FRA - Frankfurt\"", screen);
+            Assert.Contains(Subsidiary + "/_aircraftCount  label  \"4\"", screen);
+            Assert.Contains(Subsidiary + "/_routeCount  label  \"2\"", screen);
+            Assert.Contains(Subsidiary + "/_lineDistance  label  \"3,200\"", screen);
+            Assert.Single(game.RequestsTo("/1/hub/14/frozen"));
+
+            game.Send(Subsidiary, "GoToRecuperation");   // the details' "retrieve" button
+            screen = game.WaitFor("Retrieve Conditions/_retrieveCostDetail/_detailLabel  label  \"12,500,000 :dollars: / 3,000,000 :dollars:\"");
+            Assert.Contains("Retrieve Conditions/_hubLabel  label  \"FRA - Frankfurt - Frankfurt am Main\"", screen);
+            Assert.Contains("Retrieve Conditions/_kmLessThanLimit/_detailLabel  label  \"8,600 km\"", screen);
+            Assert.True(game.Host.Find("AMPopupManager/Subsidiary Details Retrieve Conditions/_continueRecoveryToggler")!.GetComponent<UIElementToggler>().IsEnabled);
+
+            game.Send("AMPopupManager/Subsidiary Details Retrieve Conditions", "ContinueRecovery");
+            screen = game.WaitFor("Retrieve Recap/_cost  label  \"3,000,000 :dollars:\"");
+            Assert.Contains("Retrieve Recap/_hubName  label  \"FRA\"", screen);
+            Assert.Equal(2, game.RequestsTo("/1/hub/14/unfreeze").Length);   // the conditions, then the recap
+
+            const string Confirmation = "HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/";
+            game.Send("AMPopupManager/Subsidiary Details Retrieve Recap", "ContinueUnfreeze");
+            game.WaitFor("ContentLabel  label  \"MicroPopup/SubsidiaryRetrieveConfirmation/ServicesWarning\"");   // its services changed
+            game.Click(Confirmation + "Action1Button");
+            game.WaitFor("ContentLabel  label  \"MicroPopup/SubsidiaryRetrieveConfirmation/Desc\"");
+            game.Click(Confirmation + "Action1Button");
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/hub/unfreeze").Length == 1, 5f));
+            Assert.Equal("14", game.RequestsTo("/1/hub/unfreeze").Single().Form["hubId"]);
+        }
+
+        [Fact]
+        public void J12_Subsidiary_WhoseRetrievalCostsMoreThanTheCashCannotGoOn()
+        {
+            using var game = LoggedIn("network-subsidiary");
+            OpenSubsidiary(game, 2);
+            game.Send(Subsidiary, "GoToRecuperation");
+            game.WaitFor("Retrieve Conditions/_retrieveCostDetail/_detailLabel  label  \"12,500,000 :dollars: / 20,000,000 :dollars:\"");
+            var toggler = game.Host.Find("AMPopupManager/Subsidiary Details Retrieve Conditions/_continueRecoveryToggler")!.GetComponent<UIElementToggler>();
+            Assert.False(toggler.IsEnabled);   // the continue button is off
+            Assert.Empty(game.RequestsTo("/1/hub/unfreeze"));
         }
 
         [Fact]

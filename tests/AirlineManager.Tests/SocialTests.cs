@@ -1,5 +1,5 @@
-// J25, J26, J27 and J41: the mailbox, the gazette, the home page's alliance button and the notifications of the start (unread counts on the badges,
-// word of the day).
+// J22 to J27 and J41: the rankings and the airline profiles (the home page's profile overlay), the mailbox, the gazette, the home page's alliance
+// button and the notifications of the start (unread counts on the badges, word of the day).
 using System.Linq;
 using Xunit;
 
@@ -15,6 +15,128 @@ namespace AirlineManager.Tests
         {
             game.LogIn("ada@example.com", "secret1");
             game.WaitFor("420,000 :dollars:");
+        }
+
+        // The profile overlay's tabs are buttons that the scene wires to Profile.OpenRanking / OpenRankingTycoon: sent here.
+        [Fact]
+        public void J22_Ranking_ListsTheAirlinesAndOpensACompetitorsProfile()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+            game.Click("ProfileButton");
+            game.WaitFor("Profile/MyProfile/companyName  label  \"Sky Test Air\"");
+
+            game.Send("Profile", "OpenRanking");
+
+            string screen = game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
+            Assert.Contains("Profile/Ranking/G_GameObject/1/_name  label  \"Aurora Jet\"", screen);
+            Assert.Contains("Profile/Ranking/G_GameObject/1/_valorisationLabel  label  \"520,000,000 :dollars:\"", screen);
+            Assert.Contains("Profile/Ranking/G_GameObject/412/_structuralProfitLabel  label  \"250,000 :dollars:\"", screen);
+            Assert.True(game.Host.Find("Profile/Ranking/G_GameObject/412/_myCompanyFrame")!.activeSelf);   // my airline is framed
+            Assert.False(game.Host.Find("Profile/Ranking/G_GameObject/2/_myCompanyFrame")!.activeSelf);
+            Assert.Single(game.RequestsTo("/1/ranking"));
+
+            game.Click("Profile/Ranking/G_GameObject/2/_button");
+
+            game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
+            Assert.Single(game.RequestsTo("/7/airline"));
+        }
+
+        [Fact]
+        public void J23_TycoonRanking_ListsTheSeasonsAndASeasonsRankingWithItsRewards()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+            game.Click("ProfileButton");
+
+            game.Send("Profile", "OpenRankingTycoon");
+
+            const string seasons = "Profile/TycoonRankCat/_seasonsListPage/G_GameObject/";
+            string screen = game.WaitFor(seasons + "0/_rank  label  \"5\"");
+            Assert.Contains(seasons + "0/_tc  label  \"40 :tc:\"", screen);
+            Assert.Contains(seasons + "1/_noParticipationMessage  label  \"You did not take part in this season\"", screen);   // season 2: not taken part
+
+            game.Click(seasons + "0/_goToRanking");
+
+            const string ranking = "Profile/TycoonRankCat/_rankingPage/G_GameObject/";
+            screen = game.WaitFor(ranking + "4/_name  label  \"Nordic Wings\"");
+            Assert.Contains(ranking + "_rewardPrefab/_badgeName  label  \"Tycoon of the season\"", screen);   // rank 1's prize
+            Assert.Contains(ranking + "_rewardPrefab#1/_badgeName  label  \"Top ten\"", screen);              // ranks 4 to 10
+            Assert.Contains(ranking + "5/_valorisationLabel  label  \"61,000,000 :dollars:\"", screen);
+            Assert.Equal("3", game.RequestsTo("/1/ranking/tycoon").Single().Query["season"]);
+
+            game.Send("Profile/TycoonRankCat/_rankingPage", "GoToRewards");   // the season's rewards button
+
+            screen = game.WaitFor("Profile/TycoonRankCat/_rewardsPage/G_GameObject/3/_badgeName  label  \"Top ten\"");
+            Assert.Contains("Profile/TycoonRankCat/_rewardsPage/G_GameObject/0/_tc  label  \"200 :tc:\"", screen);
+            Assert.Equal("3", game.RequestsTo("/1/ranking/tycoon/1").Single().Query["season"]);
+        }
+
+        [Fact]
+        public void J24_Profiles_ShowMineAndAnotherAndReportIt()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+
+            game.Click("ProfileButton");
+
+            string screen = game.WaitFor("Profile/MyProfile/allianceName  label  \"Star Club\"");
+            Assert.Contains("Profile/MyProfile/valorization  label  \"48,000,000 :dollars:\"", screen);
+            Assert.Contains("Profile/MyProfile/_paxDemand/GaugeLabel  label  \"3% / 5%\"", screen);
+            game.WaitFor("Profile/MyProfile/G_GameObject#1/planePrefab#1/_model  label  \"B737\"");
+            game.Send("Profile", "OpenRanking");
+            game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
+            game.Click("Profile/Ranking/G_GameObject/2/_button");
+            screen = game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
+            Assert.Contains("Profile/OtherProfile/allianceName  label  \"-\"", screen);   // in no alliance
+            var report = game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>();
+            Assert.True(report.IsEnabled);
+
+            game.Send("Profile/OtherProfile", "OpenReport");
+            const string popup = "HomePopupManager/_reportPlayerPopupFactory/_popupPrefab(Clone)/";
+            game.WaitFor(popup + "Reason3/label  label  \"Cheating\"");
+            game.Send(popup + "Reason3", "Check");
+            game.Click(popup + "Action1Button");
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/7/report").Length > 0, 10f), "no report sent");
+            var sent = game.RequestsTo("/1/airline/7/report").Single();
+            Assert.Equal("POST", sent.Method);
+            Assert.Equal("1", sent.Form["reason3"]);
+            Assert.Equal("0", sent.Form["reason1"]);
+            Assert.True(game.Host.Until(() => !report.IsEnabled, 10f), "the report button is still enabled after reporting");
+
+            game.Send("Profile/OtherProfile", "OpenMail");   // a message to him: the mailbox's writing page, addressed to his airline
+            const string write = "AMPopupManager/Mail/WriteMailCat/";
+            game.WaitFor(write + "InputSubject  input");
+            game.Type(write + "InputSubject", "Codeshare?");
+            game.Type(write + "InputMailContent", "Shall we share Oslo?");
+            game.Send("AMPopupManager/Mail/WriteMailCat", "SendMail");
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/message/send").Length > 0, 10f), "no message sent");
+            var message = game.RequestsTo("/1/message/send").Single();
+            Assert.Equal("7", message.Form["recipientId"]);
+            Assert.Equal("Codeshare?", message.Form["subject"]);
+        }
+
+        [Fact]
+        public void J24_ReportRefused_ShowsTheServersReasonAndKeepsTheReportButton()
+        {
+            using var game = TestGame.Start("social");
+            LogIn(game);
+            game.Click("ProfileButton");
+            game.Send("Profile", "OpenRanking");
+            game.WaitFor("Profile/Ranking/G_GameObject/1/_name  label  \"Aurora Jet\"");
+            game.Click("Profile/Ranking/G_GameObject/1/_button");
+            game.WaitFor("Profile/OtherProfile/companyName  label  \"Aurora Jet\"");
+            game.Send("Profile/OtherProfile", "OpenReport");
+            const string popup = "HomePopupManager/_reportPlayerPopupFactory/_popupPrefab(Clone)/";
+            game.WaitFor(popup + "Reason1/label  label  \"Offensive airline name\"");
+            game.Send(popup + "Reason1", "Check");
+
+            game.Click(popup + "Action1Button");
+
+            game.WaitFor("You have already reported an airline today");   // the error popup
+            Assert.Equal("1", game.RequestsTo("/1/airline/9/report").Single().Form["reason1"]);
+            Assert.True(game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>().IsEnabled);
         }
 
         [Fact]

@@ -39,20 +39,164 @@ namespace AirlineManager.Tests
             game.Send(PathTo(Popup("Tuto Introduction")!), "Advance"); // Sophia's button of the introduction: the next step
         }
 
+        const string Sophia = "SophiaHelp/BottomBig/button";                 // Sophia's button under her big dialog: the next step
+        const string Reward = "RewardPopupManager/bigRewardPopup/button";
+
+        // Waits until the step of that name is the tutorial's current step and its popup is open.
+        static void WaitForStep(TestGame game, string popupName)
+        {
+            Assert.True(game.Host.Until(() => TutoManager.Instance._currentStep == TutoManager.Instance.TutoList.GetPopupStep(popupName)
+                && AMPopupManager.instance.GetLoadedPopup(popupName) != null && Popup(popupName) != null, 10f), "no step " + popupName + " (step " + TutoManager.Instance._currentStep + ": "
+                + string.Join(", ", AMPopupManager.instance.popupOpenList.Select(p => p.name)) + "):\n" + game.Show());
+            game.Wait(0.2f);
+        }
+
+        // The whole tutorial of a new (Pro) airline: starting money, then the hub (continent, country, airport, purchase),
+        // the line, the aircraft's delivery, its planning, the first star, the company's name; then the home page.
         [Fact]
-        public void J03_NewAirline_StartsTheTutorialAndGetsItsStartingMoney()
+        public void J03_NewAirline_IsLedThroughHubLineAircraftAndPlanningToTheHomePage()
         {
             using var game = TestGame.Start("tutorial");
             StartTutorial(game);
+            Time.timeScale = 4f;   // the steps' tweens and Sophia's typing, in game time
+            try { FollowTheTutorial(game); }
+            finally { Time.timeScale = 1f; }
+        }
 
+        static void FollowTheTutorial(TestGame game)
+        {
             // Step 2: the starting money, asked of the server and shown in the big reward popup
             game.WaitFor("RewardPopupManager/bigRewardPopup/ContentUILabel  label  \"Popup/Tuto/MoneyCongrats/Description\"");
             Assert.Single(game.RequestsTo("/1/welcome/step2"));
             Assert.NotNull(Popup("Tuto Money Congrats"));
-            game.Click("RewardPopupManager/bigRewardPopup/button");
+            game.Click(Reward);
 
-            // Step 3: the transition to the hub's purchase
-            Assert.True(game.Host.Until(() => Popup("Tuto Transition Hub") != null, 10f), "no hub transition:\n" + game.Show());
+            // The hub: Sophia's transition, the continent, the country, the airports of the country, the purchase
+            WaitForStep(game, "Tuto Transition Hub");
+            game.WaitFor("SophiaHelp/BottomBig/label  label  \"Popup/Tuto/Transition/Hub\"");
+            game.Click(Sophia);
+            WaitForStep(game, "Tuto Continents Hub");
+            game.Send(PathTo(Popup("Tuto Continents Hub")!), "SetContinent", "europe");   // Europe's button on the map
+            game.WaitFor("Tuto Countries Hub/_countrySelection/G_Grid/ItemPrefab/countryName  label  \"France\"");
+            game.Click("AMPopupManager/Tuto Countries Hub/_countrySelection/G_Grid/ItemPrefab/button");
+            const string hubs = "AMPopupManager/Tuto Hub Selection/";
+            string screen = game.WaitFor(hubs + "G_GameObject/0/_lineName  label  \"NCE - Nice\"");
+            Assert.Contains(hubs + "G_GameObject/1/_lineName  label  \"MRS - Marseille\"", screen);
+            Assert.Single(game.RequestsTo("/1/hubtobuy/FR"));
+            game.Click(hubs + "G_GameObject/0/PurchaseButton");
+            game.Click(hubs + "_buyPopup/Action1Button");                               // confirms the purchase
+            game.WaitFor("RewardPopupManager/bigRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/TutoHub/Description\"");
+            Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
+            game.Click(Reward);
+
+            // The line: from the new hub to an airport of a country
+            WaitForStep(game, "Tuto Transition Line");
+            game.Click(Sophia);
+            WaitForStep(game, "Tuto Continents Line");
+            game.Send(PathTo(Popup("Tuto Continents Line")!), "SetContinent", "europe");
+            game.WaitFor("Tuto Countries Line/_countrySelection/G_Grid/ItemPrefab/countryName  label  \"France\"");
+            game.Click("AMPopupManager/Tuto Countries Line/_countrySelection/G_Grid/ItemPrefab/button");
+            const string lines = "AMPopupManager/Tuto Line Selection/";
+            screen = game.WaitFor(lines + "G_GameObject/0/_lineName  label  \"ORY - Paris\"");
+            Assert.Contains(lines + "G_GameObject/0/_priceLabel  label  \"360,000 :dollars:\"", screen);
+            Assert.Single(game.RequestsTo("/1/line/open/13/33"));                     // the lines of the new hub (13) to France (33)
+            game.Click(lines + "G_GameObject/0/PurchaseButton");
+            game.Click(lines + "_buyPopup/Action1Button");
+            game.WaitFor("RewardPopupManager/bigRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/TutoLine/Description\"");
+            var open = game.RequestsTo("/1/line/open").Single().Form;
+            Assert.Equal("13", open["hubId"]);
+            Assert.Equal("ORY", open["iata"]);
+            game.Click(Reward);
+
+            // The aircraft: the AM coins to deliver it (welcome step 9), then its delivery from the waiting list
+            WaitForStep(game, "Tuto Transition Aircraft");
+            Assert.Single(game.RequestsTo("/1/welcome/step9"));
+            game.Click(Sophia);
+            WaitForStep(game, "Tuto Delivery");
+            const string delivery = "LeftOverlayPanelManager/WaitingList/G_GameObject/DeliveryItem/";
+            game.WaitFor(delivery + "TitleLabel  label  \"ATR 72-600 delivered to Nice\"");
+            game.Click(delivery + "DeliverButton");
+            game.WaitFor("RewardPopupManager/bigRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/TutoAircraft/Description\"");
+            Assert.Equal("51", game.RequestsTo("/1/event/validate").Single().Form["eventId[]"]);
+            game.Click(Reward);
+
+            // The planning: the hub, the aircraft, the line, the explanation of the line's demand, the week's flights
+            WaitForStep(game, "Tuto Transition Planning");
+            game.Click(Sophia);
+            WaitForStep(game, "Tuto Planning Hub Selection");
+            game.WaitFor("Tuto Planning Hub Selection/_hubElement/hubName  label  \"NCE - Nice\"");
+            game.Click("AMPopupManager/Tuto Planning Hub Selection/_hubElement/button");
+            WaitForStep(game, "Tuto Planning Aircraft Selection");
+            game.WaitFor("Tuto Planning Aircraft Selection/_aircraftElement/_nameLabel  label  \"Sky One\"");
+            Assert.Equal("13", game.RequestsTo("/1/bfa/aircraft").Last().Query["hubId"]);   // the aircraft of the tutorial's hub
+            game.Click("AMPopupManager/Tuto Planning Aircraft Selection/_selectionButton");
+            WaitForStep(game, "Tuto Planning Line Selection");
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/planning/lines/901").Length == 1, 10f), "no planning asked");
+            game.Click("AMPopupManager/Tuto Planning Line Selection/_lineElementNextButton");
+            WaitForStep(game, "Tuto Line Explanation");
+            screen = game.WaitFor("SophiaHelp/Top/label  label  \"Popup/Tuto/LineExplanation/Demand\"");
+            Assert.Contains("Tuto Line Explanation/_startHubLabel  label  \"NCE\"", screen);
+            Assert.Contains("Tuto Line Explanation/_endHubLabel  label  \"ORY\"", screen);
+            string explanation = PathTo(Popup("Tuto Line Explanation")!);
+            game.Send(explanation, "GoToNextStep");                                      // the explanation's next buttons
+            game.WaitFor("SophiaHelp/Top/label  label  \"Popup/Tuto/LineExplanation/Aircraft\"");
+            game.Send(explanation, "GoToNextStep");
+            game.Send(explanation, "Advance");
+            WaitForStep(game, "Tuto Planning");
+            game.WaitFor("Tuto Planning/_planningWeeklyFlights/_lineAndHubLabel  label  \"NCE/ORY\"");
+            game.Click("Footer/buttonsParent/button/button");                           // the footer's auto planning button
+            game.Click("AMPopupManager/Tuto Planning/_autoPlanningPopup/_validateButton");
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/planning/add/901").Length == 1, 10f), "no planning sent");
+            Assert.Equal("302", game.RequestsTo("/1/planning/add/901").Single().Form["lineId"]);
+            game.Send(PathTo(Popup("Tuto Planning")!), "OnFlightAdded");                 // the weekly flights' event, wired in the prefab
+            game.WaitFor("SophiaHelp/Top/label  label  \"Popup/Tuto/Planning/FillPlanningExplanation\"");
+            game.Click("Footer/buttonsParent/button#2/button");                         // the footer's finish button: the next flight told
+            game.WaitFor("_nextFlightFactory/_popupPrefab(Clone)/ContentUILabel  label  \"Popup/NextFlight/Content\"");
+            game.Send("HomePopupManager/_nextFlightFactory/_popupPrefab(Clone)", "Close");   // its close button (wired in the prefab)
+
+            // The first star, then (a Pro airline) the company's name, and the end of the tutorial
+            WaitForStep(game, "Tuto First Star Reward");
+            game.WaitFor("RewardPopupManager/bigRewardPopup/ContentUILabel  label  \"Popup/Tuto/FirstStarReward/CongratulationMessage\"");
+            game.Click(Reward);
+            WaitForStep(game, "Tuto Company Name");
+            game.Type("AMPopupManager/Tuto Company Name/_nameInput", "Nice Wings");
+            game.Send(PathTo(Popup("Tuto Company Name")!), "Advance");                  // the name's validation button
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/welcome/end").Length == 1, 10f), "the tutorial's end not sent");
+            Assert.Equal("Nice Wings", game.RequestsTo("/1/welcome/step1/company").Single().Form["companyName"]);
+            Assert.True(game.Host.Until(() => AMPopupManager.instance.popupOpenList.Count == 0, 10f), "the tutorial's steps stay open:\n" + game.Show());
+            Assert.False(API_AM_Info.IsInTuto);
+            game.WaitFor("420,000 :dollars:", 15f);                                    // the home page, with the airline's news
+        }
+
+        // The hub's purchase refused by the server: its message shows, the airports stay to choose another, no reward.
+        [Fact]
+        public void J03_HubPurchaseRefused_ShowsTheServersMessageAndStaysOnTheAirports()
+        {
+            using var game = TestGame.Start("tutorial-hubrefused");
+            StartTutorial(game);
+            Time.timeScale = 4f;
+            try
+            {
+                game.WaitFor("RewardPopupManager/bigRewardPopup/ContentUILabel  label  \"Popup/Tuto/MoneyCongrats/Description\"");
+                game.Click(Reward);
+                WaitForStep(game, "Tuto Transition Hub");
+                game.Click(Sophia);
+                WaitForStep(game, "Tuto Continents Hub");
+                game.Send(PathTo(Popup("Tuto Continents Hub")!), "SetContinent", "europe");
+                game.WaitFor("Tuto Countries Hub/_countrySelection/G_Grid/ItemPrefab/countryName  label  \"France\"");
+                game.Click("AMPopupManager/Tuto Countries Hub/_countrySelection/G_Grid/ItemPrefab/button");
+                const string hubs = "AMPopupManager/Tuto Hub Selection/";
+                game.WaitFor(hubs + "G_GameObject/1/_lineName  label  \"MRS - Marseille\"");
+                game.Click(hubs + "G_GameObject/1/PurchaseButton");
+                game.Click(hubs + "_buyPopup/Action1Button");
+
+                string screen = game.WaitFor("Not enough money to buy this hub");
+                Assert.Equal("MRS", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
+                Assert.DoesNotContain("MicroPopup/RewardPopup/TutoHub/Description", screen);
+                Assert.Contains(hubs + "G_GameObject/0/PurchaseButton  button", screen);
+                Assert.Equal(TutoManager.Instance.TutoList.GetPopupStep("Tuto Hub Selection"), TutoManager.Instance._currentStep);
+            }
+            finally { Time.timeScale = 1f; }
         }
 
         [Fact]

@@ -10,6 +10,12 @@ public class CameraFade : MonoBehaviour
 	private float _duration;
 	private float _elapsed;
 
+	// The scene's overlay is the one the screens fade (API_AM_Info.camFade)
+	void Awake()
+	{
+		API_AM_Info.camFade = this;
+	}
+
 	public void SetScreenOverlayColor(Color color)
 	{
 		overlayColor = _to = color;

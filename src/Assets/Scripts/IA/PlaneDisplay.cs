@@ -1,15 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// Shows or hides the planes flying on the planisphere (the "EnablePlane" preference: 0 shows them).
+/// Shows or hides the planes flying on the planisphere, as the player chose (SettingsPlayerPrefs: the settings and the
+/// home map's aircraft button write that choice; the older "EnablePlane" key that FlightsInit.Wait reads first is
+/// written by nothing in this version).
 /// </summary>
 public class PlaneDisplay : MonoBehaviour
 {
 	public static bool activated = true;
 
-	// Applies the current state to every plane of the map.
+	// Applies the player's choice to every plane of the map.
 	public void EnablePlane()
 	{
+		activated = SettingsPlayerPrefs.EnablePlaneSettings;
 		if (FlightsInit.Flights == null)
 			return;
 		foreach (FlightHandler flight in FlightsInit.Flights)

@@ -201,6 +201,7 @@ public class LoadingHandler : MonoBehaviour
 		FadeOutLoadingScene();
 		AudioManager.Instance.StartMainTheme();
 		API_AM_Info.IsInGame = true;
+		FlightsInit.instance.InitFlights(); // the home map's planes (planning/current); once they are up, FlightsInit.Wait asks whether the luggage mini-game is open today
 
 		if (API_AM_Info.IsInTuto)
 		{

@@ -21,7 +21,7 @@ public static class ModelUtils
 		{
 			return name;
 		}
-		return maxLength <= 3 ? name.Substring(0, maxLength) : name.Substring(0, maxLength - 3) + "...";
+		return maxLength <= 3 ? name.Substring(0, System.Math.Max(0, maxLength)) : name.Substring(0, maxLength - 3) + "...";
 	}
 
 	// The aircraft's name, after its model's name when withModelName.

@@ -127,6 +127,7 @@ namespace UnityEngine
 
         internal static void Awaken(List<Component> created)
         {
+            LazyScene.ResolveRefs();   // scene references to objects made in the same pass
             foreach (var c in created)
                 if (c is MonoBehaviour mb && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) Activate(mb);
         }
@@ -326,6 +327,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.Forget();
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0f;
             Time.frameCount = 0;
+            Input.Forget();
             Time.timeScale = 1f;
             lastReal = -1;
             fixedTime = 0f;

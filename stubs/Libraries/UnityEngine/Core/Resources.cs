@@ -28,6 +28,9 @@ namespace UnityEngine
         /// the element's class name holding that component, in that order (what Unity reads from the scene file).</summary>
         public static void RegisterArray(string classAndField, params Type[] elements) => LazyScene.arrays[classAndField] = elements;
 
+        /// <summary>Stand-in only: where the scene places the objects of that name in their parent (a grid's rows laid out in the scene file).</summary>
+        public static void RegisterPosition(string name, Vector3 position) => LazyScene.positions[name] = position;
+
         /// <summary>Stand-in only: the names of the array's children, when they are not their classes' names.</summary>
         public static void RegisterArrayNames(string classAndField, string[] names) => LazyScene.arrayNames[classAndField] = names;
 
@@ -42,6 +45,12 @@ namespace UnityEngine
 
         /// <summary>Stand-in only: the components of the ready-made children that the object made for a field holds ("Class.field").</summary>
         public static void RegisterChildren(string classAndField, params Type[] components) => LazyScene.children[classAndField] = components;
+
+        /// <summary>Stand-in only: a serialized reference ("Class.field") to an existing scene object of that name (a sibling, a parent, a scene root).</summary>
+        public static void RegisterReference(string classAndField, string objectName) => LazyScene.refs[classAndField] = objectName;
+
+        /// <summary>Stand-in only: objects of that class are filled at least that many levels deep wherever they sit (deep prefabs).</summary>
+        public static void RegisterDepth(string className, int depth) => LazyScene.depths[className] = depth;
 
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

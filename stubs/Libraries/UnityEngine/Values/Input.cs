@@ -31,6 +31,7 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { lock (pressed) pressed[key] = Time.frameCount + 1; }
         public static bool GetKeyDown(KeyCode key) { lock (pressed) return pressed.TryGetValue(key, out int f) && f == Time.frameCount; }
         public static bool GetKey(KeyCode key) => GetKeyDown(key);
+        internal static void Forget() { lock (pressed) pressed.Clear(); }
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
         public static float GetAxis(string axisName) => 0f;

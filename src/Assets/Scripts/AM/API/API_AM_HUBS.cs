@@ -259,6 +259,8 @@ public class API_AM_HUBS : MonoBehaviour
 	public event OnUnfreezeDetailsFinishedHandler OnUnfreezeDetailsFinished;
 	public delegate void OnUnfreezeFinishedHandler(APIJSON.GLOBAL.BaseMessage response);
 	public event OnUnfreezeFinishedHandler OnUnfreezeFinished;
+	public delegate void OnFrozenHubFinishedHandler(APIJSON.HUBS.FrozenHub frozenHub);
+	public event OnFrozenHubFinishedHandler OnFrozenHubFinished;
 
 	public void RequestAllHubsOptimized()
 	{
@@ -320,6 +322,28 @@ public class API_AM_HUBS : MonoBehaviour
 				AM.RequestFailed("Unfreeze", response.responseMessage);
 				if (response.isUnauthorized())
 					AM.API.User.Refresh(() => RequestUnfreeze(hubId));
+			}
+		});
+	}
+
+	// A frozen hub (a subsidiary): its income, lines, strategies and staff, for the Subsidiary Details popup.
+	public void RequestFrozenHub(int hubId)
+	{
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/hub/" + hubId + "/frozen" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.HUBS.FrozenHub result = JsonUtility.FromJson<APIJSON.HUBS.FrozenHub>(response.responseMessage);
+				if (OnFrozenHubFinished != null) OnFrozenHubFinished(result);
+				AM.SendEvent("FrozenHub", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("FrozenHub", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestFrozenHub(hubId));
 			}
 		});
 	}

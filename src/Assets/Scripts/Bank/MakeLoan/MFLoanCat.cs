@@ -119,12 +119,12 @@ namespace Bank.Loan
 			var hash = new Hashtable();
 
 			hash.Add("bank", _bank);
-			hash.Add("choosedAmount", stockmarketLoan.data.requestedAmount);
-			hash.Add("interestRate", stockmarketLoan.data.rate.total);
+			hash.Add("choosedAmount", (long)stockmarketLoan.data.requestedAmount);
+			hash.Add("interestRate", (float)stockmarketLoan.data.rate.total);
 			hash.Add("durationWeek", _weekDuration);
-			hash.Add("loanCharges", stockmarketLoan.data.financialCharges);
-			hash.Add("totalCost", stockmarketLoan.data.loanTotalCost);
-			hash.Add("weeklyPayments", stockmarketLoan.data.weeklyAmount);
+			hash.Add("loanCharges", (long)stockmarketLoan.data.financialCharges);
+			hash.Add("totalCost", (long)stockmarketLoan.data.loanTotalCost);
+			hash.Add("weeklyPayments", (long)stockmarketLoan.data.weeklyAmount);
 			hash.Add("loanType", "market");
 			hash.Add("choosedSPAmount", _choosedSPAmount);
 

@@ -63,6 +63,9 @@ public class TutoManager : MonoBehaviour
 	public LineAircraftPlanning[] planningNode;
 	public string tempSecretary;
 
+	// The older steps' countries of the chosen continent, by code, for the steps after them.
+	public System.Collections.Generic.Dictionary<string, string> _countriesName = new System.Collections.Generic.Dictionary<string, string>();
+
 	public TutoList TutoList
 	{
 		get
@@ -159,6 +162,13 @@ public class TutoManager : MonoBehaviour
 		FullScreenLoader.InfiniteLoader.StaticEndLoading(0f);
 		AMPopupManager.CloseTutoPopup();
 		SetStep(_currentStep - 1);
+	}
+
+	// The older steps' way back: opens again the step that many steps before the current one.
+	public void OpenPreviousStep(int stepsBack = 1)
+	{
+		_currentStep = Mathf.Max(0, _currentStep - stepsBack - 1);
+		GoToNextSlide(true, true);
 	}
 
 	// Goes on with the named step, leaving out the steps before it.

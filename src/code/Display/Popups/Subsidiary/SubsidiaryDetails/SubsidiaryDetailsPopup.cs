@@ -39,6 +39,12 @@ public class SubsidiaryDetailsPopup : AMPopupStandard
 
 	private FrozenHub _frozenHub;
 
+	public override void InitWithParams(Hashtable hash)
+	{
+		base.InitWithParams(hash);
+		Init((FrozenHub)hash["hub"]);
+	}
+
 	public void Init(FrozenHub hub)
 	{
 		_frozenHub = hub;
@@ -87,6 +93,7 @@ public class SubsidiaryDetailsPopup : AMPopupStandard
 	{
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("hubId", _frozenHub.id);
+		hashtable.Add("hub", _frozenHub);
 		PopupOpener.HashOpenSubsidiaryDetailsRetrieveConditionsPopup(hashtable);
 	}
 }

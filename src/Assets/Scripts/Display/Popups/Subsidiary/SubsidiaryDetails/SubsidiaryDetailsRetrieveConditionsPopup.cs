@@ -59,11 +59,15 @@ public class SubsidiaryDetailsRetrieveConditionsPopup : AMPopupStandard
 
 	private UnfreezeDetails _unfreezeDetails;
 
+	private FrozenHub _frozenHub;
+
 	public override void InitWithParams(Hashtable hash)
 	{
 		base.InitWithParams(hash);
 		_hubId = (int)hash["hubId"];
 		_hub = LoadingHandler.Hubs.hubList.FirstOrDefault((Hub x) => x.id == _hubId);
+		_frozenHub = (FrozenHub)hash["hub"];
+		StartUnFreezeHubDetailsRequest();
 	}
 
 	public void UpdateTopPanel()
@@ -131,6 +135,7 @@ public class SubsidiaryDetailsRetrieveConditionsPopup : AMPopupStandard
 	{
 		Hashtable hashtable = new Hashtable();
 		hashtable.Add("viewUnfreezeDetails", _unfreezeDetails.viewUnfreezeDetails);
+		hashtable.Add("hub", _frozenHub);
 		PopupOpener.HashOpenSubsidiaryDetailsRetrieveRecapPopup(hashtable);
 	}
 }

@@ -4,8 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using I2.Loc;
 using SimpleJSON;
-using API = AM.API;
-using APIJSON = AM.APIjson;
+using static AM; // AM is the API root class
 
 public class TutoElement13 : ATutoElement
 {

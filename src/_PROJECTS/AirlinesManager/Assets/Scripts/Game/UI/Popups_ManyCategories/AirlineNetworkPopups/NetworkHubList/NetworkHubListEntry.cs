@@ -80,7 +80,25 @@ public class NetworkHubListEntry : ListElement
 
     private void SetSelectButton()
     {
-        SelectButton.AddEvent(OpenRouteList);
+        SelectButton.AddEvent(_hub.status == HubStatus.FROZEN ? (EventDelegate.Callback)OpenSubsidiaryDetails : OpenRouteList);
+    }
+
+    // A frozen hub's row opens its subsidiary's details, once the server has sent them.
+    private void OpenSubsidiaryDetails()
+    {
+        AM.API.Hubs.OnFrozenHubFinished += OnFrozenHubFinished;
+        FullScreenLoader.InfiniteLoader.StaticBeginLoading();
+        AM.API.Hubs.RequestFrozenHub(_hub.id);
+    }
+
+    private void OnFrozenHubFinished(APIJSON.HUBS.FrozenHub frozenHub)
+    {
+        AM.API.Hubs.OnFrozenHubFinished -= OnFrozenHubFinished;
+        FullScreenLoader.InfiniteLoader.StaticEndLoading();
+        if (frozenHub.status == 0)
+            ErrorPopup.DisplayErrorFromServer(frozenHub);
+        else
+            PopupOpener.HashOpenSubsidiaryDetailsPopup(new Hashtable { { "hub", frozenHub } });
     }
 
     private void OpenRouteList()

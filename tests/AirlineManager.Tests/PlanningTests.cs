@@ -1,0 +1,105 @@
+// Planning (J16): from the home page's Planning transition button to the hub, its aircraft, the line and the week's
+// flights, planned automatically (the footer's auto planning button), sent to the server, then copied to another aircraft.
+using System.Linq;
+using Xunit;
+
+namespace AirlineManager.Tests
+{
+    public class PlanningTests
+    {
+        const string Week = "AMPopupManager/Planning Weekly Flights/_planningWeeklyFlights/";
+
+        // The Planning transition button, the first hub, the aircraft of that row, the latest line (CDG - NCE): its week
+        static void OpenTheWeekOfNice(TestGame game, int aircraftRow)
+        {
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Planning");
+            game.Wait(1f);
+            game.Click(game.PathOf("PlanningCat/PlannifierVolsButton"));
+            game.WaitFor("ItemPrefab/hubName  label  \"CDG - Paris\"");
+            game.Click(game.PathOf("ItemPrefab/button"));
+            game.WaitFor("AMPopupManager/Planning Aircraft Selection/G_GameObject/1/_nameLabel");
+            game.Click("AMPopupManager/Planning Aircraft Selection/G_GameObject/" + aircraftRow);
+            game.WaitFor("AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/0/_airportNameLabel  label  \"Nice Cote d'Azur\"");
+            game.Send("AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/0", "OpenPlanning");   // the line's button, as its prefab wires it
+            game.WaitFor(Week + "_lineAndHubLabel  label  \"CDG - NCE\"");
+        }
+
+        [Fact]
+        public void J16_PlanAWeek_HubAircraftLineThenAutoPlanningAsTheDemandAllowsThenCopyToAnotherAircraft()
+        {
+            using var game = NetworkTests.LoggedIn("planning");
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Planning");
+            game.Wait(1f);
+            game.Click(game.PathOf("PlanningCat/PlannifierVolsButton"));
+            string screen = game.WaitFor("ItemPrefab/hubName  label  \"CDG - Paris\"");
+            Assert.Contains("ItemPrefab/tax  label  \"1,250 :dollars: BaseTranslation/PerFlight\"", screen);
+            game.Click(game.PathOf("ItemPrefab/button"));
+
+            const string aircraft = "AMPopupManager/Planning Aircraft Selection/G_GameObject/";
+            screen = game.WaitFor(aircraft + "1/_nameLabel  label  \"Green Three\"");
+            Assert.Contains(aircraft + "0/_seatsLabel  label  \"70 / 4 / 0\"", screen);
+            Assert.Equal("11", game.RequestsTo("/1/bfa/aircraft").Last().Query["hubId"]);   // the hub's aircraft only
+            game.Click(aircraft + "0");
+
+            const string lines = "AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/";
+            screen = game.WaitFor(lines + "0/_airportNameLabel  label  \"Nice Cote d'Azur\"");   // the latest line first
+            Assert.Contains(lines + "1/_seatsInfoLabel  label  \"[00F616]900[-]/[00F616]60[-]/[00F616]10[-]\"", screen);   // today's (Thursday) remaining demand
+            Assert.Single(game.RequestsTo("/1/planning/lines/101"));
+            game.Send(lines + "0", "OpenPlanning");   // the line's button, as its prefab wires it
+
+            const string week = "AMPopupManager/Planning Weekly Flights/_planningWeeklyFlights/";
+            screen = game.WaitFor(week + "_lineAndHubLabel  label  \"CDG - NCE\"");
+            Assert.Contains(week + "_aircraftSeatsLabel  label  \"74 (70, 4, 0)\"", screen);
+            Assert.Contains(week + "PlanningFlight#1/_nameLabel  label  \"CDG - LYS\"", screen);   // the flight already planned
+            game.Click("Footer/buttonsParent/button/button");   // the footer's auto planning button
+            game.Click("AMPopupManager/Planning Weekly Flights/_autoPlanningPopup/_validateButton");
+
+            // 300 economy seats a day are two round trips of 70 seats; Saturday's 100 are not enough: the popup says so
+            screen = game.WaitFor("AMPopupManager/Planning Weekly Flights/_postAutoPlanningInfoPopup/ContentUILabel  label  \"Popup/PlanningWeeklyFlightsPopup/PostAutoPlanningInfoPopup/Content1\\n\\n\"");
+            Assert.Equal(12, screen.Split('\n').Count(l => l.Contains("/_nameLabel  label  \"CDG - NCE\"")));
+            var form = game.RequestsTo("/1/planning/add/101").Single().Form;
+            Assert.Equal("22", form["lineId"]);
+            Assert.Equal("523800", form["takeOffTime[]"]);   // the last one: Sunday 01:30
+
+            // then the week is copied to the hub's other aircraft: it is ticked, the warning names it, confirming sends it
+            game.Click("Footer/buttonsParent/button#1/button");   // the footer's copy button
+            const string copy = "AMPopupManager/Planning Copy/";
+            screen = game.WaitFor(copy + "G_GameObject/0/_nameLabel  label  \"Green Three\"");   // not the aircraft copied from
+            Assert.Contains(copy + "_hubLabel  label  \"CDG\"", screen);
+            game.Click(copy + "G_GameObject/0/_selectToggle");
+            game.Click(copy + "_confirmButton");
+            game.WaitFor(copy + "_planningChangeWarningPopup/ContentLabel  label  \"Popup/PlanningCopy/ChangeWarning\\nGreen Three\"");
+            game.Click(copy + "_planningChangeWarningPopup/Action1Button");
+            for (int i = 0; i < 20 && game.RequestsTo("/1/planning/setMany").Length == 0; i++) game.Wait(0.1f);
+            Assert.Equal("{\"aircrafts\":[{\"id\":103,\"routes\":[{\"id\":21,\"tots\":[28800]},{\"id\":22,\"tots\":[0,5400,86400,91800,172800,178200,259200,264600,345600,351000,518400,523800]}]}]}",
+                game.RequestsTo("/1/planning/setMany").Single().Form["planning"]);
+        }
+
+        [Fact]
+        public void J16_RefusedAutoPlanning_TakesItsFlightsOffTheWeekAndDeletingAllEmptiesIt()
+        {
+            using var game = NetworkTests.LoggedIn("planning");
+            OpenTheWeekOfNice(game, 1);   // Green Three, whose new flights the server refuses
+            game.Click("Footer/buttonsParent/button/button");   // auto planning
+            game.Click("AMPopupManager/Planning Weekly Flights/_autoPlanningPopup/_validateButton");
+
+            game.WaitFor("InGameNotifHandler/FailObject  label  \"InGameNotification/PLANNING_AUTOPLANNING/Failed\"");
+            game.Wait(0.5f);   // the flights go a few a frame
+            string[] screen = game.Show().Split('\n');
+            Assert.DoesNotContain(screen, l => l.StartsWith(Week) && l.Contains("_nameLabel  label  \"CDG - NCE\""));
+            Assert.Contains(Week + "PlanningFlight#1/_nameLabel  label  \"CDG - LYS\"", screen);   // the week's own flight stays
+            Assert.Equal("22", game.RequestsTo("/1/planning/add/103").Single().Form["lineId"]);
+
+            game.Click("Footer/buttonsParent/button#2/button");   // delete the week, once confirmed
+            game.Click("AMPopupManager/Planning Weekly Flights/_deletePlanningPopup/Action1Button");
+            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_DELETE_PLANNING/Success\"");
+            Assert.Single(game.RequestsTo("/1/planning/delete/103"));
+            game.Wait(0.2f);
+            Assert.DoesNotContain(Week + "PlanningFlight#1/", game.Show());
+
+            game.Click("Footer/buttonsParent/button#3/button");   // the footer's finish button: back home, the next flight told
+            string home = game.WaitFor("_nextFlightFactory/_popupPrefab(Clone)/ContentUILabel  label  \"Popup/NextFlight/NoFlight\"");
+            Assert.DoesNotContain("AMPopupManager/Planning Weekly Flights/", home);
+        }
+    }
+}
