@@ -197,6 +197,22 @@ namespace AirlineManager.Tests
             Assert.Contains(details + "ACheckPriceLabel  label  \"BaseTranslation/CheckA: 150,000 :dollars:\"", screen);
             Assert.Single(game.RequestsTo("/1/aircraft/101"));
 
+            // its flights button: the aircraft's flights of its in-game day (2026-12-10 12:00 UTC), first page, one row each
+            game.Click(details + "AircraftFlightButton");
+            const string flights = "AMPopupManager/Vols Aircraft/";
+            string list = game.WaitFor(flights + "grid/1/planeName  label  \"LHR - CDG\"");
+            Assert.Contains(flights + "aircraftName  label  \"Blue One\"", list);
+            Assert.Contains(flights + "grid/0/planeName  label  \"CDG - LHR\"", list);
+            Assert.Contains(flights + "grid/0/departure  label  \"08:15\"", list);
+            Assert.Contains(flights + "grid/0/payload  label  \"72 PAX\"", list);                     // 68 eco + 4 business carried
+            Assert.Contains(flights + "grid/0/result  label  \"14 200$\"", list);
+            Assert.Contains(flights + "grid/1/planningButton  button  (disabled)", list);             // a flight still to come
+            Assert.Contains(flights + "benefits  label  \"23 500$\"", list);
+            Assert.Single(game.RequestsTo("/1/aircraft/101/flights/1796904000/1"));
+            game.Key("Escape");
+            game.Wait(0.5f);
+            Assert.DoesNotContain(flights, game.Show());                                               // back to the details
+
             game.Click(details + "ACheckButton");
             game.Click(game.PathOf("_popupPrefab(Clone)/Action1Button"));   // the check's confirmation
             string overlay = game.WaitFor("deliveryOverlay/TitleLabel  label  \"BaseTranslation/CheckA\"");
