@@ -8,18 +8,10 @@ namespace AirlineManager.Tests
     {
         const string Deliveries = "LeftOverlayPanelManager/WaitingList/G_GameObject/";
 
-        static TestGame LogIn()
-        {
-            var game = TestGame.Start("account");
-            game.LogIn("ada@example.com", "secret1");
-            game.WaitFor("420,000 :dollars:");
-            return game;
-        }
-
         [Fact]
         public void J39_WaitingList_ListsTheEventsAndDeliversAFinishedOne()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             game.Click("WaitingListButton");
             string screen = game.WaitFor("IATA training: pilots");
             Assert.Contains(Deliveries + "DeliveryItem/TitleLabel  label  \"A320 delivered to Paris\"", screen);
@@ -36,7 +28,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J39_DeliveringEarlyWithoutEnoughAmCoins_OpensTheMissingResourcesPopupAndSendsNothing()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             game.Click("WaitingListButton");
             game.WaitFor("IATA training: pilots");
 
@@ -48,7 +40,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J40_Settings_OpensOnTheGameSettingsAndAsksBeforeLoggingOut()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             game.Click("SettingsButton");
             string screen = game.WaitFor("Options/GameSettings/_musicCheckbox/_toggleButton");
             Assert.Contains("Options/_logoutButton  button", screen);
@@ -65,7 +57,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J44_SettingsHelp_OpensTheHelpVideoPageWithTheLanguageAndTheAccountsToken()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             game.Click("SettingsButton");
             game.WaitFor("Options/GameSettings/_helpButton");
 
@@ -78,7 +70,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J43_AfterABigWheelWin_ClosingTheWheelAsksWhetherThePlayerLikesTheGameThenToRateIt()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // the games menu's wheel button
             game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");
             game.Send("AMPopupManager/TC Wheel", "Play");
@@ -104,7 +96,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J40_SettingsLanguage_SwitchesTheGamesLanguageAndTellsTheServer()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             game.Click("SettingsButton");
             game.WaitFor("Options/GameSettings/French/Selector/_selectButton  button");
 
@@ -123,7 +115,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J40_Sponsorship_ShowsThePlayersCodeRefusesAnEmptySponsorCodeAndSendsAGivenOne()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             const string sponsorship = "AMPopupManager/Sponsorship/";
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => AMPopupManager.instance.OpenPopup("Sponsorship", true));   // the shop's gift category's sponsorship button
             game.WaitFor(sponsorship + "promoCodeLabel  label  \"ADA-7Q2\"");   // the code the player gives friends
@@ -143,7 +135,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J40_CouponCode_FromTheWordOfTheDaysLink_IsSentAndTheServersAnswerShown()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             int resources = game.RequestsTo("/1/airline/ressources").Length;
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PromoCodeHandlerFromScheme.UsePromoCode("PILOT50"));   // a word of the day's "code=PILOT50" link
             game.WaitFor("PromoCodeHandlerFromScheme/InfoText  label  \"Code accepted\"");
@@ -154,7 +146,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J44_PopupHeadersInfo_ShowsTheHelpPanelWhichLeadsToMoreHelpAndToABugReportMail()
         {
-            using var game = LogIn();
+            using var game = TestGame.AtHome("account");
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // any popup: its header has the info button
             game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");
 

@@ -11,9 +11,7 @@ namespace AirlineManager.Tests
         // Logs in, then opens the Administration category as the home page's transition button does (TransitionPopupButton).
         static TestGame AtAdministration()
         {
-            var game = TestGame.Start("company");
-            game.LogIn("ada@example.com", "secret1");
-            game.WaitFor("420,000 :dollars:");
+            var game = TestGame.AtHome("company");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
             game.WaitFor(Administration + "RechercheButton");
             return game;

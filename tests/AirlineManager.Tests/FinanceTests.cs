@@ -11,7 +11,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J17_Banks_ListsEachBanksRateAndLoansAvailable()
         {
-            using var game = NetworkTests.LoggedIn("finance");
+            using var game = TestGame.AtHome("finance");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
             game.Wait(1f);
             game.Click(game.PathOf("FinanceButton"));
@@ -43,7 +43,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J17_ExpressLoan_AskingMoreThanTheBankLendsIsCutToItsMaximumThenTaken()
         {
-            using var game = NetworkTests.LoggedIn("finance");
+            using var game = TestGame.AtHome("finance");
             OpenRichBank(game);
             game.Click("AMPopupManager/Bank Detail/ExpressLoanButton");
             const string loan = "AMPopupManager/Bank Emprunt/ExpressLoanCat/";
@@ -76,7 +76,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J17_LoanList_ALoanTooRecentCannotBeRepaidAnOlderOneIsPartlyRepaid()
         {
-            using var game = NetworkTests.LoggedIn("finance");
+            using var game = TestGame.AtHome("finance");
             OpenRichBank(game);
             game.Click("AMPopupManager/Bank Detail/ExpressLoanListButton");
             string screen = game.WaitFor("RepayAmountLabel  label  \"5,155,000 :dollars:\"");
@@ -116,7 +116,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J18_FinancialSummary_ShowsTheServersSummaryAndSendsTheTaxPaymentChoice()
         {
-            using var game = NetworkTests.LoggedIn("finance");
+            using var game = TestGame.AtHome("finance");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");   // the home page's menu button
             game.Wait(1f);
             game.Click(game.PathOf("FinanceButton"));

@@ -19,7 +19,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J34_MaintenanceBook_ShowsTheCostOfTheLastRepairFromTheServer()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
 
             game.WaitFor("Carnet Maintenance/_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
@@ -29,7 +29,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J34_RefusedMaintenanceBook_ShowsTheServersMessageAndNoFigures()
         {
-            using var game = NetworkTests.LoggedIn("fleet-refused");
+            using var game = TestGame.AtHome("fleet-refused");
             OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
 
             game.WaitFor("The maintenance book is closed for the night");
@@ -40,7 +40,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J34_AutomaticMaintenance_ShowsEachHaulsWearThresholdAndSendsTheChoice()
         {
-            using var game = NetworkTests.LoggedIn("fleet-amplus");
+            using var game = TestGame.AtHome("fleet-amplus");
             OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
             game.WaitFor("_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
             game.Send("AMPopupManager/Carnet Maintenance", "OpenAutomaticMaintenance");   // the book's button (AM+ only)
@@ -62,7 +62,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J33_LiveryMarket_ListsTheLiveriesOfTheOwnedModelsAndBuysOne()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "GestionLivreesButton");
             game.Click(game.PathOf("LiveryManagerCat/LiveryMarketButton"));
 
@@ -84,7 +84,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J33_ApplyLivery_ListsTheAircraftOfItsModelAndAppliesItToTheChosenOne()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "GestionLivreesButton");
             game.Click(game.PathOf("LiveryManagerCat/LiveryMarketButton"));
             string market = game.WaitFor("G_GameObject#1/2/_name  label  \"ATR 72-600 /\\nATR 72-600 - Classic\"");
@@ -110,7 +110,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J33_LiverySalesHistory_ShowsTheSoldLiveriesAndTheRewardGate()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "GestionLivreesButton");
             game.Click(game.PathOf("LiveryManagerCat/SalesHistoryButton"));
 
@@ -126,7 +126,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J09_FollowFlights_TheMapFliesTheServersPlanesATapShowsOnesFlightAndTheDailyFlightsNameTheLongOnes()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
 
             // The home map: one plane per aircraft of the server's current flights (GET planning/current), on its route
             var particles = new UnityEngine.ParticleSystem.Particle[4];
@@ -157,7 +157,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J08_EmptyFleet_ShowsTheNoAircraftMessageWhoseButtonLeadsToThePurchase()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");
 
             string screen = game.WaitFor("_noPlanePopup/desc  label  \"Popup/PopupListeAvions/NoPlanes/Desc\"");
@@ -169,7 +169,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J08_MyAircraft_ListsTheOwnedAircraftWithTheirModelFromTheModelsCache()
         {
-            using var game = NetworkTests.LoggedIn("fleet-owned");
+            using var game = TestGame.AtHome("fleet-owned");
             OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");
 
             const string row = "Aircrafts List/AircraftListModeData/G_GameObject/0/";
@@ -186,7 +186,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J08_AircraftDetails_ShowsTheServersReportAndSendsTheACheck()
         {
-            using var game = NetworkTests.LoggedIn("fleet-owned");
+            using var game = TestGame.AtHome("fleet-owned");
             string screen = OpenFirstAircraftsDetails(game);
 
             const string details = "AMPopupManager/Aircraft Details/";
@@ -231,7 +231,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J08_SellAircraft_SendsTheAircraftAndShowsTheReward()
         {
-            using var game = NetworkTests.LoggedIn("fleet-owned");
+            using var game = TestGame.AtHome("fleet-owned");
             OpenFirstAircraftsDetails(game);
             game.Click("AMPopupManager/Aircraft Details/SellOrGiveBackButton");
             game.WaitFor("ContentUILabel  label  \"MicroPopup/AircraftDetail/Sell/Content\"");
@@ -245,7 +245,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J08_SellingAnAircraftInFlight_ShowsTheInFlightMessageAndKeepsTheDetails()
         {
-            using var game = NetworkTests.LoggedIn("fleet-inflight");
+            using var game = TestGame.AtHome("fleet-inflight");
             OpenFirstAircraftsDetails(game);
             game.Click("AMPopupManager/Aircraft Details/SellOrGiveBackButton");
             game.Click(game.PathOf("_popupPrefab(Clone)/Action1Button"));
@@ -260,7 +260,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J08_ReconfigureAircraft_SendsTheNewSeatsAndNameThenShowsTheDetailsAgain()
         {
-            using var game = NetworkTests.LoggedIn("fleet-owned");
+            using var game = TestGame.AtHome("fleet-owned");
             OpenFirstAircraftsDetails(game);
             game.Click("AMPopupManager/Aircraft Details/ConfigurationOrRentDurationButton");
 
@@ -286,7 +286,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J08_ExtendLease_SendsTheFirstStepsDaysThenShowsTheDetailsAgain()
         {
-            using var game = NetworkTests.LoggedIn("fleet-owned");
+            using var game = TestGame.AtHome("fleet-owned");
             // the leased list's detail button (the footer's switch to that list is scene data the host does not give)
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenAircraftDetails(new System.Collections.Hashtable { { "id", 102 } }, false, false, true, false));
             game.WaitFor("Aircraft Details/NameLabel  label  \"De Havilland Dash 8-400 / Red Two\"");
@@ -306,7 +306,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J06_BuyAircraft_ListsTheModelsConfiguresTwoPicksALiveryAndSendsThePurchase()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "AchatAvionButton");
             game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
 
@@ -365,7 +365,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J06_MoreAircraftThanTheCashAllows_CapsTheNumberAndTheDiscountAndSendsNoPurchase()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "AchatAvionButton");
             game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
             game.WaitFor("0/PriceLabel  label  \"24,500,000:dollars:\"");
@@ -389,7 +389,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J07_LeaseAircraft_SendsTheOfferTheNameTheWeeksAndTheHubThenShowsTheDelivery()
         {
-            using var game = NetworkTests.LoggedIn("fleet");
+            using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "LocationAvionButton");
             game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
 

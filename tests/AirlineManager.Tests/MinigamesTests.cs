@@ -19,7 +19,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J36_SlotMachine_ShowsTheServersRulesAndPlaysATicket()
         {
-            using var game = NetworkTests.LoggedIn("minigames");
+            using var game = TestGame.AtHome("minigames");
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenSlotCockpit(false, false));   // JeuxCat's slot machine button
 
             game.WaitFor("Slot Cockpit/_remainingGames  label  \"12/20\"");            // games left today / per day
@@ -43,7 +43,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J36_SlotMachine_WithoutTickets_OffersTicketsAndDoesNotPlay()
         {
-            using var game = NetworkTests.LoggedIn("minigames-notickets");
+            using var game = TestGame.AtHome("minigames-notickets");
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenSlotCockpit(false, false));
             game.WaitFor("Slot Cockpit/_remainingGames  label  \"12/20\"");
 
@@ -56,7 +56,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J35_Bob_ShowsTheFreeGameAndStartsItOnTheServer()
         {
-            using var game = NetworkTests.LoggedIn("minigames");
+            using var game = TestGame.AtHome("minigames");
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenBobIntro(false, false));   // JeuxCat's maintenance game button
 
             game.WaitFor("Bob Intro/_description  label  \"GameMaintenance/IntroPopup/Description\"");   // the free game's text
@@ -72,7 +72,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J37_TCWheel_ShowsTheServersWheelAndSpinsIt()
         {
-            using var game = NetworkTests.LoggedIn("minigames");
+            using var game = TestGame.AtHome("minigames");
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // JeuxCat's travel-cards wheel button
 
             game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");                        // the rules' winnings on the wheel
@@ -100,7 +100,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J38_Luggage_OpenToday_LaunchesTheLuggageSceneAndShowsTheServersGain()
         {
-            using var game = NetworkTests.LoggedIn("minigames");
+            using var game = TestGame.AtHome("minigames");
             Assert.True(game.Host.Until(() => GameCreator.isAvailable, 10f));          // asked once the home page is up
             Assert.Single(game.RequestsTo("/1/minigame/available"));
             OpenShopGifts(game);
@@ -118,7 +118,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J38_Luggage_ClosedToday_TheShopsButtonLaunchesNothing()
         {
-            using var game = NetworkTests.LoggedIn("minigames-noluggage");
+            using var game = TestGame.AtHome("minigames-noluggage");
             game.Host.Until(() => game.RequestsTo("/1/minigame/available").Length > 0, 10f);
             game.Wait(1f);
             OpenShopGifts(game);

@@ -8,15 +8,6 @@ namespace AirlineManager.Tests
     public class NetworkTests
     {
 
-        // Signs in with the start data's account and waits for the home page.
-        internal static TestGame LoggedIn(string data)
-        {
-            var game = TestGame.Start(data);
-            game.LogIn("Ada@Example.com", "secret1");
-            game.WaitFor("420,000 :dollars:");
-            return game;
-        }
-
         // The game's own call behind the menu button that opens the screen (the menu categories that hold those buttons
         // are scene data the host does not give yet).
         internal static void OpenPopupAsItsButtonDoes(TestGame game, System.Action open)
@@ -45,7 +36,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J10_BuyAHub_ChoosesContinentCountryAndAirportAndBuysIt()
         {
-            using var game = LoggedIn("network");
+            using var game = TestGame.AtHome("network");
             string screen = OpenFranceHubsToBuy(game);
             Assert.Contains(HubSelection + "/G_GameObject/0/_lineName  label  \"NCE - Nice\"", screen);
             Assert.Contains(HubSelection + "/G_GameObject/0/_priceLabel  label  \"1,500,000 :dollars:\"", screen);
@@ -67,7 +58,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J10_BuyAHub_InACountryWhoseHubsAreAllBought_SaysSoInsteadOfAList()
         {
-            using var game = LoggedIn("network");
+            using var game = TestGame.AtHome("network");
             OpenFranceHubsToBuy(game);
             game.Key("Escape");   // back to the countries
             game.Wait(1f);
@@ -81,7 +72,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J15_ExternalAudit_OfAHubToBuyShowsItsTaxAndDemand()
         {
-            using var game = LoggedIn("network");
+            using var game = TestGame.AtHome("network");
             string screen = OpenFranceHubsToBuy(game);
             Assert.Contains(HubSelection + "/G_GameObject/0/_auditPrice  label  \"BaseTranslation/Audit\\n25,000 :dollars:\"", screen);
 
@@ -94,7 +85,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J11_HubList_ListsTheHubsAndSellsOneMovingItsAircraftToAnother()
         {
-            using var game = LoggedIn("network");
+            using var game = TestGame.AtHome("network");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");   // the home page's network menu button
             game.Wait(1f);
             game.Click(game.PathOf("GestionReseauButton"));
@@ -131,7 +122,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J12_Subsidiary_ShowsTheFrozenHubAndRetrievesIt()
         {
-            using var game = LoggedIn("network-subsidiary");
+            using var game = TestGame.AtHome("network-subsidiary");
             string screen = OpenSubsidiary(game, 1);
             Assert.Contains(Subsidiary + "/_iataCode  label  \"FRA - Frankfurt\"", screen);
             Assert.Contains(Subsidiary + "/_aircraftCount  label  \"4\"", screen);
@@ -163,7 +154,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J12_Subsidiary_WhoseRetrievalCostsMoreThanTheCashCannotGoOn()
         {
-            using var game = LoggedIn("network-subsidiary");
+            using var game = TestGame.AtHome("network-subsidiary");
             OpenSubsidiary(game, 2);
             game.Send(Subsidiary, "GoToRecuperation");
             game.WaitFor("Retrieve Conditions/_retrieveCostDetail/_detailLabel  label  \"12,500,000 :dollars: / 20,000,000 :dollars:\"");
@@ -175,7 +166,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J13_OpenALine_FromAHubToAnAirportOfACountry()
         {
-            using var game = LoggedIn("network");
+            using var game = TestGame.AtHome("network");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
             game.Wait(1f);
             game.Click(game.PathOf("CreationLigneButton"));
@@ -212,7 +203,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J14_LineDetails_ShowsTheRouteAndAsksTheServerForTheLine()
         {
-            using var game = LoggedIn("network");
+            using var game = TestGame.AtHome("network");
             // What a row of the route list holds (NetworkRouteListEntry.SetLineDetails): the route and its hub.
             var route = UnityEngine.JsonUtility.FromJson<APIJSON.BFA_LINE.Route>(
                 "{\"id\":301,\"distance\":465,\"ca\":250000,\"benefits\":80000,\"performance\":1," +

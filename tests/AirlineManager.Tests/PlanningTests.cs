@@ -27,7 +27,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J16_PlanAWeek_HubAircraftLineThenAutoPlanningAsTheDemandAllowsThenCopyToAnotherAircraft()
         {
-            using var game = NetworkTests.LoggedIn("planning");
+            using var game = TestGame.AtHome("planning");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Planning");
             game.Wait(1f);
             game.Click(game.PathOf("PlanningCat/PlannifierVolsButton"));
@@ -78,7 +78,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J16_RefusedAutoPlanning_TakesItsFlightsOffTheWeekAndDeletingAllEmptiesIt()
         {
-            using var game = NetworkTests.LoggedIn("planning");
+            using var game = TestGame.AtHome("planning");
             OpenTheWeekOfNice(game, 1);   // Green Three, whose new flights the server refuses
             game.Click("Footer/buttonsParent/button/button");   // auto planning
             game.Click("AMPopupManager/Planning Weekly Flights/_autoPlanningPopup/_validateButton");

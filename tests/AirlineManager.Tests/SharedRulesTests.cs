@@ -11,19 +11,10 @@ namespace AirlineManager.Tests
     public class SharedRulesTests
     {
 
-        // Logs in like StartTests and waits for the home page
-        static TestGame StartAtHome()
-        {
-            var game = TestGame.Start("rules");
-            game.LogIn("Ada@Example.com", "secret1");
-            game.WaitFor("420,000 :dollars:");
-            return game;
-        }
-
         [Fact]
         public void ExpiredToken_IsRefreshedAndTheRequestReplayedOnTheRefreshedServer()
         {
-            using var game = StartAtHome();
+            using var game = TestGame.AtHome("rules");
             APIJSON.RANKINGTYCOONSEASON.RankingResult? result = null;
             AM.API.RankingTycoonSeason.OnRankingTycoonSeasonFinished += r => result = r;
 
@@ -44,7 +35,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void ErrorAnswer_ReachesTheFailureEvents_AndTheErrorPopupsRetryReplaysTheRequest()
         {
-            using var game = StartAtHome();
+            using var game = TestGame.AtHome("rules");
             int badConnections = 0, failures = 0;
             void OnBad() => badConnections++;
             void OnFailed() => failures++;
@@ -77,7 +68,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void UnansweredRequest_IsSentOnceMoreAfterTheTimeout_ThenFails()
         {
-            using var game = StartAtHome();
+            using var game = TestGame.AtHome("rules");
             game.Wait(2f);   // the home page's own requests are answered
             // a game server that takes requests and never answers (the stand-in always answers at once): it keeps each
             // connection open and notes the request line
@@ -129,7 +120,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void BackKey_ClosesTheOpenPopupFirst_ThenTheHomePageAsksToQuit()
         {
-            using var game = StartAtHome();
+            using var game = TestGame.AtHome("rules");
             const string QuitQuestion = "MenuRoot/ConfirmationPopup/Close/Content";
             // the back key closes the open popups one by one, then asks to quit
             for (int i = 0; i < 3 && !game.Show().Contains(QuitQuestion); i++)

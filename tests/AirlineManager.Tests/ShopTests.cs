@@ -13,7 +13,7 @@ namespace AirlineManager.Tests
         // The home page's shop button (ShopPopupButton) with the category its scene gives it
         static TestGame OpenShop(string data, string category)
         {
-            var game = NetworkTests.LoggedIn(data);
+            var game = TestGame.AtHome(data);
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenShopPopup(new Hashtable { { "catName", category } }));
             return game;
         }

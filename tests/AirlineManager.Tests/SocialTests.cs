@@ -11,18 +11,11 @@ namespace AirlineManager.Tests
         const string MailBadge = "MailNotificationBadge/BadgeCountLabel  label  ";
         const string GazetteBadge = "GazetteNotificationBadge/BadgeCountLabel  label  ";
 
-        static void LogIn(TestGame game)
-        {
-            game.LogIn("ada@example.com", "secret1");
-            game.WaitFor("420,000 :dollars:");
-        }
-
         // The profile overlay's tabs are buttons that the scene wires to Profile.OpenRanking / OpenRankingTycoon: sent here.
         [Fact]
         public void J22_Ranking_ListsTheAirlinesAndOpensACompetitorsProfile()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
             game.Click("ProfileButton");
             game.WaitFor("Profile/MyProfile/companyName  label  \"Sky Test Air\"");
 
@@ -45,8 +38,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J23_TycoonRanking_ListsTheSeasonsAndASeasonsRankingWithItsRewards()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
             game.Click("ProfileButton");
 
             game.Send("Profile", "OpenRankingTycoon");
@@ -75,8 +67,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J24_Profiles_ShowMineAndAnotherAndReportIt()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
 
             game.Click("ProfileButton");
 
@@ -120,8 +111,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J24_ReportRefused_ShowsTheServersReasonAndKeepsTheReportButton()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
             game.Click("ProfileButton");
             game.Send("Profile", "OpenRanking");
             game.WaitFor("Profile/Ranking/G_GameObject/1/_name  label  \"Aurora Jet\"");
@@ -142,8 +132,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J41_Notification_ShowsTheUnreadCountsAndTheWordOfTheDay()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
 
             game.WaitFor("Fuel prices fall by 12% this week");   // the word of the day in the reconnection popup
             string screen = game.WaitFor(MailBadge + "\"4\"");
@@ -157,8 +146,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J27_AllianceButton_RefreshesTheUnreadAllianceNews()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
             game.WaitFor(AllianceBadge + "\"2\"");
 
             game.Click("AllianceButton");
@@ -170,8 +158,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J27_AllNewsRead_HidesTheAllianceBadge()
         {
-            using var game = TestGame.Start("social-read");
-            LogIn(game);
+            using var game = TestGame.AtHome("social-read");
             game.WaitFor(AllianceBadge + "\"2\"");
             var badge = game.Host.Find("AllianceNotificationBadge/BadgeSpriteObject")!;
             Assert.True(badge.activeSelf);
@@ -184,8 +171,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J25_MailboxButton_ListsTheSentMessagesFromTheServer()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
 
             game.Click("MailboxButton");
 
@@ -199,8 +185,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J26_GazetteButton_ShowsTheHeadlinesFromTheServer()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
 
             game.Click("GazetteButton");
 
@@ -212,8 +197,7 @@ namespace AirlineManager.Tests
         [Fact]
         public void J26_NewArticle_IsFetchedClearsTheBadgeAndTakesTheReaction()
         {
-            using var game = TestGame.Start("social");
-            LogIn(game);
+            using var game = TestGame.AtHome("social");
             game.WaitFor(GazetteBadge + "\"!\"");
             game.Click("GazetteButton");
             game.Click("GazetteManager/_newSelector");

@@ -97,6 +97,15 @@ namespace AirlineManager.Tests
         }
 
         /// <summary>The requests received for a path (e.g. "/oauth/v2").</summary>
+        // Starts the game on that data, logs in with the start data's account and waits for the home page (its cash).
+        public static TestGame AtHome(string dataName)
+        {
+            var game = Start(dataName);
+            game.LogIn();
+            game.WaitFor("420,000 :dollars:");
+            return game;
+        }
+
         public GameServer.Request[] RequestsTo(string path) => Requests.Where(r => r.Path == path).ToArray();
 
         public void Dispose()
