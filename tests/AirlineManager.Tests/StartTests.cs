@@ -65,6 +65,21 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J01_NewTycoonCompany_RegistersOnTheTycoonServer()
+        {
+            using var game = TestGame.Start("start");
+            game.WaitFor("_newCompanyButton");
+            game.Click(game.PathOf("_newCompanyButton"));
+            game.WaitFor("_tycoonButton");
+            game.Click(game.PathOf("_tycoonButton"));
+
+            game.WaitFor("420,000 :dollars:");
+            string data = EncryptStringSample.StringCipher.DecryptRJ256(game.RequestsTo("/register").Single().Form["data"], "REGISTER_DATA_KEY_PLACEHOLDER");
+            Assert.Contains("\"gameServerId\":2", data);   // prod_tycoon_amazon in the server list
+            Assert.Single(game.RequestsTo("/oauth/token"), r => r.Method == "POST");
+        }
+
+        [Fact]
         public void J01_RefusedLogin_ShowsTheServersErrorOnTheLaunchScreen()
         {
             using var game = TestGame.Start("start-refused");

@@ -157,20 +157,21 @@ public class API_AM_USER : MonoBehaviour
 			}
 			API_AM_Info._AM_API_Init = true;
 				
-			SQLiteAPIData data = new SQLiteAPIData("key", "login");
+			string speed = API_AM_Info.IsSpeed ? "Speed" : "";
+			SQLiteAPIData data = new SQLiteAPIData("key", "login" + speed);
 			SQLiteAPIData data2 = new SQLiteAPIData("value", passedParams["login"].ToString());
-			if (DatabaseHandler.database.SelectAllFromTable(DatabaseHandler._PARAMS, "key = 'login'").Count == 0)
+			if (DatabaseHandler.database.SelectAllFromTable(DatabaseHandler._PARAMS, "key = 'login" + speed + "'").Count == 0)
 			{
 				DatabaseHandler.database.InsertValues(DatabaseHandler._PARAMS, new List<SQLiteAPIData> { data, data2 });
-				SQLiteAPIData data3 = new SQLiteAPIData("key", "password");
+				SQLiteAPIData data3 = new SQLiteAPIData("key", "password" + speed);
 				SQLiteAPIData data4 = new SQLiteAPIData("value", passedParams["password"].ToString());
 				DatabaseHandler.database.InsertValues(DatabaseHandler._PARAMS, new List<SQLiteAPIData> { data3, data4 });
 			}
 			else
 			{
-				DatabaseHandler.database.UpdateTable(DatabaseHandler._PARAMS, new List<SQLiteAPIData> { data2 }, "key = 'login'");
+				DatabaseHandler.database.UpdateTable(DatabaseHandler._PARAMS, new List<SQLiteAPIData> { data2 }, "key = 'login" + speed + "'");
 				SQLiteAPIData data4 = new SQLiteAPIData("value", passedParams["password"].ToString());
-				DatabaseHandler.database.UpdateTable(DatabaseHandler._PARAMS, new List<SQLiteAPIData> { data4 }, "key = 'password'");
+				DatabaseHandler.database.UpdateTable(DatabaseHandler._PARAMS, new List<SQLiteAPIData> { data4 }, "key = 'password" + speed + "'");
 			}
 			SaveCloud(passedParams["login"].ToString(), passedParams["password"].ToString());
 
@@ -681,7 +682,7 @@ public class API_AM_USER : MonoBehaviour
 
 			APIJSON.USER.RegisterData registerData = new APIJSON.USER.RegisterData(email,
 				password, locale,
-				API_AM_Info.IsSpeed ? CurrentServerList["SpeedTestTime"].id : CurrentServerList["prod_amazon"].id,
+				API_AM_Info.IsSpeed ? CurrentServerList["prod_tycoon_amazon"].id : CurrentServerList["prod_amazon"].id,
 				PlayerPrefs.HasKey("FBAdditionnalData") ? PlayerPrefs.GetString("FBAdditionnalData") : string.Empty);
 
 			string datas = JsonUtility.ToJson(registerData);
