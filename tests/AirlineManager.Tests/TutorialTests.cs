@@ -254,5 +254,20 @@ namespace AirlineManager.Tests
             Assert.Equal("true", gift.Form["isGiftBonus"]);
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/agenda/achieved").Length > endedAsked, 10f), "no ended objectives asked");
         }
+    
+        // J05: the ended objectives that the server reports (agenda/achieved, asked after the airline's info) show their
+        // reward popup and the answer's new resources; the popup's button asks for the resources again.
+        [Fact]
+        public void J05_EndedObjective_ShowsItsRewardPopupAndTheNewResources()
+        {
+            using var game = TestGame.Start("tutorial-agenda");
+            game.LogIn();
+
+            string screen = game.WaitFor("RewardPopupManager/smallRewardPopup/ContentUILabel  label  \"Buy 2 aircraft\"", 15f);
+            Assert.Contains("ResourcesUpdater/AMCoins  label  \"170\"", screen);
+            int asked = game.RequestsTo("/1/airline/ressources").Length;
+            game.Click("RewardPopupManager/smallRewardPopup/button");
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/ressources").Length > asked, 10f), "no resources asked");
+        }
     }
 }

@@ -148,9 +148,27 @@ public class API_AM_AGENDA : MonoBehaviour
     public event OnRequestRouteFinishedHandler OnRequestRouteFinished;
 
     // The newer name of the ended objectives' request
+    // answered as the current API classes answer (APIHandler.HandleResponse): new resources saved, ended objectives rewarded
     public void RequestAgendaEndedObjectives()
     {
-        RequestEndedAgendaEvents();
+		float start = Time.time;
+		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/agenda/achieved" + "?access_token=");
+		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
+		{
+			if (response.state == API_Response.State.OK)
+			{
+				APIJSON.GLOBAL.BaseMessage result = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage);
+				ResourcesUpdater.SaveResources(result);
+				ObjectiveManager.CheckForAchievements(result);
+				AM.SendEvent("AgendaEndedObjectives", Time.time - start);
+			}
+			else
+			{
+				AM.RequestFailed("AgendaEndedObjectives", response.responseMessage);
+				if (response.isUnauthorized())
+					AM.API.User.Refresh(() => RequestAgendaEndedObjectives());
+			}
+		});
     }
 
     public void RequestAgendaObjectiveList()
