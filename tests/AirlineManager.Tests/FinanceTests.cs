@@ -74,7 +74,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J17_LoanList_ALoanTooRecentCannotBeRepaidAnOlderOneIsPartlyRepaid()
+        public void J17_LoanList_ALoanTooRecentCannotBeRepaidAnOlderOneIsPartlyRepaidWithItsReward()
         {
             using var game = TestGame.AtHome("finance");
             OpenRichBank(game);
@@ -111,6 +111,8 @@ namespace AirlineManager.Tests
             Assert.Equal("amount", sent.Form["paymentType"]);
             Assert.Equal("200000", sent.Form["amount"]);
             Assert.DoesNotContain("Bank Loan Repay", game.Show());
+            screen = game.WaitFor("RewardPopupManager/smallRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/PartialRepaidLoan/Description\"");
+            Assert.DoesNotContain("RepayAmountLabel", screen);                            // the loan list is closed
         }
 
         [Fact]

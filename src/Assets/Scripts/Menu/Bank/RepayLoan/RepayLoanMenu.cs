@@ -219,6 +219,7 @@ namespace Bank.RepayLoan {
                 FullScreenLoader.InfiniteLoader.StaticEndLoading();
                 ErrorPopup.DisplayErrorFromServer(repay);
             } else {
+                FullScreenLoader.InfiniteLoader.StaticEndLoading();
                 AMPopupManager.CloseAllPopup(true);
                 if (isFullRepay) {
                     RewardPopupManager.ShowRewardPopupWithDelay(RewardPopupManager.RewardType.RepaidLoan, 
