@@ -266,7 +266,7 @@ namespace Player
             {
                 case "show": RunCommandFrames(); break;
                 case "click": Click(line.Trim().Substring(6).Trim().Trim('"')); break;
-                case "type": Type(PathAndRest(out string text), text); break;
+                case "type": Type(PathAndRest(out string text), text.Length > 1 && text.StartsWith("\"") && text.EndsWith("\"") ? text.Substring(1, text.Length - 2) : text); break;   // a TEXT with spaces may be in quotes too
                 case "send":
                     string path = PathAndRest(out string after);
                     var rest = after.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);

@@ -9,6 +9,7 @@ namespace Player
         public static int Main(string[] args)
         {
             using var host = new GameHost(args.Length > 0 ? args[0] : null);
+            host.Server.Log = Console.Error;   // each request the server stand-in receives, as its own --log prints them
             Console.Error.WriteLine($"Player: server stand-in at {host.Server.BaseAddress}; commands: {GameHost.Usage}");
             try { host.Start(1f); }
             catch (Exception e) { Console.WriteLine("error: " + e.Message); }

@@ -72,13 +72,12 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J28_Offers_HidesRealMoneyPacksAndSwapsAmCoinsForTravelCards()
+        public void J28_Offers_SwapsAmCoinsForTravelCards()
         {
             using var game = OpenShop("shop", "Packs");
             const string tiles = Shop + "Packs/container/_purchasablePackItemPrefab";
             game.WaitFor(tiles + "#1/_title  label  \"Card swap\"");
             string screen = game.Show();
-            Assert.DoesNotContain("Starter pack", screen);                                   // a real-money pack: the store has no product for it
             Assert.Contains(tiles + "#1/_buyPrice  label  \"30 :amc:\"", screen);
             Assert.Contains(tiles + "#2/_title  label  \"Big card swap\"", screen);   // (the offers of /1/shop/offers/all, kept by the shop for the game's run)
 
@@ -120,5 +119,39 @@ namespace AirlineManager.Tests
             Assert.Equal("false", purchase.Form["isGiftBonus"]);
             Assert.Equal(loads + 1, game.RequestsTo("/1/shop/workshop/offers").Length);       // the workshop reloaded from the server
         }
-    }
+
+        [Fact]
+        public void J28_RealMoneyOffer_TheStoreAnswersUnpaidSoTheGameShowsItsFailureAndSendsNothing()
+        {
+            using var game = OpenShop("shop", "Packs");
+            const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
+            game.WaitFor(tile + "/_title  label  \"Starter pack\"");                      // the store has the game's products: the real-money offer shows
+
+            game.Click(tile + "/_buyButton");
+            game.WaitFor("Popup/PopupShop/TransactionFailure\\nPaymentDeclined");           // the game's own failure message
+            Assert.Empty(game.RequestsTo("/1/shop/offer/purchase"));
+        }
+
+        [Fact]
+        public void J28_RealMoneyOffer_PaidByTheTestsOwnStoreIsSentToTheServerWithItsReceipt()
+        {
+            UnityEngine.Purchasing.UnityPurchasing.TestApprovePurchases(true, 5m, "EUR");   // only a test's own call makes a purchase paid
+            try
+            {
+                using var game = OpenShop("shop", "Packs");
+                const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
+                game.WaitFor(tile + "/_title  label  \"Starter pack\"");
+                Assert.Contains(tile + "/_buyPrice  label  \"5.00 EUR\"", game.Show());      // the store's price, as the game writes it
+
+                game.Click(tile + "/_buyButton");
+                game.WaitFor("Popup/PopupShop/TransactionSuccess");
+                var purchase = game.RequestsTo("/1/shop/offer/purchase").Single();
+                Assert.Equal("11", purchase.Form["offerId"]);
+                Assert.Equal("5", purchase.Form["price"]);
+                Assert.Equal("EUR", purchase.Form["currency"]);
+                Assert.StartsWith("TEST.com.zendara.airlinesmanager2.pack0.", purchase.Form["transactionId"]);
+            }
+            finally { UnityEngine.Purchasing.UnityPurchasing.TestApprovePurchases(false); }
+        }
+}
 }

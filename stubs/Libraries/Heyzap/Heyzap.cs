@@ -1,5 +1,5 @@
 // Stand-in for the Heyzap ads SDK: no ad is ever available; a fetch reports "fetch_failed" and a show reports "failed"
-// to the display listener, so a rewarded video never rewards.
+// to the display listener, so a rewarded video never rewards and an interstitial is never shown.
 namespace Heyzap
 {
     public static class HeyzapAds
@@ -11,6 +11,23 @@ namespace Heyzap
     public class HZIncentivizedShowOptions
     {
         public string Tag { get; set; } = "default";
+    }
+
+    public class HZShowOptions
+    {
+        public string Tag { get; set; } = "default";
+    }
+
+    public static class HZInterstitialAd
+    {
+        public delegate void AdDisplayListener(string state, string tag);
+
+        private static AdDisplayListener listener;
+
+        public static void SetDisplayListener(AdDisplayListener displayListener) => listener = displayListener;
+        public static bool IsAvailable(string tag = "default") => false;
+        public static void ShowWithOptions(HZShowOptions showOptions)
+            => listener?.Invoke("failed", showOptions?.Tag ?? "default");
     }
 
     public static class HZIncentivizedAd

@@ -63,8 +63,11 @@ public static class OpenIABEventManager
 {
     public static string base64JSON;
 
+    public static event Action billingSupportedEvent;   // never raised here: billing is not supported
     public static event Action<string> billingNotSupportedEvent;
+    public static event Action<OnePF.Purchase> purchaseSucceededEvent;   // never raised here: nothing is paid
     public static event Action<int, string> purchaseFailedEvent;
+    public static event Action<OnePF.Inventory> queryInventorySucceededEvent;   // never raised here: no store answers a query
 
     internal static void RaiseBillingNotSupported(string error) => billingNotSupportedEvent?.Invoke(error);
     internal static void RaisePurchaseFailed(int code, string error) => purchaseFailedEvent?.Invoke(code, error);

@@ -1,5 +1,6 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): there is no store here, so initialization fails (PurchasingUnavailable)
-// and nothing can be bought. Only a test's own call to UnityPurchasing.TestApprovePurchases opens a test store.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the store opens with the products the game configures
+// (ConfigurationBuilder), but no store account is here, so it knows no price and every purchase answers unpaid
+// (OnPurchaseFailed, PaymentDeclined). Only a test's own call to UnityPurchasing.TestApprovePurchases makes purchases paid.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -94,9 +95,9 @@ namespace UnityEngine.Purchasing
         private static string testCurrency;
 
         /// <summary>Stand-in only, for tests (nothing in the game or the Player calls it). With approve true, the next
-        /// Initialize opens a test store whose products cost <paramref name="localizedPrice"/> and whose purchases are
+        /// Initialize opens a store whose products cost <paramref name="localizedPrice"/> and whose purchases are
         /// paid (receipts that only the stand-in validator accepts, and only while approval is on); with false (the
-        /// default) initialization fails and a purchase in an already open test store is declined.</summary>
+        /// default) the store knows no price and every purchase is declined.</summary>
         public static void TestApprovePurchases(bool approve, decimal localizedPrice = 1m, string isoCurrencyCode = "EUR")
         {
             testApprove = approve;
@@ -106,24 +107,21 @@ namespace UnityEngine.Purchasing
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            if (!testApprove)
-            {
-                listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
-                return;
-            }
-            string priceString = testPrice.ToString("0.00", CultureInfo.InvariantCulture) + " " + testCurrency;
-            var products = builder.definitions.Select(d => new Product(d, new ProductMetadata(priceString, testCurrency, testPrice)));
-            listener.OnInitialized(new TestStore(listener, new ProductCollection(products)), new TestExtensions());
+            ProductMetadata Metadata() => testApprove
+                ? new ProductMetadata(testPrice.ToString(CultureInfo.InvariantCulture) + " " + testCurrency, testCurrency, testPrice)
+                : new ProductMetadata("", "", 0m);   // no store account: no price is known
+            var products = builder.definitions.Select(d => new Product(d, Metadata()));
+            listener.OnInitialized(new Store(listener, new ProductCollection(products)), new Extensions());
         }
 
-        private class TestExtensions : IExtensionProvider { }
+        private class Extensions : IExtensionProvider { }
 
-        private class TestStore : IStoreController
+        private class Store : IStoreController
         {
             private readonly IStoreListener listener;
             private int purchases;
 
-            public TestStore(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
+            public Store(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
             public ProductCollection products { get; }
 
             public void InitiatePurchase(string productId, string payload)

@@ -1,5 +1,5 @@
-// The game's in-app purchase front, written from its callers over OpenIAB (OnePF): Buy asks the store, whose answer
-// is passed on. Here the store has no billing, so isReady stays false and every purchase fails.
+// The game's in-app purchase front, written from its callers over OpenIAB (OnePF): the store is opened once, and its
+// answers (billing supported or not, purchase succeeded or failed, inventory) are passed on as the events say.
 using OnePF;
 
 public static class InAppPurchaseHandler
@@ -20,7 +20,14 @@ public static class InAppPurchaseHandler
 	private static bool _billingSupported;
 
 	// True once the store said it supports billing.
-	public static bool isReady => _billingSupported;
+	public static bool isReady
+	{
+		get
+		{
+			Listen();
+			return _billingSupported;
+		}
+	}
 
 	public static void Buy(string sku)
 	{
@@ -35,7 +42,11 @@ public static class InAppPurchaseHandler
 			return;
 		}
 		_listening = true;
+		OpenIABEventManager.billingSupportedEvent += () => _billingSupported = true;
 		OpenIABEventManager.billingNotSupportedEvent += error => _billingSupported = false;
+		OpenIABEventManager.purchaseSucceededEvent += purchase => OnPurchaseProcessSucceded?.Invoke(purchase);
 		OpenIABEventManager.purchaseFailedEvent += (code, error) => OnPurchaseProcessFailed?.Invoke(error);
+		OpenIABEventManager.queryInventorySucceededEvent += inventory => OnInventoryGottenSucces?.Invoke(inventory);
+		OpenIAB.init(new OnePF.Options());
 	}
 }

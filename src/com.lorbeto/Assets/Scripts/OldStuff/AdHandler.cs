@@ -19,12 +19,19 @@ public class AdHandler
 
 	public static bool IsRewardedAdLoading { get; private set; }
 
-	public static bool PermissionsAsked { get; private set; }
+	private const string PermissionsAskedKey = "AdPermissionsAsked";
 
-	// The player's consent to ads: asked once, remembered.
+	public static bool PermissionsAsked => PlayerPrefs.GetInt(PermissionsAskedKey, 0) == 1;
+
+	// The player's consent to ads: asked once, remembered (across starts).
 	public static void AskAdPermissions()
 	{
-		PermissionsAsked = true;
+		if (PermissionsAsked)
+		{
+			return;
+		}
+		PlayerPrefs.SetInt(PermissionsAskedKey, 1);
+		PlayerPrefs.Save();
 	}
 
 	public static void FetchRewardedAd()
@@ -39,10 +46,9 @@ public class AdHandler
 		Heyzap.HZIncentivizedAd.Fetch();
 	}
 
-	// No interstitial ad network is linked to the game here: the answer is "no ad".
 	public static bool InterstitialAdAvailable()
 	{
-		return false;
+		return Heyzap.HZInterstitialAd.IsAvailable();
 	}
 
 	public void ShowRewardedAd(string tag)
@@ -58,10 +64,19 @@ public class AdHandler
 		}
 	}
 
-	// Without an interstitial the show ends at once, so the caller's flow goes on.
+	// A shown interstitial, or one that could not be shown, ends in OnInterstitialAdClosed, so the caller's flow goes on.
 	public void ShowInterstitialAd(string tag)
 	{
-		OnInterstitialAdClosed?.Invoke(tag);
+		Heyzap.HZInterstitialAd.SetDisplayListener(OnInterstitialEvent);
+		Heyzap.HZInterstitialAd.ShowWithOptions(new Heyzap.HZShowOptions { Tag = tag });
+	}
+
+	private static void OnInterstitialEvent(string state, string tag)
+	{
+		if (state == "hide" || state == "failed")
+		{
+			OnInterstitialAdClosed?.Invoke(tag);
+		}
 	}
 
 	private static void OnAdEvent(string state, string tag)
