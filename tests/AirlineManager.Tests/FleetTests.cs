@@ -319,7 +319,7 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/aircraft/buy/list/short"));
             Assert.Single(game.RequestsTo("/1/lines/all"));   // the footer's lines, asked before the list is shown
 
-            game.Send("AMPopupManager/" + list + "0", "OpenAircraftConfiguration");   // the row's buy button, as its prefab wires it
+            game.Click("AMPopupManager/" + list + "0/PurchaseButton");   // the row's buy button
             const string config = "AMPopupManager/Aircraft Purchase Configuration/";
             game.WaitFor(config + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
             SetSeats(game, config + "_seatDistributionManager/_ecoSlider/_seatInput", "60");
@@ -327,19 +327,19 @@ namespace AirlineManager.Tests
             game.Type(config + "_detailDisplay/_nameInput", "Sky Four");
             game.Type(config + "_quantityInput", "2");
             game.WaitFor(config + "_priceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 48,701,100:dollars:\"");   // 0.61 % off for 2
-            game.Send("AMPopupManager/Aircraft Purchase Configuration", "GoToLiveryChoice");   // the popup's next button
+            game.Click(config + "NextButton");
 
             const string liveries = "AMPopupManager/Aircraft Purchase Livery Choice/grid/";
             game.WaitFor(liveries + "skinPrefab#1/priceLabel  label  \"Popup/PopupAircraftPurchaseLiveryChoice/Unlock\"");   // the liveries of the model
             game.Click(liveries + "skinPrefab#1/button");   // "Sunrise", 40 AM coins
-            game.Send("AMPopupManager/Aircraft Purchase Livery Choice", "GoToConfirmation");
+            game.Click("AMPopupManager/Aircraft Purchase Livery Choice/NextButton");
 
             const string confirmation = "AMPopupManager/Aircraft Purchase Confirmation/";
             screen = game.WaitFor(confirmation + "aircraftNameLabel  label  \"ATR 72-600 - Sky Four - Sunrise\"");
             Assert.Contains(confirmation + "ecoCountLabel  label  \"60\"", screen);
             Assert.Contains(confirmation + "affCountLabel  label  \"5\"", screen);
             Assert.Contains(confirmation + "totalPriceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 48,701,100:dollars: + 40:amc:\"", screen);
-            game.Send("AMPopupManager/Aircraft Purchase Confirmation", "OpenMicroPopup");   // the popup's buy button
+            game.Click(confirmation + "BuyButton");
             game.Click(confirmation + "buyPopup/Action1Button");
 
             game.WaitFor("deliveryOverlay/TitleLabel  label  \"MenuRoot/HomePage/DeliveryOverlay/AircraftPurchase\"");
@@ -369,18 +369,18 @@ namespace AirlineManager.Tests
             OpenFromTransitionPopup(game, "Avions", "AchatAvionButton");
             game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
             game.WaitFor("0/PriceLabel  label  \"24,500,000:dollars:\"");
-            game.Send("AMPopupManager/Aircraft Purchase Model Choice/AircraftListModeData/G_GameObject/0", "OpenAircraftConfiguration");
+            game.Click("AMPopupManager/Aircraft Purchase Model Choice/AircraftListModeData/G_GameObject/0/PurchaseButton");
 
             const string config = "AMPopupManager/Aircraft Purchase Configuration/";
             game.WaitFor(config + "_quantityInput  input  \"1\"");
             game.Type(config + "_quantityInput", "50");
             game.WaitFor(config + "_quantityInput  input  \"30\"");   // 30 at most
             game.WaitFor(config + "_priceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 698,250,000:dollars:\"");   // 5 %: the list's maximum
-            game.Send("AMPopupManager/Aircraft Purchase Configuration", "GoToLiveryChoice");
+            game.Click(config + "NextButton");
             game.WaitFor("skinPrefab/nameLabel  label  \"ATR 72-600 - Standard\"");
-            game.Send("AMPopupManager/Aircraft Purchase Livery Choice", "GoToConfirmation");
+            game.Click("AMPopupManager/Aircraft Purchase Livery Choice/NextButton");
             game.WaitFor("Aircraft Purchase Confirmation/aircraftNameLabel  label  \"ATR 72-600 - Standard\"");
-            game.Send("AMPopupManager/Aircraft Purchase Confirmation", "OpenMicroPopup");
+            game.Click("AMPopupManager/Aircraft Purchase Confirmation/BuyButton");
             game.Click("AMPopupManager/Aircraft Purchase Confirmation/buyPopup/Action1Button");
             game.WaitFor("ContentLabel  label  \"MissingResources/Dollars/Description\"");   // 698 M asked, 60 M in cash
             Assert.Empty(game.RequestsTo("/1/aircraft/buy"));
@@ -396,12 +396,12 @@ namespace AirlineManager.Tests
             const string list = "AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/";
             string screen = game.WaitFor(list + "0/PriceLabel  label  \"620,000:dollars:\"");   // deposit + first week
             Assert.Contains(list + "1/UnavailableLabel  label  \"Popup/PopupAircraftPurchaseModelChoice/UnavailableForRent\"", screen);
-            game.Send(list + "0", "OpenAircraftConfiguration");   // the row's lease button, as its prefab wires it
+            game.Click(list + "0/PurchaseButton");   // the row's lease button
 
             const string lease = "AMPopupManager/Aircraft Lease Configuration/";
             game.WaitFor(lease + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
             game.Type(lease + "_detailDisplay/_nameInput", "Sky Three");
-            game.Send("AMPopupManager/Aircraft Lease Configuration", "OpenConfirmationPopup");   // the popup's lease button
+            game.Click(lease + "LeaseButton");
             game.Click(lease + "_confirmationPopup/Action1Button");
 
             game.WaitFor("deliveryOverlay/TitleLabel  label  \"ATR 72-600\"");   // the waiting list opens on the delivery

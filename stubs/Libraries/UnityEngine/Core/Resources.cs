@@ -52,6 +52,16 @@ namespace UnityEngine
         /// <summary>Stand-in only: objects of that class are filled at least that many levels deep wherever they sit (deep prefabs).</summary>
         public static void RegisterDepth(string className, int depth) => LazyScene.depths[className] = depth;
 
+        /// <summary>Stand-in only: what a prefab wires ("click Class.path=Method(arg)"): the object at that field or child path of an
+        /// object of that class runs Method of that object when clicked (list "onClick"), changed ("onChange") or submitted ("onSubmit").</summary>
+        public static void RegisterWiring(string classAndPath, string list, string method, string arg)
+        {
+            int dot = classAndPath.IndexOf('.');
+            string owner = classAndPath.Substring(0, dot);
+            if (!LazyScene.wirings.TryGetValue(owner, out var wires)) LazyScene.wirings[owner] = wires = new List<(string, string, string, string)>();
+            wires.Add((classAndPath.Substring(dot + 1), list, method, arg));
+        }
+
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
