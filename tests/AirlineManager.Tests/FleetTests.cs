@@ -43,14 +43,14 @@ namespace AirlineManager.Tests
             using var game = TestGame.AtHome("fleet-amplus");
             OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
             game.WaitFor("_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
-            game.Send("AMPopupManager/Carnet Maintenance", "OpenAutomaticMaintenance");   // the book's button (AM+ only)
+            game.Click("AMPopupManager/Carnet Maintenance/AutomaticMaintenanceButton");   // AM+ only
 
             const string auto = "AMPopupManager/Automatic Maintenance/";
             string screen = game.WaitFor(auto + "ShortHaul/_thumb  label  \"40%\"");
             Assert.Contains(auto + "MediumHaul/_thumb  label  \"55%\"", screen);
             Assert.Contains(auto + "LongHaul/_thumb  label  \"20%\"", screen);   // 10 % asked: raised to the 20 % minimum
             game.Click(auto + "MediumHaul/_checkButton");                           // medium haul switched on
-            game.Send("AMPopupManager/Automatic Maintenance", "Confirm");             // the popup's validate button
+            game.Click(auto + "ValidateButton");
 
             game.WaitFor("MicroPopup/RewardPopup/MaintenanceAuto/Title");
             var form = game.RequestsTo("/1/maintenance/auto").Single(r => r.Method == "POST").Form;
@@ -96,9 +96,8 @@ namespace AirlineManager.Tests
             Assert.Contains(apply + "G_GameObject/0/_aircraftName  label  \"Blue One\"", screen);
             Assert.Contains(apply + "G_GameObject/0/_modelName  label  \"ATR 72-600\"", screen);   // from the models cache
             Assert.Single(game.RequestsTo("/1/shop/skin/getAircraftsForId/7/1"));                     // the airline's aircraft of the livery's model
-            game.Send(apply + "G_GameObject/1", "Select");   // the row's button: its prefab checks the row, then tells the popup
-            game.Click(apply + "G_GameObject/1/_selectButton");
-            game.Send("AMPopupManager/Apply Liveries", "RequestApplyLiveries");   // the popup's apply button
+            game.Click(apply + "G_GameObject/1/_selectButton");   // its prefab checks the row, then tells the popup
+            game.Click(apply + "ApplyButton");
 
             game.WaitFor("MicroPopup/RewardPopup/LiveryApply/Description");
             var form = game.RequestsTo("/1/shop/skin/apply").Single().Form;
@@ -269,7 +268,7 @@ namespace AirlineManager.Tests
             SetSeats(game, config + "_seatDistributionManager/_ecoSlider/_seatInput", "60");
             SetSeats(game, config + "_seatDistributionManager/_businessSlider/_seatInput", "7");
             game.Type(config + "_detailDisplay/_nameInput", "Blue Prime");
-            game.Send("AMPopupManager/Aircraft Purchase Reconfiguration", "OpenConfirmationPopup");   // the popup's validate button
+            game.Click(config + "ValidateButton");
             game.Click(config + "_confirmationPopup/Action1Button");
 
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/aircraft/101").Length == 2   // back to the details, asked again
@@ -294,7 +293,7 @@ namespace AirlineManager.Tests
 
             const string lease = "AMPopupManager/Aircraft Lease Reconfiguration/";
             game.WaitFor(lease + "_configDisplay/_ecoLabel");
-            game.Send("AMPopupManager/Aircraft Lease Reconfiguration", "OpenConfirmationPopup");   // the popup's validate button
+            game.Click(lease + "ValidateButton");
             game.WaitFor(lease + "_confirmationPopup/ContentUILabel  label  \"Popup/PopupReconfigAvion/ConfirmPanel/Rental\"");
             game.Click(lease + "_confirmationPopup/Action1Button");
 

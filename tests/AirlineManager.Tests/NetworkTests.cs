@@ -26,7 +26,7 @@ namespace AirlineManager.Tests
             game.Click(game.PathOf("AchatHubButton"));
             game.Click("HubBuyMicroPopup/Action2Button");
             game.Wait(1f);
-            game.Send("AMPopupManager/Hub Purchase Continent Selection", "GoToCountrySelection", "europe");   // the continent's button
+            game.Click("AMPopupManager/Hub Purchase Continent Selection/Europe");
             string countries = game.WaitFor("countryName  label  \"Germany\"");
             Assert.Contains("G_Grid/ItemPrefab/countryName  label  \"France\"", countries);             // ordered by name
             game.Click("AMPopupManager/Hub Purchase Country Selection/_countrySelection/G_Grid/ItemPrefab/button");
@@ -98,7 +98,7 @@ namespace AirlineManager.Tests
             screen = game.WaitFor("_newHubSelector/label  label  \"CDG\"");         // its aircraft go to the other hub
             Assert.Equal("12", game.RequestsTo("/1/hub/sell/prices").Single().Query["hubId"]);
 
-            game.Send("AMPopupManager/Network Hub List", "OnSellHubButtonPressed");   // the sale popup's confirm button
+            game.Click("AMPopupManager/Network Hub List/SellHubPopup/_sellHubCostLabel");   // the sale popup's confirm button
             game.Wait(1f);
             var sale = game.RequestsTo("/1/hub/sell").Single();
             Assert.Equal("12", sale.Form["hubId"]);
@@ -130,19 +130,19 @@ namespace AirlineManager.Tests
             Assert.Contains(Subsidiary + "/_lineDistance  label  \"3,200\"", screen);
             Assert.Single(game.RequestsTo("/1/hub/14/frozen"));
 
-            game.Send(Subsidiary, "GoToRecuperation");   // the details' "retrieve" button
+            game.Click(Subsidiary + "/RetrieveButton");
             screen = game.WaitFor("Retrieve Conditions/_retrieveCostDetail/_detailLabel  label  \"12,500,000 :dollars: / 3,000,000 :dollars:\"");
             Assert.Contains("Retrieve Conditions/_hubLabel  label  \"FRA - Frankfurt - Frankfurt am Main\"", screen);
             Assert.Contains("Retrieve Conditions/_kmLessThanLimit/_detailLabel  label  \"8,600 km\"", screen);
             Assert.True(game.Host.Find("AMPopupManager/Subsidiary Details Retrieve Conditions/_continueRecoveryToggler")!.GetComponent<UIElementToggler>().IsEnabled);
 
-            game.Send("AMPopupManager/Subsidiary Details Retrieve Conditions", "ContinueRecovery");
+            game.Click("AMPopupManager/Subsidiary Details Retrieve Conditions/_continueRecoveryToggler/_collider");
             screen = game.WaitFor("Retrieve Recap/_cost  label  \"3,000,000 :dollars:\"");
             Assert.Contains("Retrieve Recap/_hubName  label  \"FRA\"", screen);
             Assert.Equal(2, game.RequestsTo("/1/hub/14/unfreeze").Length);   // the conditions, then the recap
 
             const string Confirmation = "HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/";
-            game.Send("AMPopupManager/Subsidiary Details Retrieve Recap", "ContinueUnfreeze");
+            game.Click("AMPopupManager/Subsidiary Details Retrieve Recap/ContinueButton");
             game.WaitFor("ContentLabel  label  \"MicroPopup/SubsidiaryRetrieveConfirmation/ServicesWarning\"");   // its services changed
             game.Click(Confirmation + "Action1Button");
             game.WaitFor("ContentLabel  label  \"MicroPopup/SubsidiaryRetrieveConfirmation/Desc\"");
@@ -156,7 +156,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("network-subsidiary");
             OpenSubsidiary(game, 2);
-            game.Send(Subsidiary, "GoToRecuperation");
+            game.Click(Subsidiary + "/RetrieveButton");
             game.WaitFor("Retrieve Conditions/_retrieveCostDetail/_detailLabel  label  \"12,500,000 :dollars: / 20,000,000 :dollars:\"");
             var toggler = game.Host.Find("AMPopupManager/Subsidiary Details Retrieve Conditions/_continueRecoveryToggler")!.GetComponent<UIElementToggler>();
             Assert.False(toggler.IsEnabled);   // the continue button is off
@@ -171,9 +171,9 @@ namespace AirlineManager.Tests
             game.Wait(1f);
             game.Click(game.PathOf("CreationLigneButton"));
             game.WaitFor("grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
-            game.Send("AMPopupManager/Line Creation Hub Selection/grid/hubPrefab", "GoToContinentSelection");   // CDG's row
+            game.Click("AMPopupManager/Line Creation Hub Selection/grid/hubPrefab/SelectButton");   // CDG's row
             game.Wait(1f);
-            game.Send("AMPopupManager/Line Creation Continent Selection", "GoToCountrySelection", "europe");
+            game.Click("AMPopupManager/Line Creation Continent Selection/Europe");
             game.WaitFor("countryName  label  \"Germany\"");
             game.Click("AMPopupManager/Line Creation Country Selection/_countrySelection/G_Grid/ItemPrefab/button");   // France
 

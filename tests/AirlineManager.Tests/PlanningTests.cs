@@ -20,7 +20,7 @@ namespace AirlineManager.Tests
             game.WaitFor("AMPopupManager/Planning Aircraft Selection/G_GameObject/1/_nameLabel");
             game.Click("AMPopupManager/Planning Aircraft Selection/G_GameObject/" + aircraftRow);
             game.WaitFor("AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/0/_airportNameLabel  label  \"Nice Cote d'Azur\"");
-            game.Send("AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/0", "OpenPlanning");   // the line's button, as its prefab wires it
+            game.Click("AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/0/PlanningButton");
             game.WaitFor(Week + "_lineAndHubLabel  label  \"CDG - NCE\"");
         }
 
@@ -45,7 +45,7 @@ namespace AirlineManager.Tests
             screen = game.WaitFor(lines + "0/_airportNameLabel  label  \"Nice Cote d'Azur\"");   // the latest line first
             Assert.Contains(lines + "1/_seatsInfoLabel  label  \"[00F616]900[-]/[00F616]60[-]/[00F616]10[-]\"", screen);   // today's (Thursday) remaining demand
             Assert.Single(game.RequestsTo("/1/planning/lines/101"));
-            game.Send(lines + "0", "OpenPlanning");   // the line's button, as its prefab wires it
+            game.Click(lines + "0/PlanningButton");
 
             const string week = "AMPopupManager/Planning Weekly Flights/_planningWeeklyFlights/";
             screen = game.WaitFor(week + "_lineAndHubLabel  label  \"CDG - NCE\"");
