@@ -201,25 +201,49 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J14_LineDetails_ShowsTheRouteAndAsksTheServerForTheLine()
+        public void J14_RouteList_LineDetailsInternalAuditTypicalWeekAndDayThenClosingTheLine()
         {
             using var game = TestGame.AtHome("network");
-            // What a row of the route list holds (NetworkRouteListEntry.SetLineDetails): the route and its hub.
-            var route = UnityEngine.JsonUtility.FromJson<APIJSON.BFA_LINE.Route>(
-                "{\"id\":301,\"distance\":465,\"ca\":250000,\"benefits\":80000,\"performance\":1," +
-                "\"airportOne\":{\"iata\":\"CDG\",\"category\":10,\"country\":{\"flagPath\":\"\"}}," +
-                "\"airportTwo\":{\"iata\":\"LYS\",\"city\":\"Lyon\",\"name\":\"Saint-Exupery\",\"category\":6,\"country\":{\"flagPath\":\"\"}}," +
-                "\"incidents\":{\"incidentNb\":2},\"remainingDemand\":{\"eco\":120,\"bus\":-30,\"first\":5,\"cargo\":0}}");
-            var hub = LoadingHandler.Hubs.hubList.Single(h => h.id == 11);
-            OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineDetails(new System.Collections.Hashtable { { "route", route }, { "hub", hub } }));
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.Wait(1f);
+            game.Click(game.PathOf("GestionReseauButton"));
+            game.WaitFor("LYS - Lyon");
+            game.Click("AMPopupManager/Network Hub List/G_GameObject/0/uiButton");   // CDG's row: its routes
+            const string row = "AMPopupManager/Network Route List/Horizontal/G_GameObject/0/";
+            string screen = game.WaitFor(row + "IataCityLabel  label  \"LYS - Lyon\"");
+            Assert.Contains(row + "BusDemandLabel  label  \"-30\"", screen);
+            Assert.Equal("11", game.RequestsTo("/1/bfa/lines").Single().Query["hubId"]);
 
-            string screen = game.WaitFor("CDG / LYS");
-            Assert.Contains("Line Details/airportNames  label  \"Lyon Saint-Exupery\"", screen);
-            Assert.Contains("Line Details/distance  label  \"465 km\"", screen);
-            Assert.Contains("Line Details/category  label  \"6\"", screen);
-            Assert.Contains("Line Details/economy  label  \"120\"", screen);
-            Assert.Contains("Line Details/business  label  \"-30\"", screen);
-            Assert.Single(game.RequestsTo("/1/line/301"));
+            game.Click(row + "uiButton");
+            const string details = "AMPopupManager/Line Details/";
+            screen = game.WaitFor(details + "airportNames  label  \"Lyon Saint-Exupery\"");
+            Assert.Contains(details + "distance  label  \"465 km\"", screen);
+            Assert.Contains(details + "category  label  \"6\"", screen);
+
+            // the prices: the internal audit, paid, gives the recommended prices
+            game.Click(details + "PricesButton");
+            const string prices = "AMPopupManager/Prices Management/";
+            game.WaitFor(prices + "_ecoPriceLabel  label  \"120 :dollars:\"");
+            game.Click(prices + "_auditButtonToggler/_collider");
+            game.Click(prices + "confirmationPopup/Action1Button");
+            game.WaitFor(prices + "_ecoRecommendedPriceLabel  label  \"150 :dollars:\"");
+            Assert.Single(game.RequestsTo("/1/audit/internal/new/301"));
+            game.Key("Escape");
+
+            // the typical week: Monday alone has flights; its day lists them
+            game.Click(details + "TypicalWeekButton");
+            const string week = "AMPopupManager/Line Typical Week/";
+            screen = game.WaitFor(week + "_grid/_aircraftPrefab/_aircraftNameLabel  label  \"ATR 72-600\\nBlue One\"");
+            Assert.Contains(week + "Tuesday/_collider  button  (disabled)", screen);
+            game.Click(week + "Monday/_collider");
+            game.WaitFor("Line Typical Day/G_GameObject/2026-12-14 08:15:00.000000/_ecoRemaining  label  \"260\"");   // 400 asked, 2 x 70 carried
+            game.Key("Escape");
+            game.Key("Escape");
+
+            game.Click(details + "SellButton");
+            game.Click(game.PathOf("_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
+            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/SELLROUTE/Success\"");
+            Assert.Equal("301", game.RequestsTo("/1/line/close").Single().Form["lineId"]);
         }
     }
 }
