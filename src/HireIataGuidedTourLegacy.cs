@@ -57,7 +57,7 @@ public class HireIataGuidedTourLegacy : GuidedTourLegacy
 	void OpenAdministrationMenuStep()
 	{
 		StartCoroutine(SetStopButtonOnMenu(administrationMenuButton.transform, iataButton.transform));
-		StartCoroutine(SetNextRoutine(administrationMenuButton, -1, null));
+		StartCoroutine(SetNextRoutine(administrationMenuButton, -1, (UIEventTrigger)null));
 	}
 
 	void OpenIATAWindowStep()

@@ -54,8 +54,8 @@ public class TutoElement9 : ATutoElement
 		{
 				base.Init ();
 				API.User.OnBadConnection += HandleOnBadConnection;
-				Hubs.OnHubToBuyRequestFinished	+= OnHubFinished;
-				Hubs.RequestHubToBuy (_myManager._countryCode);
+				API.Hubs.OnHubToBuyRequestFinished	+= OnHubFinished;
+				API.Hubs.RequestHubToBuy (_myManager._countryCode);
 				_sortingVal = 6;
 				_btnList = gameObject.transform.Find ("HamburgerMenu/Buttons").gameObject;
 				_languetteHambMenu = gameObject.transform.Find ("HamburgerMenu/HamburgerButton").gameObject;
@@ -135,8 +135,8 @@ public class TutoElement9 : ATutoElement
 				API.User.OnBadConnection -= HandleOnBadConnection;
 				API.Hubs.OnHubToBuyRequestFinished -= OnHubFinished;
 				API.User.OnBadConnection += HandleOnBadConnection;
-				Hubs.OnHubToBuyRequestFinished += OnHubFinished;
-				Hubs.RequestHubToBuy (_myManager._countryCode);
+				API.Hubs.OnHubToBuyRequestFinished += OnHubFinished;
+				API.Hubs.RequestHubToBuy (_myManager._countryCode);
 				MainRouter.ComplexLoader.StartLoading ();
 		}
 
@@ -396,8 +396,8 @@ public class TutoElement9 : ATutoElement
 
 		public void ConfirmSelection (string iata)
 		{
-				Hubs.OnHubToBuySendFinished += OnHubBuyFinished;
-				Hubs.SendHubToBuy (iata);
+				API.Hubs.OnHubToBuySendFinished += OnHubBuyFinished;
+				API.Hubs.SendHubToBuy (iata);
 				Debug.Log (iata);
 				_buyPopup.transform.Find ("Buy").gameObject.SetActive (false);
 				_buyPopup.transform.Find ("Label").gameObject.SetActive (true);

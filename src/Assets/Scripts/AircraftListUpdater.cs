@@ -37,7 +37,7 @@ public class AircraftsListUpdater : AMPopup {
     private Vector3 saveRootScroll;
     private string orderby = "nameAsc";
     public static DateTime lastRequestTime;
-    private bool processing = false;
+    internal bool processing = false;
 
     public override void SetParameters() {
         base.SetParameters();

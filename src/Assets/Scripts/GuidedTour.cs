@@ -740,6 +740,10 @@ public class GuidedTour : MonoBehaviour {
         return SetNextRoutine(nextEventTrigger, indexExitStep, (UIEventTrigger)null);
     }
 
+    protected IEnumerator SetNextRoutine(int indexNextStep, UIEventTrigger nextEventTrigger, int indexExitStep) {
+        return SetNextRoutine(indexNextStep, nextEventTrigger, indexExitStep, (UIEventTrigger)null);
+    }
+
     protected IEnumerator SetNextRoutine(UIEventTrigger nextEventTrigger) {
         yield return null;
 

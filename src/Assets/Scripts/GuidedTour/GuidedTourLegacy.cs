@@ -369,6 +369,16 @@ public abstract class GuidedTourLegacy : MonoBehaviour
 		}
 	}
 
+	protected IEnumerator SetStopButtonOnMenu(Transform menuButton)
+	{
+		return SetStopButtonOnMenu(menuButton, null);
+	}
+
+	protected IEnumerator SetStopButtonOnMenu()
+	{
+		return SetStopButtonOnMenu(null, null);
+	}
+
 	protected IEnumerator WaitForPopup<T>(string popupName, System.Action<T> callBack) where T : AMPopup
 	{
 		AMPopupData data = null;
@@ -507,6 +517,11 @@ public abstract class GuidedTourLegacy : MonoBehaviour
 		{
 			StartCoroutine(SetExitRoutine(indexExitStep, exitEventTrigger));
 		}
+	}
+
+	protected IEnumerator SetNextRoutineEnd(UIEventTrigger nextEventTrigger, int indexExitStep)
+	{
+		return SetNextRoutineEnd(nextEventTrigger, indexExitStep, (UIEventTrigger)null);
 	}
 
 	protected IEnumerator SetNextRoutineEndOnDrag(UIEventTrigger nextEventTrigger)
@@ -770,6 +785,16 @@ public abstract class GuidedTourLegacy : MonoBehaviour
 		{
 			StartCoroutine(SetExitRoutine(indexExitStep, exitEventTrigger));
 		}
+	}
+
+	protected IEnumerator SetNextRoutine(UIEventTrigger nextEventTrigger, int indexExitStep)
+	{
+		return SetNextRoutine(nextEventTrigger, indexExitStep, (UIEventTrigger)null);
+	}
+
+	protected IEnumerator SetNextRoutine(int indexNextStep, UIEventTrigger nextEventTrigger, int indexExitStep)
+	{
+		return SetNextRoutine(indexNextStep, nextEventTrigger, indexExitStep, (UIEventTrigger)null);
 	}
 
 	protected IEnumerator SetExitRoutine(int index, UIEventTrigger eventTrigger)

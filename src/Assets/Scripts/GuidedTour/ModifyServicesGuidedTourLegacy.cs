@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Callania.Utils;
 using UnityEngine;
 
 public class ModifyServicesGuidedTourLegacy : GuidedTourLegacy

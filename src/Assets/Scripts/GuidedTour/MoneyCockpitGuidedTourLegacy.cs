@@ -72,7 +72,7 @@ public class MoneyCockpitGuidedTourLegacy : GuidedTourLegacy
         List<UIEventTrigger> triggers = new List<UIEventTrigger>();
         triggers.Add(cockpitASousUpdater.transform.Find("Game/PlayButton").GetComponent<UIEventTrigger>());
         triggers.Add(cockpitASousUpdater.transform.Find("Game/AutoSpin/ButtonSlider").GetComponent<UIEventTrigger>());
-        StartCoroutine(SetNextRoutine(null, 0, cockpitASousUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
+        StartCoroutine(SetNextRoutine((UIEventTrigger)null, 0, cockpitASousUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
         StartCoroutine(SetNextRoutineEndOnDrag(cockpitASousUpdater.transform.Find("Game/AutoSpin/ButtonSlider").GetComponent<UIEventTrigger>()));
         StartCoroutine(SetNextRoutineEnd(triggers,0));
     }

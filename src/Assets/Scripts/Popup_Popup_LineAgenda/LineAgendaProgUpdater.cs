@@ -14,6 +14,8 @@ public class LineAgendaProgUpdater : AMPopup
 
 	public UIGrid grid;
 	public GameObject lineItemPrefab;
+	// The line rows shown (the planning guided tour points at them).
+	public List<GameObject> listLineInstance = new List<GameObject>();
 
 	private JSONNode _planningNode;
 	private int _lineToOpen = -1;
@@ -40,9 +42,11 @@ public class LineAgendaProgUpdater : AMPopup
 
 		for (int i = grid.transform.childCount - 1; i >= 0; i--)
 			Destroy(grid.transform.GetChild(i).gameObject);
+		listLineInstance.Clear();
 		foreach (LineInfoAgenda line in lines)
 		{
 			GameObject item = NGUITools.AddChild(grid.gameObject, lineItemPrefab);
+			listLineInstance.Add(item);
 			item.GetComponent<UILabel>().text = line.name;
 			LineInfoAgenda chosen = line;
 			EventDelegate.Add(item.GetComponent<UIButton>().onClick, () => OpenPlanning(chosen));

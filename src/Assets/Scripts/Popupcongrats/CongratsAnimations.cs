@@ -69,7 +69,7 @@ public class CongratsAnimations : MonoBehaviour
 		tweenScale.PlayReverse();
 	}
 	
-	private void DestroyMe()
+	protected void DestroyMe()
 	{
 		Destroy(gameObject);
 	}

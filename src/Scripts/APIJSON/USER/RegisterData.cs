@@ -41,6 +41,7 @@ namespace APIJSON.USER
         public string version;
         public string sessionId;
         public bool isLockout;
+        public Rules rules;
 
         public static AuthenticatedUser Instance;
 

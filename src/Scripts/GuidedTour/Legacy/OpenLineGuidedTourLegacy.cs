@@ -155,9 +155,9 @@ public class OpenLineGuidedTourLegacy : GuidedTourLegacy
         List<UIEventTrigger> nextEvent = new List<UIEventTrigger>();
         List<UIEventTrigger> nextEvent2 = new List<UIEventTrigger>();
 
-        if (ligneAchatCountry.lignes != null)
+        if (ligneAchatCountry.lines != null)
         {
-            foreach (LigneAchatElement b in ligneAchatCountry.lignes)
+            foreach (GameObject b in ligneAchatCountry.lines)
             {
                 nextEvent.Add(b.GetComponent<UIEventTrigger>());
             } 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using APIJSON.PLANNING;
-using AMTracker;
 using UnityEngine;
 
 public class ScheduleFlightGuidedTourLegacy : GuidedTourLegacy
@@ -127,9 +126,9 @@ public class ScheduleFlightGuidedTourLegacy : GuidedTourLegacy
         List<UIEventTrigger> aircraftEventTriggers = new List<UIEventTrigger>();
         List<UIEventTrigger> aircraftFilterEventTriggers = new List<UIEventTrigger>();
 
-        if (planeAgendaProgUpdater.aircrafts != null)
+        if (planeAgendaProgUpdater.planes != null)
         {
-            foreach (PlaneAgendaInfo planeAgendaInfo in planeAgendaProgUpdater.aircrafts)
+            foreach (GameObject planeAgendaInfo in planeAgendaProgUpdater.planes)
             {
                 aircraftEventTriggers.Add(planeAgendaInfo.GetComponent<UIEventTrigger>());
             }
@@ -150,7 +149,7 @@ public class ScheduleFlightGuidedTourLegacy : GuidedTourLegacy
 
         StartCoroutine(SetNextRoutine(3, aircraftFilterEventTriggers));
         StartCoroutine(SetNextRoutine(4, aircraftEventTriggers, 2, planeAgendaProgUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
-        StartCoroutine(SetNextRoutine(null, 2, planeAgendaProgUpdater.transform.Find("ButtonChangeHub").GetComponent<UIEventTrigger>()));
+        StartCoroutine(SetNextRoutine((UIEventTrigger)null, 2, planeAgendaProgUpdater.transform.Find("ButtonChangeHub").GetComponent<UIEventTrigger>()));
         
         if (planeAgendaProgUpdater.transform.Find("NoAircraftMessage") != null)
         {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using AMTracker;
 using UnityEngine;
 
 public class SponsorshipGuidedTourLegacy : GuidedTourLegacy

@@ -3,7 +3,6 @@ using System.Collections;
 using APIJSON.EVENT;
 using APIJSON.GLOBAL;
 using APIJSON.USER;
-using BaroqueUI;
 using I2.Loc;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using APIJSON.GLOBAL;
-using BaroqueUI;
 using UnityEngine;
 
 public class TutoElementSpeed29 : ATutoElement

@@ -63,6 +63,11 @@ public class TutoManager : MonoBehaviour
 	public LineAircraftPlanning[] planningNode;
 	public string tempSecretary;
 
+	// The older steps' CEO name, starting money (as shown) and the aircraft chosen to configure.
+	public string _ceoName;
+	public string _moneyAmount;
+	public APIJSON.AIRCRAFTS.Aircraft _aircraftSave;
+
 	// The older steps' countries of the chosen continent, by code, for the steps after them.
 	public System.Collections.Generic.Dictionary<string, string> _countriesName = new System.Collections.Generic.Dictionary<string, string>();
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
-using AccountSwitcherNamespace;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.SavedGame;
 using System.Text;

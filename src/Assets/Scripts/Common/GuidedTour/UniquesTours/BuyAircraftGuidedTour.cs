@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Tags;
 
 /// <summary>
 /// Class de gestion du tuto d'achat d'avions de la société

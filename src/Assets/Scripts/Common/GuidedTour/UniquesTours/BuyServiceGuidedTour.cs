@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using I2.Loc;
-using Tags;
 
 /// <summary>
 /// Class de gestion du tuto d'achat de services de la société

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using static AM; // AM is the API root class
-using Tags;
 
 /// <summary>
 /// Class de gestion du tuto de configuration du budget journalier de recherche de la société

@@ -37,18 +37,18 @@ public class TutoElement5 : ATutoElement
 		AM.API.Welcome.RequestWelcomeStep2();
 	}
 
-	void OnRequestWelcomeStep2Finished (JSONNode json)
+	void OnRequestWelcomeStep2Finished (APIJSON.WELCOME.Step2 json)
 	{
 
 		AM.API.User.OnBadConnection -= HandleOnBadConnection;
 
-		if (json["status"].AsInt == 0) 
+		if (json.status == 0) 
 		{
 			Debug.Log("Error stauts 0 on tuto4 step2");
 		}
 		else
 		{
-			_myManager._moneyAmount = AMTools.FormatNumberWithSpace(json["list"]["startingMoneyAmount"].AsDouble, false, false) + "$";
+			_myManager._moneyAmount = AMTools.FormatNumberWithSpace(json.list.startingMoneyAmount, false, false) + "$";
 
 			string text = I2.Loc.ScriptLocalization.Get("Popup/PopupTuto5/Text");
 			text = text.Replace("#MONEYAMOUNT", _myManager._moneyAmount);

@@ -116,7 +116,7 @@ public class TutoElement7 : ATutoElement
 		{
 			return;
 		}
-		if (_instance.PopupPosition == AMPopupManager.PopupPosition.center)
+		if (_instance.PopupPosition == AMPopup.Position.Middle)
 		{
 			if(!_instance._isAlreadyApear)
 			{

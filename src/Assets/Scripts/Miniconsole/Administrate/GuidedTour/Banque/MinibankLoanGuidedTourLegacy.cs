@@ -57,12 +57,12 @@ public class MinibankLoanGuidedTourLegacy : GuidedTourLegacy {
 
 	void OpenFinanceMenuStep () {
 		StartCoroutine (this.SetStopButtonOnMenu (financeMenuButton.transform, banqueMenuButton.transform));
-		StartCoroutine(this.SetNextRoutine(financeMenuButton, exitIndex: 0, exit: GuidedTourManagerLegacy.instance.transitionPopupClose));
+		StartCoroutine(this.SetNextRoutine(financeMenuButton, 0, GuidedTourManagerLegacy.instance.transitionPopupClose));
 	}
 
 	void OpenBanquePopupStep () {
 		StartCoroutine (this.SetStopButtonOnMenu (financeMenuButton.transform, banqueMenuButton.transform));
-		StartCoroutine(this.SetNextRoutine(banqueMenuButton, exitIndex:0, exit: GuidedTourManagerLegacy.instance.financeTransitionPopupClose));
+		StartCoroutine(this.SetNextRoutine(banqueMenuButton, 0, GuidedTourManagerLegacy.instance.financeTransitionPopupClose));
 	}
 
 	void OpenBanqueLoan () {
@@ -89,7 +89,7 @@ public class MinibankLoanGuidedTourLegacy : GuidedTourLegacy {
         var marketButton = bankDetail.transform.Find ("Detail/BtnMarche").GetComponent<UIEventTrigger> ();
         var expressButton = bankDetail.transform.Find ("Detail/BtnExpress").GetComponent<UIEventTrigger> ();
         StartCoroutine (SetNextRoutineEnd (expressButton));
-        StartCoroutine (SetNextRoutine (marketButton, exitIndex:3, exit:bankDetail.transform.Find ("Close").GetComponent<UIEventTrigger> ()));
+        StartCoroutine (SetNextRoutine (marketButton, 3, bankDetail.transform.Find ("Close").GetComponent<UIEventTrigger> ()));
     }
 
     void ShowLoanValue () {
@@ -144,7 +144,7 @@ public class MinibankLoanGuidedTourLegacy : GuidedTourLegacy {
 		var secondButton = bankEmprunt.transform.Find ("Marche/Duree/Closed").GetComponent<UIEventTrigger> ();
 
         StartCoroutine (SetNextRoutine (lastBtn, 4, bankEmprunt.transform.Find ("Close").GetComponent<UIEventTrigger> ()));
-		StartCoroutine (SetNextRoutine (null, 4, bankEmprunt.transform.Find ("Marche/Return").GetComponent<UIEventTrigger> ()));
+		StartCoroutine (SetNextRoutine ((UIEventTrigger)null, 4, bankEmprunt.transform.Find ("Marche/Return").GetComponent<UIEventTrigger> ()));
 		StartCoroutine (SetNextRoutine (6, secondButton));
     }
 

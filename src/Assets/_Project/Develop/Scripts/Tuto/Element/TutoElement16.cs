@@ -3,8 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
-using API = AM.API;
-using APIJSON = AM.APIjson;
+using static AM; // AM is the API root class
 
 public class TutoElement16 : ATutoElement
 {

@@ -34,10 +34,10 @@ public class TutoElement25 : ATutoElement
 		base.transform.Find("Conseil/Sprite2/Label").GetComponent<UILabel>().text = "[575D69FF]" + ScriptLocalization.Get("Popup/PopupTuto25/Conseil/Label3");
 	}
 
-	private void OnEndFinished(JSONNode node)
+	private void OnEndFinished(APIJSON.GLOBAL.BaseMessage node)
 	{
 		Debug.Log(node);
-		if (node["status"].AsInt == 0)
+		if (node.status == 0)
 		{
 			Debug.Log("Error stauts 0 on tuto15 step9");
 		}

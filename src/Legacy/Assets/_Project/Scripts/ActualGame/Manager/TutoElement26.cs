@@ -33,7 +33,7 @@ public class TutoElement26 : ATutoElement
 		base.transform.Find("BtnValider").GetComponent<TweenScale>().PlayForward();
 	}
 
-	private void OnEndFinished(SimpleJSON.JSONNode json)
+	private void OnEndFinished(APIJSON.GLOBAL.BaseMessage json)
 	{
 		base.Init();
 		base.StartCoroutine(this.WaitBeforeStartSound());
