@@ -285,7 +285,10 @@ public class UIScrollView : MonoBehaviour
 
     public void UpdatePosition() => UpdateScrollbars();
 
-    /// <summary>Sets the scroll bars' values from where the content is.</summary>
+    // The bars show where the content is before they start (and announce their value).
+    void Awake() => UpdateScrollbars();
+
+    /// <summary>Sets the scroll bars' values from where the content is (content that fits the view is at its start).</summary>
     public void UpdateScrollbars()
     {
         UIPanel p = panel;
@@ -293,15 +296,15 @@ public class UIScrollView : MonoBehaviour
         Bounds b = bounds;
         Vector4 clip = p.baseClipRegion;
         Vector2 off = p.clipOffset;
-        if (verticalScrollBar != null && b.size.y > clip.w)
+        if (verticalScrollBar != null)
         {
             float top = clip.y + off.y + clip.w * 0.5f;
-            verticalScrollBar.Set(Mathf.Clamp01((b.max.y - top) / (b.size.y - clip.w)), false);
+            verticalScrollBar.Set(b.size.y > clip.w ? Mathf.Clamp01((b.max.y - top) / (b.size.y - clip.w)) : 0f, false);
         }
-        if (horizontalScrollBar != null && b.size.x > clip.z)
+        if (horizontalScrollBar != null)
         {
             float left = clip.x + off.x - clip.z * 0.5f;
-            horizontalScrollBar.Set(Mathf.Clamp01((left - b.min.x) / (b.size.x - clip.z)), false);
+            horizontalScrollBar.Set(b.size.x > clip.z ? Mathf.Clamp01((left - b.min.x) / (b.size.x - clip.z)) : 0f, false);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for NGUI (Tasharen): UIProgressBar, UISlider and UIScrollBar keep a 0..1 value (with steps), fire onChange
-// and size their foreground sprite; a drag on the thumb or background (UIEventListener) moves the value.
+// (once when the bar starts, so a value set before Start is announced, then on each change) and size their foreground
+// sprite; a drag on the thumb or background (UIEventListener) moves the value.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -47,6 +48,7 @@ public class UIProgressBar : MonoBehaviour
     protected virtual void Start()
     {
         mStarted = true;
+        if (current == null) Notify();
         ForceUpdate();
     }
 
@@ -57,14 +59,17 @@ public class UIProgressBar : MonoBehaviour
         float before = value;
         mValue = val;
         if (!mStarted || before == value) return;
-        if (notify && NGUITools.GetActive(this) && EventDelegate.IsValid(onChange))
-        {
-            UIProgressBar prev = current;
-            current = this;
-            try { EventDelegate.Execute(onChange); }
-            finally { current = prev; }
-        }
+        if (notify && NGUITools.GetActive(this)) Notify();
         ForceUpdate();
+    }
+
+    private void Notify()
+    {
+        if (!EventDelegate.IsValid(onChange)) return;
+        UIProgressBar prev = current;
+        current = this;
+        try { EventDelegate.Execute(onChange); }
+        finally { current = prev; }
     }
 
     /// <summary>Sizes the foreground for the value and puts the thumb at its end.</summary>

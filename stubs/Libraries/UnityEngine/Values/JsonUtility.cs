@@ -126,6 +126,9 @@ namespace UnityEngine
                     if (t == typeof(string)) continue;
                     if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                     else if (t.GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(t);
+                    else if (!t.IsAbstract && !t.IsInterface)   // a [Serializable] class without a public parameterless constructor
+                        v = t.GetConstructor(Inst, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true)
+                            : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                     else continue;
                     f.SetValue(o, v);
                 }
