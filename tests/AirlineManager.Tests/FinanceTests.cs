@@ -163,5 +163,20 @@ namespace AirlineManager.Tests
             Continue();   // the scenario's end: the tutorial goes on with its next step (the starting money)
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/welcome/step2").Length == 1, 5f), "the tutorial did not go on");
         }
-    }
+
+        [Fact]
+        public void J17_ExpressLoan_AnEmptyAmountAsksForTheBanksMinimum()
+        {
+            using var game = TestGame.AtHome("finance");
+            OpenRichBank(game);
+            game.Click("AMPopupManager/Bank Detail/ExpressLoanButton");
+            const string loan = "AMPopupManager/Bank Emprunt/ExpressLoanCat/";
+            game.WaitFor(loan + "NeededAmountInput  input  \"5,000,000\"");   // the amount slider's start, announced
+
+            game.Type(loan + "NeededAmountInput", "");
+            game.Click(loan + "uiButton");
+            game.WaitFor("AMPopupManager/Bank Make Loan Detail/AskedLoanAmountLabel  label  \"100,000 :dollars:\"");
+            Assert.Equal("100000", game.RequestsTo("/1/finance/bank/1/expressLoan/estimation").Single().Form["amount"]);
+        }
+}
 }

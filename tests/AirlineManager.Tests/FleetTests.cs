@@ -411,5 +411,21 @@ namespace AirlineManager.Tests
             Assert.Equal("12", form["weeks"]);   // the longest lease the offer allows
             Assert.Equal("12", form["hubId"]);
         }
-    }
+
+        [Fact]
+        public void J07_LeaseConfiguration_ShowsThePeriodAndItsCostsAtOnce()
+        {
+            using var game = TestGame.AtHome("fleet");
+            OpenFromTransitionPopup(game, "Avions", "LocationAvionButton");
+            game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
+            game.WaitFor("Rental/G_GameObject/0/PriceLabel  label  \"620,000:dollars:\"");
+            game.Send("AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/0", "OpenAircraftConfiguration");
+
+            const string period = "AMPopupManager/Aircraft Lease Configuration/_leasePeriodManager/";
+            string screen = game.WaitFor(period + "_leaseTimeLabel  label  \"12 Popup/PopupAircraftPurchaseConfiguration/Week\"");   // the longest lease
+            Assert.Contains(period + "_leaseCostLabel  label  \"1,440,000 :dollars:\"", screen);       // 12 weeks of 120,000
+            Assert.Contains(period + "_depositLabel  label  \"500,000 :dollars:\"", screen);
+            Assert.Contains(period + "_totalCostLabel  label  \"1,940,000 :dollars:\"", screen);
+        }
+}
 }

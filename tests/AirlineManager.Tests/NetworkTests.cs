@@ -221,5 +221,16 @@ namespace AirlineManager.Tests
             Assert.Contains("Line Details/business  label  \"-30\"", screen);
             Assert.Single(game.RequestsTo("/1/line/301"));
         }
-    }
+
+        [Fact]
+        public void J13_OpenALine_HubsAnsweredWithoutTheirDemandAreAllListed()
+        {
+            using var game = TestGame.AtHome("fleet");   // its hub list has no "demand" objects
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.Wait(1f);
+            game.Click(game.PathOf("CreationLigneButton"));
+            string screen = game.WaitFor("Line Creation Hub Selection/grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
+            Assert.Contains("Line Creation Hub Selection/grid/hubPrefab/taxesPerFlight  label  \"1,250 :dollars:\"", screen);
+        }
+}
 }
