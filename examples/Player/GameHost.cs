@@ -26,7 +26,7 @@ namespace Player
             "TutoManager", "SophiaHelp", "RewardPopupManager", "ObjectiveManager", "AgendaButton", "AndroidExit", "BugHandler", "WaitingListButton", "SettingsButton",
             "Options", "RatingPopupManager", "AircraftsDisplay", "RoutesDisplay",
             "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
-            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater",
+            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater", "ShopPopupButton",
             "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
         };

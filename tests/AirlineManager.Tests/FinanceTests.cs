@@ -178,5 +178,5 @@ namespace AirlineManager.Tests
             game.WaitFor("AMPopupManager/Bank Make Loan Detail/AskedLoanAmountLabel  label  \"100,000 :dollars:\"");
             Assert.Equal("100000", game.RequestsTo("/1/finance/bank/1/expressLoan/estimation").Single().Form["amount"]);
         }
-}
+    }
 }

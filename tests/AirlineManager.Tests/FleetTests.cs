@@ -427,5 +427,5 @@ namespace AirlineManager.Tests
             Assert.Contains(period + "_depositLabel  label  \"500,000 :dollars:\"", screen);
             Assert.Contains(period + "_totalCostLabel  label  \"1,940,000 :dollars:\"", screen);
         }
-}
+    }
 }

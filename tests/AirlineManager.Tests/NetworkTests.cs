@@ -232,5 +232,5 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor("Line Creation Hub Selection/grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
             Assert.Contains("Line Creation Hub Selection/grid/hubPrefab/taxesPerFlight  label  \"1,250 :dollars:\"", screen);
         }
-}
+    }
 }

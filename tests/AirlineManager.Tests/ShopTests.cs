@@ -123,7 +123,8 @@ namespace AirlineManager.Tests
         [Fact]
         public void J28_RealMoneyOffer_TheStoreAnswersUnpaidSoTheGameShowsItsFailureAndSendsNothing()
         {
-            using var game = OpenShop("shop", "Packs");
+            using var game = TestGame.AtHome("shop");
+            game.Click("ShopPopupButton");                                                   // the home page's shop button: the packs
             const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
             game.WaitFor(tile + "/_title  label  \"Starter pack\"");                      // the store has the game's products: the real-money offer shows
 
@@ -138,7 +139,8 @@ namespace AirlineManager.Tests
             UnityEngine.Purchasing.UnityPurchasing.TestApprovePurchases(true, 5m, "EUR");   // only a test's own call makes a purchase paid
             try
             {
-                using var game = OpenShop("shop", "Packs");
+                using var game = TestGame.AtHome("shop");
+                game.Click("ShopPopupButton");                                                   // the home page's shop button: the packs
                 const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
                 game.WaitFor(tile + "/_title  label  \"Starter pack\"");
                 Assert.Contains(tile + "/_buyPrice  label  \"5.00 EUR\"", game.Show());      // the store's price, as the game writes it
@@ -153,5 +155,5 @@ namespace AirlineManager.Tests
             }
             finally { UnityEngine.Purchasing.UnityPurchasing.TestApprovePurchases(false); }
         }
-}
+    }
 }
