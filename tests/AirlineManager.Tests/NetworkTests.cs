@@ -245,5 +245,16 @@ namespace AirlineManager.Tests
             game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/SELLROUTE/Success\"");
             Assert.Equal("301", game.RequestsTo("/1/line/close").Single().Form["lineId"]);
         }
+
+        [Fact]
+        public void J13_OpenALine_HubsAnsweredWithoutTheirDemandAreAllListed()
+        {
+            using var game = TestGame.AtHome("fleet");   // its hub list has no "demand" objects
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.Wait(1f);
+            game.Click(game.PathOf("CreationLigneButton"));
+            string screen = game.WaitFor("Line Creation Hub Selection/grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
+            Assert.Contains("Line Creation Hub Selection/grid/hubPrefab/taxesPerFlight  label  \"1,250 :dollars:\"", screen);
+        }
     }
 }
