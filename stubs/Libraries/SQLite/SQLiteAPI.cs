@@ -1,5 +1,6 @@
 // Stand-in for the SQLite plug-in (SQLiteAPI, SQLiteAPIData, SQLiteAPIRow, SQLiteDB): hands on to Microsoft.Data.Sqlite,
-// the database file under Application.persistentDataPath. The game shipped the file with its two tables, made here empty.
+// the database file under Application.persistentDataPath. The game shipped the file with its tables: a new file gets them from
+// the game's schema <name>.sql under Application.streamingAssetsPath.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,7 +55,7 @@ public class SQLiteAPI
 	}
 
 	// The file under the device's data folder, read at each use (a new game in the same process may have another one);
-	// a new file gets the game's two tables.
+	// a new file gets the game's tables.
 	private string ConnectionString()
 	{
 		string path = Path.Combine(Application.persistentDataPath, _databaseName);
@@ -62,10 +63,11 @@ public class SQLiteAPI
 		if (_preparedPath != path)
 		{
 			_preparedPath = path;
-			Open(connectionString, "CREATE TABLE IF NOT EXISTS " + DatabaseHandler._PARAMS + " (key TEXT, value TEXT)", null, command => command.ExecuteNonQuery());
-			Open(connectionString, "CREATE TABLE IF NOT EXISTS " + DatabaseHandler._CACHE + " (" + API_AM_Info.CACHE_ID + " INTEGER PRIMARY KEY AUTOINCREMENT, "
-				+ API_AM_Info.ITEM_NAME + " TEXT, " + API_AM_Info.FILE_NAME + " TEXT, " + API_AM_Info.VALIDITY + " INTEGER DEFAULT 86400, "
-				+ API_AM_Info.LAST_REQUESTED + " TEXT)", null, command => command.ExecuteNonQuery());
+			string schema = Path.Combine(Application.streamingAssetsPath, Path.ChangeExtension(_databaseName, ".sql"));
+			if (File.Exists(schema))
+			{
+				Open(connectionString, File.ReadAllText(schema), null, command => command.ExecuteNonQuery());
+			}
 		}
 		return connectionString;
 	}

@@ -1,0 +1,2 @@
+CREATE TABLE IF NOT EXISTS Parametres (key TEXT, value TEXT);
+CREATE TABLE IF NOT EXISTS Cache (id INTEGER PRIMARY KEY AUTOINCREMENT, item_name TEXT, file_name TEXT, validity INTEGER DEFAULT 86400, last_requested TEXT);
