@@ -91,6 +91,14 @@ namespace Player
                         continue;
                     }
                     if (line.StartsWith("value ")) { Resources.RegisterValue(line.Substring(6, eq - 6), line.Substring(eq + 1)); continue; }   // "value Class.field=text"
+                    if (line.StartsWith("parent "))   // "parent Class.field=Component:Group": the field's object sits in a group of its own
+                    {
+                        var group = line.Substring(eq + 1).Trim().Split(':');
+                        Type? component = types.FirstOrDefault(t => t.Name == group[0]) ?? typeof(GameObject).Assembly.GetType(group[0]);
+                        if (component == null) { _missing.Add(line); continue; }
+                        Resources.RegisterGroup(line.Substring(7, eq - 7), component, group[1]);
+                        continue;
+                    }
                     if (line.StartsWith("array ") || line.StartsWith("children "))   // "array Class.field=A,B": the elements a scene object holds in that array
                     {
                         var parts = line.Substring(eq + 1).Split(',').Select(e => e.Trim().Split(':')).ToArray();   // "Class:child name" names the child

@@ -175,7 +175,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(row + "AircraftNameLabel  label  \"ATR 72-600 - Blue...\"");   // model name (bfa/aircraft/model) - aircraft name
             Assert.Contains(row + "AircraftCategoryLabel  label  \"2\"", screen);                         // from the model's takeoff distance
             Assert.Contains(row + "AircraftHubLabel  label  \"CDG\"", screen);
-            Assert.Contains(row + "AircraftSeatConfigLabel  label  \"74(70/4/0)\"", screen);
+            Assert.Contains(row + "Seats/AircraftSeatConfigLabel  label  \"74(70/4/0)\"", screen);
             Assert.Contains(row + "AircraftBenefitsLabel  label  \"1.25 M :dollars:\"", screen);
             Assert.DoesNotContain("Red Two", screen);                                                         // the leased one is in the other list
             Assert.Single(game.RequestsTo("/1/bfa/aircraft/model"));                                         // loaded once, at the start
@@ -286,8 +286,15 @@ namespace AirlineManager.Tests
         public void J08_ExtendLease_SendsTheFirstStepsDaysThenShowsTheDetailsAgain()
         {
             using var game = TestGame.AtHome("fleet-owned");
-            // the leased list's detail button (the footer's switch to that list is scene data the host does not give)
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenAircraftDetails(new System.Collections.Hashtable { { "id", 102 } }, false, false, true, false));
+            OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");
+            game.WaitFor("Aircrafts List/AircraftListModeData/G_GameObject/0/AircraftNameLabel");
+            game.Click("Footer/buttonsParent/button/list");             // the footer's bought / leased list
+            game.Click("Footer/buttonsParent/button/list/items/0");     // leased
+            const string row = "AMPopupManager/Aircrafts List/Rental/G_GameObject/0/";
+            string screen = game.WaitFor(row + "AircraftNameLabel  label  \"Dash 8-400 - Red Two\"");
+            Assert.Contains(row + "Seats/AircraftSeatConfigLabel  label  \"78(78/0/0)\"", screen);
+            Assert.DoesNotContain(row + "Payload/", screen);             // no cargo: its payload hidden, not the row
+            game.Click(row + "DetailButton");
             game.WaitFor("Aircraft Details/NameLabel  label  \"De Havilland Dash 8-400 / Red Two\"");
             game.Click("AMPopupManager/Aircraft Details/ConfigurationOrRentDurationButton");
 

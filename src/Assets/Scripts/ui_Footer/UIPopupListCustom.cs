@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+[RequireComponent(typeof(UIButton))]   // the list's button: a click opens it
 public class UIPopupListCustom : MonoBehaviour
 {
 	// Where the list opens, relative to its button.
@@ -29,6 +30,7 @@ public class UIPopupListCustom : MonoBehaviour
 
 	private string _value;
 	private object _data;
+	private GameObject _shown;
 
 	public string value
 	{
@@ -52,6 +54,44 @@ public class UIPopupListCustom : MonoBehaviour
 	{
 		items.Clear();
 		_itemData.Clear();
+	}
+
+	// A click opens the list: one button an item, under the list; a click on one closes it and selects that item.
+	private void OnClick()
+	{
+		if (openOn != OpenOn.ClickOrTap)
+		{
+			return;
+		}
+		bool wasShown = _shown != null;
+		Close();
+		if (wasShown)
+		{
+			return;
+		}
+		_shown = new GameObject("items");
+		_shown.transform.SetParent(transform, false);
+		for (int i = 0; i < items.Count; i++)
+		{
+			string item = items[i];
+			GameObject row = new GameObject(i.ToString());
+			row.transform.SetParent(_shown.transform, false);
+			row.AddComponent<UILabel>().text = isLocalized ? I2.Loc.LocalizationManager.GetTermTranslation(item) : item;
+			row.AddComponent<UIButton>().onClick.Add(new EventDelegate(() =>
+			{
+				Close();
+				Set(item);
+			}));
+		}
+	}
+
+	private void Close()
+	{
+		if (_shown != null)
+		{
+			Destroy(_shown);
+			_shown = null;
+		}
 	}
 
 	// Selects the item; _action: onChange runs when the selection changed.

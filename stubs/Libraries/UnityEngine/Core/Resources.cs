@@ -52,6 +52,9 @@ namespace UnityEngine
         /// <summary>Stand-in only: objects of that class are filled at least that many levels deep wherever they sit (deep prefabs).</summary>
         public static void RegisterDepth(string className, int depth) => LazyScene.depths[className] = depth;
 
+        /// <summary>Stand-in only: the object made for that field ("Class.field") sits in a child of that name holding that component (a group).</summary>
+        public static void RegisterGroup(string classAndField, Type component, string name) => LazyScene.groups[classAndField] = (component, name);
+
         /// <summary>Stand-in only: what a prefab wires ("click Class.path=Method(arg)"): the object at that field or child path of an
         /// object of that class runs Method of that object when clicked (list "onClick"), changed ("onChange") or submitted ("onSubmit").</summary>
         public static void RegisterWiring(string classAndPath, string list, string method, string arg)
