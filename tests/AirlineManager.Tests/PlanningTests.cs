@@ -44,6 +44,7 @@ namespace AirlineManager.Tests
             const string lines = "AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/";
             screen = game.WaitFor(lines + "0/_airportNameLabel  label  \"Nice Cote d'Azur\"");   // the latest line first
             Assert.Contains(lines + "1/_seatsInfoLabel  label  \"[00F616]900[-]/[00F616]60[-]/[00F616]10[-]\"", screen);   // today's (Thursday) remaining demand
+            Assert.DoesNotContain(lines + "0/Cargo/", screen);   // an airline without cargo: the lines' cargo demand hidden, not the lines
             Assert.Single(game.RequestsTo("/1/planning/lines/101"));
             game.Click(lines + "0/PlanningButton");
 
