@@ -17,13 +17,19 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J34_MaintenanceBook_ShowsTheCostOfTheLastRepairFromTheServer()
+        public void J34_MaintenanceBook_ShowsTheCostOfTheLastRepairThenTheIncidentsWithTheirCost()
         {
             using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
 
             game.WaitFor("Carnet Maintenance/_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
             Assert.Single(game.RequestsTo("/1/maintenance/book"));
+
+            game.Click("AMPopupManager/Carnet Maintenance/IncidentsButton");   // the incidents history: each with its cost
+            const string incident = "AMPopupManager/Incidents History/G_Grid/_incidentPrefab/";
+            string screen = game.WaitFor(incident + "IncidentPriceLabel  label  \"-12,500 :dollars:\"");
+            Assert.Contains(incident + "_incidentDescriptionLabel  label  \"Engine failure\"", screen);
+            Assert.Equal("-1", game.RequestsTo("/1/maintenance/incidents/-1/1").Single().Query["aircraftId"]);
         }
 
         [Fact]
