@@ -423,5 +423,19 @@ namespace AirlineManager.Tests
             Assert.Equal("12", form["weeks"]);   // the longest lease the offer allows
             Assert.Equal("12", form["hubId"]);
         }
+
+        [Fact]
+        public void J06_DeliverAll_PaysTheWaitingDeliveriesInAmCoinsOnceConfirmed()
+        {
+            using var game = TestGame.AtHome("fleet");
+            game.Click("WaitingListButton");
+            game.WaitFor("WaitingList/G_GameObject/DeliveryItem/TitleLabel  label  \"Sky Three\"");
+            game.Click("LeftOverlayPanelManager/WaitingList/DeliverAllButton");
+            game.WaitFor("_confirmationFactory/_popupPrefab(Clone)/ContentUILabel  label  \"MenuRoot/WaitingList/PopupValidation/Paying/Label\"");   // 3 AM coins of 150
+            Assert.Empty(game.RequestsTo("/1/event/validateall"));
+            game.Click(game.PathOf("_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
+            game.WaitFor("bigRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/Delivery/Description\"");
+            Assert.Single(game.RequestsTo("/1/event/validateall"));
+        }
     }
 }
