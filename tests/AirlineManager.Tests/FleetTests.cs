@@ -144,9 +144,9 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/planning/current"));
 
             // A tap on the flying plane (the company summary closed first): its flight, from GET aircraft/41/currentFlight
-            game.Send("StartupNotif", "SimpleClose");
+            game.Click("StartupNotif/CloseButton");
             UICamera.lastHit = new UnityEngine.RaycastHit { point = FlightsInit.instance.transform.TransformPoint(blue.particlePosition) };
-            game.Send("FlightsInit", "PlanisphereClicked");
+            game.Click("FlightsInit");
             string details = game.WaitFor("prefabDetails/Panel/Bot/Aircraft/Name  label  \"Blue One\"");
             Assert.Contains("prefabDetails/Panel/Middle/AirportEnd/Name  label  \"Lyon\"", details);
             Assert.Equal("501", Assert.Single(game.RequestsTo("/1/aircraft/41/currentFlight")).Query["flightId"]);

@@ -226,7 +226,8 @@ namespace AirlineManager.Tests
             game.WaitFor(prices + "_ecoPriceLabel  label  \"120 :dollars:\"");
             game.Click(prices + "_auditButtonToggler/_collider");
             game.Click(prices + "confirmationPopup/Action1Button");
-            game.WaitFor(prices + "_ecoRecommendedPriceLabel  label  \"150 :dollars:\"");
+            screen = game.WaitFor(prices + "_ecoRecommendedPriceLabel  label  \"150 :dollars:\"");
+            Assert.DoesNotContain(prices + "confirmationPopup/", screen);   // the confirmation closed
             Assert.Single(game.RequestsTo("/1/audit/internal/new/301"));
             game.Key("Escape");
 
