@@ -289,7 +289,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J08_ExtendLease_SendsTheFirstStepsDaysThenShowsTheDetailsAgain()
+        public void J07_LeasedAircraftList_ExtendsALeaseByTheFirstStepsDaysThenShowsTheDetailsAgain()
         {
             using var game = TestGame.AtHome("fleet-owned");
             OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");

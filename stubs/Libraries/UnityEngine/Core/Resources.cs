@@ -62,7 +62,8 @@ namespace UnityEngine
             int dot = classAndPath.IndexOf('.');
             string owner = classAndPath.Substring(0, dot);
             if (!LazyScene.wirings.TryGetValue(owner, out var wires)) LazyScene.wirings[owner] = wires = new List<(string, string, string, string)>();
-            wires.Add((classAndPath.Substring(dot + 1), list, method, arg));
+            var wire = (classAndPath.Substring(dot + 1), list, method, arg);
+            if (!wires.Contains(wire)) wires.Add(wire);   // each start of the host registers its scene data again
         }
 
         public static Object Load(string path) => Load(path, typeof(GameObject));
