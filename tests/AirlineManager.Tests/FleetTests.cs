@@ -17,13 +17,19 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J34_MaintenanceBook_ShowsTheCostOfTheLastRepairFromTheServer()
+        public void J34_MaintenanceBook_ShowsTheCostOfTheLastRepairThenTheIncidentsWithTheirCost()
         {
             using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
 
             game.WaitFor("Carnet Maintenance/_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
             Assert.Single(game.RequestsTo("/1/maintenance/book"));
+
+            game.Click("AMPopupManager/Carnet Maintenance/IncidentsButton");   // the incidents history: each with its cost
+            const string incident = "AMPopupManager/Incidents History/G_Grid/_incidentPrefab/";
+            string screen = game.WaitFor(incident + "IncidentPriceLabel  label  \"-12,500 :dollars:\"");
+            Assert.Contains(incident + "_incidentDescriptionLabel  label  \"Engine failure\"", screen);
+            Assert.Equal("-1", game.RequestsTo("/1/maintenance/incidents/-1/1").Single().Query["aircraftId"]);
         }
 
         [Fact]
@@ -138,9 +144,9 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/planning/current"));
 
             // A tap on the flying plane (the company summary closed first): its flight, from GET aircraft/41/currentFlight
-            game.Send("StartupNotif", "SimpleClose");
+            game.Click("StartupNotif/CloseButton");
             UICamera.lastHit = new UnityEngine.RaycastHit { point = FlightsInit.instance.transform.TransformPoint(blue.particlePosition) };
-            game.Send("FlightsInit", "PlanisphereClicked");
+            game.Click("FlightsInit");
             string details = game.WaitFor("prefabDetails/Panel/Bot/Aircraft/Name  label  \"Blue One\"");
             Assert.Contains("prefabDetails/Panel/Middle/AirportEnd/Name  label  \"Lyon\"", details);
             Assert.Equal("501", Assert.Single(game.RequestsTo("/1/aircraft/41/currentFlight")).Query["flightId"]);
@@ -175,7 +181,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(row + "AircraftNameLabel  label  \"ATR 72-600 - Blue...\"");   // model name (bfa/aircraft/model) - aircraft name
             Assert.Contains(row + "AircraftCategoryLabel  label  \"2\"", screen);                         // from the model's takeoff distance
             Assert.Contains(row + "AircraftHubLabel  label  \"CDG\"", screen);
-            Assert.Contains(row + "AircraftSeatConfigLabel  label  \"74(70/4/0)\"", screen);
+            Assert.Contains(row + "Seats/AircraftSeatConfigLabel  label  \"74(70/4/0)\"", screen);
             Assert.Contains(row + "AircraftBenefitsLabel  label  \"1.25 M :dollars:\"", screen);
             Assert.DoesNotContain("Red Two", screen);                                                         // the leased one is in the other list
             Assert.Single(game.RequestsTo("/1/bfa/aircraft/model"));                                         // loaded once, at the start
@@ -283,11 +289,18 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J08_ExtendLease_SendsTheFirstStepsDaysThenShowsTheDetailsAgain()
+        public void J07_LeasedAircraftList_ExtendsALeaseByTheFirstStepsDaysThenShowsTheDetailsAgain()
         {
             using var game = TestGame.AtHome("fleet-owned");
-            // the leased list's detail button (the footer's switch to that list is scene data the host does not give)
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenAircraftDetails(new System.Collections.Hashtable { { "id", 102 } }, false, false, true, false));
+            OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");
+            game.WaitFor("Aircrafts List/AircraftListModeData/G_GameObject/0/AircraftNameLabel");
+            game.Click("Footer/buttonsParent/button/list");             // the footer's bought / leased list
+            game.Click("Footer/buttonsParent/button/list/items/0");     // leased
+            const string row = "AMPopupManager/Aircrafts List/Rental/G_GameObject/0/";
+            string screen = game.WaitFor(row + "AircraftNameLabel  label  \"Dash 8-400 - Red Two\"");
+            Assert.Contains(row + "Seats/AircraftSeatConfigLabel  label  \"78(78/0/0)\"", screen);
+            Assert.DoesNotContain(row + "Payload/", screen);             // no cargo: its payload hidden, not the row
+            game.Click(row + "DetailButton");
             game.WaitFor("Aircraft Details/NameLabel  label  \"De Havilland Dash 8-400 / Red Two\"");
             game.Click("AMPopupManager/Aircraft Details/ConfigurationOrRentDurationButton");
 
@@ -418,13 +431,27 @@ namespace AirlineManager.Tests
             OpenFromTransitionPopup(game, "Avions", "LocationAvionButton");
             game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
             game.WaitFor("Rental/G_GameObject/0/PriceLabel  label  \"620,000:dollars:\"");
-            game.Send("AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/0", "OpenAircraftConfiguration");
+            game.Click("AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/0/PurchaseButton");   // the row's lease button
 
             const string period = "AMPopupManager/Aircraft Lease Configuration/_leasePeriodManager/";
             string screen = game.WaitFor(period + "_leaseTimeLabel  label  \"12 Popup/PopupAircraftPurchaseConfiguration/Week\"");   // the longest lease
             Assert.Contains(period + "_leaseCostLabel  label  \"1,440,000 :dollars:\"", screen);       // 12 weeks of 120,000
             Assert.Contains(period + "_depositLabel  label  \"500,000 :dollars:\"", screen);
             Assert.Contains(period + "_totalCostLabel  label  \"1,940,000 :dollars:\"", screen);
+        }
+
+        [Fact]
+        public void J06_DeliverAll_PaysTheWaitingDeliveriesInAmCoinsOnceConfirmed()
+        {
+            using var game = TestGame.AtHome("fleet");
+            game.Click("WaitingListButton");
+            game.WaitFor("WaitingList/G_GameObject/DeliveryItem/TitleLabel  label  \"Sky Three\"");
+            game.Click("LeftOverlayPanelManager/WaitingList/DeliverAllButton");
+            game.WaitFor("_confirmationFactory/_popupPrefab(Clone)/ContentUILabel  label  \"MenuRoot/WaitingList/PopupValidation/Paying/Label\"");   // 3 AM coins of 150
+            Assert.Empty(game.RequestsTo("/1/event/validateall"));
+            game.Click(game.PathOf("_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
+            game.WaitFor("bigRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/Delivery/Description\"");
+            Assert.Single(game.RequestsTo("/1/event/validateall"));
         }
     }
 }
