@@ -138,6 +138,33 @@ namespace AirlineManager.Tests
     
 
         [Fact]
+        public void J18_AccountBook_ShowsTheLastThreeDaysValuesThenTheDaysBefore()
+        {
+            using var game = TestGame.AtHome("finance");
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
+            game.Wait(1f);
+            game.Click(game.PathOf("FinanceButton"));
+            game.WaitFor("FinancesCat/LivreComptableButton");
+            game.Click(game.PathOf("LivreComptableButton"));
+
+            const string book = "AMPopupManager/Account Book/";
+            string screen = game.WaitFor(book + "_middleGrid/_middleElementPrefab/Day3  label  \"250,000 :dollars:\"");   // flights, today
+            Assert.Contains(book + "_leftGrid/_leftElementPrefab/label  label  \"Flights\"", screen);
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab/Day1  label  \"230,000 :dollars:\"", screen);        // two days ago
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab#1/Day3  label  \"-90,000 :dollars:\"", screen);     // salaries
+            Assert.Contains(book + "Dates/Date1/Date  label  \"12/08/2026\"", screen);
+            Assert.Contains(book + "Dates/Date3/Date  label  \"12/10/2026\"", screen);
+            Assert.Contains(book + "_balance/Day2  label  \"12,340,000 :dollars:\"", screen);   // today's cash less today's result
+            Assert.Equal("daily", game.RequestsTo("/1/finance/accounting/history").Single().Query["period"]);
+
+            game.Click(book + "_prevButtonObject");
+            screen = game.WaitFor(book + "_middleGrid/_middleElementPrefab/Day1  label  \"200,000 :dollars:\"");   // five days ago
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab/Day3  label  \"220,000 :dollars:\"", screen);
+            Assert.Contains(book + "Dates/Date1/Date  label  \"12/05/2026\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/accounting/history"));
+        }
+
+        [Fact]
         public void J42_Shareholders_TheirIntroductionDuringTheTutorialTellsTheServersScenario()
         {
             using var game = TestGame.Start("finance-tuto");     // an airline whose tutorial is unfinished
