@@ -83,10 +83,11 @@ namespace Player
                     if (line.StartsWith("depth ")) { Resources.RegisterDepth(line.Substring(6, eq - 6), int.Parse(line.Substring(eq + 1))); continue; }   // "depth Class=N": filled at least N levels deep
                     if (line.StartsWith("ref ")) { Resources.RegisterReference(line.Substring(4, eq - 4), line.Substring(eq + 1).Trim()); continue; }   // "ref Class.field=name": an existing object of that name
                     if (line.StartsWith("position ")) { var xy = line.Substring(eq + 1).Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray(); Resources.RegisterPosition(line.Substring(9, eq - 9), new Vector3(xy[0], xy[1], 0f)); continue; }   // "position name=x,y": where the scene places it
-                    if (line.StartsWith("click ") || line.StartsWith("change ") || line.StartsWith("submit "))   // "click Class.path=Method(arg)": what the prefab wires
+                    if (line.StartsWith("click ") || line.StartsWith("change ") || line.StartsWith("submit ") || line.StartsWith("event "))   // "click Class.path=Method(arg)": what the prefab wires
                     {
-                        int space = line.IndexOf(' '), paren = line.IndexOf('(', eq);
+                        int space = line.IndexOf(' '), paren = line.IndexOf('(', eq), dot = line.LastIndexOf('.', eq);
                         string kind = line.Substring(0, space), method = paren < 0 ? line.Substring(eq + 1).Trim() : line.Substring(eq + 1, paren - eq - 1);
+                        if (kind == "event") { Resources.RegisterWiring(line.Substring(space + 1, dot - space - 1), line.Substring(dot + 1, eq - dot - 1), method, null); continue; }   // "event Class.path.Event=Method"
                         Resources.RegisterWiring(line.Substring(space + 1, eq - space - 1), "on" + char.ToUpper(kind[0]) + kind.Substring(1), method, paren < 0 ? null : line.Substring(paren + 1).TrimEnd().TrimEnd(')'));
                         continue;
                     }

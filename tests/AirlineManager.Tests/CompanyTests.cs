@@ -54,15 +54,15 @@ namespace AirlineManager.Tests
             Assert.Contains(list + "Level1/Research2/_stepLabel  label  \"0/1\"", screen);
             Assert.Contains(list + "Level2/_lockedProgressBar/gaugeLabel  label  \"1/8\"", screen);
 
-            // The chef (5,000 R$) is more than the airline's 3,000 R$. The elements' access buttons are wired in the prefab.
+            // The chef (5,000 R$) is more than the airline's 3,000 R$.
             const string details = center + "ResearchCenterResearchDetailsCat/";
-            game.Send(list + "Level1/Research2", "GoToDetailPopup");
+            game.Click(list + "Level1/Research2/_accessButton");
             game.WaitFor(details + "Step1/_nameLabel  label  \"1/1 - Chef\"");
             game.Click(details + "Step1/_upgradeButton");
             game.WaitFor("MissingResources/RDollars/Description");
 
             // The leather seats (2,500 R$), the next step of the comfort research, unlock the services' gourmet meal (+9).
-            game.Send(list + "Level1/Research1", "GoToDetailPopup");
+            game.Click(list + "Level1/Research1/_accessButton");
             screen = game.WaitFor(details + "Step2/_nameLabel  label  \"2/2 - Leather seats\"");
             Assert.Contains(details + "Step2/Bonus1/_valueLabel  label  \"+9\"", screen);
             game.Click(details + "Step2/_upgradeButton");
@@ -96,8 +96,7 @@ namespace AirlineManager.Tests
             game.Click(Administration + "RechercheButton");
             game.WaitFor("3,000 :rdollars:");
 
-            // The home category's laboratory button and the laboratory's convert button are wired in the prefab.
-            game.Send("AMPopupManager/Research Center", "GoToLabCat");
+            game.Click("AMPopupManager/Research Center/ResearchCenterHomeCat/_accessLaboratoryButton");
             const string lab = "AMPopupManager/Research Center/ResearchCenterLaboratoryCat/";
             string screen = game.WaitFor(lab + "_maxConvert  label  \"10,000 :rdollars:\"");
             Assert.Contains(lab + "_minConvert  label  \"1,000 :rdollars:\"", screen);
@@ -105,14 +104,14 @@ namespace AirlineManager.Tests
 
             game.Host.Find(lab + "_slider")!.GetComponent<UISlider>().value = 1f;   // all 10,000 R$; the airline has 3,000
             game.WaitFor(lab + "_currentConvertRD  label  \"10,000 :rdollars:\"");
-            game.Send("AMPopupManager/Research Center/ResearchCenterLaboratoryCat", "OpenTC");
+            game.Click(lab + "ConvertButton");
             game.WaitFor("MissingResources/RDollars/Description");
             Assert.DoesNotContain(game.RequestsTo("/1/research/mafia"), r => r.Method == "POST");
 
             // 2,800 R$ rounds to the 500 R$ step: 3,000, all the airline has; converted without travel cards.
             game.Host.Find(lab + "_slider")!.GetComponent<UISlider>().value = 0.2f;
             game.WaitFor(lab + "_currentConvertRD  label  \"3,000 :rdollars:\"");
-            game.Send("AMPopupManager/Research Center/ResearchCenterLaboratoryCat", "OpenTC");
+            game.Click(lab + "ConvertButton");
             game.WaitFor(lab + "_popup/_currentConvertTC  label  \"1 :tc:\"");
             game.Click(lab + "_popup/Action2Button");
             var sent = Posted(game, "/1/research/mafia");
@@ -158,7 +157,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(detail + "_titleLabel  label  \"Hot meal\"");
             Assert.Contains(detail + "_confirmButtonLabel  label  \"Popup/ServicesPopup/Details/Confirm\"", screen);
 
-            game.Send(Meals + "Bonus2/_activationPopup", "ActivateBonus");   // the confirm button, wired in the prefab
+            game.Click(detail + "_confirmButton");
             game.WaitFor(detail + "_confirmationPopup/ContentUILabel  label  \"Popup/ServicesPopup/Details/AreYouSureToActivate\"");
             game.Click(detail + "_confirmationPopup/Action1Button");
             Assert.Equal("1002", Posted(game, "/1/services/bonus").Form["serviceBonusId"]);
@@ -206,10 +205,9 @@ namespace AirlineManager.Tests
             game.Click("AMPopupManager/Staff General Informations/_hiringButton");
             game.WaitFor("AMPopupManager/Staff Hiring/_agencyWorkerNumberLabel  label  \"250\"");
 
-            // The player drags the slider to a fifth of the 250 agency workers; the prefab wires its onChange to the popup.
+            // The player drags the slider to a fifth of the 250 agency workers.
             const string hiring = "AMPopupManager/Staff Hiring";
             game.Host.Find(hiring + "/_slider")!.GetComponent<UISlider>().value = 0.2f;
-            game.Send(hiring, "OnSliderValueChanged");
             string screen = game.WaitFor(hiring + "/_hiredStaffNumberLabel  label  \"50\"");
             Assert.Contains(hiring + "/_hiringCostLabel  label  \"25,000 :dollars:\"", screen);   // 50 x the recruits' 500 training cost
 
@@ -249,7 +247,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(element + "_workersLabel  label  \"100 / 200\"");
             Assert.Contains(Training + "_costAmountLabel  label  \"800,000 :dollars:\"", screen);   // 100 x the 8,000 course
 
-            game.Send(Training.TrimEnd('/'), "OnTrainButtonClicked");   // the train button, wired in the prefab
+            game.Click(Training + "_trainButtonToggler/_collider");   // the train button
             game.Click(Training + "_trainingConfirmationPopup/Action1Button");
             var sent = Posted(game, "/1/staff/iata/training");
             Assert.Equal("41", sent.Form["courseId"]);
@@ -280,7 +278,7 @@ namespace AirlineManager.Tests
 
             game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.5f;
             game.WaitFor(element + "_workersLabel  label  \"15 / 30\"");
-            game.Send(Training.TrimEnd('/'), "OnTrainButtonClicked");
+            game.Click(Training + "_trainButtonToggler/_collider");
             game.Click(Training + "_retirementConfirmationPopup/Action2Button");
             var sent = Posted(game, "/1/staff/iata/retire");
             Assert.Equal("41", sent.Form["courseId"]);
@@ -295,19 +293,19 @@ namespace AirlineManager.Tests
             game.WaitFor("_totalPositionsLabel  label  \"1,200\"");
             const string staff = "AMPopupManager/Staff General Informations/";
 
-            // The staff per hub, then per line (the prefab's filter buttons call ChangeBaseFilter).
+            // The staff per hub, then per line.
             game.Click(staff + "_jobDistributionButton");
             const string distribution = "AMPopupManager/Staff Distribution/";
             string screen = game.WaitFor(distribution + "grid/workerReparitionPrefab#1/desc1  label  \"Lyon\"");
             Assert.Contains(distribution + "grid/workerReparitionPrefab/desc5  label  \"420\"", screen);
-            game.Send(distribution.TrimEnd('/'), "ChangeBaseFilter", "Lines");
+            game.Click(distribution + "Lines");
             screen = game.WaitFor(distribution + "grid/workerReparitionPrefab/desc1  label  \"CDG - JFK\"");
             Assert.Contains(distribution + "grid/workerReparitionPrefab/desc5  label  \"250\"", screen);
             Assert.Single(game.RequestsTo("/1/staff/iata/workers/hub/repartition/1"));
             Assert.Single(game.RequestsTo("/1/staff/iata/workers/line/repartition/1"));
 
             // The salary bonus grid: a row per level; two bonuses for the professionals, none for the managers.
-            game.Send(distribution.TrimEnd('/'), "ReturnButtonUse");   // the popup's back button
+            game.Key("Escape");   // the back key
             game.Click(staff + "_moreInfoButton");
             const string bonus = "AMPopupManager/Staff Salary Bonus/StaffBonusSystemCat/";
             screen = game.WaitFor(bonus + "Managers/_bonusLabel  label  \"Popup/StaffSalaryBonus/Bonus/NoBonus\"");

@@ -27,7 +27,7 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/finance/bank"));
         }
 
-        // The finance menu's banks, then the first bank's row (its prefab button calls BankEntry.OpenBankDetail).
+        // The finance menu's banks, then the first bank's row
         static void OpenRichBank(TestGame game)
         {
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
@@ -36,7 +36,7 @@ namespace AirlineManager.Tests
             game.WaitFor("FinancesCat/BanquesButton");
             game.Click(game.PathOf("BanquesButton"));
             game.WaitFor("AMPopupManager/Bank/G_Grid/0/InterestRateLabel  label  \"2.5%\"");
-            game.Send("AMPopupManager/Bank/G_Grid/0", "OpenBankDetail");
+            game.Click("AMPopupManager/Bank/G_Grid/0/DetailButton");
             game.WaitFor("MenuHeaderHandler/HeaderMainCategoryLabel  label  \"Rich Bank\"");
         }
 
@@ -129,11 +129,16 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/finance/summary"));
 
             // paying the tax three times a week instead of once
-            game.Send("AMPopupManager/Financial Summary", "CheckTaxPayment", "true");
+            game.Click("AMPopupManager/Financial Summary/taxThrice");
             game.Wait(1f);
             var sent = game.RequestsTo("/1/finance/taxes/paymentType").Single();
             Assert.Equal("POST", sent.Method);
             Assert.Equal("1", sent.Form["weekPayment"]);
+
+            game.Click("AMPopupManager/Financial Summary/calculateDetails");        // the next tax, bracket by bracket
+            screen = game.WaitFor("Financial Summary/taxDetails  label  \"70,000 :dollars:\"");
+            Assert.Contains("/taxPercent  label  \"20 %\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/taxes"));
         }
     
 

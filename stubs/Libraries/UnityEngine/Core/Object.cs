@@ -118,6 +118,7 @@ namespace UnityEngine
             if (v is null) return null;
             if (map.TryGetValue(v, out var done)) return done;
             Type t = v.GetType();
+            if (v is Delegate d && d.Target is Object o && map.TryGetValue(o, out var copy)) return Delegate.CreateDelegate(t, copy, d.Method);   // a listener of the copied hierarchy: the copy's
             if (v is Object || v is string || t.IsValueType || v is Delegate) return v;
             if (v is Array a)
             {
