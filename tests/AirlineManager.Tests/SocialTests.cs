@@ -11,7 +11,6 @@ namespace AirlineManager.Tests
         const string MailBadge = "MailNotificationBadge/BadgeCountLabel  label  ";
         const string GazetteBadge = "GazetteNotificationBadge/BadgeCountLabel  label  ";
 
-        // The profile overlay's tabs are buttons that the scene wires to Profile.OpenRanking / OpenRankingTycoon: sent here.
         [Fact]
         public void J22_Ranking_ListsTheAirlinesAndOpensACompetitorsProfile()
         {
@@ -19,7 +18,7 @@ namespace AirlineManager.Tests
             game.Click("ProfileButton");
             game.WaitFor("Profile/MyProfile/companyName  label  \"Sky Test Air\"");
 
-            game.Send("Profile", "OpenRanking");
+            game.Click("Profile/_rankingButton");
 
             string screen = game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
             Assert.Contains("Profile/Ranking/G_GameObject/1/_name  label  \"Aurora Jet\"", screen);
@@ -41,6 +40,8 @@ namespace AirlineManager.Tests
             using var game = TestGame.AtHome("social");
             game.Click("ProfileButton");
 
+            // The Tycoon tab (Profile._rankingTycoonButton) shows in a Tycoon game only (API_AM_Info.IsSpeed), which only a
+            // registration sets, not a login: sent here.
             game.Send("Profile", "OpenRankingTycoon");
 
             const string seasons = "Profile/TycoonRankCat/_seasonsListPage/G_GameObject/";
@@ -57,7 +58,7 @@ namespace AirlineManager.Tests
             Assert.Contains(ranking + "5/_valorisationLabel  label  \"61,000,000 :dollars:\"", screen);
             Assert.Equal("3", game.RequestsTo("/1/ranking/tycoon").Single().Query["season"]);
 
-            game.Send("Profile/TycoonRankCat/_rankingPage", "GoToRewards");   // the season's rewards button
+            game.Click("Profile/TycoonRankCat/_rankingPage/SeasonRewardsButton");
 
             screen = game.WaitFor("Profile/TycoonRankCat/_rewardsPage/G_GameObject/3/_badgeName  label  \"Top ten\"");
             Assert.Contains("Profile/TycoonRankCat/_rewardsPage/G_GameObject/0/_tc  label  \"200 :tc:\"", screen);
@@ -75,7 +76,7 @@ namespace AirlineManager.Tests
             Assert.Contains("Profile/MyProfile/valorization  label  \"48,000,000 :dollars:\"", screen);
             Assert.Contains("Profile/MyProfile/_paxDemand/GaugeLabel  label  \"3% / 5%\"", screen);
             game.WaitFor("Profile/MyProfile/G_GameObject#1/planePrefab#1/_model  label  \"B737\"");
-            game.Send("Profile", "OpenRanking");
+            game.Click("Profile/_rankingButton");
             game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
             game.Click("Profile/Ranking/G_GameObject/2/_button");
             screen = game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
@@ -83,10 +84,10 @@ namespace AirlineManager.Tests
             var report = game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>();
             Assert.True(report.IsEnabled);
 
-            game.Send("Profile/OtherProfile", "OpenReport");
+            game.Click("Profile/OtherProfile/_reportToggler/_collider");
             const string popup = "HomePopupManager/_reportPlayerPopupFactory/_popupPrefab(Clone)/";
             game.WaitFor(popup + "Reason3/label  label  \"Cheating\"");
-            game.Send(popup + "Reason3", "Check");
+            game.Click(popup + "Reason3/Checkbox");
             game.Click(popup + "Action1Button");
 
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/7/report").Length > 0, 10f), "no report sent");
@@ -96,12 +97,12 @@ namespace AirlineManager.Tests
             Assert.Equal("0", sent.Form["reason1"]);
             Assert.True(game.Host.Until(() => !report.IsEnabled, 10f), "the report button is still enabled after reporting");
 
-            game.Send("Profile/OtherProfile", "OpenMail");   // a message to him: the mailbox's writing page, addressed to his airline
+            game.Click("Profile/OtherProfile/MailButton");   // a message to him: the mailbox's writing page, addressed to his airline
             const string write = "AMPopupManager/Mail/WriteMailCat/";
             game.WaitFor(write + "InputSubject  input");
             game.Type(write + "InputSubject", "Codeshare?");
             game.Type(write + "InputMailContent", "Shall we share Oslo?");
-            game.Send("AMPopupManager/Mail/WriteMailCat", "SendMail");
+            game.Click(write + "SendButton");
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/message/send").Length > 0, 10f), "no message sent");
             var message = game.RequestsTo("/1/message/send").Single();
             Assert.Equal("7", message.Form["recipientId"]);
@@ -113,14 +114,14 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("social");
             game.Click("ProfileButton");
-            game.Send("Profile", "OpenRanking");
+            game.Click("Profile/_rankingButton");
             game.WaitFor("Profile/Ranking/G_GameObject/1/_name  label  \"Aurora Jet\"");
             game.Click("Profile/Ranking/G_GameObject/1/_button");
             game.WaitFor("Profile/OtherProfile/companyName  label  \"Aurora Jet\"");
-            game.Send("Profile/OtherProfile", "OpenReport");
+            game.Click("Profile/OtherProfile/_reportToggler/_collider");
             const string popup = "HomePopupManager/_reportPlayerPopupFactory/_popupPrefab(Clone)/";
             game.WaitFor(popup + "Reason1/label  label  \"Offensive airline name\"");
-            game.Send(popup + "Reason1", "Check");
+            game.Click(popup + "Reason1/Checkbox");
 
             game.Click(popup + "Action1Button");
 
@@ -180,6 +181,9 @@ namespace AirlineManager.Tests
             Assert.Contains("Mail/OutcomeMailCat/mailList/prefabMail/Content  label  \"Shall we share [b]CDG[/b]?\"", screen);   // the server's HTML as NGUI markup
             Assert.Contains("Mail/OutcomeMailCat/mailList/prefabMail#1/Emitter  label  \"Nordic Wings\"", screen);
             Assert.Single(game.RequestsTo("/1/message/outcome/1"));
+
+            game.Click("AMPopupManager/Mail/WriteButton");   // the mailbox's writing category
+            game.WaitFor("AMPopupManager/Mail/WriteMailCat/InputSubject  input  \"\"");
         }
 
         [Fact]
