@@ -56,7 +56,8 @@ namespace AirlineManager.Tests
         [Fact]
         public void J29_AmPlus_NotSubscribedShowsTheOfferAndSubscribesWithAmCoins()
         {
-            using var game = OpenShop("shop", "AmPlus");
+            using var game = OpenShop("shop", "Packs");
+            game.Click(Shop + "_leftMenuGrid/AmPlus");                                       // the AM+ category's button
             const string amPlus = Shop + "AmPlus/ShopPurchasableAmPlus";
             game.WaitFor(amPlus + "/_buyPrice  label  \"30 BaseTranslation/Days = 120 :amc:\"");   // the server's 30-day price
             Assert.Single(game.RequestsTo("/1/subscription"));

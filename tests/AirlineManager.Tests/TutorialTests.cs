@@ -36,11 +36,18 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => Popup("Tuto Introduction") != null, 15f), "no tutorial:\n" + game.Show());
             Assert.DoesNotContain("420,000 :dollars:", game.Show());      // the home page's reconnection popup stays closed
             game.Wait(1f);
-            game.Send(PathTo(Popup("Tuto Introduction")!), "Advance"); // Sophia's button of the introduction: the next step
+            game.Click(Sophia);                                        // Sophia's button of the introduction: the next step
         }
 
         const string Sophia = "SophiaHelp/BottomBig/button";                 // Sophia's button under her big dialog: the next step
         const string Reward = "RewardPopupManager/bigRewardPopup/button";
+
+        // Clicks the button once it is on (a step's button waits for its animation).
+        static void ClickOnceEnabled(TestGame game, string path)
+        {
+            Assert.True(game.Host.Until(() => game.Show().Contains(path + "  button" + System.Environment.NewLine), 10f), path + " not on:\n" + game.Show());
+            game.Click(path);
+        }
 
         // Waits until the step of that name is the tutorial's current step and its popup is open.
         static void WaitForStep(TestGame game, string popupName)
@@ -76,7 +83,7 @@ namespace AirlineManager.Tests
             game.WaitFor("SophiaHelp/BottomBig/label  label  \"Popup/Tuto/Transition/Hub\"");
             game.Click(Sophia);
             WaitForStep(game, "Tuto Continents Hub");
-            game.Send(PathTo(Popup("Tuto Continents Hub")!), "SetContinent", "europe");   // Europe's button on the map
+            game.Click(PathTo(Popup("Tuto Continents Hub")!) + "/Europe");              // Europe's button on the map
             game.WaitFor("Tuto Countries Hub/_countrySelection/G_Grid/ItemPrefab/countryName  label  \"France\"");
             game.Click("AMPopupManager/Tuto Countries Hub/_countrySelection/G_Grid/ItemPrefab/button");
             const string hubs = "AMPopupManager/Tuto Hub Selection/";
@@ -93,7 +100,7 @@ namespace AirlineManager.Tests
             WaitForStep(game, "Tuto Transition Line");
             game.Click(Sophia);
             WaitForStep(game, "Tuto Continents Line");
-            game.Send(PathTo(Popup("Tuto Continents Line")!), "SetContinent", "europe");
+            game.Click(PathTo(Popup("Tuto Continents Line")!) + "/Europe");
             game.WaitFor("Tuto Countries Line/_countrySelection/G_Grid/ItemPrefab/countryName  label  \"France\"");
             game.Click("AMPopupManager/Tuto Countries Line/_countrySelection/G_Grid/ItemPrefab/button");
             const string lines = "AMPopupManager/Tuto Line Selection/";
@@ -138,21 +145,24 @@ namespace AirlineManager.Tests
             Assert.Contains("Tuto Line Explanation/_startHubLabel  label  \"NCE\"", screen);
             Assert.Contains("Tuto Line Explanation/_endHubLabel  label  \"ORY\"", screen);
             string explanation = PathTo(Popup("Tuto Line Explanation")!);
-            game.Send(explanation, "GoToNextStep");                                      // the explanation's next buttons
+            ClickOnceEnabled(game, explanation + "/_nextButton01/_collider");            // the explanation's next buttons, on once shown
             game.WaitFor("SophiaHelp/Top/label  label  \"Popup/Tuto/LineExplanation/Aircraft\"");
-            game.Send(explanation, "GoToNextStep");
-            game.Send(explanation, "Advance");
+            ClickOnceEnabled(game, explanation + "/_nextButton02/_collider");
+            game.WaitFor("SophiaHelp/Top/label  label  \"Popup/Tuto/LineExplanation/Flights\"");
+            ClickOnceEnabled(game, explanation + "/_nextButton03/_collider");
             WaitForStep(game, "Tuto Planning");
             game.WaitFor("Tuto Planning/_planningWeeklyFlights/_lineAndHubLabel  label  \"NCE/ORY\"");
             game.Click("Footer/buttonsParent/button/button");                           // the footer's auto planning button
             game.Click("AMPopupManager/Tuto Planning/_autoPlanningPopup/_validateButton");
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/planning/add/901").Length == 1, 10f), "no planning sent");
             Assert.Equal("302", game.RequestsTo("/1/planning/add/901").Single().Form["lineId"]);
-            game.Send(PathTo(Popup("Tuto Planning")!), "OnFlightAdded");                 // the weekly flights' event, wired in the prefab
+            // The step goes on when a flight is added by hand, a drag on the week that the Player cannot do: the weekly flights'
+            // event that the drop raises is raised here (the prefab wires it to the step).
+            game.Host.Find(PathTo(Popup("Tuto Planning")!) + "/_planningWeeklyFlights")!.GetComponent<PlanningWeeklyFlights>().OnFlightAddedEvent.Invoke();
             game.WaitFor("SophiaHelp/Top/label  label  \"Popup/Tuto/Planning/FillPlanningExplanation\"");
             game.Click("Footer/buttonsParent/button#2/button");                         // the footer's finish button: the next flight told
             game.WaitFor("_nextFlightFactory/_popupPrefab(Clone)/ContentUILabel  label  \"Popup/NextFlight/Content\"");
-            game.Send("HomePopupManager/_nextFlightFactory/_popupPrefab(Clone)", "Close");   // its close button (wired in the prefab)
+            game.Click("HomePopupManager/_nextFlightFactory/_popupPrefab(Clone)/CloseWidget");   // its close button
 
             // The first star, then (a Pro airline) the company's name, and the end of the tutorial
             WaitForStep(game, "Tuto First Star Reward");
@@ -160,7 +170,7 @@ namespace AirlineManager.Tests
             game.Click(Reward);
             WaitForStep(game, "Tuto Company Name");
             game.Type("AMPopupManager/Tuto Company Name/_nameInput", "Nice Wings");
-            game.Send(PathTo(Popup("Tuto Company Name")!), "Advance");                  // the name's validation button
+            game.Click(PathTo(Popup("Tuto Company Name")!) + "/ValidateButton");         // the name's validation button
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/welcome/end").Length == 1, 10f), "the tutorial's end not sent");
             Assert.Equal("Nice Wings", game.RequestsTo("/1/welcome/step1/company").Single().Form["companyName"]);
             Assert.True(game.Host.Until(() => AMPopupManager.instance.popupOpenList.Count == 0, 10f), "the tutorial's steps stay open:\n" + game.Show());
@@ -182,7 +192,7 @@ namespace AirlineManager.Tests
                 WaitForStep(game, "Tuto Transition Hub");
                 game.Click(Sophia);
                 WaitForStep(game, "Tuto Continents Hub");
-                game.Send(PathTo(Popup("Tuto Continents Hub")!), "SetContinent", "europe");
+                game.Click(PathTo(Popup("Tuto Continents Hub")!) + "/Europe");
                 game.WaitFor("Tuto Countries Hub/_countrySelection/G_Grid/ItemPrefab/countryName  label  \"France\"");
                 game.Click("AMPopupManager/Tuto Countries Hub/_countrySelection/G_Grid/ItemPrefab/button");
                 const string hubs = "AMPopupManager/Tuto Hub Selection/";
@@ -208,7 +218,7 @@ namespace AirlineManager.Tests
             game.WaitFor("The starting money was already given to this airline");
             Assert.Single(game.RequestsTo("/1/welcome/step2"));
             Assert.DoesNotContain("Popup/Tuto/MoneyCongrats/Description", game.Show());
-            game.Send("HomePopupManager/_errorPopupFactory/_popupPrefab(Clone)", "Close");   // its OK button (wired in the prefab): back to the step before
+            game.Click("HomePopupManager/_errorPopupFactory/_popupPrefab(Clone)/errorButton");   // its OK button: back to the step before
             Assert.True(game.Host.Until(() => Popup("Tuto Money Congrats") == null, 10f), "the money step stays open");
             Assert.NotNull(Popup("Tuto Introduction"));
         }
