@@ -73,7 +73,7 @@ namespace AirlineManager.Tests
             using var game = TestGame.AtHome("account");
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // the games menu's wheel button
             game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");
-            game.Send("AMPopupManager/TC Wheel", "Play");
+            game.Click("AMPopupManager/TC Wheel/_playParent/PlayButton");
             game.WaitFor("TC Wheel/_rewardTotal  label  \"1,500 :tc:\"", 12f);   // more than the 1,000 that makes the game ask
 
             game.Key("Escape");   // the back key closes the popup
@@ -157,7 +157,7 @@ namespace AirlineManager.Tests
             game.Click(help + "_moreHelpButton");
             Assert.Contains("InAppBrowser: open https://help.support-portal.example?lang=en", System.IO.File.ReadAllText(UnityEngine.Debug.logFile));
 
-            game.Send(help.TrimEnd('/'), "ReportBug");
+            game.Click(help + "_helpPanelContent/ReportBugButton");
             game.Click(help + "_reportBugMicroPopup/Action2Button");               // without a screenshot: the player's mail app
             Assert.Contains(UnityEngine.Application.openedURLs, u => u.StartsWith("mailto:") && u.Contains("TC%20Wheel"));   // the screen the bug is on
         }

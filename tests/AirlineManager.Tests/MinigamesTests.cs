@@ -28,12 +28,12 @@ namespace AirlineManager.Tests
             Assert.Equal("60 :amc:", Label(game, "AMPopupManager/Slot Cockpit/_costAMCForTicketsRight"));
             Assert.Single(game.RequestsTo("/1/cockpitASous/rules"));
 
-            game.Send("AMPopupManager/Slot Cockpit", "Play");                        // the lever
+            game.Click("AMPopupManager/Slot Cockpit/_leverToggler/_collider");       // the lever
             game.WaitFor("Slot Cockpit/_remainingGames  label  \"11/20\"");
             Assert.Equal("POST", game.RequestsTo("/1/cockpitASous/play").Single().Method);
             Assert.Equal("6", Label(game, "AMPopupManager/Slot Cockpit/_tickets"));   // the server's count after the game
 
-            game.Send("AMPopupManager/Slot Cockpit", "BuyTicketsMiddle");            // 10 tickets for 25 AM coins
+            game.Click("AMPopupManager/Slot Cockpit/TicketsMiddleButton");            // 10 tickets for 25 AM coins
             game.WaitFor("ContentUILabel  label  \"Poup/SlotCockpitPopup/BuyTickets/Desc\"");   // the confirmation
             game.Click("HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/Action1Button");
             game.WaitFor("Slot Cockpit/_tickets  label  \"16\"");                   // the server's count after the exchange
@@ -47,7 +47,7 @@ namespace AirlineManager.Tests
             NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenSlotCockpit(false, false));
             game.WaitFor("Slot Cockpit/_remainingGames  label  \"12/20\"");
 
-            game.Send("AMPopupManager/Slot Cockpit", "Play");
+            game.Click("AMPopupManager/Slot Cockpit/_playButtonToggler/_collider");
             game.WaitFor("Popup/SlotCockpitPopup/NoTickets/Description");            // the "not enough tickets" popup
             Assert.Equal("3", Label(game, "AMPopupManager/Slot Cockpit/_noTicketsPopup/_ticketCount"));   // tickets a video would give
             Assert.Empty(game.RequestsTo("/1/cockpitASous/play"));
@@ -62,7 +62,7 @@ namespace AirlineManager.Tests
             game.WaitFor("Bob Intro/_description  label  \"GameMaintenance/IntroPopup/Description\"");   // the free game's text
             Assert.Single(game.RequestsTo("/1/maintenance/bob/rules"));
 
-            game.Send("AMPopupManager/Bob Intro", "PlayBobWithoutAdd");               // the play button
+            game.Click("AMPopupManager/Bob Intro/_playButtonSwitcher/FreeGame/gameObject");   // the free game's play button
             game.Wait(2f);
             Assert.Equal("0", game.RequestsTo("/1/maintenance/bob/play").Single().Form["hadAd"]);
             // the game is made, with the workshop tool box of the rules running until 14:00 (server time 12:00)
@@ -80,7 +80,7 @@ namespace AirlineManager.Tests
             Assert.Equal("x1.5", Label(game, "AMPopupManager/TC Wheel/_multipliers/Multiplier#1/_multiplierLabel"));   // this week's multipliers
             Assert.Single(game.RequestsTo("/1/wheelTCGame/rules"));
 
-            game.Send("AMPopupManager/TC Wheel", "Play");                            // the play button (no ad to show: plays without)
+            game.Click("AMPopupManager/TC Wheel/_playParent/PlayButton");             // the play button (no ad to show: plays without)
             game.WaitFor("TC Wheel/_rewardTotal  label  \"150 :tc:\"", 12f);           // after the spin: the server's gain
             Assert.Equal("100 :tc: x1.5", Label(game, "AMPopupManager/TC Wheel/_rewardAndMultiplier"));
             Assert.Equal("pong", game.RequestsTo("/1/wheelTCGame/play").Single().Form["ping"]);
