@@ -27,7 +27,7 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/finance/bank"));
         }
 
-        // The finance menu's banks, then the first bank's row (its prefab button calls BankEntry.OpenBankDetail).
+        // The finance menu's banks, then the first bank's row
         static void OpenRichBank(TestGame game)
         {
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
@@ -36,7 +36,7 @@ namespace AirlineManager.Tests
             game.WaitFor("FinancesCat/BanquesButton");
             game.Click(game.PathOf("BanquesButton"));
             game.WaitFor("AMPopupManager/Bank/G_Grid/0/InterestRateLabel  label  \"2.5%\"");
-            game.Send("AMPopupManager/Bank/G_Grid/0", "OpenBankDetail");
+            game.Click("AMPopupManager/Bank/G_Grid/0/DetailButton");
             game.WaitFor("MenuHeaderHandler/HeaderMainCategoryLabel  label  \"Rich Bank\"");
         }
 
@@ -131,13 +131,45 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/finance/summary"));
 
             // paying the tax three times a week instead of once
-            game.Send("AMPopupManager/Financial Summary", "CheckTaxPayment", "true");
+            game.Click("AMPopupManager/Financial Summary/taxThrice");
             game.Wait(1f);
             var sent = game.RequestsTo("/1/finance/taxes/paymentType").Single();
             Assert.Equal("POST", sent.Method);
             Assert.Equal("1", sent.Form["weekPayment"]);
+
+            game.Click("AMPopupManager/Financial Summary/calculateDetails");        // the next tax, bracket by bracket
+            screen = game.WaitFor("Financial Summary/taxDetails  label  \"70,000 :dollars:\"");
+            Assert.Contains("/taxPercent  label  \"20 %\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/taxes"));
         }
     
+
+        [Fact]
+        public void J18_AccountBook_ShowsTheLastThreeDaysValuesThenTheDaysBefore()
+        {
+            using var game = TestGame.AtHome("finance");
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
+            game.Wait(1f);
+            game.Click(game.PathOf("FinanceButton"));
+            game.WaitFor("FinancesCat/LivreComptableButton");
+            game.Click(game.PathOf("LivreComptableButton"));
+
+            const string book = "AMPopupManager/Account Book/";
+            string screen = game.WaitFor(book + "_middleGrid/_middleElementPrefab/Day3  label  \"250,000 :dollars:\"");   // flights, today
+            Assert.Contains(book + "_leftGrid/_leftElementPrefab/label  label  \"Flights\"", screen);
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab/Day1  label  \"230,000 :dollars:\"", screen);        // two days ago
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab#1/Day3  label  \"-90,000 :dollars:\"", screen);     // salaries
+            Assert.Contains(book + "Dates/Date1/Date  label  \"12/08/2026\"", screen);
+            Assert.Contains(book + "Dates/Date3/Date  label  \"12/10/2026\"", screen);
+            Assert.Contains(book + "_balance/Day2  label  \"12,340,000 :dollars:\"", screen);   // today's cash less today's result
+            Assert.Equal("daily", game.RequestsTo("/1/finance/accounting/history").Single().Query["period"]);
+
+            game.Click(book + "_prevButtonObject");
+            screen = game.WaitFor(book + "_middleGrid/_middleElementPrefab/Day1  label  \"200,000 :dollars:\"");   // five days ago
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab/Day3  label  \"220,000 :dollars:\"", screen);
+            Assert.Contains(book + "Dates/Date1/Date  label  \"12/05/2026\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/accounting/history"));
+        }
 
         [Fact]
         public void J42_Shareholders_TheirIntroductionDuringTheTutorialTellsTheServersScenario()
