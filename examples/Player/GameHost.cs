@@ -29,6 +29,7 @@ namespace Player
             "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater",
             "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
+            "CashFlowButton",   // J18 the home page's cash-flow button (the left drawer's cash-flow page)
         };
 
         /// <summary>Scene 2, the hop between scenes (SceneLoader.LoadScene("UnloadingScene", parameters with "nextScene")).</summary>

@@ -139,6 +139,24 @@ namespace AirlineManager.Tests
         }
     
 
+        // J18: the home page's cash-flow button opens the left drawer's cash-flow page with the server's three days.
+        [Fact]
+        public void J18_CashFlow_ShowsYesterdayTodayAndTomorrowFromTheServer()
+        {
+            using var game = TestGame.AtHome("finance");
+            game.Click("CashFlowButton");
+
+            const string page = "LeftOverlayPanelManager/CashFlow/";
+            string screen = game.WaitFor(page + "Today/SellBuyLabel  label  \"-24,500,000 :dollars:\"");
+            Assert.Contains(page + "Today/TotalLabel  label  \"-23,660,000 :dollars:\"", screen);
+            Assert.Contains(page + "Yesterday/TurnoverLabel  label  \"1,200,000 :dollars:\"", screen);
+            Assert.Contains(page + "Yesterday/OtherLabel  label  \"-12,000 :dollars:\"", screen);
+            Assert.Contains(page + "Tomorrow/LoanLabel  label  \"-256,250 :dollars:\"", screen);
+            Assert.Contains(page + "Tomorrow/TotalLabel  label  \"613,750 :dollars:\"", screen);
+            Assert.DoesNotContain("LeftOverlayPanelManager/WaitingList/", screen);   // the drawer shows this page only
+            Assert.Single(game.RequestsTo("/finance/cashFlow/1"));
+        }
+
         [Fact]
         public void J42_Shareholders_TheirIntroductionDuringTheTutorialTellsTheServersScenario()
         {
