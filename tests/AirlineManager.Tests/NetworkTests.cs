@@ -26,7 +26,7 @@ namespace AirlineManager.Tests
             game.Click(game.PathOf("AchatHubButton"));
             game.Click("HubBuyMicroPopup/Action2Button");
             game.Wait(1f);
-            game.Send("AMPopupManager/Hub Purchase Continent Selection", "GoToCountrySelection", "europe");   // the continent's button
+            game.Click("AMPopupManager/Hub Purchase Continent Selection/Europe");
             string countries = game.WaitFor("countryName  label  \"Germany\"");
             Assert.Contains("G_Grid/ItemPrefab/countryName  label  \"France\"", countries);             // ordered by name
             game.Click("AMPopupManager/Hub Purchase Country Selection/_countrySelection/G_Grid/ItemPrefab/button");
@@ -98,7 +98,7 @@ namespace AirlineManager.Tests
             screen = game.WaitFor("_newHubSelector/label  label  \"CDG\"");         // its aircraft go to the other hub
             Assert.Equal("12", game.RequestsTo("/1/hub/sell/prices").Single().Query["hubId"]);
 
-            game.Send("AMPopupManager/Network Hub List", "OnSellHubButtonPressed");   // the sale popup's confirm button
+            game.Click("AMPopupManager/Network Hub List/SellHubPopup/_sellHubCostLabel");   // the sale popup's confirm button
             game.Wait(1f);
             var sale = game.RequestsTo("/1/hub/sell").Single();
             Assert.Equal("12", sale.Form["hubId"]);
@@ -130,19 +130,19 @@ namespace AirlineManager.Tests
             Assert.Contains(Subsidiary + "/_lineDistance  label  \"3,200\"", screen);
             Assert.Single(game.RequestsTo("/1/hub/14/frozen"));
 
-            game.Send(Subsidiary, "GoToRecuperation");   // the details' "retrieve" button
+            game.Click(Subsidiary + "/RetrieveButton");
             screen = game.WaitFor("Retrieve Conditions/_retrieveCostDetail/_detailLabel  label  \"12,500,000 :dollars: / 3,000,000 :dollars:\"");
             Assert.Contains("Retrieve Conditions/_hubLabel  label  \"FRA - Frankfurt - Frankfurt am Main\"", screen);
             Assert.Contains("Retrieve Conditions/_kmLessThanLimit/_detailLabel  label  \"8,600 km\"", screen);
             Assert.True(game.Host.Find("AMPopupManager/Subsidiary Details Retrieve Conditions/_continueRecoveryToggler")!.GetComponent<UIElementToggler>().IsEnabled);
 
-            game.Send("AMPopupManager/Subsidiary Details Retrieve Conditions", "ContinueRecovery");
+            game.Click("AMPopupManager/Subsidiary Details Retrieve Conditions/_continueRecoveryToggler/_collider");
             screen = game.WaitFor("Retrieve Recap/_cost  label  \"3,000,000 :dollars:\"");
             Assert.Contains("Retrieve Recap/_hubName  label  \"FRA\"", screen);
             Assert.Equal(2, game.RequestsTo("/1/hub/14/unfreeze").Length);   // the conditions, then the recap
 
             const string Confirmation = "HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/";
-            game.Send("AMPopupManager/Subsidiary Details Retrieve Recap", "ContinueUnfreeze");
+            game.Click("AMPopupManager/Subsidiary Details Retrieve Recap/ContinueButton");
             game.WaitFor("ContentLabel  label  \"MicroPopup/SubsidiaryRetrieveConfirmation/ServicesWarning\"");   // its services changed
             game.Click(Confirmation + "Action1Button");
             game.WaitFor("ContentLabel  label  \"MicroPopup/SubsidiaryRetrieveConfirmation/Desc\"");
@@ -156,7 +156,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("network-subsidiary");
             OpenSubsidiary(game, 2);
-            game.Send(Subsidiary, "GoToRecuperation");
+            game.Click(Subsidiary + "/RetrieveButton");
             game.WaitFor("Retrieve Conditions/_retrieveCostDetail/_detailLabel  label  \"12,500,000 :dollars: / 20,000,000 :dollars:\"");
             var toggler = game.Host.Find("AMPopupManager/Subsidiary Details Retrieve Conditions/_continueRecoveryToggler")!.GetComponent<UIElementToggler>();
             Assert.False(toggler.IsEnabled);   // the continue button is off
@@ -171,9 +171,9 @@ namespace AirlineManager.Tests
             game.Wait(1f);
             game.Click(game.PathOf("CreationLigneButton"));
             game.WaitFor("grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
-            game.Send("AMPopupManager/Line Creation Hub Selection/grid/hubPrefab", "GoToContinentSelection");   // CDG's row
+            game.Click("AMPopupManager/Line Creation Hub Selection/grid/hubPrefab/SelectButton");   // CDG's row
             game.Wait(1f);
-            game.Send("AMPopupManager/Line Creation Continent Selection", "GoToCountrySelection", "europe");
+            game.Click("AMPopupManager/Line Creation Continent Selection/Europe");
             game.WaitFor("countryName  label  \"Germany\"");
             game.Click("AMPopupManager/Line Creation Country Selection/_countrySelection/G_Grid/ItemPrefab/button");   // France
 
@@ -201,25 +201,49 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J14_LineDetails_ShowsTheRouteAndAsksTheServerForTheLine()
+        public void J14_RouteList_LineDetailsInternalAuditTypicalWeekAndDayThenClosingTheLine()
         {
             using var game = TestGame.AtHome("network");
-            // What a row of the route list holds (NetworkRouteListEntry.SetLineDetails): the route and its hub.
-            var route = UnityEngine.JsonUtility.FromJson<APIJSON.BFA_LINE.Route>(
-                "{\"id\":301,\"distance\":465,\"ca\":250000,\"benefits\":80000,\"performance\":1," +
-                "\"airportOne\":{\"iata\":\"CDG\",\"category\":10,\"country\":{\"flagPath\":\"\"}}," +
-                "\"airportTwo\":{\"iata\":\"LYS\",\"city\":\"Lyon\",\"name\":\"Saint-Exupery\",\"category\":6,\"country\":{\"flagPath\":\"\"}}," +
-                "\"incidents\":{\"incidentNb\":2},\"remainingDemand\":{\"eco\":120,\"bus\":-30,\"first\":5,\"cargo\":0}}");
-            var hub = LoadingHandler.Hubs.hubList.Single(h => h.id == 11);
-            OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineDetails(new System.Collections.Hashtable { { "route", route }, { "hub", hub } }));
+            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.Wait(1f);
+            game.Click(game.PathOf("GestionReseauButton"));
+            game.WaitFor("LYS - Lyon");
+            game.Click("AMPopupManager/Network Hub List/G_GameObject/0/uiButton");   // CDG's row: its routes
+            const string row = "AMPopupManager/Network Route List/Horizontal/G_GameObject/0/";
+            string screen = game.WaitFor(row + "IataCityLabel  label  \"LYS - Lyon\"");
+            Assert.Contains(row + "BusDemandLabel  label  \"-30\"", screen);
+            Assert.Equal("11", game.RequestsTo("/1/bfa/lines").Single().Query["hubId"]);
 
-            string screen = game.WaitFor("CDG / LYS");
-            Assert.Contains("Line Details/airportNames  label  \"Lyon Saint-Exupery\"", screen);
-            Assert.Contains("Line Details/distance  label  \"465 km\"", screen);
-            Assert.Contains("Line Details/category  label  \"6\"", screen);
-            Assert.Contains("Line Details/economy  label  \"120\"", screen);
-            Assert.Contains("Line Details/business  label  \"-30\"", screen);
-            Assert.Single(game.RequestsTo("/1/line/301"));
+            game.Click(row + "uiButton");
+            const string details = "AMPopupManager/Line Details/";
+            screen = game.WaitFor(details + "airportNames  label  \"Lyon Saint-Exupery\"");
+            Assert.Contains(details + "distance  label  \"465 km\"", screen);
+            Assert.Contains(details + "category  label  \"6\"", screen);
+
+            // the prices: the internal audit, paid, gives the recommended prices
+            game.Click(details + "PricesButton");
+            const string prices = "AMPopupManager/Prices Management/";
+            game.WaitFor(prices + "_ecoPriceLabel  label  \"120 :dollars:\"");
+            game.Click(prices + "_auditButtonToggler/_collider");
+            game.Click(prices + "confirmationPopup/Action1Button");
+            game.WaitFor(prices + "_ecoRecommendedPriceLabel  label  \"150 :dollars:\"");
+            Assert.Single(game.RequestsTo("/1/audit/internal/new/301"));
+            game.Key("Escape");
+
+            // the typical week: Monday alone has flights; its day lists them
+            game.Click(details + "TypicalWeekButton");
+            const string week = "AMPopupManager/Line Typical Week/";
+            screen = game.WaitFor(week + "_grid/_aircraftPrefab/_aircraftNameLabel  label  \"ATR 72-600\\nBlue One\"");
+            Assert.Contains(week + "Tuesday/_collider  button  (disabled)", screen);
+            game.Click(week + "Monday/_collider");
+            game.WaitFor("Line Typical Day/G_GameObject/2026-12-14 08:15:00.000000/_ecoRemaining  label  \"260\"");   // 400 asked, 2 x 70 carried
+            game.Key("Escape");
+            game.Key("Escape");
+
+            game.Click(details + "SellButton");
+            game.Click(game.PathOf("_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
+            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/SELLROUTE/Success\"");
+            Assert.Equal("301", game.RequestsTo("/1/line/close").Single().Form["lineId"]);
         }
     }
 }
