@@ -136,6 +136,7 @@ namespace AirlineManager.Tests
 
             game.WaitFor("Fuel prices fall by 12% this week");   // the word of the day in the reconnection popup
             string screen = game.WaitFor(MailBadge + "\"4\"");
+            Assert.Single(screen.Split('\n'), l => l.Contains("Fuel prices fall by 12% this week"));   // once in its grid
             Assert.Contains(AllianceBadge + "\"2\"", screen);
             Assert.Contains(GazetteBadge + "\"!\"", screen);
             var notification = game.RequestsTo("/1/loading/notification");

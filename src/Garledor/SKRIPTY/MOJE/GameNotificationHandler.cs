@@ -100,6 +100,7 @@ public class GameNotificationHandler : MonoBehaviour
     {
         isLoaded = false;
         timeRequest = AMTools.TimeStamp();
+        AM.API.Loading.OnNotificationRequestFinished -= OnNotificationFinishedHandler;
         AM.API.Loading.OnNotificationRequestFinished += OnNotificationFinishedHandler;
         AM.API.Loading.RequestNotification();
     }

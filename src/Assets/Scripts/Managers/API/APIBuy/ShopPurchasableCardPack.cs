@@ -72,7 +72,7 @@ public class ShopPurchasableCardPack : ShopPurchasable
 	
 	protected override void BuyPurchasable() => ShowCardPackDetails();
 
-	protected override void OnEnable() => LaunchCountdownIfApplicable(_countdownObject != null);
+	protected override void OnEnable() => LaunchCountdownIfApplicable(_countdownObject != null && _initialized);
 
 	private void OnDisable()
 	{
