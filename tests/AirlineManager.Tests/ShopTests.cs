@@ -71,6 +71,29 @@ namespace AirlineManager.Tests
             Assert.Equal("120", payment.Form["amount"]);
         }
 
+        // J29 J31: the shop's left menu from the home page's shop button: each page shows alone, the cards wallet its packs,
+        // then the AM+ page the server's offer.
+        [Fact]
+        public void J29_AmPlusPage_AfterTheWorkshopAndCardsPages_ShowsTheOfferAlone()
+        {
+            using var game = TestGame.AtHome("shop");
+            game.Click("ShopPopupButton");
+            game.WaitFor(Shop + "Packs/container/_purchasablePackItemPrefab#1/_buyPrice  label  \"30 :amc:\"");
+            game.Click(Shop + "_leftMenuGrid/Workshop");
+            game.WaitFor(Shop + "Workshop/container/UIGrid/_workshopPurchasablePrefab/_title  label  \"Fuel saver\"");
+            game.Click(Shop + "_cardsWalletButtonObject");
+            string screen = game.WaitFor(Shop + "CardsWallet/ShopPurchasableCardPack#1/_buyPrice  label  \"12 :tc:\"");
+            Assert.Contains(Shop + "CardsWallet/ShopPurchasableCardPack#3/_countdownLabel  label  \"23:59:59\"", screen);
+            Assert.DoesNotContain(Shop + "Workshop/container", screen);
+
+            game.Click(Shop + "_leftMenuGrid/AmPlus");
+            screen = game.WaitFor(Shop + "AmPlus/ShopPurchasableAmPlus/_buyPrice  label  \"30 BaseTranslation/Days = 120 :amc:\"");
+            Assert.DoesNotContain(Shop + "Packs/container", screen);
+            Assert.DoesNotContain(Shop + "CardsWallet/ShopPurchasableCardPack", screen);
+            game.Key("Escape");                                                               // the shop forgets its pages' data on closing
+            Assert.True(game.Host.Until(() => !game.Show().Contains(Shop + "AmPlus/"), 10f), "the shop stays open");
+        }
+
         [Fact]
         public void J28_Offers_SwapsAmCoinsForTravelCards()
         {
