@@ -25,7 +25,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J16_PlanAWeek_HubAircraftLineThenAutoPlanningAsTheDemandAllowsThenCopyToAnotherAircraft()
+        public void J16_PlanAWeek_HubAircraftLineThenAutoPlanningAsTheDemandAllowsThenCopyToAnotherAircraftThenDelete()
         {
             using var game = TestGame.AtHome("planning");
             game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Planning");
@@ -73,6 +73,15 @@ namespace AirlineManager.Tests
             for (int i = 0; i < 20 && game.RequestsTo("/1/planning/setMany").Length == 0; i++) game.Wait(0.1f);
             Assert.Equal("{\"aircrafts\":[{\"id\":103,\"routes\":[{\"id\":21,\"tots\":[28800]},{\"id\":22,\"tots\":[0,5400,86400,91800,172800,178200,259200,264600,345600,351000,518400,523800]}]}]}",
                 game.RequestsTo("/1/planning/setMany").Single().Form["planning"]);
+
+            // the copy's success popup leads back to the week, whose footer deletes it
+            game.Click(copy + "_copySuccessfulPopup/CloseWidget");
+            game.WaitFor("Footer/buttonsParent/button#2/button");
+            Assert.DoesNotContain(copy, game.Show());
+            game.Click("Footer/buttonsParent/button#2/button");
+            game.Click("AMPopupManager/Planning Weekly Flights/_deletePlanningPopup/Action1Button");
+            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_DELETE_PLANNING/Success\"");
+            Assert.Single(game.RequestsTo("/1/planning/delete/101"));
         }
 
         [Fact]
