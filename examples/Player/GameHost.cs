@@ -30,7 +30,6 @@ namespace Player
             "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
             "CashFlowButton",   // J18 the home page's cash-flow button (the left drawer's cash-flow page)
-            "ShopPopupButton",   // J29 J31 the home page's shop button
         };
 
         /// <summary>Scene 2, the hop between scenes (SceneLoader.LoadScene("UnloadingScene", parameters with "nextScene")).</summary>
