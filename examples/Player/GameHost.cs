@@ -29,6 +29,7 @@ namespace Player
             "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater",
             "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
+            "ComplexLoader", "PlanisphereButtonManager", "HubAchatUpdater", "TutoClassic",   // issue 22: the older purchase screens find them
         };
 
         /// <summary>Scene 2, the hop between scenes (SceneLoader.LoadScene("UnloadingScene", parameters with "nextScene")).</summary>
@@ -77,14 +78,16 @@ namespace Player
                 {
                     int eq = line.IndexOf('=');
                     if (line.StartsWith("none ")) { Resources.RegisterEmpty(line.Substring(5).Trim()); continue; }   // "none Class.field": left empty by the scenes
+                    if (line.StartsWith("hidden ")) { Resources.RegisterHidden(line.Substring(7).Trim()); continue; }   // "hidden Class.field": inactive until shown
                     if (line.StartsWith("tuto ")) { tutoPopups.Add(line.Substring(5).Trim()); continue; }
                     if (line.StartsWith("wire ")) { Resources.RegisterWired(line.Substring(5).Trim()); continue; }   // "wire Class.field": a library field the scenes wire
                     if (line.StartsWith("#") || eq < 0) continue;
                     if (line.StartsWith("depth ")) { Resources.RegisterDepth(line.Substring(6, eq - 6), int.Parse(line.Substring(eq + 1))); continue; }   // "depth Class=N": filled at least N levels deep
                     if (line.StartsWith("ref ")) { Resources.RegisterReference(line.Substring(4, eq - 4), line.Substring(eq + 1).Trim()); continue; }   // "ref Class.field=name": an existing object of that name
                     if (line.StartsWith("position ")) { var xy = line.Substring(eq + 1).Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray(); Resources.RegisterPosition(line.Substring(9, eq - 9), new Vector3(xy[0], xy[1], 0f)); continue; }   // "position name=x,y": where the scene places it
+                    if (line.StartsWith("path ")) { Resources.RegisterPath(line.Substring(5, eq - 5), line.Substring(eq + 1).Trim()); continue; }   // "path Class.field=a/b": where the field's object sits
                     if (line.StartsWith("value ")) { Resources.RegisterValue(line.Substring(6, eq - 6), line.Substring(eq + 1)); continue; }   // "value Class.field=text"
-                    if (line.StartsWith("array ") || line.StartsWith("children "))   // "array Class.field=A,B": the elements a scene object holds in that array
+                    if (line.StartsWith("array ") || line.StartsWith("children ") || line.StartsWith("component ") || line.StartsWith("parent "))   // "array Class.field=A,B": the elements a scene object holds in that array
                     {
                         var parts = line.Substring(eq + 1).Split(',').Select(e => e.Trim().Split(':')).ToArray();   // "Class:child name" names the child
                         var elements = parts.Select(p => p[0]).Select(n => types.FirstOrDefault(t => t.FullName == n) ?? types.FirstOrDefault(t => t.Name == n)
@@ -92,6 +95,8 @@ namespace Player
                         if (line.StartsWith("array ") && parts.Any(p => p.Length > 1)) Resources.RegisterArrayNames(line.Substring(6, eq - 6), parts.Select(p => p.Length > 1 ? p[1] : p[0]).ToArray());
                         if (elements.Contains(null)) { _missing.Add(line); continue; }
                         if (line.StartsWith("children ")) Resources.RegisterChildren(line.Substring(9, eq - 9), elements!);   // "children Class.field=A,B": ready-made children
+                        else if (line.StartsWith("component ")) Resources.RegisterComponents(line.Substring(10, eq - 10), elements!);   // "component Class=A,B": on the same scene object
+                        else if (line.StartsWith("parent ")) Resources.RegisterParent(line.Substring(7, eq - 7), elements!);   // "parent Class=A": under an object holding A
                         else Resources.RegisterArray(line.Substring(6, eq - 6), elements!);
                         continue;
                     }

@@ -43,7 +43,18 @@ public class MainRouter : MonoBehaviour
 
 	public static ErrorHandler ErrorHandler => ErrorHandler.Instance;
 
-	public static ComplexLoader ComplexLoader => FindObjectOfType<ComplexLoader>();
+	// The complex loader hides (deactivates) its own object between loadings: found also when inactive.
+	public static ComplexLoader ComplexLoader
+	{
+		get
+		{
+			foreach (ComplexLoader loader in Resources.FindObjectsOfTypeAll<ComplexLoader>())
+			{
+				return loader;
+			}
+			return null;
+		}
+	}
 
 	// The general notification banner (not one of its Messagerie/Budget/Gazette kinds when it can be told apart).
 	public static InGameNotifHandler InGameNotifHandler

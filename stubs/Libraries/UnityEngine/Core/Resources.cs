@@ -52,6 +52,18 @@ namespace UnityEngine
         /// <summary>Stand-in only: objects of that class are filled at least that many levels deep wherever they sit (deep prefabs).</summary>
         public static void RegisterDepth(string className, int depth) => LazyScene.depths[className] = depth;
 
+        /// <summary>Stand-in only: the other components that a scene's object of that class holds beside it (on the same object).</summary>
+        public static void RegisterComponents(string className, params Type[] components) => LazyScene.companions[className] = components;
+
+        /// <summary>Stand-in only: the components of the object that a scene's object of that class sits under (a camera above a loader).</summary>
+        public static void RegisterParent(string className, params Type[] components) => LazyScene.parents[className] = components;
+
+        /// <summary>Stand-in only: where in its prefab the object of a serialized field ("Class.field") sits, when deeper than a child ("Panel/Grid").</summary>
+        public static void RegisterPath(string classAndField, string path) => LazyScene.paths[classAndField] = path;
+
+        /// <summary>Stand-in only: the object of a serialized field ("Class.field") is inactive in its prefab until the code shows it.</summary>
+        public static void RegisterHidden(string classAndField) => LazyScene.hidden.Add(classAndField);
+
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)

@@ -53,7 +53,18 @@ namespace UnityEngine.SceneManagement
             loaded[handle] = (sceneBuildIndex, scene.name);
             if (mode == LoadSceneMode.Single || ActiveHandle == 0 || !loaded.ContainsKey(ActiveHandle)) ActiveHandle = handle;
             var created = new List<Component>();
-            foreach (var type in scene.roots) new GameObject(type.Name, true, false) { m_Scene = handle }.AddWithRequired(type, created);
+            foreach (var type in scene.roots)
+            {
+                var root = new GameObject(type.Name, true, false) { m_Scene = handle };
+                if (LazyScene.parents.TryGetValue(type.Name, out var holders))   // "parent Class=A": it sits under an object holding A
+                {
+                    var parent = new GameObject(holders[0].Name, true, false) { m_Scene = handle };
+                    foreach (var holder in holders) parent.AddWithRequired(holder, created);
+                    root.transform.SetParent(parent.transform, false);
+                }
+                root.AddWithRequired(type, created);
+                if (LazyScene.companions.TryGetValue(type.Name, out var others)) foreach (var other in others) root.AddWithRequired(other, created);   // "component Class=A,B"
+            }
             for (int i = 0, n = created.Count; i < n; i++) LazyScene.Fill(created[i], LazyScene.Depth, created);
             Engine.Awaken(created);
         }
