@@ -221,5 +221,29 @@ namespace AirlineManager.Tests
             Assert.Contains("Line Details/business  label  \"-30\"", screen);
             Assert.Single(game.RequestsTo("/1/line/301"));
         }
+
+        // J10 (older screens): the hub purchase of HubAchatUpdater (the network menu's "buy a hub", two stars: its warning
+        // first) -> the world map's Europe -> France in "Hub Achat Country": its airports, bought after the confirmation.
+        [Fact]
+        public void J10_BuyAHub_ThroughHubAchatCountry_SendsThePurchase()
+        {
+            using var game = TestGame.AtHome("network");
+            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());
+            game.Click("HubAchatUpdater/HubWarningPanel/LeftSide/BuyHubButton");
+            game.WaitFor("WaitingRatingHubAchat/Woman/Sprite/Label  label  \"Popup/PopupAchatLigne/Woman/Label2\"");
+            game.Click("PlanisphereButtonManager/europe");
+
+            const string Country = "AMPopupManager/Hub Achat Country/";
+            game.WaitFor(Country + "ScrollView/_countryGrid/France  label  \"France\"");
+            game.Click(Country + "ScrollView/_countryGrid/France");
+            string screen = game.WaitFor(Country + "ScrollView/_countryGrid/_hubPrefab#1/Parent/Name  label  \"MRS - Marseille - Provence\"");
+            Assert.Contains(Country + "ScrollView/_countryGrid/_hubPrefab/Parent/Price/Label  label  \"1 500 000 $\"", screen);
+            game.Click(Country + "ScrollView/_countryGrid/_hubPrefab");   // Nice
+            game.Click(Country + "BuyPanel/YES");
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/hub/buy").Length > 0, 10f), "no hub purchase sent");
+            Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
+            game.WaitFor("_popupIllustrationSuccessBuy/labelToDisplay  label  \"PREFAB/ILLUSTRATIONACHATHUB/WAITINGRATING/LABEL\"");
+        }
     }
 }

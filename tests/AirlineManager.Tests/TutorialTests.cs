@@ -254,5 +254,45 @@ namespace AirlineManager.Tests
             Assert.Equal("true", gift.Form["isGiftBonus"]);
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/agenda/achieved").Length > endedAsked, 10f), "no ended objectives asked");
         }
+
+        // J04: the agenda's "open a line" objective starts its guided tour, which leads step by step through the older line
+        // purchase: the hubs ("Ligne Achat"), the world map's continent, the countries and lines ("Ligne Achat Country"),
+        // the chosen line's price, and the purchase sent to the server.
+        [Fact]
+        public void J04_OpenLineGuidedTour_LeadsThroughTheLinePurchaseToTheServer()
+        {
+            using var game = TestGame.AtHome("network");
+            const string Box = "GuidedTourManager/boxObject/Label  label  ";
+            game.Click("AgendaButton");
+            game.WaitFor("_objectiveItemGuidedTourPrefab/_objectiveTitle  label  \"Open a line\"");
+            game.Click("LeftOverlayPanelManager/Agenda/_objectiveTable/_objectiveItemGuidedTourPrefab/_subObjectivesTable/_objectiveButton");
+            game.WaitFor(Box + "\"GuidedTour/OpenLine/Network\"");
+            game.Click("GuidedTourManager/reseauMenuButton");
+            game.WaitFor(Box + "\"GuidedTour/OpenLine/LineCreation\"");
+            game.Click("GuidedTourManager/lineCreationMenuButton");
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenLigneAchat());
+
+            const string Country = "AMPopupManager/Ligne Achat Country/";
+            game.WaitFor("Ligne Achat/_hubGrid/_hubPrefab/hubName  label  \"CDG Paris\"");
+            game.WaitFor(Box + "\"GuidedTour/OpenLine/Hub\"");
+            game.Click("AMPopupManager/Ligne Achat/_hubGrid/_hubPrefab");
+            game.WaitFor(Box + "\"GuidedTour/OpenLine/Continent\"");
+            game.Click("PlanisphereButtonManager/europe");
+            game.WaitFor(Country + "ScrollView/_countryGrid/France  label  \"France\"");
+            game.WaitFor(Box + "\"GuidedTour/OpenLine/Country\"");
+            game.Click(Country + "ScrollView/_countryGrid/France");
+            game.WaitFor(Country + "ScrollView/_countryGrid/_linePrefab/Parent/Name  label  \"NCE - Nice - Cote d'Azur\"");
+            game.WaitFor(Box + "\"GuidedTour/OpenLine/Line\"");
+            game.Click(Country + "ScrollView/_countryGrid/_linePrefab");
+            game.WaitFor(Box + "\"GuidedTour/OpenLine/Audit\"");
+            game.Click(Country + "_lineSelected/Parent/Price");
+            game.Click(Country + "BuyPanel/YES");
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/line/open").Length > 0, 10f), "no line purchase sent");
+            var open = game.RequestsTo("/1/line/open").Single();
+            Assert.Equal("11", open.Form["hubId"]);
+            Assert.Equal("NCE", open.Form["iata"]);
+            Assert.Single(game.RequestsTo("/1/line/open/11/33"));
+        }
     }
 }

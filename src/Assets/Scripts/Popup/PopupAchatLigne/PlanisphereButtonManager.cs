@@ -1,10 +1,11 @@
-// The world map's "choose this country" button, written from its callers: shown with the action to run on click,
-// hidden when the choice is over.
+// The world map's continent buttons, written from their callers: shown with the action to run on click (the older hub and
+// line purchases choose a continent there: the action gets the continent's slug, each button's name), hidden when the
+// choice is over.
 using UnityEngine;
 
 public class PlanisphereButtonManager : MonoBehaviour
 {
-	public UIButton button;
+	public UIButton[] buttons;
 
 	private static PlanisphereButtonManager Instance => FindObjectOfType<PlanisphereButtonManager>();
 
@@ -15,11 +16,19 @@ public class PlanisphereButtonManager : MonoBehaviour
 		{
 			return;
 		}
-		manager.button.gameObject.SetActive(true);
-		manager.button.onClick.Clear();
-		if (onClick != null)
+		foreach (UIButton button in manager.buttons)
 		{
-			manager.button.onClick.Add(onClick);
+			button.gameObject.SetActive(true);
+			button.onClick.Clear();
+			if (onClick != null)
+			{
+				EventDelegate choice = new EventDelegate(onClick.target, onClick.methodName);
+				if (choice.parameters != null && choice.parameters.Length > 0)
+				{
+					choice.parameters[0].value = button.name;
+				}
+				button.onClick.Add(choice);
+			}
 		}
 	}
 
@@ -30,7 +39,10 @@ public class PlanisphereButtonManager : MonoBehaviour
 		{
 			return;
 		}
-		manager.button.onClick.Clear();
-		manager.button.gameObject.SetActive(false);
+		foreach (UIButton button in manager.buttons)
+		{
+			button.onClick.Clear();
+			button.gameObject.SetActive(false);
+		}
 	}
 }
