@@ -245,5 +245,45 @@ namespace AirlineManager.Tests
             Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
             game.WaitFor("_popupIllustrationSuccessBuy/labelToDisplay  label  \"PREFAB/ILLUSTRATIONACHATHUB/WAITINGRATING/LABEL\"");
         }
+    
+        // J14: "Line Efficiency" (its opener hands the line and its hub, as a line row holds them) asks the server for the
+        // line's efficiency and shows each aircraft flying it, with the days of the week it flies.
+        [Fact]
+        public void J14_LineEfficiency_ShowsTheAircraftOfTheLineAndTheirDays()
+        {
+            using var game = TestGame.AtHome("network");
+            var line = UnityEngine.JsonUtility.FromJson<APIJSON.LINE.LineProfile>("{\"id\":301,\"name\":\"CDG / LYS\"}");
+            var hub = new APIJSON.HUBS.Hubs { id = 11, name = "CDG Paris" };
+            OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineEfficiency(new System.Collections.Hashtable { { "lineProfile", line }, { "lastHub", hub } }));
+
+            const string Plane = "AMPopupManager/Line Efficiency/planeGrid/planePrefab/";
+            string screen = game.WaitFor(Plane + "planeName  label  \"F-GKXA\"");
+            Assert.Contains(Plane + "planeType  label  \"A320\"", screen);
+            Assert.Contains(Plane + "Day1/dayLabel  label  \"Mon\"", screen);
+            Assert.Contains(Plane + "Day1/toggle  toggle  on", screen);
+            Assert.Contains(Plane + "Day2/toggle  toggle  off", screen);
+            Assert.Contains("Line Efficiency/lineTitle  label  \"CDG / LYS\"", screen);
+            Assert.Single(game.RequestsTo("/1/line/301/efficiency"));
+        }
+    
+        // J06 (older screens): "Line Efficiency"'s buy button opens "Aircraft Buying"; its short-haul button opens
+        // "Aircraft Buying List", which shows the models of that category that the server lists.
+        [Fact]
+        public void J06_LineEfficiency_BuyButton_OpensTheAircraftBuyingListOfACategory()
+        {
+            using var game = TestGame.AtHome("network");
+            var line = UnityEngine.JsonUtility.FromJson<APIJSON.LINE.LineProfile>("{\"id\":301,\"name\":\"CDG / LYS\"}");
+            OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineEfficiency(new System.Collections.Hashtable { { "lineProfile", line }, { "lastHub", new APIJSON.HUBS.Hubs { id = 11 } } }));
+            game.WaitFor("planeName  label  \"F-GKXA\"");
+            game.Click("AMPopupManager/Line Efficiency/buyAircraft");
+            game.WaitFor("Aircraft Buying/BUTTONS/UIButton  button");
+            game.Click("AMPopupManager/Aircraft Buying/BUTTONS/UIButton");   // short haul
+
+            const string Model = "AMPopupManager/Aircraft Buying List/_aircraftGrid/_aicraftPrefab/Parent/";
+            string screen = game.WaitFor(Model + "Title  label  \"AIRBUS\\nA320\"");
+            Assert.Contains(Model + "Price  label  \"48 000 000 $\"", screen);
+            Assert.Contains(Model + "Carac/Rayon/0  label  \"6100 KM\"", screen);
+            Assert.Single(game.RequestsTo("/1/aircraft/buy/list/short"));
+        }
     }
 }

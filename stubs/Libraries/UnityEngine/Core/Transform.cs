@@ -64,7 +64,7 @@ namespace UnityEngine
                 if (part.Length == 0) continue;
                 Transform next = null;
                 foreach (var c in t.m_Children) if (c.name == part && !c.m_Destroyed) { next = c; break; }
-                if (next == null && t.gameObject.m_SceneMade) next = LazyScene.Child(t, part);
+                if (next == null && t.gameObject.m_SceneMade) { next = LazyScene.Child(t, part); LazyScene.AddFoundChildren(t.gameObject, next.gameObject); }
                 if (next == null) return null;
                 t = next;
             }
