@@ -13,6 +13,9 @@ public class CardHolderCat : AMPopupCat
 	
 	int cardHolderId;
 
+	// The card holders are being asked of the server (the card holder guided tour waits for them).
+	public bool isLoading;
+
 	public override void SetParams()
 	{
 		base.SetParams();
@@ -27,6 +30,7 @@ public class CardHolderCat : AMPopupCat
 		((BoutiqueUpdater)this.parent).PopupTitle.text = ScriptLocalization.Get("Popup/PopupBoutique/Sprite/Title4");
 		
 		AM.API.User.OnBadConnection += HandleOnBadCardHolderConnection;
+		isLoading = true;
 		API.Shop.SendCardHolderRequest();
 
 	}
@@ -70,6 +74,7 @@ public class CardHolderCat : AMPopupCat
 
 		
 		AM.API.User.OnBadConnection -= HandleOnBadCardHolderConnection;
+		isLoading = false;
 	}
 
 	void OpenCardDetail(APIJSON.SHOP.CARDHOLDER.CardHolder cardHolder)
