@@ -257,9 +257,9 @@ namespace AirlineManager.Tests
             OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineEfficiency(new System.Collections.Hashtable { { "lineProfile", line }, { "lastHub", hub } }));
 
             const string Plane = "AMPopupManager/Line Efficiency/planeGrid/planePrefab/";
-            string screen = game.WaitFor(Plane + "planeName  label  \"F-GKXA\"");
-            Assert.Contains(Plane + "planeType  label  \"A320\"", screen);
-            Assert.Contains(Plane + "Day1/dayLabel  label  \"Mon\"", screen);
+            string screen = game.WaitFor(Plane + "planeName  label  \"Blue One\"");
+            Assert.Contains(Plane + "planeType  label  \"ATR 72-600\"", screen);
+            Assert.Contains(Plane + "Day1/dayLabel  label  \"monday\"", screen);
             Assert.Contains(Plane + "Day1/toggle  toggle  on", screen);
             Assert.Contains(Plane + "Day2/toggle  toggle  off", screen);
             Assert.Contains("Line Efficiency/lineTitle  label  \"CDG / LYS\"", screen);
@@ -274,7 +274,7 @@ namespace AirlineManager.Tests
             using var game = TestGame.AtHome("network");
             var line = UnityEngine.JsonUtility.FromJson<APIJSON.LINE.LineProfile>("{\"id\":301,\"name\":\"CDG / LYS\"}");
             OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineEfficiency(new System.Collections.Hashtable { { "lineProfile", line }, { "lastHub", new APIJSON.HUBS.Hubs { id = 11 } } }));
-            game.WaitFor("planeName  label  \"F-GKXA\"");
+            game.WaitFor("planeName  label  \"Blue One\"");
             game.Click("AMPopupManager/Line Efficiency/buyAircraft");
             game.WaitFor("Aircraft Buying/BUTTONS/UIButton  button");
             game.Click("AMPopupManager/Aircraft Buying/BUTTONS/UIButton");   // short haul
