@@ -182,8 +182,9 @@ namespace AirlineManager.Tests
             Assert.Contains("Mail/OutcomeMailCat/mailList/prefabMail#1/Emitter  label  \"Nordic Wings\"", screen);
             Assert.Single(game.RequestsTo("/1/message/outcome/1"));
 
-            game.Click("AMPopupManager/Mail/WriteButton");   // the mailbox's writing category
-            game.WaitFor("AMPopupManager/Mail/WriteMailCat/InputSubject  input  \"\"");
+            game.Click("AMPopupManager/Mail/WriteButton");   // the mailbox's writing category, instead of the sent messages
+            Assert.True(game.Host.Find("AMPopupManager/Mail/WriteMailCat")!.GetComponent<WriteMailCat>().isActive, "the writing category is not shown");
+            Assert.False(game.Host.Find("AMPopupManager/Mail/OutcomeMailCat")!.GetComponent<OutcomeMailCat>().isActive);
         }
 
         [Fact]
