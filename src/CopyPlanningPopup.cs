@@ -2,6 +2,7 @@ using APIJSON;
 using APIJSON.AIRCRAFTS;
 using APIJSON.GLOBAL;
 using APIJSON.PLANNING.SET_MANY;
+using Aircraft = APIJSON.PLANNING.SET_MANY.Aircraft;
 using Firebase.Analytics;
 using System;
 using System.Collections;
@@ -224,7 +225,7 @@ public class CopyPlanningPopup : AMPopupStandard
         {
             if (hubsRequest.hubs[i].id == API_AM_Info.currentPlaneInPlanning.hub.id)
             {
-                API_AM_Info.currentPlaneInPlanning.hub = (APIJSON.AIRCRAFTS.Hub)hubsRequest.hubs[i];
+                API_AM_Info.currentPlaneInPlanning.hub = new APIJSON.AIRCRAFTS.Hub { id = hubsRequest.hubs[i].id, name = hubsRequest.hubs[i].name, flagPath = hubsRequest.hubs[i].flagPath, airportId = hubsRequest.hubs[i].airportId };
                 SetHubInfos();
                 break;
             }
