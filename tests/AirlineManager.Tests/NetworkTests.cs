@@ -321,5 +321,30 @@ namespace AirlineManager.Tests
             Assert.Contains(Model + "Carac/Rayon/0  label  \"6100 KM\"", screen);
             Assert.Single(game.RequestsTo("/1/aircraft/buy/list/short"));
         }
+    
+        // J10 (older screens): after a hub purchase through "Hub Achat Country", the congratulation's "buy a plane" button
+        // opens "Plane Acquisition Type" (rent or buy); its buy choice leads on to "Aircraft Buying" and its categories.
+        [Fact]
+        public void J10_HubPurchaseCongrats_BuyPlaneButton_OpensPlaneAcquisitionType()
+        {
+            using var game = TestGame.AtHome("network");
+            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());
+            game.Click("HubAchatUpdater/HubWarningPanel/LeftSide/BuyHubButton");
+            game.WaitFor("WaitingRatingHubAchat/Woman/Sprite/Label  label");
+            game.Click("PlanisphereButtonManager/europe");
+            const string Country = "AMPopupManager/Hub Achat Country/";
+            game.WaitFor(Country + "ScrollView/_countryGrid/France  label");
+            game.Click(Country + "ScrollView/_countryGrid/France");
+            game.WaitFor(Country + "ScrollView/_countryGrid/_hubPrefab#1/Parent/Name  label");
+            game.Click(Country + "ScrollView/_countryGrid/_hubPrefab");
+            game.Click(Country + "BuyPanel/YES");
+            game.WaitFor("_popupIllustrationSuccessBuy/labelToDisplay  label");
+            game.Wait(1f);   // the congratulation has scaled in
+            game.Click("AMPopupManager/_popupIllustrationSuccessBuy/buttonBuyPlane");
+
+            game.WaitFor("AMPopupManager/Plane Acquisition Type/TitleLabel  label");
+            game.Click("AMPopupManager/Plane Acquisition Type/NonClippedPanel/Buy/Button");
+            game.WaitFor("AMPopupManager/Aircraft Buying/BUTTONS/UIButton  button");
+        }
     }
 }
