@@ -27,7 +27,7 @@ namespace Player
             "Options", "RatingPopupManager", "AircraftsDisplay", "RoutesDisplay",
             "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
             "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater",
-            "InGameNotifHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
+            "InGameNotifHandler", "MessagerieNotificationHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
         };
 
@@ -78,6 +78,7 @@ namespace Player
                     int eq = line.IndexOf('=');
                     if (line.StartsWith("none ")) { Resources.RegisterEmpty(line.Substring(5).Trim()); continue; }   // "none Class.field": left empty by the scenes
                     if (line.StartsWith("tuto ")) { tutoPopups.Add(line.Substring(5).Trim()); continue; }
+                    if (line.StartsWith("inactive ")) { Resources.RegisterInactive(line.Substring(9).Trim()); continue; }   // "inactive Class.field": saved hidden, shown by the game
                     if (line.StartsWith("wire ")) { Resources.RegisterWired(line.Substring(5).Trim()); continue; }   // "wire Class.field": a library field the scenes wire
                     if (line.StartsWith("#") || eq < 0) continue;
                     if (line.StartsWith("depth ")) { Resources.RegisterDepth(line.Substring(6, eq - 6), int.Parse(line.Substring(eq + 1))); continue; }   // "depth Class=N": filled at least N levels deep
@@ -91,6 +92,7 @@ namespace Player
                             ?? Assembly.Load("AirlineManager").GetType(n) ?? typeof(GameObject).Assembly.GetType(n)).ToArray();   // a component (the game's or a library's: UILabel), or a [Serializable] class (ListData)
                         if (line.StartsWith("array ") && parts.Any(p => p.Length > 1)) Resources.RegisterArrayNames(line.Substring(6, eq - 6), parts.Select(p => p.Length > 1 ? p[1] : p[0]).ToArray());
                         if (elements.Contains(null)) { _missing.Add(line); continue; }
+                        if (line.StartsWith("children ") && parts.Any(p => p.Length > 1)) Resources.RegisterChildNames(line.Substring(9, eq - 9), parts.Select(p => p.Length > 1 ? p[1] : null).ToArray()!);   // "Class:name" names the child
                         if (line.StartsWith("children ")) Resources.RegisterChildren(line.Substring(9, eq - 9), elements!);   // "children Class.field=A,B": ready-made children
                         else Resources.RegisterArray(line.Substring(6, eq - 6), elements!);
                         continue;

@@ -12,7 +12,7 @@ namespace AirlineManager.Tests
         static TestGame AtAdministration()
         {
             var game = TestGame.AtHome("company");
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
+            game.ClickArea("Administration");
             game.WaitFor(Administration + "RechercheButton");
             return game;
         }

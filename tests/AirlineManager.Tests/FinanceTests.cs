@@ -12,7 +12,7 @@ namespace AirlineManager.Tests
         public void J17_Banks_ListsEachBanksRateAndLoansAvailable()
         {
             using var game = TestGame.AtHome("finance");
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
+            game.ClickArea("Administration");
             game.Wait(1f);
             game.Click(game.PathOf("FinanceButton"));
             game.WaitFor("FinancesCat/BanquesButton");
@@ -30,7 +30,7 @@ namespace AirlineManager.Tests
         // The finance menu's banks, then the first bank's row (its prefab button calls BankEntry.OpenBankDetail).
         static void OpenRichBank(TestGame game)
         {
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");
+            game.ClickArea("Administration");
             game.Wait(1f);
             game.Click(game.PathOf("FinanceButton"));
             game.WaitFor("FinancesCat/BanquesButton");
@@ -117,7 +117,7 @@ namespace AirlineManager.Tests
         public void J18_FinancialSummary_ShowsTheServersSummaryAndSendsTheTaxPaymentChoice()
         {
             using var game = TestGame.AtHome("finance");
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Administration");   // the home page's menu button
+            game.ClickArea("Administration");   // the home page's menu button
             game.Wait(1f);
             game.Click(game.PathOf("FinanceButton"));
             game.WaitFor("FinancesCat/ResumeFinancierButton");

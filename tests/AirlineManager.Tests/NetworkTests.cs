@@ -21,7 +21,7 @@ namespace AirlineManager.Tests
         // Network menu -> "buy a hub" (two stars: the micro popup's second choice) -> Europe -> France: the hubs to buy.
         static string OpenFranceHubsToBuy(TestGame game)
         {
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.ClickArea("Reseau");
             game.Wait(1f);
             game.Click(game.PathOf("AchatHubButton"));
             game.Click("HubBuyMicroPopup/Action2Button");
@@ -86,7 +86,7 @@ namespace AirlineManager.Tests
         public void J11_HubList_ListsTheHubsAndSellsOneMovingItsAircraftToAnother()
         {
             using var game = TestGame.AtHome("network");
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");   // the home page's network menu button
+            game.ClickArea("Reseau");   // the home page's network menu button
             game.Wait(1f);
             game.Click(game.PathOf("GestionReseauButton"));
 
@@ -111,7 +111,7 @@ namespace AirlineManager.Tests
         // Network menu -> hub list -> a frozen hub's row (row 1: FRA, row 2: MUC): the subsidiary's details.
         static string OpenSubsidiary(TestGame game, int row)
         {
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.ClickArea("Reseau");
             game.Wait(1f);
             game.Click(game.PathOf("GestionReseauButton"));
             game.WaitFor("MUC - Munich");
@@ -167,7 +167,7 @@ namespace AirlineManager.Tests
         public void J13_OpenALine_FromAHubToAnAirportOfACountry()
         {
             using var game = TestGame.AtHome("network");
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.ClickArea("Reseau");
             game.Wait(1f);
             game.Click(game.PathOf("CreationLigneButton"));
             game.WaitFor("grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");

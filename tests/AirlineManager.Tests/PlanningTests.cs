@@ -12,7 +12,7 @@ namespace AirlineManager.Tests
         // The Planning transition button, the first hub, the aircraft of that row, the latest line (CDG - NCE): its week
         static void OpenTheWeekOfNice(TestGame game, int aircraftRow)
         {
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Planning");
+            game.ClickArea("Planning");
             game.Wait(1f);
             game.Click(game.PathOf("PlanningCat/PlannifierVolsButton"));
             game.WaitFor("ItemPrefab/hubName  label  \"CDG - Paris\"");
@@ -28,7 +28,7 @@ namespace AirlineManager.Tests
         public void J16_PlanAWeek_HubAircraftLineThenAutoPlanningAsTheDemandAllowsThenCopyToAnotherAircraft()
         {
             using var game = TestGame.AtHome("planning");
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Planning");
+            game.ClickArea("Planning");
             game.Wait(1f);
             game.Click(game.PathOf("PlanningCat/PlannifierVolsButton"));
             string screen = game.WaitFor("ItemPrefab/hubName  label  \"CDG - Paris\"");

@@ -103,8 +103,16 @@ namespace AirlineManager.Tests
             var game = Start(dataName);
             game.LogIn();
             game.WaitFor("420,000 :dollars:");
+            game.WaitFor(HomePage + "AvionsButton");   // the home page shown: its buttons start on the next frame
+            game.Wait(0.1f);
             return game;
         }
+
+        /// <summary>Clicks the home page's button of that area (Avions, Reseau, Planning, Administration, Jeux): the Transition Popup opens on it.</summary>
+        public void ClickArea(string area) => Click(HomePage + area + "Button");
+
+        /// <summary>The home page's objects sit below the menu root, which the game shows when the home page opens.</summary>
+        public const string HomePage = "LoadingHandler/MenuRoot/";
 
         public GameServer.Request[] RequestsTo(string path) => Requests.Where(r => r.Path == path).ToArray();
 

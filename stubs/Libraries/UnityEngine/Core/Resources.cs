@@ -46,6 +46,12 @@ namespace UnityEngine
         /// <summary>Stand-in only: the components of the ready-made children that the object made for a field holds ("Class.field").</summary>
         public static void RegisterChildren(string classAndField, params Type[] components) => LazyScene.children[classAndField] = components;
 
+        /// <summary>Stand-in only: the names of those children, when they are not their classes' names.</summary>
+        public static void RegisterChildNames(string classAndField, string[] names) => LazyScene.childNames[classAndField] = names;
+
+        /// <summary>Stand-in only: the object made for that field ("Class.field") is saved inactive in the scene (the game shows it).</summary>
+        public static void RegisterInactive(string classAndField) => LazyScene.inactive.Add(classAndField);
+
         /// <summary>Stand-in only: a serialized reference ("Class.field") to an existing scene object of that name (a sibling, a parent, a scene root).</summary>
         public static void RegisterReference(string classAndField, string objectName) => LazyScene.refs[classAndField] = objectName;
 
