@@ -26,15 +26,34 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J41_News_IsAskedForTheSignedInAirlineOnceTheHomePageShows()
+        public void J41_J38_News_ShowsAfterSignInAndItsWordOfTheDayButtonLeadsToTheLuggageGame()
         {
-            using var game = TestGame.Start("start");
-            game.Wait(1f);
-            Assert.DoesNotContain(game.Requests, r => r.Path.Contains("/news/"));   // the launch screen: no one signed in
-            game.LogIn();
-            game.WaitFor("420,000 :dollars:");
-            Assert.True(game.Host.Until(() => game.Requests.Any(r => r.Path.Contains("/news/")), 10f));
-            Assert.StartsWith("/1/news/", game.Requests.Single(r => r.Path.Contains("/news/")).Path);
+            // The news is asked per device (GET /1/news/{deviceId}/...): the server's answer for this device, beside the mini-games' data.
+            string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "am-news-" + System.Guid.NewGuid().ToString("N"));
+            foreach (string file in System.IO.Directory.GetFiles(TestGame.DataFolder("minigames"), "*.json", System.IO.SearchOption.AllDirectories))
+            {
+                string copy = System.IO.Path.Combine(data, System.IO.Path.GetRelativePath(TestGame.DataFolder("minigames"), file));
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy)!);
+                System.IO.File.Copy(file, copy);
+            }
+            string news = System.IO.Path.Combine(data, "1", "news", UnityEngine.SystemInfo.deviceUniqueIdentifier, "30070", "android.json");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(news)!);
+            System.IO.File.WriteAllText(news, "{\"status\":1,\"wordOfTheDay\":{\"id\":5,\"message\":\"Try your luck at the luggage belt\",\"image\":\"\",\"link\":\"minigame\"}}");
+            try
+            {
+                using var game = TestGame.Start(data);   // a folder's full path names it too
+                game.Wait(1f);
+                Assert.DoesNotContain(game.Requests, r => r.Path.Contains("/news/"));   // the launch screen: no one signed in
+                game.LogIn();
+                game.WaitFor(TestGame.HomePage + "NewsUpdater/dayNotif/popupText  label  \"Try your luck at the luggage belt\"");
+                Assert.StartsWith("/1/news/", game.Requests.Single(r => r.Path.Contains("/news/")).Path);
+
+                Assert.True(game.Host.Until(() => game.RequestsTo("/1/minigame/available").Length > 0, 10f));   // the home map asks whether the mini-game is open today
+                game.Wait(1f);
+                game.Click(TestGame.HomePage + "NewsUpdater/dayNotif/buttonGo");   // "go there": the luggage mini-game's scene
+                game.WaitFor("LuggagesGenerator/PopupConfirmation/YES  button");
+            }
+            finally { System.IO.Directory.Delete(data, true); }
         }
     }
 }
