@@ -17,13 +17,19 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J34_MaintenanceBook_ShowsTheCostOfTheLastRepairFromTheServer()
+        public void J34_MaintenanceBook_ShowsTheCostOfTheLastRepairThenTheIncidentsWithTheirCost()
         {
             using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
 
             game.WaitFor("Carnet Maintenance/_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
             Assert.Single(game.RequestsTo("/1/maintenance/book"));
+
+            game.Click("AMPopupManager/Carnet Maintenance/IncidentsButton");   // the incidents history: each with its cost
+            const string incident = "AMPopupManager/Incidents History/G_Grid/_incidentPrefab/";
+            string screen = game.WaitFor(incident + "IncidentPriceLabel  label  \"-12,500 :dollars:\"");
+            Assert.Contains(incident + "_incidentDescriptionLabel  label  \"Engine failure\"", screen);
+            Assert.Equal("-1", game.RequestsTo("/1/maintenance/incidents/-1/1").Single().Query["aircraftId"]);
         }
 
         [Fact]
@@ -43,14 +49,14 @@ namespace AirlineManager.Tests
             using var game = TestGame.AtHome("fleet-amplus");
             OpenFromTransitionPopup(game, "Avions", "CarnetEntretienButton");
             game.WaitFor("_costOfLastRepairLabel  label  \"184,500 :dollars:\"");
-            game.Send("AMPopupManager/Carnet Maintenance", "OpenAutomaticMaintenance");   // the book's button (AM+ only)
+            game.Click("AMPopupManager/Carnet Maintenance/AutomaticMaintenanceButton");   // AM+ only
 
             const string auto = "AMPopupManager/Automatic Maintenance/";
             string screen = game.WaitFor(auto + "ShortHaul/_thumb  label  \"40%\"");
             Assert.Contains(auto + "MediumHaul/_thumb  label  \"55%\"", screen);
             Assert.Contains(auto + "LongHaul/_thumb  label  \"20%\"", screen);   // 10 % asked: raised to the 20 % minimum
             game.Click(auto + "MediumHaul/_checkButton");                           // medium haul switched on
-            game.Send("AMPopupManager/Automatic Maintenance", "Confirm");             // the popup's validate button
+            game.Click(auto + "ValidateButton");
 
             game.WaitFor("MicroPopup/RewardPopup/MaintenanceAuto/Title");
             var form = game.RequestsTo("/1/maintenance/auto").Single(r => r.Method == "POST").Form;
@@ -96,9 +102,8 @@ namespace AirlineManager.Tests
             Assert.Contains(apply + "G_GameObject/0/_aircraftName  label  \"Blue One\"", screen);
             Assert.Contains(apply + "G_GameObject/0/_modelName  label  \"ATR 72-600\"", screen);   // from the models cache
             Assert.Single(game.RequestsTo("/1/shop/skin/getAircraftsForId/7/1"));                     // the airline's aircraft of the livery's model
-            game.Send(apply + "G_GameObject/1", "Select");   // the row's button: its prefab checks the row, then tells the popup
-            game.Click(apply + "G_GameObject/1/_selectButton");
-            game.Send("AMPopupManager/Apply Liveries", "RequestApplyLiveries");   // the popup's apply button
+            game.Click(apply + "G_GameObject/1/_selectButton");   // its prefab checks the row, then tells the popup
+            game.Click(apply + "ApplyButton");
 
             game.WaitFor("MicroPopup/RewardPopup/LiveryApply/Description");
             var form = game.RequestsTo("/1/shop/skin/apply").Single().Form;
@@ -139,9 +144,9 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/planning/current"));
 
             // A tap on the flying plane (the company summary closed first): its flight, from GET aircraft/41/currentFlight
-            game.Send("StartupNotif", "SimpleClose");
+            game.Click("StartupNotif/CloseButton");
             UICamera.lastHit = new UnityEngine.RaycastHit { point = FlightsInit.instance.transform.TransformPoint(blue.particlePosition) };
-            game.Send("FlightsInit", "PlanisphereClicked");
+            game.Click("FlightsInit");
             string details = game.WaitFor("prefabDetails/Panel/Bot/Aircraft/Name  label  \"Blue One\"");
             Assert.Contains("prefabDetails/Panel/Middle/AirportEnd/Name  label  \"Lyon\"", details);
             Assert.Equal("501", Assert.Single(game.RequestsTo("/1/aircraft/41/currentFlight")).Query["flightId"]);
@@ -176,7 +181,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(row + "AircraftNameLabel  label  \"ATR 72-600 - Blue...\"");   // model name (bfa/aircraft/model) - aircraft name
             Assert.Contains(row + "AircraftCategoryLabel  label  \"2\"", screen);                         // from the model's takeoff distance
             Assert.Contains(row + "AircraftHubLabel  label  \"CDG\"", screen);
-            Assert.Contains(row + "AircraftSeatConfigLabel  label  \"74(70/4/0)\"", screen);
+            Assert.Contains(row + "Seats/AircraftSeatConfigLabel  label  \"74(70/4/0)\"", screen);
             Assert.Contains(row + "AircraftBenefitsLabel  label  \"1.25 M :dollars:\"", screen);
             Assert.DoesNotContain("Red Two", screen);                                                         // the leased one is in the other list
             Assert.Single(game.RequestsTo("/1/bfa/aircraft/model"));                                         // loaded once, at the start
@@ -269,7 +274,7 @@ namespace AirlineManager.Tests
             SetSeats(game, config + "_seatDistributionManager/_ecoSlider/_seatInput", "60");
             SetSeats(game, config + "_seatDistributionManager/_businessSlider/_seatInput", "7");
             game.Type(config + "_detailDisplay/_nameInput", "Blue Prime");
-            game.Send("AMPopupManager/Aircraft Purchase Reconfiguration", "OpenConfirmationPopup");   // the popup's validate button
+            game.Click(config + "ValidateButton");
             game.Click(config + "_confirmationPopup/Action1Button");
 
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/aircraft/101").Length == 2   // back to the details, asked again
@@ -284,17 +289,24 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J08_ExtendLease_SendsTheFirstStepsDaysThenShowsTheDetailsAgain()
+        public void J07_LeasedAircraftList_ExtendsALeaseByTheFirstStepsDaysThenShowsTheDetailsAgain()
         {
             using var game = TestGame.AtHome("fleet-owned");
-            // the leased list's detail button (the footer's switch to that list is scene data the host does not give)
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenAircraftDetails(new System.Collections.Hashtable { { "id", 102 } }, false, false, true, false));
+            OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");
+            game.WaitFor("Aircrafts List/AircraftListModeData/G_GameObject/0/AircraftNameLabel");
+            game.Click("Footer/buttonsParent/button/list");             // the footer's bought / leased list
+            game.Click("Footer/buttonsParent/button/list/items/0");     // leased
+            const string row = "AMPopupManager/Aircrafts List/Rental/G_GameObject/0/";
+            string screen = game.WaitFor(row + "AircraftNameLabel  label  \"Dash 8-400 - Red Two\"");
+            Assert.Contains(row + "Seats/AircraftSeatConfigLabel  label  \"78(78/0/0)\"", screen);
+            Assert.DoesNotContain(row + "Payload/", screen);             // no cargo: its payload hidden, not the row
+            game.Click(row + "DetailButton");
             game.WaitFor("Aircraft Details/NameLabel  label  \"De Havilland Dash 8-400 / Red Two\"");
             game.Click("AMPopupManager/Aircraft Details/ConfigurationOrRentDurationButton");
 
             const string lease = "AMPopupManager/Aircraft Lease Reconfiguration/";
             game.WaitFor(lease + "_configDisplay/_ecoLabel");
-            game.Send("AMPopupManager/Aircraft Lease Reconfiguration", "OpenConfirmationPopup");   // the popup's validate button
+            game.Click(lease + "ValidateButton");
             game.WaitFor(lease + "_confirmationPopup/ContentUILabel  label  \"Popup/PopupReconfigAvion/ConfirmPanel/Rental\"");
             game.Click(lease + "_confirmationPopup/Action1Button");
 
@@ -319,7 +331,7 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/aircraft/buy/list/short"));
             Assert.Single(game.RequestsTo("/1/lines/all"));   // the footer's lines, asked before the list is shown
 
-            game.Send("AMPopupManager/" + list + "0", "OpenAircraftConfiguration");   // the row's buy button, as its prefab wires it
+            game.Click("AMPopupManager/" + list + "0/PurchaseButton");   // the row's buy button
             const string config = "AMPopupManager/Aircraft Purchase Configuration/";
             game.WaitFor(config + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
             SetSeats(game, config + "_seatDistributionManager/_ecoSlider/_seatInput", "60");
@@ -327,19 +339,19 @@ namespace AirlineManager.Tests
             game.Type(config + "_detailDisplay/_nameInput", "Sky Four");
             game.Type(config + "_quantityInput", "2");
             game.WaitFor(config + "_priceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 48,701,100:dollars:\"");   // 0.61 % off for 2
-            game.Send("AMPopupManager/Aircraft Purchase Configuration", "GoToLiveryChoice");   // the popup's next button
+            game.Click(config + "NextButton");
 
             const string liveries = "AMPopupManager/Aircraft Purchase Livery Choice/grid/";
             game.WaitFor(liveries + "skinPrefab#1/priceLabel  label  \"Popup/PopupAircraftPurchaseLiveryChoice/Unlock\"");   // the liveries of the model
             game.Click(liveries + "skinPrefab#1/button");   // "Sunrise", 40 AM coins
-            game.Send("AMPopupManager/Aircraft Purchase Livery Choice", "GoToConfirmation");
+            game.Click("AMPopupManager/Aircraft Purchase Livery Choice/NextButton");
 
             const string confirmation = "AMPopupManager/Aircraft Purchase Confirmation/";
             screen = game.WaitFor(confirmation + "aircraftNameLabel  label  \"ATR 72-600 - Sky Four - Sunrise\"");
             Assert.Contains(confirmation + "ecoCountLabel  label  \"60\"", screen);
             Assert.Contains(confirmation + "affCountLabel  label  \"5\"", screen);
             Assert.Contains(confirmation + "totalPriceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 48,701,100:dollars: + 40:amc:\"", screen);
-            game.Send("AMPopupManager/Aircraft Purchase Confirmation", "OpenMicroPopup");   // the popup's buy button
+            game.Click(confirmation + "BuyButton");
             game.Click(confirmation + "buyPopup/Action1Button");
 
             game.WaitFor("deliveryOverlay/TitleLabel  label  \"MenuRoot/HomePage/DeliveryOverlay/AircraftPurchase\"");
@@ -369,18 +381,18 @@ namespace AirlineManager.Tests
             OpenFromTransitionPopup(game, "Avions", "AchatAvionButton");
             game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
             game.WaitFor("0/PriceLabel  label  \"24,500,000:dollars:\"");
-            game.Send("AMPopupManager/Aircraft Purchase Model Choice/AircraftListModeData/G_GameObject/0", "OpenAircraftConfiguration");
+            game.Click("AMPopupManager/Aircraft Purchase Model Choice/AircraftListModeData/G_GameObject/0/PurchaseButton");
 
             const string config = "AMPopupManager/Aircraft Purchase Configuration/";
             game.WaitFor(config + "_quantityInput  input  \"1\"");
             game.Type(config + "_quantityInput", "50");
             game.WaitFor(config + "_quantityInput  input  \"30\"");   // 30 at most
             game.WaitFor(config + "_priceLabel  label  \"Popup/PopupAircraftPurchaseConfiguration/Price 698,250,000:dollars:\"");   // 5 %: the list's maximum
-            game.Send("AMPopupManager/Aircraft Purchase Configuration", "GoToLiveryChoice");
+            game.Click(config + "NextButton");
             game.WaitFor("skinPrefab/nameLabel  label  \"ATR 72-600 - Standard\"");
-            game.Send("AMPopupManager/Aircraft Purchase Livery Choice", "GoToConfirmation");
+            game.Click("AMPopupManager/Aircraft Purchase Livery Choice/NextButton");
             game.WaitFor("Aircraft Purchase Confirmation/aircraftNameLabel  label  \"ATR 72-600 - Standard\"");
-            game.Send("AMPopupManager/Aircraft Purchase Confirmation", "OpenMicroPopup");
+            game.Click("AMPopupManager/Aircraft Purchase Confirmation/BuyButton");
             game.Click("AMPopupManager/Aircraft Purchase Confirmation/buyPopup/Action1Button");
             game.WaitFor("ContentLabel  label  \"MissingResources/Dollars/Description\"");   // 698 M asked, 60 M in cash
             Assert.Empty(game.RequestsTo("/1/aircraft/buy"));
@@ -396,12 +408,12 @@ namespace AirlineManager.Tests
             const string list = "AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/";
             string screen = game.WaitFor(list + "0/PriceLabel  label  \"620,000:dollars:\"");   // deposit + first week
             Assert.Contains(list + "1/UnavailableLabel  label  \"Popup/PopupAircraftPurchaseModelChoice/UnavailableForRent\"", screen);
-            game.Send(list + "0", "OpenAircraftConfiguration");   // the row's lease button, as its prefab wires it
+            game.Click(list + "0/PurchaseButton");   // the row's lease button
 
             const string lease = "AMPopupManager/Aircraft Lease Configuration/";
             game.WaitFor(lease + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
             game.Type(lease + "_detailDisplay/_nameInput", "Sky Three");
-            game.Send("AMPopupManager/Aircraft Lease Configuration", "OpenConfirmationPopup");   // the popup's lease button
+            game.Click(lease + "LeaseButton");
             game.Click(lease + "_confirmationPopup/Action1Button");
 
             game.WaitFor("deliveryOverlay/TitleLabel  label  \"ATR 72-600\"");   // the waiting list opens on the delivery
@@ -410,6 +422,20 @@ namespace AirlineManager.Tests
             Assert.Equal("Sky Three", form["name"]);
             Assert.Equal("12", form["weeks"]);   // the longest lease the offer allows
             Assert.Equal("12", form["hubId"]);
+        }
+
+        [Fact]
+        public void J06_DeliverAll_PaysTheWaitingDeliveriesInAmCoinsOnceConfirmed()
+        {
+            using var game = TestGame.AtHome("fleet");
+            game.Click("WaitingListButton");
+            game.WaitFor("WaitingList/G_GameObject/DeliveryItem/TitleLabel  label  \"Sky Three\"");
+            game.Click("LeftOverlayPanelManager/WaitingList/DeliverAllButton");
+            game.WaitFor("_confirmationFactory/_popupPrefab(Clone)/ContentUILabel  label  \"MenuRoot/WaitingList/PopupValidation/Paying/Label\"");   // 3 AM coins of 150
+            Assert.Empty(game.RequestsTo("/1/event/validateall"));
+            game.Click(game.PathOf("_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
+            game.WaitFor("bigRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/Delivery/Description\"");
+            Assert.Single(game.RequestsTo("/1/event/validateall"));
         }
     }
 }
