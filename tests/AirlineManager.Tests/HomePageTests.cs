@@ -55,5 +55,32 @@ namespace AirlineManager.Tests
             }
             finally { System.IO.Directory.Delete(data, true); }
         }
+
+        [Fact]
+        public void J25_WritingToAnotherAirline_SendsTheMessageAndShowsItSent()
+        {
+            using var game = TestGame.AtHome("social");
+            game.Click("ProfileButton");
+            game.Click("Profile/_rankingButton");
+            game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
+            game.Click("Profile/Ranking/G_GameObject/2/_button");
+            game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
+
+            game.Click("Profile/OtherProfile/MailButton");
+            game.WaitFor("Mail/WriteMailCat/SendButton");
+            game.Type("AMPopupManager/Mail/WriteMailCat/InputMailContent", "Shall we share CDG?");
+            game.Click("AMPopupManager/Mail/WriteMailCat/SendButton");   // no subject yet: refused on the spot
+            game.WaitFor("MessagerieNotificationHandler/FailObject  label  \"Popup/PopupIncomeMessages/PanelWriteMessage/Message2\"");
+            Assert.Empty(game.RequestsTo("/1/message/send"));
+
+            game.Type("AMPopupManager/Mail/WriteMailCat/InputSubject", "Hub sharing");
+            game.Click("AMPopupManager/Mail/WriteMailCat/SendButton");
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/message/send").Length > 0, 10f), "no message sent");
+            var sent = game.RequestsTo("/1/message/send").Single();
+            Assert.Equal("7", sent.Form["recipientId"]);
+            Assert.Equal("Shall we share CDG?", sent.Form["content"]);
+            Assert.Equal("Hub sharing", sent.Form["subject"]);
+        }
     }
 }

@@ -204,7 +204,7 @@ namespace AirlineManager.Tests
         public void J14_RouteList_LineDetailsInternalAuditTypicalWeekAndDayThenClosingTheLine()
         {
             using var game = TestGame.AtHome("network");
-            game.Send("AMPopupManagerLink", "OpenTransitionPopup", "Reseau");
+            game.ClickArea("Reseau");
             game.Wait(1f);
             game.Click(game.PathOf("GestionReseauButton"));
             game.WaitFor("LYS - Lyon");
