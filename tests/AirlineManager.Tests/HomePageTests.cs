@@ -82,5 +82,16 @@ namespace AirlineManager.Tests
             Assert.Equal("Shall we share CDG?", sent.Form["content"]);
             Assert.Equal("Hub sharing", sent.Form["subject"]);
         }
+
+        [Fact]
+        public void J40_SettingsAccountTab_OpensTheAccountManagementWithTheSignedInEmail()
+        {
+            using var game = TestGame.AtHome("start");
+            game.Click("SettingsButton");
+            game.WaitFor("Options/_accountManagementButton  button");
+            game.Click("Options/_accountManagementButton");
+            string screen = game.WaitFor("AMPopupManager/Account Gestion/mailAdress  label  \"ada@example.com\"");
+            Assert.Contains("Account Gestion/TitleIco/Title  label  \"Popup/PopupGestionduCompte/TitleIco/Title (#1)\"", screen);
+        }
     }
 }
