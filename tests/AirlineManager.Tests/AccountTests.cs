@@ -71,7 +71,7 @@ namespace AirlineManager.Tests
         public void J43_AfterABigWheelWin_ClosingTheWheelAsksWhetherThePlayerLikesTheGameThenToRateIt()
         {
             using var game = TestGame.AtHome("account");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // the games menu's wheel button
+            game.ClickMenu("Jeux", "RoueTravelcardsButton");   // the games menu's wheel button
             game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");
             game.Send("AMPopupManager/TC Wheel", "Play");
             game.WaitFor("TC Wheel/_rewardTotal  label  \"1,500 :tc:\"", 12f);   // more than the 1,000 that makes the game ask

@@ -1,4 +1,4 @@
-// J35, J36, J37: the mini-games of the games menu (JeuxCat): Bob the mechanic, the slot machine and the travel-cards wheel, from the logged-in game;
+// J35, J36, J37: the mini-games of the games menu (JeuxCat, from the home page's games button): Bob the mechanic, the slot machine and the travel-cards wheel, from the logged-in game;
 // J38: the luggage mini-game of the shop's gift category.
 using System.Collections;
 using System.Linq;
@@ -20,7 +20,7 @@ namespace AirlineManager.Tests
         public void J36_SlotMachine_ShowsTheServersRulesAndPlaysATicket()
         {
             using var game = TestGame.AtHome("minigames");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenSlotCockpit(false, false));   // JeuxCat's slot machine button
+            game.ClickMenu("Jeux", "CockpitASousButton");   // the games menu's slot machine button
 
             game.WaitFor("Slot Cockpit/_remainingGames  label  \"12/20\"");            // games left today / per day
             Assert.Equal("7", Label(game, "AMPopupManager/Slot Cockpit/_tickets"));
@@ -44,7 +44,7 @@ namespace AirlineManager.Tests
         public void J36_SlotMachine_WithoutTickets_OffersTicketsAndDoesNotPlay()
         {
             using var game = TestGame.AtHome("minigames-notickets");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenSlotCockpit(false, false));
+            game.ClickMenu("Jeux", "CockpitASousButton");
             game.WaitFor("Slot Cockpit/_remainingGames  label  \"12/20\"");
 
             game.Send("AMPopupManager/Slot Cockpit", "Play");
@@ -57,7 +57,7 @@ namespace AirlineManager.Tests
         public void J35_Bob_ShowsTheFreeGameAndStartsItOnTheServer()
         {
             using var game = TestGame.AtHome("minigames");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenBobIntro(false, false));   // JeuxCat's maintenance game button
+            game.ClickMenu("Jeux", "JeuMaintenanceButton");   // the games menu's maintenance game button
 
             game.WaitFor("Bob Intro/_description  label  \"GameMaintenance/IntroPopup/Description\"");   // the free game's text
             Assert.Single(game.RequestsTo("/1/maintenance/bob/rules"));
@@ -73,7 +73,7 @@ namespace AirlineManager.Tests
         public void J37_TCWheel_ShowsTheServersWheelAndSpinsIt()
         {
             using var game = TestGame.AtHome("minigames");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // JeuxCat's travel-cards wheel button
+            game.ClickMenu("Jeux", "RoueTravelcardsButton");   // the games menu's travel-cards wheel button
 
             game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");                        // the rules' winnings on the wheel
             Assert.Equal("100 :tc:", Label(game, "AMPopupManager/TC Wheel/Gain4"));

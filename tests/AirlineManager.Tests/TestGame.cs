@@ -111,6 +111,14 @@ namespace AirlineManager.Tests
         /// <summary>Clicks the home page's button of that area (Avions, Reseau, Planning, Administration, Jeux): the Transition Popup opens on it.</summary>
         public void ClickArea(string area) => Click(HomePage + area + "Button");
 
+        /// <summary>Clicks the home page's button of that area, then that button of the area's menu (the Transition Popup's category).</summary>
+        public void ClickMenu(string area, string button)
+        {
+            ClickArea(area);
+            Wait(1f);
+            Click("AMPopupManager/Transition Popup/" + area + "Cat/" + button);
+        }
+
         /// <summary>The home page's objects sit below the menu root, which the game shows when the home page opens.</summary>
         public const string HomePage = "LoadingHandler/MenuRoot/";
 
