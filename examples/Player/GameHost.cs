@@ -26,9 +26,11 @@ namespace Player
             "TutoManager", "SophiaHelp", "RewardPopupManager", "ObjectiveManager", "AgendaButton", "AndroidExit", "BugHandler", "WaitingListButton", "SettingsButton",
             "Options", "RatingPopupManager", "AircraftsDisplay", "RoutesDisplay",
             "ProfileButton", "MailboxButton", "GazetteButton", "AllianceButton", "Profile", "GazetteManager",
-            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater",
+            "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater", "ShopPopupButton",
             "InGameNotifHandler", "MessagerieNotificationHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
+            "CashFlowButton",   // J18 the home page's cash-flow button (the left drawer's cash-flow page)
+            "ComplexLoader", "PlanisphereButtonManager", "HubAchatUpdater", "TutoClassic",   // issue 22: the older purchase screens find them
         };
 
         /// <summary>Scene 2, the hop between scenes (SceneLoader.LoadScene("UnloadingScene", parameters with "nextScene")).</summary>
@@ -77,6 +79,7 @@ namespace Player
                 {
                     int eq = line.IndexOf('=');
                     if (line.StartsWith("none ")) { Resources.RegisterEmpty(line.Substring(5).Trim()); continue; }   // "none Class.field": left empty by the scenes
+                    if (line.StartsWith("hidden ")) { Resources.RegisterHidden(line.Substring(7).Trim()); continue; }   // "hidden Class.field": inactive until shown
                     if (line.StartsWith("tuto ")) { tutoPopups.Add(line.Substring(5).Trim()); continue; }
                     if (line.StartsWith("inactive ")) { Resources.RegisterInactive(line.Substring(9).Trim()); continue; }   // "inactive Class.field": saved hidden, shown by the game
                     if (line.StartsWith("wire ")) { Resources.RegisterWired(line.Substring(5).Trim()); continue; }   // "wire Class.field": a library field the scenes wire
@@ -84,23 +87,25 @@ namespace Player
                     if (line.StartsWith("depth ")) { Resources.RegisterDepth(line.Substring(6, eq - 6), int.Parse(line.Substring(eq + 1))); continue; }   // "depth Class=N": filled at least N levels deep
                     if (line.StartsWith("ref ")) { Resources.RegisterReference(line.Substring(4, eq - 4), line.Substring(eq + 1).Trim()); continue; }   // "ref Class.field=name": an existing object of that name
                     if (line.StartsWith("position ")) { var xy = line.Substring(eq + 1).Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray(); Resources.RegisterPosition(line.Substring(9, eq - 9), new Vector3(xy[0], xy[1], 0f)); continue; }   // "position name=x,y": where the scene places it
-                    if (line.StartsWith("click ") || line.StartsWith("change ") || line.StartsWith("submit "))   // "click Class.path=Method(arg)": what the prefab wires
+                    if (line.StartsWith("click ") || line.StartsWith("change ") || line.StartsWith("submit ") || line.StartsWith("event "))   // "click Class.path=Method(arg)": what the prefab wires
                     {
-                        int space = line.IndexOf(' '), paren = line.IndexOf('(', eq);
+                        int space = line.IndexOf(' '), paren = line.IndexOf('(', eq), dot = line.LastIndexOf('.', eq);
                         string kind = line.Substring(0, space), method = paren < 0 ? line.Substring(eq + 1).Trim() : line.Substring(eq + 1, paren - eq - 1);
+                        if (kind == "event") { Resources.RegisterWiring(line.Substring(space + 1, dot - space - 1), line.Substring(dot + 1, eq - dot - 1), method, null); continue; }   // "event Class.path.Event=Method"
                         Resources.RegisterWiring(line.Substring(space + 1, eq - space - 1), "on" + char.ToUpper(kind[0]) + kind.Substring(1), method, paren < 0 ? null : line.Substring(paren + 1).TrimEnd().TrimEnd(')'));
                         continue;
                     }
                     if (line.StartsWith("value ")) { Resources.RegisterValue(line.Substring(6, eq - 6), line.Substring(eq + 1)); continue; }   // "value Class.field=text"
-                    if (line.StartsWith("parent "))   // "parent Class.field=Component:Group": the field's object sits in a group of its own
+                    if (line.StartsWith("group "))   // "group Class.field=Component:Group": the field's object sits in a group of its own
                     {
                         var group = line.Substring(eq + 1).Trim().Split(':');
                         Type? component = types.FirstOrDefault(t => t.Name == group[0]) ?? typeof(GameObject).Assembly.GetType(group[0]);
                         if (component == null) { _missing.Add(line); continue; }
-                        Resources.RegisterGroup(line.Substring(7, eq - 7), component, group[1]);
+                        Resources.RegisterGroup(line.Substring(6, eq - 6), component, group[1]);
                         continue;
                     }
-                    if (line.StartsWith("array ") || line.StartsWith("children "))   // "array Class.field=A,B": the elements a scene object holds in that array
+                    if (line.StartsWith("path ")) { Resources.RegisterPath(line.Substring(5, eq - 5), line.Substring(eq + 1).Trim()); continue; }   // "path Class.field=a/b": where the field's object sits
+                    if (line.StartsWith("array ") || line.StartsWith("children ") || line.StartsWith("component ") || line.StartsWith("parent "))   // "array Class.field=A,B": the elements a scene object holds in that array
                     {
                         var parts = line.Substring(eq + 1).Split(',').Select(e => e.Trim().Split(':')).ToArray();   // "Class:child name" names the child
                         var elements = parts.Select(p => p[0]).Select(n => types.FirstOrDefault(t => t.FullName == n) ?? types.FirstOrDefault(t => t.Name == n)
@@ -109,6 +114,8 @@ namespace Player
                         if (elements.Contains(null)) { _missing.Add(line); continue; }
                         if (line.StartsWith("children ") && parts.Any(p => p.Length > 1)) Resources.RegisterChildNames(line.Substring(9, eq - 9), parts.Select(p => p.Length > 1 ? p[1] : null).ToArray()!);   // "Class:name" names the child
                         if (line.StartsWith("children ")) Resources.RegisterChildren(line.Substring(9, eq - 9), elements!);   // "children Class.field=A,B": ready-made children
+                        else if (line.StartsWith("component ")) Resources.RegisterComponents(line.Substring(10, eq - 10), elements!);   // "component Class=A,B": on the same scene object
+                        else if (line.StartsWith("parent ")) Resources.RegisterParent(line.Substring(7, eq - 7), elements!);   // "parent Class=A": under an object holding A
                         else Resources.RegisterArray(line.Substring(6, eq - 6), elements!);
                         continue;
                     }
@@ -283,7 +290,7 @@ namespace Player
             {
                 case "show": RunCommandFrames(); break;
                 case "click": Click(line.Trim().Substring(6).Trim().Trim('"')); break;
-                case "type": Type(PathAndRest(out string text), text); break;
+                case "type": Type(PathAndRest(out string text), text.Length > 1 && text.StartsWith("\"") && text.EndsWith("\"") ? text.Substring(1, text.Length - 2) : text); break;   // a TEXT with spaces may be in quotes too
                 case "send":
                     string path = PathAndRest(out string after);
                     var rest = after.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);

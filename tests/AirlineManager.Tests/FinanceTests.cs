@@ -27,7 +27,7 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/finance/bank"));
         }
 
-        // The finance menu's banks, then the first bank's row (its prefab button calls BankEntry.OpenBankDetail).
+        // The finance menu's banks, then the first bank's row
         static void OpenRichBank(TestGame game)
         {
             game.ClickArea("Administration");
@@ -36,7 +36,7 @@ namespace AirlineManager.Tests
             game.WaitFor("FinancesCat/BanquesButton");
             game.Click(game.PathOf("BanquesButton"));
             game.WaitFor("AMPopupManager/Bank/G_Grid/0/InterestRateLabel  label  \"2.5%\"");
-            game.Send("AMPopupManager/Bank/G_Grid/0", "OpenBankDetail");
+            game.Click("AMPopupManager/Bank/G_Grid/0/DetailButton");
             game.WaitFor("MenuHeaderHandler/HeaderMainCategoryLabel  label  \"Rich Bank\"");
         }
 
@@ -74,7 +74,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J17_LoanList_ALoanTooRecentCannotBeRepaidAnOlderOneIsPartlyRepaid()
+        public void J17_LoanList_ALoanTooRecentCannotBeRepaidAnOlderOneIsPartlyRepaidWithItsReward()
         {
             using var game = TestGame.AtHome("finance");
             OpenRichBank(game);
@@ -111,6 +111,8 @@ namespace AirlineManager.Tests
             Assert.Equal("amount", sent.Form["paymentType"]);
             Assert.Equal("200000", sent.Form["amount"]);
             Assert.DoesNotContain("Bank Loan Repay", game.Show());
+            screen = game.WaitFor("RewardPopupManager/smallRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/PartialRepaidLoan/Description\"");
+            Assert.DoesNotContain("RepayAmountLabel", screen);                            // the loan list is closed
         }
 
         [Fact]
@@ -129,13 +131,63 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/finance/summary"));
 
             // paying the tax three times a week instead of once
-            game.Send("AMPopupManager/Financial Summary", "CheckTaxPayment", "true");
+            game.Click("AMPopupManager/Financial Summary/taxThrice");
             game.Wait(1f);
             var sent = game.RequestsTo("/1/finance/taxes/paymentType").Single();
             Assert.Equal("POST", sent.Method);
             Assert.Equal("1", sent.Form["weekPayment"]);
+
+            game.Click("AMPopupManager/Financial Summary/calculateDetails");        // the next tax, bracket by bracket
+            screen = game.WaitFor("Financial Summary/taxDetails  label  \"70,000 :dollars:\"");
+            Assert.Contains("/taxPercent  label  \"20 %\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/taxes"));
         }
     
+
+        // J18: the home page's cash-flow button opens the left drawer's cash-flow page with the server's three days.
+        [Fact]
+        public void J18_CashFlow_ShowsYesterdayTodayAndTomorrowFromTheServer()
+        {
+            using var game = TestGame.AtHome("finance");
+            game.Click("CashFlowButton");
+
+            const string page = "LeftOverlayPanelManager/CashFlow/";
+            string screen = game.WaitFor(page + "Today/SellBuyLabel  label  \"-24,500,000 :dollars:\"");
+            Assert.Contains(page + "Today/TotalLabel  label  \"-23,660,000 :dollars:\"", screen);
+            Assert.Contains(page + "Yesterday/TurnoverLabel  label  \"1,200,000 :dollars:\"", screen);
+            Assert.Contains(page + "Yesterday/OtherLabel  label  \"-12,000 :dollars:\"", screen);
+            Assert.Contains(page + "Tomorrow/LoanLabel  label  \"-256,250 :dollars:\"", screen);
+            Assert.Contains(page + "Tomorrow/TotalLabel  label  \"613,750 :dollars:\"", screen);
+            Assert.DoesNotContain("LeftOverlayPanelManager/WaitingList/", screen);   // the drawer shows this page only
+            Assert.Single(game.RequestsTo("/finance/cashFlow/1"));
+        }
+
+        [Fact]
+        public void J18_AccountBook_ShowsTheLastThreeDaysValuesThenTheDaysBefore()
+        {
+            using var game = TestGame.AtHome("finance");
+            game.ClickArea("Administration");
+            game.Wait(1f);
+            game.Click(game.PathOf("FinanceButton"));
+            game.WaitFor("FinancesCat/LivreComptableButton");
+            game.Click(game.PathOf("LivreComptableButton"));
+
+            const string book = "AMPopupManager/Account Book/";
+            string screen = game.WaitFor(book + "_middleGrid/_middleElementPrefab/Day3  label  \"250,000 :dollars:\"");   // flights, today
+            Assert.Contains(book + "_leftGrid/_leftElementPrefab/label  label  \"Flights\"", screen);
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab/Day1  label  \"230,000 :dollars:\"", screen);        // two days ago
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab#1/Day3  label  \"-90,000 :dollars:\"", screen);     // salaries
+            Assert.Contains(book + "Dates/Date1/Date  label  \"12/08/2026\"", screen);
+            Assert.Contains(book + "Dates/Date3/Date  label  \"12/10/2026\"", screen);
+            Assert.Contains(book + "_balance/Day2  label  \"12,340,000 :dollars:\"", screen);   // today's cash less today's result
+            Assert.Equal("daily", game.RequestsTo("/1/finance/accounting/history").Single().Query["period"]);
+
+            game.Click(book + "_prevButtonObject");
+            screen = game.WaitFor(book + "_middleGrid/_middleElementPrefab/Day1  label  \"200,000 :dollars:\"");   // five days ago
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab/Day3  label  \"220,000 :dollars:\"", screen);
+            Assert.Contains(book + "Dates/Date1/Date  label  \"12/05/2026\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/accounting/history"));
+        }
 
         [Fact]
         public void J42_Shareholders_TheirIntroductionDuringTheTutorialTellsTheServersScenario()
@@ -162,6 +214,21 @@ namespace AirlineManager.Tests
             Assert.Contains(popup + "chequeLabel  label  \"\"", screen);
             Continue();   // the scenario's end: the tutorial goes on with its next step (the starting money)
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/welcome/step2").Length == 1, 5f), "the tutorial did not go on");
+        }
+
+        [Fact]
+        public void J17_ExpressLoan_AnEmptyAmountAsksForTheBanksMinimum()
+        {
+            using var game = TestGame.AtHome("finance");
+            OpenRichBank(game);
+            game.Click("AMPopupManager/Bank Detail/ExpressLoanButton");
+            const string loan = "AMPopupManager/Bank Emprunt/ExpressLoanCat/";
+            game.WaitFor(loan + "NeededAmountInput  input  \"5,000,000\"");   // the amount slider's start, announced
+
+            game.Type(loan + "NeededAmountInput", "");
+            game.Click(loan + "uiButton");
+            game.WaitFor("AMPopupManager/Bank Make Loan Detail/AskedLoanAmountLabel  label  \"100,000 :dollars:\"");
+            Assert.Equal("100000", game.RequestsTo("/1/finance/bank/1/expressLoan/estimation").Single().Form["amount"]);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace AirlineManager.Tests
             }
             Assert.Single(game.RequestsTo("/1/wheelTCGame/rules"));
 
-            game.Click(TestGame.HomePage + "ShopPopupButton");
+            game.Click("ShopPopupButton");
             game.WaitFor("AMPopupManager/Shop Popup/Packs/");
         }
 

@@ -246,5 +246,80 @@ namespace AirlineManager.Tests
             game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/SELLROUTE/Success\"");
             Assert.Equal("301", game.RequestsTo("/1/line/close").Single().Form["lineId"]);
         }
+
+        [Fact]
+        public void J13_OpenALine_HubsAnsweredWithoutTheirDemandAreAllListed()
+        {
+            using var game = TestGame.AtHome("fleet");   // its hub list has no "demand" objects
+            game.ClickArea("Reseau");
+            game.Wait(1f);
+            game.Click(game.PathOf("CreationLigneButton"));
+            string screen = game.WaitFor("Line Creation Hub Selection/grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
+            Assert.Contains("Line Creation Hub Selection/grid/hubPrefab/taxesPerFlight  label  \"1,250 :dollars:\"", screen);
+        }
+
+        // J10 (older screens): the hub purchase of HubAchatUpdater (the network menu's "buy a hub", two stars: its warning
+        // first) -> the world map's Europe -> France in "Hub Achat Country": its airports, bought after the confirmation.
+        [Fact]
+        public void J10_BuyAHub_ThroughHubAchatCountry_SendsThePurchase()
+        {
+            using var game = TestGame.AtHome("network");
+            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());
+            game.Click("HubAchatUpdater/HubWarningPanel/LeftSide/BuyHubButton");
+            game.WaitFor("WaitingRatingHubAchat/Woman/Sprite/Label  label  \"Popup/PopupAchatLigne/Woman/Label2\"");
+            game.Click("PlanisphereButtonManager/europe");
+
+            const string Country = "AMPopupManager/Hub Achat Country/";
+            game.WaitFor(Country + "ScrollView/_countryGrid/France  label  \"France\"");
+            game.Click(Country + "ScrollView/_countryGrid/France");
+            string screen = game.WaitFor(Country + "ScrollView/_countryGrid/_hubPrefab#1/Parent/Name  label  \"MRS - Marseille - Provence\"");
+            Assert.Contains(Country + "ScrollView/_countryGrid/_hubPrefab/Parent/Price/Label  label  \"1 500 000 $\"", screen);
+            game.Click(Country + "ScrollView/_countryGrid/_hubPrefab");   // Nice
+            game.Click(Country + "BuyPanel/YES");
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/hub/buy").Length > 0, 10f), "no hub purchase sent");
+            Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
+            game.WaitFor("_popupIllustrationSuccessBuy/labelToDisplay  label  \"PREFAB/ILLUSTRATIONACHATHUB/WAITINGRATING/LABEL\"");
+        }
+    
+        // J14: "Line Efficiency" (its opener hands the line and its hub, as a line row holds them) asks the server for the
+        // line's efficiency and shows each aircraft flying it, with the days of the week it flies.
+        [Fact]
+        public void J14_LineEfficiency_ShowsTheAircraftOfTheLineAndTheirDays()
+        {
+            using var game = TestGame.AtHome("network");
+            var line = UnityEngine.JsonUtility.FromJson<APIJSON.LINE.LineProfile>("{\"id\":301,\"name\":\"CDG / LYS\"}");
+            var hub = new APIJSON.HUBS.Hubs { id = 11, name = "CDG Paris" };
+            OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineEfficiency(new System.Collections.Hashtable { { "lineProfile", line }, { "lastHub", hub } }));
+
+            const string Plane = "AMPopupManager/Line Efficiency/planeGrid/planePrefab/";
+            string screen = game.WaitFor(Plane + "planeName  label  \"Blue One\"");
+            Assert.Contains(Plane + "planeType  label  \"ATR 72-600\"", screen);
+            Assert.Contains(Plane + "Day1/dayLabel  label  \"monday\"", screen);
+            Assert.Contains(Plane + "Day1/toggle  toggle  on", screen);
+            Assert.Contains(Plane + "Day2/toggle  toggle  off", screen);
+            Assert.Contains("Line Efficiency/lineTitle  label  \"CDG / LYS\"", screen);
+            Assert.Single(game.RequestsTo("/1/line/301/efficiency"));
+        }
+    
+        // J06 (older screens): "Line Efficiency"'s buy button opens "Aircraft Buying"; its short-haul button opens
+        // "Aircraft Buying List", which shows the models of that category that the server lists.
+        [Fact]
+        public void J06_LineEfficiency_BuyButton_OpensTheAircraftBuyingListOfACategory()
+        {
+            using var game = TestGame.AtHome("network");
+            var line = UnityEngine.JsonUtility.FromJson<APIJSON.LINE.LineProfile>("{\"id\":301,\"name\":\"CDG / LYS\"}");
+            OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenLineEfficiency(new System.Collections.Hashtable { { "lineProfile", line }, { "lastHub", new APIJSON.HUBS.Hubs { id = 11 } } }));
+            game.WaitFor("planeName  label  \"Blue One\"");
+            game.Click("AMPopupManager/Line Efficiency/buyAircraft");
+            game.WaitFor("Aircraft Buying/BUTTONS/UIButton  button");
+            game.Click("AMPopupManager/Aircraft Buying/BUTTONS/UIButton");   // short haul
+
+            const string Model = "AMPopupManager/Aircraft Buying List/_aircraftGrid/_aicraftPrefab/Parent/";
+            string screen = game.WaitFor(Model + "Title  label  \"AIRBUS\\nA320\"");
+            Assert.Contains(Model + "Price  label  \"48 000 000 $\"", screen);
+            Assert.Contains(Model + "Carac/Rayon/0  label  \"6100 KM\"", screen);
+            Assert.Single(game.RequestsTo("/1/aircraft/buy/list/short"));
+        }
     }
 }

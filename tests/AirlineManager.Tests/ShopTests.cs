@@ -56,7 +56,8 @@ namespace AirlineManager.Tests
         [Fact]
         public void J29_AmPlus_NotSubscribedShowsTheOfferAndSubscribesWithAmCoins()
         {
-            using var game = OpenShop("shop", "AmPlus");
+            using var game = OpenShop("shop", "Packs");
+            game.Click(Shop + "_leftMenuGrid/AmPlus");                                       // the AM+ category's button
             const string amPlus = Shop + "AmPlus/ShopPurchasableAmPlus";
             game.WaitFor(amPlus + "/_buyPrice  label  \"30 BaseTranslation/Days = 120 :amc:\"");   // the server's 30-day price
             Assert.Single(game.RequestsTo("/1/subscription"));
@@ -71,14 +72,36 @@ namespace AirlineManager.Tests
             Assert.Equal("120", payment.Form["amount"]);
         }
 
+        // J29 J31: the shop's left menu from the home page's shop button: each page shows alone, the cards wallet its packs,
+        // then the AM+ page the server's offer.
         [Fact]
-        public void J28_Offers_HidesRealMoneyPacksAndSwapsAmCoinsForTravelCards()
+        public void J29_AmPlusPage_AfterTheWorkshopAndCardsPages_ShowsTheOfferAlone()
+        {
+            using var game = TestGame.AtHome("shop");
+            game.Click("ShopPopupButton");
+            game.WaitFor(Shop + "Packs/container/_purchasablePackItemPrefab#1/_buyPrice  label  \"30 :amc:\"");
+            game.Click(Shop + "_leftMenuGrid/Workshop");
+            game.WaitFor(Shop + "Workshop/container/UIGrid/_workshopPurchasablePrefab/_title  label  \"Fuel saver\"");
+            game.Click(Shop + "_cardsWalletButtonObject");
+            string screen = game.WaitFor(Shop + "CardsWallet/ShopPurchasableCardPack#1/_buyPrice  label  \"12 :tc:\"");
+            Assert.Contains(Shop + "CardsWallet/ShopPurchasableCardPack#3/_countdownLabel  label  \"23:59:59\"", screen);
+            Assert.DoesNotContain(Shop + "Workshop/container", screen);
+
+            game.Click(Shop + "_leftMenuGrid/AmPlus");
+            screen = game.WaitFor(Shop + "AmPlus/ShopPurchasableAmPlus/_buyPrice  label  \"30 BaseTranslation/Days = 120 :amc:\"");
+            Assert.DoesNotContain(Shop + "Packs/container", screen);
+            Assert.DoesNotContain(Shop + "CardsWallet/ShopPurchasableCardPack", screen);
+            game.Key("Escape");                                                               // the shop forgets its pages' data on closing
+            Assert.True(game.Host.Until(() => !game.Show().Contains(Shop + "AmPlus/"), 10f), "the shop stays open");
+        }
+
+        [Fact]
+        public void J28_Offers_SwapsAmCoinsForTravelCards()
         {
             using var game = OpenShop("shop", "Packs");
             const string tiles = Shop + "Packs/container/_purchasablePackItemPrefab";
             game.WaitFor(tiles + "#1/_title  label  \"Card swap\"");
             string screen = game.Show();
-            Assert.DoesNotContain("Starter pack", screen);                                   // a real-money pack: the store has no product for it
             Assert.Contains(tiles + "#1/_buyPrice  label  \"30 :amc:\"", screen);
             Assert.Contains(tiles + "#2/_title  label  \"Big card swap\"", screen);   // (the offers of /1/shop/offers/all, kept by the shop for the game's run)
 
@@ -119,6 +142,42 @@ namespace AirlineManager.Tests
             Assert.Equal("71", purchase.Form["bonusId"]);
             Assert.Equal("false", purchase.Form["isGiftBonus"]);
             Assert.Equal(loads + 1, game.RequestsTo("/1/shop/workshop/offers").Length);       // the workshop reloaded from the server
+        }
+
+        [Fact]
+        public void J28_RealMoneyOffer_TheStoreAnswersUnpaidSoTheGameShowsItsFailureAndSendsNothing()
+        {
+            using var game = TestGame.AtHome("shop");
+            game.Click("ShopPopupButton");                                                   // the home page's shop button: the packs
+            const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
+            game.WaitFor(tile + "/_title  label  \"Starter pack\"");                      // the store has the game's products: the real-money offer shows
+
+            game.Click(tile + "/_buyButton");
+            game.WaitFor("Popup/PopupShop/TransactionFailure\\nPaymentDeclined");           // the game's own failure message
+            Assert.Empty(game.RequestsTo("/1/shop/offer/purchase"));
+        }
+
+        [Fact]
+        public void J28_RealMoneyOffer_PaidByTheTestsOwnStoreIsSentToTheServerWithItsReceipt()
+        {
+            UnityEngine.Purchasing.UnityPurchasing.TestApprovePurchases(true, 5m, "EUR");   // only a test's own call makes a purchase paid
+            try
+            {
+                using var game = TestGame.AtHome("shop");
+                game.Click("ShopPopupButton");                                                   // the home page's shop button: the packs
+                const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
+                game.WaitFor(tile + "/_title  label  \"Starter pack\"");
+                Assert.Contains(tile + "/_buyPrice  label  \"5.00 EUR\"", game.Show());      // the store's price, as the game writes it
+
+                game.Click(tile + "/_buyButton");
+                game.WaitFor("Popup/PopupShop/TransactionSuccess");
+                var purchase = game.RequestsTo("/1/shop/offer/purchase").Single();
+                Assert.Equal("11", purchase.Form["offerId"]);
+                Assert.Equal("5", purchase.Form["price"]);
+                Assert.Equal("EUR", purchase.Form["currency"]);
+                Assert.StartsWith("TEST.com.zendara.airlinesmanager2.pack0.", purchase.Form["transactionId"]);
+            }
+            finally { UnityEngine.Purchasing.UnityPurchasing.TestApprovePurchases(false); }
         }
     }
 }
