@@ -1,0 +1,97 @@
+// The home page and its menus (issue 23): each area's screen opens by clicks on the home page's buttons; the home page's
+// objects start when the game shows the home page.
+using System.Linq;
+using Xunit;
+
+namespace AirlineManager.Tests
+{
+    public class HomePageTests
+    {
+        [Fact]
+        public void HomePage_EachAreasButton_OpensItsMenuWhoseButtonsOpenTheAreasScreensAndTheShopButtonTheShop()
+        {
+            using var game = TestGame.AtHome("start");
+            foreach (var (area, button, screen) in new[] { ("Avions", "MesAvionsButton", "Aircrafts List"), ("Reseau", "GestionReseauButton", "Network Hub List"),
+                ("Planning", "PlanningJourButton", "Daily Flights"), ("Administration", "PersonnelButton", "Staff General Informations"), ("Jeux", "RoueTravelcardsButton", "TC Wheel") })
+            {
+                game.ClickArea(area);
+                game.WaitFor("Transition Popup/" + area + "Cat/" + button + "  button");
+                game.Click("AMPopupManager/Transition Popup/" + area + "Cat/" + button);
+                game.WaitFor("AMPopupManager/" + screen + "/");
+            }
+            Assert.Single(game.RequestsTo("/1/wheelTCGame/rules"));
+
+            game.Click("ShopPopupButton");
+            game.WaitFor("AMPopupManager/Shop Popup/Packs/");
+        }
+
+        [Fact]
+        public void J41_J38_News_ShowsAfterSignInAndItsWordOfTheDayButtonLeadsToTheLuggageGame()
+        {
+            // The news is asked per device (GET /1/news/{deviceId}/...): the server's answer for this device, beside the mini-games' data.
+            string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "am-news-" + System.Guid.NewGuid().ToString("N"));
+            foreach (string file in System.IO.Directory.GetFiles(TestGame.DataFolder("minigames"), "*.json", System.IO.SearchOption.AllDirectories))
+            {
+                string copy = System.IO.Path.Combine(data, System.IO.Path.GetRelativePath(TestGame.DataFolder("minigames"), file));
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy)!);
+                System.IO.File.Copy(file, copy);
+            }
+            string news = System.IO.Path.Combine(data, "1", "news", UnityEngine.SystemInfo.deviceUniqueIdentifier, "30070", "android.json");
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(news)!);
+            System.IO.File.WriteAllText(news, "{\"status\":1,\"wordOfTheDay\":{\"id\":5,\"message\":\"Try your luck at the luggage belt\",\"image\":\"\",\"link\":\"minigame\"}}");
+            try
+            {
+                using var game = TestGame.Start(data);   // a folder's full path names it too
+                game.Wait(1f);
+                Assert.DoesNotContain(game.Requests, r => r.Path.Contains("/news/"));   // the launch screen: no one signed in
+                game.LogIn();
+                game.WaitFor(TestGame.HomePage + "NewsUpdater/dayNotif/popupText  label  \"Try your luck at the luggage belt\"");
+                Assert.StartsWith("/1/news/", game.Requests.Single(r => r.Path.Contains("/news/")).Path);
+
+                Assert.True(game.Host.Until(() => game.RequestsTo("/1/minigame/available").Length > 0, 10f));   // the home map asks whether the mini-game is open today
+                game.Wait(1f);
+                game.Click(TestGame.HomePage + "NewsUpdater/dayNotif/buttonGo");   // "go there": the luggage mini-game's scene
+                game.WaitFor("LuggagesGenerator/PopupConfirmation/YES  button");
+            }
+            finally { System.IO.Directory.Delete(data, true); }
+        }
+
+        [Fact]
+        public void J25_WritingToAnotherAirline_SendsTheMessageAndShowsItSent()
+        {
+            using var game = TestGame.AtHome("social");
+            game.Click("ProfileButton");
+            game.Click("Profile/_rankingButton");
+            game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
+            game.Click("Profile/Ranking/G_GameObject/2/_button");
+            game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
+
+            game.Click("Profile/OtherProfile/MailButton");
+            game.WaitFor("Mail/WriteMailCat/SendButton");
+            game.Type("AMPopupManager/Mail/WriteMailCat/InputMailContent", "Shall we share CDG?");
+            game.Click("AMPopupManager/Mail/WriteMailCat/SendButton");   // no subject yet: refused on the spot
+            game.WaitFor("MessagerieNotificationHandler/FailObject  label  \"Popup/PopupIncomeMessages/PanelWriteMessage/Message2\"");
+            Assert.Empty(game.RequestsTo("/1/message/send"));
+
+            game.Type("AMPopupManager/Mail/WriteMailCat/InputSubject", "Hub sharing");
+            game.Click("AMPopupManager/Mail/WriteMailCat/SendButton");
+
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/message/send").Length > 0, 10f), "no message sent");
+            var sent = game.RequestsTo("/1/message/send").Single();
+            Assert.Equal("7", sent.Form["recipientId"]);
+            Assert.Equal("Shall we share CDG?", sent.Form["content"]);
+            Assert.Equal("Hub sharing", sent.Form["subject"]);
+        }
+
+        [Fact]
+        public void J40_SettingsAccountTab_OpensTheAccountManagementWithTheSignedInEmail()
+        {
+            using var game = TestGame.AtHome("start");
+            game.Click("SettingsButton");
+            game.WaitFor("Options/_accountManagementButton  button");
+            game.Click("Options/_accountManagementButton");
+            string screen = game.WaitFor("AMPopupManager/Account Gestion/mailAdress  label  \"ada@example.com\"");
+            Assert.Contains("Account Gestion/TitleIco/Title  label  \"Popup/PopupGestionduCompte/TitleIco/Title (#1)\"", screen);
+        }
+    }
+}
