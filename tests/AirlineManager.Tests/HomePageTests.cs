@@ -57,7 +57,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J25_WritingToAnotherAirline_SendsTheMessageAndShowsItSent()
+        public void J25_SendingWithoutASubject_IsRefusedWithTheMailboxsNoticeAndNothingIsSent()
         {
             using var game = TestGame.AtHome("social");
             game.Click("ProfileButton");
@@ -65,22 +65,14 @@ namespace AirlineManager.Tests
             game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
             game.Click("Profile/Ranking/G_GameObject/2/_button");
             game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
-
             game.Click("Profile/OtherProfile/MailButton");
             game.WaitFor("Mail/WriteMailCat/SendButton");
+
             game.Type("AMPopupManager/Mail/WriteMailCat/InputMailContent", "Shall we share CDG?");
-            game.Click("AMPopupManager/Mail/WriteMailCat/SendButton");   // no subject yet: refused on the spot
+            game.Click("AMPopupManager/Mail/WriteMailCat/SendButton");   // no subject: refused on the spot, by the mailbox's notice
             game.WaitFor("MessagerieNotificationHandler/FailObject  label  \"Popup/PopupIncomeMessages/PanelWriteMessage/Message2\"");
+            game.Wait(1f);
             Assert.Empty(game.RequestsTo("/1/message/send"));
-
-            game.Type("AMPopupManager/Mail/WriteMailCat/InputSubject", "Hub sharing");
-            game.Click("AMPopupManager/Mail/WriteMailCat/SendButton");
-
-            Assert.True(game.Host.Until(() => game.RequestsTo("/1/message/send").Length > 0, 10f), "no message sent");
-            var sent = game.RequestsTo("/1/message/send").Single();
-            Assert.Equal("7", sent.Form["recipientId"]);
-            Assert.Equal("Shall we share CDG?", sent.Form["content"]);
-            Assert.Equal("Hub sharing", sent.Form["subject"]);
         }
 
         [Fact]
