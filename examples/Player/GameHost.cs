@@ -79,7 +79,6 @@ namespace Player
                 {
                     int eq = line.IndexOf('=');
                     if (line.StartsWith("none ")) { Resources.RegisterEmpty(line.Substring(5).Trim()); continue; }   // "none Class.field": left empty by the scenes
-                    if (line.StartsWith("hidden ")) { Resources.RegisterHidden(line.Substring(7).Trim()); continue; }   // "hidden Class.field": inactive until shown
                     if (line.StartsWith("tuto ")) { tutoPopups.Add(line.Substring(5).Trim()); continue; }
                     if (line.StartsWith("inactive ")) { Resources.RegisterInactive(line.Substring(9).Trim()); continue; }   // "inactive Class.field": saved hidden, shown by the game
                     if (line.StartsWith("wire ")) { Resources.RegisterWired(line.Substring(5).Trim()); continue; }   // "wire Class.field": a library field the scenes wire

@@ -81,8 +81,6 @@ namespace UnityEngine
         /// <summary>Stand-in only: where in its prefab the object of a serialized field ("Class.field") sits, when deeper than a child ("Panel/Grid").</summary>
         public static void RegisterPath(string classAndField, string path) => LazyScene.paths[classAndField] = path;
 
-        /// <summary>Stand-in only: the object of a serialized field ("Class.field") is inactive in its prefab until the code shows it.</summary>
-        public static void RegisterHidden(string classAndField) => LazyScene.hidden.Add(classAndField);
 
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
