@@ -10,11 +10,15 @@ namespace AirlineManager.Tests
     {
         const string Shop = "AMPopupManager/Shop Popup/";
 
-        // The home page's shop button (ShopPopupButton) with the category its scene gives it
+        // The home page's shop button (ShopPopupButton: the packs), then the shop's left menu button of the category
         static TestGame OpenShop(string data, string category)
         {
             var game = TestGame.AtHome(data);
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenShopPopup(new Hashtable { { "catName", category } }));
+            game.Click("ShopPopupButton");
+            game.Wait(1f);
+            if (category != "Packs")
+                game.Click(Shop + (category == "CardsWallet" ? "_cardsWalletButtonObject" : "_leftMenuGrid/" + category));
+            game.Wait(1f);
             return game;
         }
 
