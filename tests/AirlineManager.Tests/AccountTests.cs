@@ -117,7 +117,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("account");
             const string sponsorship = "AMPopupManager/Sponsorship/";
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => AMPopupManager.instance.OpenPopup("Sponsorship", true));   // the shop's gift category's sponsorship button
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => AMPopupManager.instance.OpenPopup("Sponsorship", true));   // the older shop's gift category's sponsorship button: that shop is reached only by the word of the day's "cadeau" link (its news is served per device)
             game.WaitFor(sponsorship + "promoCodeLabel  label  \"ADA-7Q2\"");   // the code the player gives friends
             Assert.Single(game.RequestsTo("/1/account/sponsorship"));
 
@@ -147,7 +147,7 @@ namespace AirlineManager.Tests
         public void J44_PopupHeadersInfo_ShowsTheHelpPanelWhichLeadsToMoreHelpAndToABugReportMail()
         {
             using var game = TestGame.AtHome("account");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenTCWheel(false, false));   // any popup: its header has the info button
+            game.ClickMenu("Jeux", "RoueTravelcardsButton");   // any popup (the games menu's travel-cards wheel): its header has the info button
             game.WaitFor("TC Wheel/Gain8  label  \"500 :tc:\"");
 
             game.Click("MenuHeaderHandler/InfoButton");

@@ -93,7 +93,7 @@ namespace AirlineManager.Tests
         // The shop's gift category, as the word of the day's "cadeau" link opens it
         static void OpenShopGifts(TestGame game)
         {
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenShop(new Hashtable { { "catName", "cadeau" } }));
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenShop(new Hashtable { { "catName", "cadeau" } }));   // no menu opens the older shop: only the word of the day's "cadeau" link (its news is served per device)
             game.WaitFor("AMPopupManager/Shop/PopupTitle  label  \"Popup/PopupBoutique/Sprite/Title5\"");
         }
 

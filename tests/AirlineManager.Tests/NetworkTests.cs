@@ -264,7 +264,7 @@ namespace AirlineManager.Tests
         public void J10_BuyAHub_ThroughHubAchatCountry_SendsThePurchase()
         {
             using var game = TestGame.AtHome("network");
-            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());
+            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());   // nothing in the first commit calls BuyHub or names its button
             game.Click("HubAchatUpdater/HubWarningPanel/LeftSide/BuyHubButton");
             game.WaitFor("WaitingRatingHubAchat/Woman/Sprite/Label  label  \"Popup/PopupAchatLigne/Woman/Label2\"");
             game.Click("PlanisphereButtonManager/europe");
@@ -328,7 +328,7 @@ namespace AirlineManager.Tests
         public void J10_HubPurchaseCongrats_BuyPlaneButton_OpensPlaneAcquisitionType()
         {
             using var game = TestGame.AtHome("network");
-            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());
+            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());   // nothing in the first commit calls BuyHub or names its button
             game.Click("HubAchatUpdater/HubWarningPanel/LeftSide/BuyHubButton");
             game.WaitFor("WaitingRatingHubAchat/Woman/Sprite/Label  label");
             game.Click("PlanisphereButtonManager/europe");

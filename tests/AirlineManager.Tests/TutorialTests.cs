@@ -295,7 +295,7 @@ namespace AirlineManager.Tests
             game.Click("GuidedTourManager/reseauMenuButton");
             game.WaitFor(Box + "\"GuidedTour/OpenLine/LineCreation\"");
             game.Click("GuidedTourManager/lineCreationMenuButton");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenLigneAchat());
+            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenLigneAchat());   // no button opens "Ligne Achat": the menu's line creation button opens the newer Line Creation Hub Selection
 
             const string Country = "AMPopupManager/Ligne Achat Country/";
             game.WaitFor("Ligne Achat/_hubGrid/_hubPrefab/hubName  label  \"CDG Paris\"");
