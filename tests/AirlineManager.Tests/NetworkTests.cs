@@ -259,7 +259,8 @@ namespace AirlineManager.Tests
         }
 
         // J10 (older screens): the hub purchase of HubAchatUpdater (the network menu's "buy a hub", two stars: its warning
-        // first) -> the world map's Europe -> France in "Hub Achat Country": its airports, bought after the confirmation.
+        // first) -> the world map's Europe -> France in "Hub Achat Country": its airports, bought after the confirmation;
+        // then the congratulation's way on to "Plane Acquisition Type".
         [Fact]
         public void J10_BuyAHub_ThroughHubAchatCountry_SendsThePurchase()
         {
@@ -280,6 +281,13 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/hub/buy").Length > 0, 10f), "no hub purchase sent");
             Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
             game.WaitFor("_popupIllustrationSuccessBuy/labelToDisplay  label  \"PREFAB/ILLUSTRATIONACHATHUB/WAITINGRATING/LABEL\"");
+
+            // the congratulation's "buy a plane" button (once it has scaled in) opens "Plane Acquisition Type"; its buy choice "Aircraft Buying"
+            game.Wait(1f);
+            game.Click("AMPopupManager/_popupIllustrationSuccessBuy/buttonBuyPlane");
+            game.WaitFor("AMPopupManager/Plane Acquisition Type/TitleLabel  label");
+            game.Click("AMPopupManager/Plane Acquisition Type/NonClippedPanel/Buy/Button");
+            game.WaitFor("AMPopupManager/Aircraft Buying/BUTTONS/UIButton  button");
         }
     
         // J14: "Line Efficiency" (its opener hands the line and its hub, as a line row holds them) asks the server for the
@@ -320,31 +328,6 @@ namespace AirlineManager.Tests
             Assert.Contains(Model + "Price  label  \"48 000 000 $\"", screen);
             Assert.Contains(Model + "Carac/Rayon/0  label  \"6100 KM\"", screen);
             Assert.Single(game.RequestsTo("/1/aircraft/buy/list/short"));
-        }
-    
-        // J10 (older screens): after a hub purchase through "Hub Achat Country", the congratulation's "buy a plane" button
-        // opens "Plane Acquisition Type" (rent or buy); its buy choice leads on to "Aircraft Buying" and its categories.
-        [Fact]
-        public void J10_HubPurchaseCongrats_BuyPlaneButton_OpensPlaneAcquisitionType()
-        {
-            using var game = TestGame.AtHome("network");
-            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());   // nothing in the first commit calls BuyHub or names its button
-            game.Click("HubAchatUpdater/HubWarningPanel/LeftSide/BuyHubButton");
-            game.WaitFor("WaitingRatingHubAchat/Woman/Sprite/Label  label");
-            game.Click("PlanisphereButtonManager/europe");
-            const string Country = "AMPopupManager/Hub Achat Country/";
-            game.WaitFor(Country + "ScrollView/_countryGrid/France  label");
-            game.Click(Country + "ScrollView/_countryGrid/France");
-            game.WaitFor(Country + "ScrollView/_countryGrid/_hubPrefab#1/Parent/Name  label");
-            game.Click(Country + "ScrollView/_countryGrid/_hubPrefab");
-            game.Click(Country + "BuyPanel/YES");
-            game.WaitFor("_popupIllustrationSuccessBuy/labelToDisplay  label");
-            game.Wait(1f);   // the congratulation has scaled in
-            game.Click("AMPopupManager/_popupIllustrationSuccessBuy/buttonBuyPlane");
-
-            game.WaitFor("AMPopupManager/Plane Acquisition Type/TitleLabel  label");
-            game.Click("AMPopupManager/Plane Acquisition Type/NonClippedPanel/Buy/Button");
-            game.WaitFor("AMPopupManager/Aircraft Buying/BUTTONS/UIButton  button");
         }
     }
 }
