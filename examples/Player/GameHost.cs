@@ -234,10 +234,11 @@ namespace Player
         /// <summary>An NGUI click: OnClick sent to the object (UIButton, UIEventTrigger, UIEventListener react).</summary>
         public void Click(string path) { UICamera.Notify(Require(path), "OnClick", null); RunCommandFrames(); }
 
-        /// <summary>Sets the input's value; the game reads it when it wants.</summary>
+        /// <summary>Selects the input and sets its value; the game reads it when it wants (key Return submits it).</summary>
         public void Type(string path, string text)
         {
             var input = Require(path).GetComponents<UIInput>().FirstOrDefault() ?? throw new ArgumentException("no UIInput at " + path);
+            input.isSelected = true;   // the player taps the field first
             input.value = text;
             RunCommandFrames();
         }

@@ -371,7 +371,7 @@ namespace AirlineManager.Tests
         static void SetSeats(TestGame game, string input, string seats)
         {
             game.Type(input, seats);
-            game.Send(input, "Submit");
+            game.Key("Return");
         }
 
         [Fact]

@@ -327,6 +327,9 @@ public class UIInput : MonoBehaviour
 
     public void RemoveFocus() => isSelected = false;
 
+    // Return pressed in the selected field submits it.
+    void Update() { if (isSelected && Input.GetKeyDown(KeyCode.Return)) Submit(); }
+
     protected virtual void OnSelect(bool isSelected)
     {
         if (isSelected) { ReadDefault(); selection = this; CreateCaret(); }
