@@ -85,5 +85,20 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor("AMPopupManager/Account Gestion/mailAdress  label  \"ada@example.com\"");
             Assert.Contains("Account Gestion/TitleIco/Title  label  \"Popup/PopupGestionduCompte/TitleIco/Title (#1)\"", screen);
         }
+
+        [Fact]
+        public void J41_WordOfTheDay_ShowsAfterSignInAndItsMainButtonFollowsItsLinkAndClosesIt()
+        {
+            using var game = TestGame.Start("wordoftheday");
+            game.LogIn();
+            game.WaitFor("WordOfTheDayReconnectionPopup/_wordOfTheDayGrid/_textualWordOfTheDayObject/_labelContent  label  \"Spin the travel-cards wheel today\"");
+            game.WaitFor("WordOfTheDayReconnectionPopup/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GoThere\"");
+            Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
+
+            game.Click("WordOfTheDayReconnectionPopup/_mainButton");   // its link "minigame": the travel-cards wheel
+            game.WaitFor("AMPopupManager/TC Wheel/");
+            Assert.True(game.Host.Until(() => !WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day is still open");
+            Assert.Equal("12", game.RequestsTo("/1/alert/seen").Single().Form["ids"]);
+        }
     }
 }

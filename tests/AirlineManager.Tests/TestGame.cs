@@ -76,6 +76,10 @@ namespace AirlineManager.Tests
                 foreach (var field in type.GetFields(Statics).Where(f => !f.IsLiteral && !f.IsInitOnly && typeof(Delegate).IsAssignableFrom(f.FieldType)))
                     field.SetValue(null, null);
             }
+            // the word of the day's first opening after sign-in (its content ready, its buttons set, the half-second delay)
+            typeof(WordOfTheDayReconnectionPopup).GetField("_firstTimeOpening", Statics)!.SetValue(null, true);
+            typeof(WordOfTheDayReconnectionPopup).GetField("_wordOfTheDayInitialized", Statics)!.SetValue(null, false);
+            typeof(WordOfTheDayReconnectionPopup).GetField("_reconnectionInitialized", Statics)!.SetValue(null, false);
         }
 
         /// <summary>The path of the shown button, input or label whose path ends with the given name.</summary>
@@ -104,8 +108,20 @@ namespace AirlineManager.Tests
             game.LogIn();
             game.WaitFor("420,000 :dollars:");
             game.WaitFor(HomePage + "AvionsButton");   // the home page shown: its buttons start on the next frame
+            game.CloseWordOfTheDay();
             game.Wait(0.1f);
             return game;
+        }
+
+        /// <summary>
+        /// The word of the day (or the reconnection summary) opens over the home page half a second after it shows, closing
+        /// any screen opened meanwhile (WordOfTheDayReconnectionPopup.DisplayCoroutine): the player waits for it and closes it.
+        /// </summary>
+        public void CloseWordOfTheDay()
+        {
+            if (!Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f)) return;
+            Click("WordOfTheDayReconnectionPopup/CloseWidget");
+            Assert.True(Host.Until(() => !WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day is still open");
         }
 
         /// <summary>Clicks the home page's button of that area (Avions, Reseau, Planning, Administration, Jeux): the Transition Popup opens on it.</summary>

@@ -230,6 +230,7 @@ namespace AirlineManager.Tests
             using var game = TestGame.Start("tutorial-agenda");
             game.LogIn();
             game.WaitFor("420,000 :dollars:", 15f);                       // the home page
+            game.CloseWordOfTheDay();
             game.Click("AgendaButton");
 
             string screen = game.WaitFor("_objectiveTitle  label  \"Open 3 routes\"");
@@ -248,6 +249,7 @@ namespace AirlineManager.Tests
             using var game = TestGame.Start("tutorial-guidedtour");
             game.LogIn();
             game.WaitFor("420,000 :dollars:", 15f);                       // the home page
+            game.CloseWordOfTheDay();
             game.Click("AgendaButton");
 
             const string objective = "LeftOverlayPanelManager/Agenda/_objectiveTable/_objectiveItemGuidedTourPrefab/";
