@@ -12,9 +12,7 @@ namespace AirlineManager.Tests
         public void J17_Banks_ListsEachBanksRateAndLoansAvailable()
         {
             using var game = TestGame.AtHome("finance");
-            game.ClickArea("Administration");
-            game.Wait(1f);
-            game.Click(game.PathOf("FinanceButton"));
+            game.ClickMenu("Administration", "FinanceButton");
             game.WaitFor("FinancesCat/BanquesButton");
             game.Click(game.PathOf("BanquesButton"));
 
@@ -30,9 +28,7 @@ namespace AirlineManager.Tests
         // The finance menu's banks, then the first bank's row
         static void OpenRichBank(TestGame game)
         {
-            game.ClickArea("Administration");
-            game.Wait(1f);
-            game.Click(game.PathOf("FinanceButton"));
+            game.ClickMenu("Administration", "FinanceButton");
             game.WaitFor("FinancesCat/BanquesButton");
             game.Click(game.PathOf("BanquesButton"));
             game.WaitFor("AMPopupManager/Bank/G_Grid/0/InterestRateLabel  label  \"2.5%\"");
@@ -166,9 +162,7 @@ namespace AirlineManager.Tests
         public void J18_AccountBook_ShowsTheLastThreeDaysValuesThenTheDaysBefore()
         {
             using var game = TestGame.AtHome("finance");
-            game.ClickArea("Administration");
-            game.Wait(1f);
-            game.Click(game.PathOf("FinanceButton"));
+            game.ClickMenu("Administration", "FinanceButton");
             game.WaitFor("FinancesCat/LivreComptableButton");
             game.Click(game.PathOf("LivreComptableButton"));
 

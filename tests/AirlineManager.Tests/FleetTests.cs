@@ -10,9 +10,7 @@ namespace AirlineManager.Tests
         // The home page's transition button of that category, then the category's button
         static void OpenFromTransitionPopup(TestGame game, string category, string button)
         {
-            game.ClickArea(category);
-            game.Wait(1f);
-            game.Click(game.PathOf(category + "Cat/" + button));
+            game.ClickMenu(category, button);
             game.Wait(1f);
         }
 

@@ -21,9 +21,7 @@ namespace AirlineManager.Tests
         // Network menu -> "buy a hub" (two stars: the micro popup's second choice) -> Europe -> France: the hubs to buy.
         static string OpenFranceHubsToBuy(TestGame game)
         {
-            game.ClickArea("Reseau");
-            game.Wait(1f);
-            game.Click(game.PathOf("AchatHubButton"));
+            game.ClickMenu("Reseau", "AchatHubButton");
             game.Click("HubBuyMicroPopup/Action2Button");
             game.Wait(1f);
             game.Click("AMPopupManager/Hub Purchase Continent Selection/Europe");
@@ -111,9 +109,7 @@ namespace AirlineManager.Tests
         // Network menu -> hub list -> a frozen hub's row (row 1: FRA, row 2: MUC): the subsidiary's details.
         static string OpenSubsidiary(TestGame game, int row)
         {
-            game.ClickArea("Reseau");
-            game.Wait(1f);
-            game.Click(game.PathOf("GestionReseauButton"));
+            game.ClickMenu("Reseau", "GestionReseauButton");
             game.WaitFor("MUC - Munich");
             game.Click("AMPopupManager/Network Hub List/G_GameObject/" + row + "/uiButton");
             return game.WaitFor(Subsidiary + "/_lineDistance");
@@ -167,9 +163,7 @@ namespace AirlineManager.Tests
         public void J13_OpenALine_FromAHubToAnAirportOfACountry()
         {
             using var game = TestGame.AtHome("network");
-            game.ClickArea("Reseau");
-            game.Wait(1f);
-            game.Click(game.PathOf("CreationLigneButton"));
+            game.ClickMenu("Reseau", "CreationLigneButton");
             game.WaitFor("grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
             game.Click("AMPopupManager/Line Creation Hub Selection/grid/hubPrefab/SelectButton");   // CDG's row
             game.Wait(1f);
@@ -204,9 +198,7 @@ namespace AirlineManager.Tests
         public void J14_RouteList_LineDetailsInternalAuditTypicalWeekAndDayThenClosingTheLine()
         {
             using var game = TestGame.AtHome("network");
-            game.ClickArea("Reseau");
-            game.Wait(1f);
-            game.Click(game.PathOf("GestionReseauButton"));
+            game.ClickMenu("Reseau", "GestionReseauButton");
             game.WaitFor("LYS - Lyon");
             game.Click("AMPopupManager/Network Hub List/G_GameObject/0/uiButton");   // CDG's row: its routes
             const string row = "AMPopupManager/Network Route List/Horizontal/G_GameObject/0/";
@@ -251,9 +243,7 @@ namespace AirlineManager.Tests
         public void J13_OpenALine_HubsAnsweredWithoutTheirDemandAreAllListed()
         {
             using var game = TestGame.AtHome("fleet");   // its hub list has no "demand" objects
-            game.ClickArea("Reseau");
-            game.Wait(1f);
-            game.Click(game.PathOf("CreationLigneButton"));
+            game.ClickMenu("Reseau", "CreationLigneButton");
             string screen = game.WaitFor("Line Creation Hub Selection/grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
             Assert.Contains("Line Creation Hub Selection/grid/hubPrefab/taxesPerFlight  label  \"1,250 :dollars:\"", screen);
         }
