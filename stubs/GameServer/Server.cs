@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace GameServer
 {
-    /// <summary>One request as the server received it.</summary>
+    /// <summary>One request as the server received it. A field sent several times holds its values joined by ','.</summary>
     public sealed record Request(string Method, string Path, IReadOnlyDictionary<string, string> Query,
         IReadOnlyDictionary<string, string> Form, IReadOnlyDictionary<string, string> Headers, int Status)
     {
@@ -22,7 +22,9 @@ namespace GameServer
 
     /// <summary>
     /// Listens on 127.0.0.1. GET /a/b?... answers &lt;data&gt;/a/b.json; another method looks for
-    /// &lt;data&gt;/METHOD/a/b.json first, then &lt;data&gt;/a/b.json. No file: 404. A first line "HTTP 202" sets the status. "{server}" in a served file becomes
+    /// &lt;data&gt;/METHOD/a/b.json first, then &lt;data&gt;/a/b.json. Next to each, a file a/b@field=value.json answers first when
+    /// the request's query or form has that field with that value (one of its values, for a field sent several times), and
+    /// a/b@field.json when it has that field at all; the first such file by name wins. No file: 404. A first line "HTTP 202" sets the status. "{server}" in a served file becomes
     /// <see cref="Address"/> (host:port, as the game's "gameServer" field holds it; write "http://{server}" for a URL).
     /// Files are read on each request, so a test may change them while the game runs.
     /// </summary>
@@ -96,7 +98,9 @@ namespace GameServer
             using (var buffer = new MemoryStream()) { req.InputStream.CopyTo(buffer); body = buffer.ToArray(); }
             var headers = req.Headers.AllKeys.Where(k => k != null).ToDictionary(k => k!, k => req.Headers[k] ?? "");
 
-            string? file = FindFile(method, path);
+            var query = ParseUrlEncoded(req.Url.Query.TrimStart('?'));
+            var form = ParseForm(req.ContentType, body);
+            string? file = FindFile(method, path, query.Concat(form).ToList());
             int status = file != null ? 200 : 404;
             string text = file != null ? File.ReadAllText(file).Replace("{server}", Address) : "";
             if (text.StartsWith("HTTP "))   // a first line "HTTP 202" answers that status with the rest of the file
@@ -105,8 +109,7 @@ namespace GameServer
                 status = int.Parse(text.Substring(5, (eol < 0 ? text.Length : eol) - 5).Trim());
                 text = eol < 0 ? "" : text.Substring(eol + 1);
             }
-            var record = new Request(method, path, ParseUrlEncoded(req.Url.Query.TrimStart('?')),
-                ParseForm(req.ContentType, body), headers, status);
+            var record = new Request(method, path, Joined(query), Joined(form), headers, status);
             lock (_requests) { _requests.Add(record); Log?.WriteLine(record); }
 
             var res = context.Response;
@@ -124,7 +127,7 @@ namespace GameServer
             catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException) { }
         }
 
-        string? FindFile(string method, string path)
+        string? FindFile(string method, string path, List<KeyValuePair<string, string>> fields)
         {
             string relative = path.Trim('/');
             if (relative.Length == 0) return null;
@@ -133,35 +136,45 @@ namespace GameServer
                 foreach (var candidate in candidates)
                 {
                     string full = Path.GetFullPath(Path.Combine(data, candidate + ".json"));
-                    if (full.StartsWith(data + Path.DirectorySeparatorChar, StringComparison.Ordinal) && File.Exists(full))
-                        return full;
+                    if (!full.StartsWith(data + Path.DirectorySeparatorChar, StringComparison.Ordinal)) continue;
+                    string folder = Path.GetDirectoryName(full)!, leaf = Path.GetFileNameWithoutExtension(full) + "@";
+                    if (Directory.Exists(folder))
+                        foreach (string variant in Directory.GetFiles(folder, leaf + "*.json").OrderBy(f => f, StringComparer.Ordinal))
+                        {
+                            string[] test = Path.GetFileNameWithoutExtension(variant).Substring(leaf.Length).Split('=', 2);   // field, or field=value
+                            if (fields.Any(f => f.Key == test[0] && (test.Length == 1 || f.Value == test[1]))) return variant;
+                        }
+                    if (File.Exists(full)) return full;
                 }
             return null;
         }
 
-        static Dictionary<string, string> ParseUrlEncoded(string text)
+        static IReadOnlyDictionary<string, string> Joined(List<KeyValuePair<string, string>> fields) =>
+            fields.GroupBy(f => f.Key).ToDictionary(g => g.Key, g => string.Join(",", g.Select(f => f.Value)));
+
+        static List<KeyValuePair<string, string>> ParseUrlEncoded(string text)
         {
-            var fields = new Dictionary<string, string>();
+            var fields = new List<KeyValuePair<string, string>>();
             foreach (var pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
             {
                 int eq = pair.IndexOf('=');
                 string key = eq < 0 ? pair : pair.Substring(0, eq), value = eq < 0 ? "" : pair.Substring(eq + 1);
-                fields[Unescape(key)] = Unescape(value);
+                fields.Add(new KeyValuePair<string, string>(Unescape(key), Unescape(value)));
             }
             return fields;
         }
 
         static string Unescape(string s) => Uri.UnescapeDataString(s.Replace('+', ' '));
 
-        static Dictionary<string, string> ParseForm(string? contentType, byte[] body)
+        static List<KeyValuePair<string, string>> ParseForm(string? contentType, byte[] body)
         {
-            if (body.Length == 0 || contentType == null) return new Dictionary<string, string>();
+            if (body.Length == 0 || contentType == null) return new List<KeyValuePair<string, string>>();
             if (contentType.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase))
                 return ParseUrlEncoded(Encoding.UTF8.GetString(body));
             if (!contentType.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase))
-                return new Dictionary<string, string>();
+                return new List<KeyValuePair<string, string>>();
 
-            var fields = new Dictionary<string, string>();
+            var fields = new List<KeyValuePair<string, string>>();
             string boundary = contentType.Split(';').Select(p => p.Trim())
                 .FirstOrDefault(p => p.StartsWith("boundary=", StringComparison.OrdinalIgnoreCase))?.Substring(9).Trim('"') ?? "";
             if (boundary.Length == 0) return fields;
@@ -177,8 +190,8 @@ namespace GameServer
                 string? name = HeaderParameter(head, "name");
                 if (name == null) continue;
                 string? fileName = HeaderParameter(head, "filename");
-                fields[name] = fileName != null ? "file:" + fileName + " (" + value.Length + " bytes)"
-                                                : Encoding.UTF8.GetString(Encoding.Latin1.GetBytes(value));
+                fields.Add(new KeyValuePair<string, string>(name, fileName != null ? "file:" + fileName + " (" + value.Length + " bytes)"
+                                                : Encoding.UTF8.GetString(Encoding.Latin1.GetBytes(value))));
             }
             return fields;
         }

@@ -64,25 +64,37 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J33_LiveryMarket_ListsTheLiveriesOfTheOwnedModelsAndBuysOne()
+        public void J33_MyLiveriesThenTheMarket_ListTheLiveriesOfTheOwnedModelsAndTheMarketSellsOne()
         {
             using var game = TestGame.AtHome("fleet");
             OpenFromTransitionPopup(game, "Avions", "GestionLivreesButton");
+            game.Click(game.PathOf("LiveryManagerCat/MyLiveriesButton"));   // mine first: the same request, from the painter
+
+            const string mine = "AMPopupManager/My Liveries/";
+            string screen = game.WaitFor(mine + "G_GameObject#1/0/_name  label  \"ATR 72-600 /\\nATR 72-600 - Sky Test Air Colours\"");
+            Assert.Contains(mine + "G_GameObject#1/0/_sellOnMarketPrice  label  \"15 :amc:\"", screen);   // painted by me: for sale on the market
+            Assert.Contains(mine + "_freeLiveriesLabel  label  \"Popup/MyLiveriesPopup/OneFreeLivery\"", screen);
+            Assert.DoesNotContain("ATR 72-600 - Ocean", screen);
+            Assert.Equal("painter", game.RequestsTo("/1/shop/skin/getSkins/1").Single().Query["from"]);
+            game.Key("Escape");
+            game.Wait(0.5f);
             game.Click(game.PathOf("LiveryManagerCat/LiveryMarketButton"));
 
             const string market = "AMPopupManager/Livery Market/";
-            string screen = game.WaitFor(market + "G_GameObject#1/1/_priceLabel  label  \"25 :amc:\"");
+            screen = game.WaitFor(market + "G_GameObject#1/1/_priceLabel  label  \"25 :amc:\"");
             Assert.Contains(market + "G_GameObject/1/_name  label  \"ATR 72-600\"", screen);                       // the owned model, after "all models"
             Assert.Contains(market + "G_GameObject#1/0/_name  label  \"ATR 72-600 /\\nATR 72-600 - Sunrise\"", screen);
             Assert.Contains(market + "G_GameObject#1/0/_priceLabel  label  \"40 :amc:\"", screen);
-            Assert.Equal("7", game.RequestsTo("/1/shop/skin/getSkins/1").Single().Query["aircraftIds"]);          // the liveries of the owned models
+            Assert.DoesNotContain("Sky Test Air Colours", screen);
+            var asked = game.RequestsTo("/1/shop/skin/getSkins/1").Last().Query;
+            Assert.Equal(("marketAndZendara", "7"), (asked["from"], asked["aircraftIds"]));   // the liveries of the owned models
             game.Click(market + "G_GameObject#1/1/_purchaseButton");   // "Ocean"
             game.WaitFor("_popupPrefab(Clone)/_liveryName  label  \"ATR 72-600 / ATR 72-600 - Ocean\"");
             game.Click(game.PathOf("_buyLiveryPopupFactory/_popupPrefab(Clone)/Action1Button"));
 
             game.WaitFor("smallRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/LiveryBuy/Description\"");
             Assert.Equal("303", game.RequestsTo("/1/shop/skin/buy").Single().Form["skin_id"]);
-            Assert.Equal(2, game.RequestsTo("/1/shop/skin/getSkins/1").Length);   // the market asked again
+            Assert.Equal(3, game.RequestsTo("/1/shop/skin/getSkins/1").Length);   // the market asked again
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace AirlineManager.Tests
             Assert.Equal(12, screen.Split('\n').Count(l => l.Contains("/_nameLabel  label  \"CDG - NCE\"")));
             var form = game.RequestsTo("/1/planning/add/101").Single().Form;
             Assert.Equal("22", form["lineId"]);
-            Assert.Equal("523800", form["takeOffTime[]"]);   // the last one: Sunday 01:30
+            Assert.Equal("0,5400,86400,91800,172800,178200,259200,264600,345600,351000,518400,523800", form["takeOffTime[]"]);   // every one, answered as many (not as a flight added by hand)
 
             // then the week is copied to the hub's other aircraft: it is ticked, the warning names it, confirming sends it
             game.Click("Footer/buttonsParent/button#1/button");   // the footer's copy button

@@ -49,8 +49,9 @@ namespace AirlineManager.Tests
             Assert.Contains(seasons + "0/_tc  label  \"40 :tc:\"", screen);
             Assert.Contains(seasons + "1/_noParticipationMessage  label  \"You did not take part in this season\"", screen);   // season 2: not taken part
 
-            game.Click(seasons + "0/_goToRanking");
+            game.Click(seasons + "0/_goToRanking");   // season 3's ranking
 
+            // season 3's standings, not the current season's that the same path answers without ?season (Nordic Wings first there)
             const string ranking = "Profile/TycoonRankCat/_rankingPage/G_GameObject/";
             screen = game.WaitFor(ranking + "4/_name  label  \"Nordic Wings\"");
             Assert.Contains(ranking + "_rewardPrefab/_badgeName  label  \"Tycoon of the season\"", screen);   // rank 1's prize
