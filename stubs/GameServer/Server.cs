@@ -1,4 +1,4 @@
-// Stands in for the game's server: answers each request with a JSON file from a data folder and records the request.
+// Stands in for the game's server: answers each request with a JSON file from a data folder, chosen by its path and its query or form values, and records the request.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,7 +24,8 @@ namespace GameServer
     /// Listens on 127.0.0.1. GET /a/b?... answers &lt;data&gt;/a/b.json; another method looks for
     /// &lt;data&gt;/METHOD/a/b.json first, then &lt;data&gt;/a/b.json. Next to each, a file a/b@field=value.json answers first when
     /// the request's query or form has that field with that value (one of its values, for a field sent several times), and
-    /// a/b@field.json when it has that field at all; the first such file by name wins. No file: 404. A first line "HTTP 202" sets the status. "{server}" in a served file becomes
+    /// a/b@field.json when it has that field at all (e.g. POST/1/planning/add/101@takeOffTime[].json); the first such file by name
+    /// wins, else a/b.json. No file: 404. A first line "HTTP 202" sets the status. "{server}" in a served file becomes
     /// <see cref="Address"/> (host:port, as the game's "gameServer" field holds it; write "http://{server}" for a URL).
     /// Files are read on each request, so a test may change them while the game runs.
     /// </summary>
