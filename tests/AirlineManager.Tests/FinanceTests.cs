@@ -22,6 +22,8 @@ namespace AirlineManager.Tests
             Assert.Contains("AMPopupManager/Bank/G_Grid/0/AvailableExpressLoanLabel  label  \"5,000,000 :dollars:\"", screen);
             Assert.Contains("AMPopupManager/Bank/G_Grid/0/AvailableMFLoanLabel  label  \"20,000,000 :dollars:\"", screen);
             Assert.Contains("AMPopupManager/Bank/G_Grid/1/InterestRateLabel  label  \"1.75%\"", screen);
+            Assert.Contains("AMPopupManager/Bank/G_Grid/0/_stateSwitcher/Unlocked/gameObject  button", screen);   // its detail button
+            Assert.DoesNotContain("AMPopupManager/Bank/G_GameObject/0/_stateSwitcher/", screen);                // the third bank, locked: none
             Assert.Single(game.RequestsTo("/1/finance/bank"));
         }
 
@@ -32,7 +34,7 @@ namespace AirlineManager.Tests
             game.WaitFor("FinancesCat/BanquesButton");
             game.Click(game.PathOf("BanquesButton"));
             game.WaitFor("AMPopupManager/Bank/G_Grid/0/InterestRateLabel  label  \"2.5%\"");
-            game.Click("AMPopupManager/Bank/G_Grid/0/DetailButton");
+            game.Click("AMPopupManager/Bank/G_Grid/0/_stateSwitcher/Unlocked/gameObject");
             game.WaitFor("MenuHeaderHandler/HeaderMainCategoryLabel  label  \"Rich Bank\"");
         }
 
@@ -181,6 +183,37 @@ namespace AirlineManager.Tests
             Assert.Contains(book + "_middleGrid/_middleElementPrefab/Day3  label  \"220,000 :dollars:\"", screen);
             Assert.Contains(book + "Dates/Date1/Date  label  \"12/05/2026\"", screen);
             Assert.Single(game.RequestsTo("/1/finance/accounting/history"));
+
+            // the footer's weekly forecast (items: the five others than the daily history)
+            game.Click("Footer/buttonsParent/button/list");
+            game.Click("Footer/buttonsParent/button/list/items/3");
+            screen = game.WaitFor(book + "_middleGrid/_middleElementPrefab/Day1  label  \"260,000 :dollars:\"");   // this week
+            Assert.Contains(book + "_middleGrid/_middleElementPrefab/Day3  label  \"280,000 :dollars:\"", screen);   // in two weeks
+            Assert.Contains(book + "Dates/Date2/Date  label  \"12/17/2026\"", screen);
+            Assert.Contains("Footer/buttonsParent/button/label  label  \"Prefab/AccountBook_Button/ForecastWeekly\"", screen);
+            Assert.Equal("weekly", game.RequestsTo("/1/finance/accounting/forecast").Single().Query["period"]);
+        }
+
+        // J18: the treasury lists today's entries; its footer's period shows yesterday's instead
+        [Fact]
+        public void J18_Treasury_ListsTodaysEntriesThenYesterdaysChosenInItsFooter()
+        {
+            using var game = TestGame.AtHome("finance");
+            game.ClickMenu("Administration", "FinanceButton");
+            game.WaitFor("FinancesCat/TresorerieButton");
+            game.Click(game.PathOf("TresorerieButton"));
+
+            const string entry = "AMPopupManager/Finance Statement/G_GameObject/CashAccountEntryPrefab/";
+            string screen = game.WaitFor(entry + "EntryDescriptionLabel  label  \"Salaries of the day\"");
+            Assert.Contains(entry + "AmountLabel  label  \"-90,000 :dollars:\"", screen);
+            Assert.Single(game.RequestsTo("/1/finance/statements/today/true/1"));
+
+            game.Click("Footer/buttonsParent/button/list");
+            game.Click("Footer/buttonsParent/button/list/items/0");   // yesterday
+            screen = game.WaitFor(entry + "EntryDescriptionLabel  label  \"Flights of the day\"");
+            Assert.Contains(entry + "AmountLabel  label  \"240,000 :dollars:\"", screen);
+            Assert.DoesNotContain("Salaries of the day", screen);
+            Assert.Single(game.RequestsTo("/1/finance/statements/yesterday/true/1"));
         }
 
         [Fact]

@@ -149,6 +149,16 @@ namespace AirlineManager.Tests
             Assert.Contains("prefabDetails/Panel/Middle/AirportEnd/Name  label  \"Lyon\"", details);
             Assert.Equal("501", Assert.Single(game.RequestsTo("/1/aircraft/41/currentFlight")).Query["flightId"]);
 
+            // A tap between the two planes: the tooltip lists both, and the second row opens its flight (GET aircraft/42/currentFlight)
+            UICamera.lastHit = new UnityEngine.RaycastHit { point = FlightsInit.instance.transform.TransformPoint((blue.particlePosition + red.particlePosition) / 2) };
+            game.Click("FlightsInit");
+            const string tooltip = "FlightsInit/ScrollView/panelFlightsToolitp/prefabFlightTooltip";
+            string rows = game.WaitFor(tooltip + "#1/model_name  label  \"Dash 8-400\"");
+            Assert.Contains(tooltip + "/model_name  label  \"ATR 72-600\"", rows);
+            game.Click(tooltip + "#1");
+            game.WaitFor("prefabDetails/Panel/Bot/Aircraft/Name  label  \"Red Two\"");
+            Assert.Single(game.RequestsTo("/1/aircraft/42/currentFlight"));
+
             // The day's flights (Transition Popup, Planning)
             OpenFromTransitionPopup(game, "Planning", "PlanningJourButton");
             string screen = game.WaitFor("\"Blue One\\nATR 72-600\"");
@@ -287,7 +297,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J07_LeasedAircraftList_ExtendsALeaseByTheFirstStepsDaysThenShowsTheDetailsAgain()
+        public void J07_LeasedAircraftList_QuicklyExtendsALeaseThenByTheFirstStepsDaysAndShowsTheDetailsAgain()
         {
             using var game = TestGame.AtHome("fleet-owned");
             OpenFromTransitionPopup(game, "Avions", "MesAvionsButton");
@@ -298,6 +308,15 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(row + "AircraftNameLabel  label  \"Dash 8-400 - Red Two\"");
             Assert.Contains(row + "Seats/AircraftSeatConfigLabel  label  \"78(78/0/0)\"", screen);
             Assert.DoesNotContain(row + "Payload/", screen);             // no cargo: its payload hidden, not the row
+
+            // the row's quick extension: 36 days left of 52 at most, extended by its second step of a week (50 days); then
+            // 2 days from the most, no more quick extension
+            Assert.Contains(row + "QuickExtendRentToggler/_collider  button\n", screen);
+            game.Click(row + "QuickExtendRentToggler/_collider");
+            game.WaitFor(row + "QuickExtendRentToggler/_collider  button  (disabled)");
+            var quick = Assert.Single(game.RequestsTo("/1/aircraft/102/extendRent"));
+            Assert.Equal(("50", "POST"), (quick.Form["days"], quick.Method));
+
             game.Click(row + "DetailButton");
             game.WaitFor("Aircraft Details/NameLabel  label  \"De Havilland Dash 8-400 / Red Two\"");
             game.Click("AMPopupManager/Aircraft Details/ConfigurationOrRentDurationButton");
@@ -310,7 +329,7 @@ namespace AirlineManager.Tests
 
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/aircraft/102").Length == 2   // back to the details, asked again
                 && !game.Show().Contains("Aircraft Lease Reconfiguration/"), 10f));
-            Assert.Equal("14", game.RequestsTo("/1/aircraft/102/extendRent").Single().Form["days"]);   // the slider's first step: the shortest the server allows
+            Assert.Equal("14", game.RequestsTo("/1/aircraft/102/extendRent")[1].Form["days"]);   // the slider's first step: the shortest the server allows
         }
 
         [Fact]

@@ -223,10 +223,13 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/audit/internal/new/301"));
             game.Key("Escape");
 
-            // the typical week: Monday alone has flights; its day lists them
+            // the typical week: each aircraft with its days (Blue One Monday, Red Two Monday and Sunday); Monday's day lists them
             game.Click(details + "TypicalWeekButton");
             const string week = "AMPopupManager/Line Typical Week/";
-            screen = game.WaitFor(week + "_grid/_aircraftPrefab/_aircraftNameLabel  label  \"ATR 72-600\\nBlue One\"");
+            screen = game.WaitFor(week + "_grid/_aircraftPrefab#1/_aircraftNameLabel  label  \"Dash 8-400\\nRed Two\"");
+            Assert.Contains(week + "_grid/_aircraftPrefab/_aircraftNameLabel  label  \"ATR 72-600\\nBlue One\"", screen);
+            Assert.Equal((true, false, true), (game.Host.Find(week + "_grid/_aircraftPrefab#1/Monday")!.GetComponent<UISprite>().enabled,
+                game.Host.Find(week + "_grid/_aircraftPrefab#1/Tuesday")!.GetComponent<UISprite>().enabled, game.Host.Find(week + "_grid/_aircraftPrefab#1/Sunday")!.GetComponent<UISprite>().enabled));
             Assert.Contains(week + "Tuesday/_collider  button  (disabled)", screen);
             game.Click(week + "Monday/_collider");
             game.WaitFor("Line Typical Day/G_GameObject/2026-12-14 08:15:00.000000/_ecoRemaining  label  \"260\"");   // 400 asked, 2 x 70 carried

@@ -223,5 +223,23 @@ namespace AirlineManager.Tests
             Assert.Equal("12", choice.Form["reactionId"]);
             Assert.False(game.Host.Find("GazetteManager/GazetteComingSoon/_detail/G_GameObject/1/_check")!.activeSelf);
         }
+
+        // J09: the profile's small map of the airline's lines opens the big map; the big map is hidden until then
+        [Fact]
+        public void J09_ProfileMap_OpensTheBigMapOfTheAirlinesLines()
+        {
+            using var game = TestGame.AtHome("social");
+            game.Click("ProfileButton");
+            string screen = game.WaitFor("Profile/MyProfile/companyName  label  \"Sky Test Air\"");
+            const string bigMap = "HomePopupManager/_bigMapPopupFactory/_popupPrefab(Clone)/";
+            Assert.DoesNotContain(bigMap, screen);
+
+            game.Click("Profile/MyProfile/earthMap");
+            game.WaitFor(bigMap + "CloseWidget");
+            Assert.False(game.Host.Find("Profile/MyProfile/linesHandler")!.activeSelf);   // the small map's lines give way to the big one's
+
+            game.Click(bigMap + "CloseWidget");
+            Assert.True(game.Host.Until(() => !game.Show().Contains(bigMap) && game.Host.Find("Profile/MyProfile/linesHandler")!.activeSelf, 5f), "the big map is still open");
+        }
     }
 }
