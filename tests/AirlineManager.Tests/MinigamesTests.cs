@@ -1,6 +1,7 @@
 // J35, J36, J37: the mini-games of the games menu (JeuxCat, from the home page's games button): Bob the mechanic, the slot machine and the travel-cards wheel, from the logged-in game;
-// J38: the luggage mini-game of the shop's gift category.
-using System.Collections;
+// J38: the luggage mini-game of the older shop's gift category; J32: that category's gift.
+using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -30,8 +31,14 @@ namespace AirlineManager.Tests
 
             game.Click("AMPopupManager/Slot Cockpit/_leverToggler/_collider");       // the lever
             game.WaitFor("Slot Cockpit/_remainingGames  label  \"11/20\"");
-            Assert.Equal("POST", game.RequestsTo("/1/cockpitASous/play").Single().Method);
+            Assert.Equal("POST", game.RequestsTo("/1/cockpitASous/play").First().Method);
             Assert.Equal("6", Label(game, "AMPopupManager/Slot Cockpit/_tickets"));   // the server's count after the game
+            game.WaitFor("Slot Cockpit/_winnings  label  \"250,000 :dollars:\"");           // the reels stopped: the server's gain
+            game.WaitFor("Slot Cockpit/_leverToggler/_collider  button\n");                 // the lever enabled again
+            game.Click("AMPopupManager/Slot Cockpit/_leverToggler/_collider");             // a second game
+            game.WaitFor("Slot Cockpit/_remainingGames  label  \"10/20\"");
+            game.WaitFor("Slot Cockpit/_leverToggler/_collider  button\n");
+            Assert.Equal(2, game.RequestsTo("/1/cockpitASous/play").Length);
 
             game.Click("AMPopupManager/Slot Cockpit/TicketsMiddleButton");            // 10 tickets for 25 AM coins
             game.WaitFor("ContentUILabel  label  \"Poup/SlotCockpitPopup/BuyTickets/Desc\"");   // the confirmation
@@ -51,6 +58,9 @@ namespace AirlineManager.Tests
             game.WaitFor("Popup/SlotCockpitPopup/NoTickets/Description");            // the "not enough tickets" popup
             Assert.Equal("3", Label(game, "AMPopupManager/Slot Cockpit/_noTicketsPopup/_ticketCount"));   // tickets a video would give
             Assert.Empty(game.RequestsTo("/1/cockpitASous/play"));
+
+            game.Click("AMPopupManager/Slot Cockpit/_noTicketsPopup/WatchVideoButton");    // watch a video: the ad network has none to show
+            game.WaitFor("ContentUILabel  label  \"MenuRoot/ErrorPopup/AdError\"");
         }
 
         [Fact]
@@ -67,6 +77,40 @@ namespace AirlineManager.Tests
             Assert.Equal("0", game.RequestsTo("/1/maintenance/bob/play").Single().Form["hadAd"]);
             // the game is made, with the workshop tool box of the rules running until 14:00 (server time 12:00)
             Assert.StartsWith("01:5", Label(game, "BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_workshopClock/timeLabel"));
+
+            game.Click("BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_playButton");       // the game's play button: the nut is released
+            Assert.DoesNotContain("_uiManager/_playButton", game.Show());
+            Assert.True(BobGameCreator.IsPlaying);
+        }
+
+        [Fact]
+        public void J35_Bob_PaidGame_CostsTravelCardsAndStarts()
+        {
+            using var game = TestGame.AtHome("minigames-paid");                              // today's free game played: 15 travel cards, the player has 20
+            game.ClickMenu("Jeux", "JeuMaintenanceButton");
+            game.WaitFor("Bob Intro/_description  label  \"GameMaintenance/IntroPopup/AlreadyPlayedDescription\"");
+
+            game.Click("AMPopupManager/Bob Intro/_useTcCoinsObject");                         // play with travel cards, then confirm
+            game.WaitFor("ContentUILabel  label  \"GameMaintenance/IntroPopup/ConfirmationPopup/Content\"");
+            game.Click("HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/Action1Button");
+            game.WaitFor("BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_playButton  button");
+            Assert.Equal("0", game.RequestsTo("/1/maintenance/bob/play").Single().Form["hadAd"]);
+        }
+
+        [Fact]
+        public void J35_Bob_PaidGame_WithoutEnoughTravelCards_OffersThemAndDoesNotStart()
+        {
+            using var game = TestGame.AtHome("minigames-notickets");                         // 25 travel cards, the player has 20
+            game.ClickMenu("Jeux", "JeuMaintenanceButton");
+            game.WaitFor("AMPopupManager/Bob Intro/_useTcCoinsObject  button");
+
+            game.Click("AMPopupManager/Bob Intro/_useTcCoinsObject");
+            game.WaitFor("ContentUILabel  label  \"GameMaintenance/IntroPopup/ConfirmationPopup/Content\"");
+            game.Click("HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/Action1Button");
+            game.WaitFor("HeaderTitleLabel  label  \"MissingResources/TravelCards/Title\"");   // the missing travel cards' offer
+            game.Wait(1f);
+            Assert.Empty(game.RequestsTo("/1/maintenance/bob/play"));
+            Assert.DoesNotContain("_bobGamePrefab(Clone)", game.Show());
         }
 
         [Fact]
@@ -88,40 +132,74 @@ namespace AirlineManager.Tests
             Assert.Contains(game.RequestsTo("/1/agenda/route"), r => r.Form["route"] == "tcwheel_play");   // the agenda objective
         }
 
-        const string LuggageButton = "AMPopupManager/Shop/GiftCat/rootObject/Games/Valise/NoClip/PriceButton";
+        const string LuggageButton = "AMPopupManager/Shop/GiftCat/Games/Valise/NoClip/PriceButton";
 
-        // The shop's gift category, as the word of the day's "cadeau" link opens it
-        static void OpenShopGifts(TestGame game)
+        /// <summary>The game on a copy of a data folder whose news (asked per device, GET /1/news/{deviceId}/...) links to the older
+        /// shop's gifts ("cadeau"), at home; the copy is removed with the game.</summary>
+        sealed class GiftsNewsGame : IDisposable
         {
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.HashOpenShop(new Hashtable { { "catName", "cadeau" } }));   // no menu opens the older shop: only the word of the day's "cadeau" link (its news is served per device)
-            game.WaitFor("AMPopupManager/Shop/PopupTitle  label  \"Popup/PopupBoutique/Sprite/Title5\"");
+            public readonly TestGame Game;
+            readonly string _data = Path.Combine(Path.GetTempPath(), "am-news-" + Guid.NewGuid().ToString("N"));
+
+            public GiftsNewsGame(string dataName)
+            {
+                foreach (string file in Directory.GetFiles(TestGame.DataFolder(dataName), "*.json", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(_data, Path.GetRelativePath(TestGame.DataFolder(dataName), file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy)!);
+                    File.Copy(file, copy);
+                }
+                string news = Path.Combine(_data, "1", "news", UnityEngine.SystemInfo.deviceUniqueIdentifier, "30070", "android.json");
+                Directory.CreateDirectory(Path.GetDirectoryName(news)!);
+                File.WriteAllText(news, "{\"status\":1,\"wordOfTheDay\":{\"id\":7,\"message\":\"A gift waits for you\",\"image\":\"\",\"link\":\"cadeau\"}}");
+                Game = TestGame.AtHome(_data);
+            }
+
+            // The news's "go there" button: the older shop's gifts
+            public void OpenShopGifts()
+            {
+                Game.Click(TestGame.HomePage + "NewsUpdater/dayNotif/buttonGo");
+                Game.WaitFor("AMPopupManager/Shop/PopupTitle  label  \"Popup/PopupBoutique/Sprite/Title5\"");
+            }
+
+            public void Dispose()
+            {
+                Game.Dispose();
+                Directory.Delete(_data, true);
+            }
         }
 
         [Fact]
         public void J38_Luggage_OpenToday_LaunchesTheLuggageSceneAndShowsTheServersGain()
         {
-            using var game = TestGame.AtHome("minigames");
+            using var news = new GiftsNewsGame("minigames");
+            var game = news.Game;
             Assert.True(game.Host.Until(() => GameCreator.isAvailable, 10f));          // asked once the home page is up
             Assert.Single(game.RequestsTo("/1/minigame/available"));
-            OpenShopGifts(game);
+            news.OpenShopGifts();
 
             game.Click(LuggageButton);                                               // the luggage game's button: fade, then the "Valises" scene
             game.WaitFor("LuggagesGenerator/bigLuggageHandler/tableauAffichageLabel  label  \"\"");
             Assert.DoesNotContain("AMPopupManager", game.Show());                    // the main scene is left behind
             game.Click("LuggagesGenerator/Luggage12");                               // a luggage on the belt
-            game.WaitFor("bigLuggageHandler/Mask/giftObject  label  \"25 000 $\"");      // the server's gain (CMN10: dollars)
+            game.WaitFor("bigLuggageHandler/Mask/giftObject  label  \"3 WeekDays/Day\"");      // the server's gain (LGD01: days)
             Assert.Equal("Valise/BigLuggageContainer/BigLuggage/Gain1", Label(game, "LuggagesGenerator/bigLuggageHandler/messageSecretaire"));
             Assert.Equal("Valise/TableauAffichage/Label2", Label(game, "LuggagesGenerator/bigLuggageHandler/tableauAffichageLabel"));
             Assert.Single(game.RequestsTo("/1/minigame/30070"));
+
+            game.Click("QuitMiniGameHandler/QuitButton");                                   // back: fade, then the main scene's home page
+            game.WaitFor(TestGame.HomePage + "JeuxButton  button", 20f);
+            Assert.DoesNotContain("LuggagesGenerator", game.Show());
         }
 
         [Fact]
         public void J38_Luggage_ClosedToday_TheShopsButtonLaunchesNothing()
         {
-            using var game = TestGame.AtHome("minigames-noluggage");
+            using var news = new GiftsNewsGame("minigames-noluggage");
+            var game = news.Game;
             game.Host.Until(() => game.RequestsTo("/1/minigame/available").Length > 0, 10f);
             game.Wait(1f);
-            OpenShopGifts(game);
+            news.OpenShopGifts();
             Assert.False(GameCreator.isAvailable);
 
             game.Click(LuggageButton);
@@ -129,6 +207,22 @@ namespace AirlineManager.Tests
             Assert.Contains("AMPopupManager/Shop/PopupTitle", game.Show());         // still in the shop
             Assert.DoesNotContain("LuggagesGenerator", game.Show());
             Assert.Empty(game.RequestsTo("/1/minigame/30070"));
+        }
+
+        [Fact]
+        public void J32_OlderShopGift_IsCollectedAndGone()
+        {
+            using var news = new GiftsNewsGame("minigames-noluggage");                    // today's gift: 50,000 $
+            var game = news.Game;
+            news.OpenShopGifts();
+            game.WaitFor("Shop/GiftCat/Cadeau/Cadeau/NoClip/AtelierItem/Label  label  \"50,000 $\"");
+
+            game.Click("AMPopupManager/Shop/GiftCat/Cadeau/Timer/CollectButton");
+            game.Wait(1f);
+            var collect = game.RequestsTo("/1/shop/workshop/enable").Single();
+            Assert.Equal("42", collect.Form["bonusId"]);
+            Assert.Equal("true", collect.Form["isGiftBonus"]);
+            Assert.DoesNotContain("Shop/GiftCat/Cadeau/", game.Show());                  // collected: the gift is gone
         }
     }
 }

@@ -53,8 +53,12 @@ namespace AirlineManager.Tests
             game.WaitFor("_cardPackDetails/_titleLabel  label  \"FINANCIAL PACK\"");
             Assert.Contains("_cardPackDetails/_buyButtonLabel  label  \"12 :tc:\"", game.Show());
             game.Click(Shop + "_cardPackDetails/_buyButton");                               // 12 of the player's 20 travel cards
-            game.Wait(1f);
+            game.WaitFor(Shop + "_cardPackOpeningPopup/_cardRewardsGridContainer/_cardRewardPrefab/_cardEffectLabel  label  \"+5% income\"");   // the pack's cards
             Assert.Equal("6", game.RequestsTo("/1/shop/cardHolder/buy").Single().Form["cardHolderId"]);
+            Assert.True(game.Host.Until(() => !game.Show().Contains("_cardPackDetails/_titleLabel"), 3f), "the pack's details stay open");   // closed behind the opened pack
+
+            game.Click(Shop + "CardsWallet/CardsCollectionButton");                          // every card of the collection
+            game.WaitFor("AMPopupManager/Shop Cards Collection Popup/_gridContainer/_greenCardPrefab/_firstLabel  label  \"+5% income\"");
         }
 
         [Fact]
@@ -74,6 +78,11 @@ namespace AirlineManager.Tests
             var payment = game.RequestsTo("/1/subscription/validate").Single();
             Assert.Equal("5", payment.Form["id"]);
             Assert.Equal("120", payment.Form["amount"]);
+
+            game.WaitFor("smallRewardPopup/ContentUILabel  label  \"Popup/PopupShop/AmPlus/Subscribed\"");
+            game.Click("RewardPopupManager/smallRewardPopup/button");                          // the page again, subscribed: its days counter
+            game.Wait(2f);                                                                       // the digits roll, then stop on 30 days
+            Assert.Contains(amPlus + "/Hundreds  label  \"0\"\n" + amPlus + "/Tens  label  \"3\"\n" + amPlus + "/Ones  label  \"0\"", game.Show());
         }
 
         // J29 J31: the shop's left menu from the home page's shop button: each page shows alone, the cards wallet its packs,
@@ -146,6 +155,9 @@ namespace AirlineManager.Tests
             Assert.Equal("71", purchase.Form["bonusId"]);
             Assert.Equal("false", purchase.Form["isGiftBonus"]);
             Assert.Equal(loads + 1, game.RequestsTo("/1/shop/workshop/offers").Length);       // the workshop reloaded from the server
+
+            game.Click(Shop + "Workshop/BonusEffectsButton");                                 // the bonuses running now
+            game.WaitFor("AMPopupManager/Shop Bonus Effects Popup/_uiGrid/_bonusEffectPrefab/_titleLabel  label  \"+10% ticket sales\"");
         }
 
         [Fact]

@@ -80,6 +80,7 @@ namespace AirlineManager.Tests
             typeof(WordOfTheDayReconnectionPopup).GetField("_firstTimeOpening", Statics)!.SetValue(null, true);
             typeof(WordOfTheDayReconnectionPopup).GetField("_wordOfTheDayInitialized", Statics)!.SetValue(null, false);
             typeof(WordOfTheDayReconnectionPopup).GetField("_reconnectionInitialized", Statics)!.SetValue(null, false);
+            SceneLoader.LoadingParameters = new System.Collections.Hashtable();   // the scene hop's parameters (a mini-game's "from")
         }
 
         /// <summary>The path of the shown button, input or label whose path ends with the given name.</summary>

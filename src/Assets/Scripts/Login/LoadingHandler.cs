@@ -48,6 +48,12 @@ public class LoadingHandler : MonoBehaviour
 
 	private void Start()
 	{
+		if (SceneLoader.LoadingParameters["from"] != null)
+		{
+			EnableMenuRoot(false);
+			RequestAllLoading(); // back from a mini-game's scene (QuitMiniGameHandler): the signed-in account's home page
+			return;
+		}
 		if (!LaunchScreen.Instance)
 		{
 			LaunchScreenCreator.Instance.InstantiateLaunchScreen();

@@ -33,7 +33,7 @@ public class GiftCat : AMPopupCat
 	private UILabel date;
 	private string logoName;
 	private TimeSpan timeGift;
-	internal bool isGiftLoaded;
+	private bool isGiftLoaded;
 
 	public static GiftCat instance;
 
