@@ -79,8 +79,9 @@ namespace AirlineManager.Tests
             Assert.StartsWith("01:5", Label(game, "BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_workshopClock/timeLabel"));
 
             game.Click("BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_playButton");       // the game's play button: the nut is released
-            Assert.DoesNotContain("_uiManager/_playButton", game.Show());
-            Assert.True(BobGameCreator.IsPlaying);
+            string screen = game.Show();
+            Assert.DoesNotContain("_uiManager/_playButton", screen);
+            Assert.DoesNotContain("_destroyObstacleManager/_uiManager", screen);             // the obstacles answer to the game's own UI
         }
 
         [Fact]
