@@ -113,34 +113,73 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J40_Sponsorship_ShowsThePlayersCodeRefusesAnEmptySponsorCodeAndSendsAGivenOne()
+        public void J40_Sponsorship_FromTheNewsLink_ShowsThePlayersCodeRefusesAnEmptySponsorCodeAndSendsATypedOne()
         {
-            using var game = TestGame.AtHome("account");
-            const string sponsorship = "AMPopupManager/Sponsorship/";
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => AMPopupManager.instance.OpenPopup("Sponsorship", true));   // the older shop's gift category's sponsorship button: that shop is reached only by the word of the day's "cadeau" link (its news is served per device)
-            game.WaitFor(sponsorship + "promoCodeLabel  label  \"ADA-7Q2\"");   // the code the player gives friends
-            Assert.Single(game.RequestsTo("/1/account/sponsorship"));
+            string data = DataWith("account", (News, NewsLink("sponsorship")));
+            try
+            {
+                using var game = TestGame.AtHome(data);
+                const string sponsorship = "AMPopupManager/Sponsorship/";
+                game.Click(TestGame.HomePage + "NewsUpdater/dayNotif/buttonGo");   // the news's "go there": the sponsorship
+                game.WaitFor(sponsorship + "promoCodeLabel  label  \"ADA-7Q2\"");   // the code the player gives friends
+                Assert.Single(game.RequestsTo("/1/account/sponsorship"));
 
-            game.Click(sponsorship + "validateCodeButton");                      // no sponsor's code typed
-            game.WaitFor(sponsorship + "labelInfoCode  label  \"Popup/PopupSponsorship/Error\"");
-            Assert.Empty(game.RequestsTo("/1/account/codeCoupon"));
+                game.Click(sponsorship + "validateCodeButton");                      // no sponsor's code typed
+                game.WaitFor(sponsorship + "labelInfoCode  label  \"Popup/PopupSponsorship/Error\"");
+                Assert.Empty(game.RequestsTo("/1/account/codeCoupon"));
 
-            game.Host.Find(sponsorship + "parrainCode")!.GetComponent<UILabel>().text = "BOB-123";   // the code input's text
-            game.Click(sponsorship + "validateCodeButton");
-            game.WaitFor(sponsorship + "labelInfoCode  label  \"Code accepted\"");   // the server's answer
-            Assert.Equal("BOB-123", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
-            Assert.Contains(sponsorship + "alreadySponserLabel  label  \"Popup/PopupSponsorship/AlreadySponsor\"", game.Show());
+                game.Type(sponsorship + "parrainCodeObject", "BOB-123");             // the sponsor's code typed in its input
+                game.Click(sponsorship + "validateCodeButton");
+                game.WaitFor(sponsorship + "labelInfoCode  label  \"Code accepted\"");   // the server's answer
+                Assert.Equal("BOB-123", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
+                Assert.Contains(sponsorship + "alreadySponserLabel  label  \"Popup/PopupSponsorship/AlreadySponsor\"", game.Show());
+            }
+            finally { System.IO.Directory.Delete(data, true); }
         }
 
         [Fact]
         public void J40_CouponCode_FromTheWordOfTheDaysLink_IsSentAndTheServersAnswerShown()
         {
-            using var game = TestGame.AtHome("account");
-            int resources = game.RequestsTo("/1/airline/ressources").Length;
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PromoCodeHandlerFromScheme.UsePromoCode("PILOT50"));   // a word of the day's "code=PILOT50" link
-            game.WaitFor("PromoCodeHandlerFromScheme/InfoText  label  \"Code accepted\"");
-            Assert.Equal("PILOT50", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
-            Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/ressources").Length > resources, 10f));   // the gift's resources
+            string data = DataWith("account", ("1/loading/notification.json", WordOfTheDay("code=PILOT50")));
+            try
+            {
+                using var game = TestGame.Start(data);
+                game.LogIn();
+                game.WaitFor("WordOfTheDayReconnectionPopup/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GetGift\"");
+                Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
+                int resources = game.RequestsTo("/1/airline/ressources").Length;
+
+                game.Click("WordOfTheDayReconnectionPopup/_mainButton");   // "get the gift": the link's code sent
+                game.WaitFor("PromoCodeHandlerFromScheme/InfoText  label  \"Code accepted\"");
+                Assert.Equal("PILOT50", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
+                Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/ressources").Length > resources, 10f));   // the gift's resources
+            }
+            finally { System.IO.Directory.Delete(data, true); }
+        }
+
+        /// <summary>The news asked per device (GET /1/news/{deviceId}/{version}/{os}), served for this device.</summary>
+        internal static string News => "1/news/" + UnityEngine.SystemInfo.deviceUniqueIdentifier + "/30070/android.json";
+        internal static string NewsLink(string link) => "{\"status\":1,\"wordOfTheDay\":{\"id\":5,\"message\":\"Have a look\",\"image\":\"\",\"link\":\"" + link + "\"}}";
+        internal static string WordOfTheDay(string link) => "{\"status\":1,\"news\":{\"count\":0},\"messages\":{\"unread\":0},\"wordOfTheDay\":[{\"id\":12,\"message\":\"A word for you\",\"image\":\"\",\"link\":\""
+            + link + "\"}],\"sponsorship\":{\"sponsorshipStatus\":{}},\"bobIsFree\":false,\"wheelTCGame\":{\"isAllowToPlay\":false,\"multiplierList\":[],\"multiplierBonus\":0}}";
+
+        /// <summary>A copy of tests/data/&lt;name&gt; with these files added or replaced (the caller removes it): its full path names it.</summary>
+        internal static string DataWith(string name, params (string path, string content)[] files)
+        {
+            string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "am-data-" + System.Guid.NewGuid().ToString("N"));
+            foreach (string file in System.IO.Directory.GetFiles(TestGame.DataFolder(name), "*.json", System.IO.SearchOption.AllDirectories))
+            {
+                string copy = System.IO.Path.Combine(data, System.IO.Path.GetRelativePath(TestGame.DataFolder(name), file));
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy)!);
+                System.IO.File.Copy(file, copy);
+            }
+            foreach (var (path, content) in files)
+            {
+                string file = System.IO.Path.Combine(data, path);
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file)!);
+                System.IO.File.WriteAllText(file, content);
+            }
+            return data;
         }
 
         [Fact]

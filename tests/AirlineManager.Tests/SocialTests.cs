@@ -32,6 +32,14 @@ namespace AirlineManager.Tests
 
             game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
             Assert.Single(game.RequestsTo("/7/airline"));
+
+            var mine = game.Host.Find("Profile/MyProfile")!.GetComponent<MyProfile>();
+            var competitor = game.Host.Find("Profile/OtherProfile")!.GetComponent<OtherProfile>();
+            game.Click("Profile/_profileButton");      // the profile's own tab, then the competitor's: back to the one seen last
+            Assert.True(mine.Toggled && !competitor.Toggled, "the profile tab does not show my profile");
+            game.Click("Profile/_competitorButton");
+            Assert.True(competitor.Toggled && !mine.Toggled, "the competitor tab does not show the competitor");
+            Assert.Contains("Profile/OtherProfile/companyName  label  \"Nordic Wings\"", game.Show());
         }
 
         [Fact]
@@ -110,23 +118,28 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J24_ReportRefused_ShowsTheServersReasonAndKeepsTheReportButton()
+        public void J24_ASecondReport_SendsItsOwnReasonAndARefusalShowsTheServersReason()
         {
             using var game = TestGame.AtHome("social");
-            game.Click("ProfileButton");
-            game.Click("Profile/_rankingButton");
-            game.WaitFor("Profile/Ranking/G_GameObject/1/_name  label  \"Aurora Jet\"");
-            game.Click("Profile/Ranking/G_GameObject/1/_button");
-            game.WaitFor("Profile/OtherProfile/companyName  label  \"Aurora Jet\"");
-            game.Click("Profile/OtherProfile/_reportToggler/_collider");
             const string popup = "HomePopupManager/_reportPlayerPopupFactory/_popupPrefab(Clone)/";
-            game.WaitFor(popup + "Reason1/label  label  \"Offensive airline name\"");
-            game.Click(popup + "Reason1/Checkbox");
+            game.Click("ProfileButton");
+            foreach (var (rank, name, id, reason) in new[] { ("2", "Nordic Wings", "7", "Reason3"), ("1", "Aurora Jet", "9", "Reason1") })
+            {
+                game.Click("Profile/_rankingButton");
+                game.WaitFor("Profile/Ranking/G_GameObject/" + rank + "/_name  label  \"" + name + "\"");
+                game.Click("Profile/Ranking/G_GameObject/" + rank + "/_button");
+                game.WaitFor("Profile/OtherProfile/companyName  label  \"" + name + "\"");
+                game.Click("Profile/OtherProfile/_reportToggler/_collider");
+                game.WaitFor(popup + "Reason1/label  label  \"Offensive airline name\"");
+                game.Click(popup + reason + "/Checkbox");
+                game.Click(popup + "Action1Button");
+                Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/" + id + "/report").Length > 0, 10f), "no report sent");
+                game.Wait(0.5f);
+            }
 
-            game.Click(popup + "Action1Button");
-
-            game.WaitFor("You have already reported an airline today");   // the error popup
-            Assert.Equal("1", game.RequestsTo("/1/airline/9/report").Single().Form["reason1"]);
+            game.WaitFor("You have already reported an airline today");   // the second one refused: the error popup
+            var second = game.RequestsTo("/1/airline/9/report").Single().Form;
+            Assert.Equal(("1", "0"), (second["reason1"], second["reason3"]));   // its own reason, not the first report's
             Assert.True(game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>().IsEnabled);
         }
 
@@ -143,6 +156,30 @@ namespace AirlineManager.Tests
             var notification = game.RequestsTo("/1/loading/notification");
             Assert.NotEmpty(notification);
             Assert.Equal("android", notification.Last().Query["mobileOS"]);
+        }
+
+        [Fact]
+        public void J41_GazetteLinks_OfTheWordOfTheDayAndOfTheNews_OpenTheGazette()
+        {
+            string data = AccountTests.DataWith("social", ("1/loading/notification.json", AccountTests.WordOfTheDay("gazette")), (AccountTests.News, AccountTests.NewsLink("gazette")));
+            try
+            {
+                using var game = TestGame.Start(data);
+                game.LogIn();
+                game.WaitFor("WordOfTheDayReconnectionPopup/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GoThere\"");
+                Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
+
+                game.Click("WordOfTheDayReconnectionPopup/_mainButton");   // the word of the day's "go there"
+                game.WaitFor("AMPopupManager/Gazette/");
+                Assert.True(game.Host.Until(() => game.RequestsTo("/1/gazette").Length == 1, 10f), "the gazette's articles not asked");
+
+                game.Click("AMPopupManager/Gazette/Close");
+                game.Wait(1f);
+                game.Click(TestGame.HomePage + "NewsUpdater/dayNotif/buttonGo");   // the news's "go there"
+                Assert.True(game.Host.Until(() => game.RequestsTo("/1/gazette").Length == 2, 10f), "the news's link did not open the gazette");
+                game.WaitFor("AMPopupManager/Gazette/");
+            }
+            finally { System.IO.Directory.Delete(data, true); }
         }
 
         [Fact]
@@ -186,6 +223,20 @@ namespace AirlineManager.Tests
             game.Click("AMPopupManager/Mail/WriteButton");   // the mailbox's writing category, instead of the sent messages
             Assert.True(game.Host.Find("AMPopupManager/Mail/WriteMailCat")!.GetComponent<WriteMailCat>().isActive, "the writing category is not shown");
             Assert.False(game.Host.Find("AMPopupManager/Mail/OutcomeMailCat")!.GetComponent<OutcomeMailCat>().isActive);
+
+            const string write = "AMPopupManager/Mail/WriteMailCat/";
+            game.Type(write + "DestinataireInput", "Aur");   // the recipient's first letters: the airlines proposed
+            game.WaitFor(write + "PanelListDestinataire/Aurora Jet/labelUser  label  \"Aurora Jet\"");
+            const string row = write + "PanelListDestinataire/Aurora Jet";
+            Assert.Equal(1, game.RequestsTo("/1/message/autocomplete/Aur").Length);
+            game.Click(row);                                  // the proposal chosen, then confirmed
+            game.Click(row + "/ValidateButton");
+            Assert.Contains(write + "DestinataireInput  input  \"Aurora Jet\"", game.Show());
+            game.Type(write + "InputSubject", "Codeshare?");
+            game.Type(write + "InputMailContent", "Shall we share Oslo?");
+            game.Click(write + "SendButton");
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/message/send").Length > 0, 10f), "no message sent");
+            Assert.Equal("9", game.RequestsTo("/1/message/send").Single().Form["recipientId"]);
         }
 
         [Fact]
