@@ -76,14 +76,20 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J40_SettingsAccountTab_OpensTheAccountManagementWithTheSignedInEmail()
+        public void J40_SettingsAccountTab_OpensTheAccountManagementWithTheSignedInEmailAndSendsATypedCouponCode()
         {
-            using var game = TestGame.AtHome("start");
+            using var game = TestGame.AtHome("account");
             game.Click("SettingsButton");
             game.WaitFor("Options/_accountManagementButton  button");
             game.Click("Options/_accountManagementButton");
             string screen = game.WaitFor("AMPopupManager/Account Gestion/mailAdress  label  \"ada@example.com\"");
             Assert.Contains("Account Gestion/TitleIco/Title  label  \"Popup/PopupGestionduCompte/TitleIco/Title (#1)\"", screen);
+
+            const string coupon = "AMPopupManager/Account Gestion/AccountPage/Coupon/";
+            game.Type(coupon + "CouponCode", "SPRING24");   // a coupon code typed and sent: the server's answer shown
+            game.Click(coupon + "ValiderButton");
+            game.WaitFor("Account Gestion/promoPanel/InfoText  label  \"Code accepted\"");
+            Assert.Equal("SPRING24", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
         }
 
         [Fact]

@@ -45,12 +45,19 @@ namespace AirlineManager.Tests
         [Fact]
         public void J23_TycoonRanking_ListsTheSeasonsAndASeasonsRankingWithItsRewards()
         {
-            using var game = TestGame.AtHome("social");
+            // The Tycoon tab (Profile._rankingTycoonButton) shows in a Tycoon game only (API_AM_Info.IsSpeed), which a registration sets:
+            // a new company in Tycoon mode.
+            using var game = TestGame.Start("social");
+            game.WaitFor("_newCompanyButton");
+            game.Click(game.PathOf("_newCompanyButton"));
+            game.WaitFor("_tycoonButton");
+            game.Click(game.PathOf("_tycoonButton"));
+            game.WaitFor("420,000 :dollars:");
+            game.WaitFor(TestGame.HomePage + "AvionsButton");
+            game.CloseWordOfTheDay();
             game.Click("ProfileButton");
-
-            // The Tycoon tab (Profile._rankingTycoonButton) shows in a Tycoon game only (API_AM_Info.IsSpeed), which only a
-            // registration sets, not a login: sent here.
-            game.Send("Profile", "OpenRankingTycoon");
+            game.WaitFor("Profile/_rankingTycoonButton  button");
+            game.Click("Profile/_rankingTycoonButton");
 
             const string seasons = "Profile/TycoonRankCat/_seasonsListPage/G_GameObject/";
             string screen = game.WaitFor(seasons + "0/_rank  label  \"5\"");

@@ -282,44 +282,28 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/ressources").Length > asked, 10f), "no resources asked");
         }
 
-        // J04: the agenda's "open a line" objective starts its guided tour, which leads step by step through the older line
-        // purchase: the hubs ("Ligne Achat"), the world map's continent, the countries and lines ("Ligne Achat Country"),
-        // the chosen line's price, and the purchase sent to the server.
+        // J04: the agenda's "open a line" objective starts its guided tour, whose box follows the player's clicks on the home page's
+        // network button and the network menu's line creation button. The tour's next step waits for the older line purchase
+        // ("Ligne Achat"), which no click opens (the line creation button opens the newer Line Creation Hub Selection): the test stops there.
         [Fact]
-        public void J04_OpenLineGuidedTour_LeadsThroughTheLinePurchaseToTheServer()
+        public void J04_OpenLineGuidedTour_FollowsTheClicksOnTheNetworkButtonAndTheLineCreation()
         {
             using var game = TestGame.AtHome("network");
             const string Box = "GuidedTourManager/boxObject/Label  label  ";
+            game.ClickArea("Reseau");   // the network menu open (a popup: the tour points at its line creation button once it exists)
+            game.WaitFor("Transition Popup/ReseauCat/CreationLigneButton  button");
             game.Click("AgendaButton");
             game.WaitFor("_objectiveItemGuidedTourPrefab/_objectiveTitle  label  \"Open a line\"");
             game.Click("LeftOverlayPanelManager/Agenda/_objectiveTable/_objectiveItemGuidedTourPrefab/_subObjectivesTable/_objectiveButton");
             game.WaitFor(Box + "\"GuidedTour/OpenLine/Network\"");
-            game.Click("GuidedTourManager/reseauMenuButton");
+
+            game.ClickArea("Reseau");
             game.WaitFor(Box + "\"GuidedTour/OpenLine/LineCreation\"");
-            game.Click("GuidedTourManager/lineCreationMenuButton");
-            NetworkTests.OpenPopupAsItsButtonDoes(game, () => PopupOpener.OpenLigneAchat());   // no button opens "Ligne Achat": the menu's line creation button opens the newer Line Creation Hub Selection
+            game.WaitFor("Transition Popup/ReseauCat/CreationLigneButton  button");
+            game.Click("AMPopupManager/Transition Popup/ReseauCat/CreationLigneButton");
 
-            const string Country = "AMPopupManager/Ligne Achat Country/";
-            game.WaitFor("Ligne Achat/_hubGrid/_hubPrefab/hubName  label  \"CDG Paris\"");
             game.WaitFor(Box + "\"GuidedTour/OpenLine/Hub\"");
-            game.Click("AMPopupManager/Ligne Achat/_hubGrid/_hubPrefab");
-            game.WaitFor(Box + "\"GuidedTour/OpenLine/Continent\"");
-            game.Click("PlanisphereButtonManager/europe");
-            game.WaitFor(Country + "ScrollView/_countryGrid/France  label  \"France\"");
-            game.WaitFor(Box + "\"GuidedTour/OpenLine/Country\"");
-            game.Click(Country + "ScrollView/_countryGrid/France");
-            game.WaitFor(Country + "ScrollView/_countryGrid/_linePrefab/Parent/Name  label  \"NCE - Nice - Cote d'Azur\"");
-            game.WaitFor(Box + "\"GuidedTour/OpenLine/Line\"");
-            game.Click(Country + "ScrollView/_countryGrid/_linePrefab");
-            game.WaitFor(Box + "\"GuidedTour/OpenLine/Audit\"");
-            game.Click(Country + "_lineSelected/Parent/Price");
-            game.Click(Country + "BuyPanel/YES");
-
-            Assert.True(game.Host.Until(() => game.RequestsTo("/1/line/open").Length > 0, 10f), "no line purchase sent");
-            var open = game.RequestsTo("/1/line/open").Single();
-            Assert.Equal("11", open.Form["hubId"]);
-            Assert.Equal("NCE", open.Form["iata"]);
-            Assert.Single(game.RequestsTo("/1/line/open/11/33"));
+            game.WaitFor("AMPopupManager/Line Creation Hub Selection/");   // the menu's own screen; the tour waits for "Ligne Achat" from here
         }
     }
 }
