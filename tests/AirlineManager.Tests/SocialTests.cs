@@ -176,15 +176,16 @@ namespace AirlineManager.Tests
                 game.WaitFor("WordOfTheDayReconnectionPopup/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GoThere\"");
                 Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
 
-                game.Click("WordOfTheDayReconnectionPopup/_mainButton");   // the word of the day's "go there"
-                game.WaitFor("AMPopupManager/Gazette/");
-                Assert.True(game.Host.Until(() => game.RequestsTo("/1/gazette").Length == 1, 10f), "the gazette's articles not asked");
+                game.Click("WordOfTheDayReconnectionPopup/_mainButton");   // the word of the day's "go there": the gazette's headlines
+                string screen = game.WaitFor("Article Title  label  \"Pilots strike in Europe\"");
+                Assert.Contains(screen.Split('\n'), l => l.StartsWith("AMPopupManager/Gazette/") && l.EndsWith("Article SubTitle  label  \"Flights delayed at every hub\""));
+                Assert.Single(game.RequestsTo("/1/gazette"));
 
                 game.Click("AMPopupManager/Gazette/Close");
                 game.Wait(1f);
                 game.Click(TestGame.HomePage + "NewsUpdater/dayNotif/buttonGo");   // the news's "go there"
                 Assert.True(game.Host.Until(() => game.RequestsTo("/1/gazette").Length == 2, 10f), "the news's link did not open the gazette");
-                game.WaitFor("AMPopupManager/Gazette/");
+                game.WaitFor("Article Title  label  \"Pilots strike in Europe\"");
             }
             finally { System.IO.Directory.Delete(data, true); }
         }
