@@ -29,16 +29,7 @@ namespace AirlineManager.Tests
         public void J41_J38_News_ShowsAfterSignInAndItsWordOfTheDayButtonLeadsToTheLuggageGame()
         {
             // The news is asked per device (GET /1/news/{deviceId}/...): the server's answer for this device, beside the mini-games' data.
-            string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "am-news-" + System.Guid.NewGuid().ToString("N"));
-            foreach (string file in System.IO.Directory.GetFiles(TestGame.DataFolder("minigames"), "*.json", System.IO.SearchOption.AllDirectories))
-            {
-                string copy = System.IO.Path.Combine(data, System.IO.Path.GetRelativePath(TestGame.DataFolder("minigames"), file));
-                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy)!);
-                System.IO.File.Copy(file, copy);
-            }
-            string news = System.IO.Path.Combine(data, "1", "news", UnityEngine.SystemInfo.deviceUniqueIdentifier, "30070", "android.json");
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(news)!);
-            System.IO.File.WriteAllText(news, "{\"status\":1,\"wordOfTheDay\":{\"id\":5,\"message\":\"Try your luck at the luggage belt\",\"image\":\"\",\"link\":\"minigame\"}}");
+            string data = AccountTests.DataWith("minigames", (AccountTests.News, "{\"status\":1,\"wordOfTheDay\":{\"id\":5,\"message\":\"Try your luck at the luggage belt\",\"image\":\"\",\"link\":\"minigame\"}}"));
             try
             {
                 using var game = TestGame.Start(data);   // a folder's full path names it too
