@@ -29,16 +29,7 @@ namespace AirlineManager.Tests
         public void J41_J38_News_ShowsAfterSignInAndItsWordOfTheDayButtonLeadsToTheLuggageGame()
         {
             // The news is asked per device (GET /1/news/{deviceId}/...): the server's answer for this device, beside the mini-games' data.
-            string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "am-news-" + System.Guid.NewGuid().ToString("N"));
-            foreach (string file in System.IO.Directory.GetFiles(TestGame.DataFolder("minigames"), "*.json", System.IO.SearchOption.AllDirectories))
-            {
-                string copy = System.IO.Path.Combine(data, System.IO.Path.GetRelativePath(TestGame.DataFolder("minigames"), file));
-                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(copy)!);
-                System.IO.File.Copy(file, copy);
-            }
-            string news = System.IO.Path.Combine(data, "1", "news", UnityEngine.SystemInfo.deviceUniqueIdentifier, "30070", "android.json");
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(news)!);
-            System.IO.File.WriteAllText(news, "{\"status\":1,\"wordOfTheDay\":{\"id\":5,\"message\":\"Try your luck at the luggage belt\",\"image\":\"\",\"link\":\"minigame\"}}");
+            string data = AccountTests.DataWith("minigames", (AccountTests.News, "{\"status\":1,\"wordOfTheDay\":{\"id\":5,\"message\":\"Try your luck at the luggage belt\",\"image\":\"\",\"link\":\"minigame\"}}"));
             try
             {
                 using var game = TestGame.Start(data);   // a folder's full path names it too
@@ -76,14 +67,20 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J40_SettingsAccountTab_OpensTheAccountManagementWithTheSignedInEmail()
+        public void J40_SettingsAccountTab_OpensTheAccountManagementWithTheSignedInEmailAndSendsATypedCouponCode()
         {
-            using var game = TestGame.AtHome("start");
+            using var game = TestGame.AtHome("account");
             game.Click("SettingsButton");
             game.WaitFor("Options/_accountManagementButton  button");
             game.Click("Options/_accountManagementButton");
             string screen = game.WaitFor("AMPopupManager/Account Gestion/mailAdress  label  \"ada@example.com\"");
             Assert.Contains("Account Gestion/TitleIco/Title  label  \"Popup/PopupGestionduCompte/TitleIco/Title (#1)\"", screen);
+
+            const string coupon = "AMPopupManager/Account Gestion/AccountPage/Coupon/";
+            game.Type(coupon + "CouponCode", "SPRING24");   // a coupon code typed and sent: the server's answer shown
+            game.Click(coupon + "ValiderButton");
+            game.WaitFor("Account Gestion/promoPanel/InfoText  label  \"Code accepted\"");
+            Assert.Equal("SPRING24", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
         }
 
         [Fact]
