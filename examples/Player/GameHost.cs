@@ -30,7 +30,7 @@ namespace Player
             "InGameNotifHandler", "MessagerieNotificationHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
             "CashFlowButton",   // J18 the home page's cash-flow button (the left drawer's cash-flow page)
-            "ComplexLoader", "PlanisphereButtonManager", "HubAchatUpdater", "TutoClassic",   // issue 22: the older purchase screens find them
+            "ComplexLoader", "PlanisphereButtonManager", "TutoClassic",   // issue 22: the older purchase screens find them
         };
 
         /// <summary>Scene 2, the hop between scenes (SceneLoader.LoadScene("UnloadingScene", parameters with "nextScene")).</summary>

@@ -1,4 +1,4 @@
-// Fleet and planning (J06, J07, J08, J09, J33, J34): from the home page's transition buttons (AMPopupManagerLink.OpenTransitionPopup, what
+// Fleet and planning (J06, J07, J08, J09, J33, J34, J39 the waiting list): from the home page's transition buttons (AMPopupManagerLink.OpenTransitionPopup, what
 // a TransitionPopupButton does) through the Transition Popup's categories, to each screen and the server's data it shows.
 using System.Linq;
 using Xunit;
@@ -409,7 +409,12 @@ namespace AirlineManager.Tests
             game.Click(list + "0/PurchaseButton");   // the row's lease button
 
             const string lease = "AMPopupManager/Aircraft Lease Configuration/";
-            game.WaitFor(lease + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
+            screen = game.WaitFor(lease + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
+            // the period and its costs at once: the longest lease, 12 weeks of 120,000 and the deposit
+            Assert.Contains(lease + "_leasePeriodManager/_leaseTimeLabel  label  \"12 Popup/PopupAircraftPurchaseConfiguration/Week\"", screen);
+            Assert.Contains(lease + "_leasePeriodManager/_leaseCostLabel  label  \"1,440,000 :dollars:\"", screen);
+            Assert.Contains(lease + "_leasePeriodManager/_depositLabel  label  \"500,000 :dollars:\"", screen);
+            Assert.Contains(lease + "_leasePeriodManager/_totalCostLabel  label  \"1,940,000 :dollars:\"", screen);
             game.Type(lease + "_detailDisplay/_nameInput", "Sky Three");
             game.Click(lease + "LeaseButton");
             game.Click(lease + "_confirmationPopup/Action1Button");
@@ -423,27 +428,12 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J07_LeaseConfiguration_ShowsThePeriodAndItsCostsAtOnce()
-        {
-            using var game = TestGame.AtHome("fleet");
-            OpenFromTransitionPopup(game, "Avions", "LocationAvionButton");
-            game.Click(game.PathOf("AircraftPurchaseCat/courtCourriersButton"));
-            game.WaitFor("Rental/G_GameObject/0/PriceLabel  label  \"620,000:dollars:\"");
-            game.Click("AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/0/PurchaseButton");   // the row's lease button
-
-            const string period = "AMPopupManager/Aircraft Lease Configuration/_leasePeriodManager/";
-            string screen = game.WaitFor(period + "_leaseTimeLabel  label  \"12 Popup/PopupAircraftPurchaseConfiguration/Week\"");   // the longest lease
-            Assert.Contains(period + "_leaseCostLabel  label  \"1,440,000 :dollars:\"", screen);       // 12 weeks of 120,000
-            Assert.Contains(period + "_depositLabel  label  \"500,000 :dollars:\"", screen);
-            Assert.Contains(period + "_totalCostLabel  label  \"1,940,000 :dollars:\"", screen);
-        }
-
-        [Fact]
-        public void J06_DeliverAll_PaysTheWaitingDeliveriesInAmCoinsOnceConfirmed()
+        public void J39_DeliverAll_PaysTheWaitingDeliveriesInAmCoinsOnceConfirmed()
         {
             using var game = TestGame.AtHome("fleet");
             game.Click("WaitingListButton");
-            game.WaitFor("WaitingList/G_GameObject/DeliveryItem/TitleLabel  label  \"Sky Three\"");
+            string screen = game.WaitFor("WaitingList/G_GameObject/DeliveryItem/TitleLabel  label  \"Sky Three\"");
+            Assert.Contains("WaitingList/DeliverAllButtonLabel  label  \"MenuRoot/WaitingList/DeliveryAll\"", screen);   // labelled once the list is in
             game.Click("LeftOverlayPanelManager/WaitingList/DeliverAllButton");
             game.WaitFor("_confirmationFactory/_popupPrefab(Clone)/ContentUILabel  label  \"MenuRoot/WaitingList/PopupValidation/Paying/Label\"");   // 3 AM coins of 150
             Assert.Empty(game.RequestsTo("/1/event/validateall"));

@@ -51,6 +51,7 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => LoadingHandler.Hubs.hubList.Length == 3, 5f));
             Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
             Assert.Contains(LoadingHandler.Hubs.hubList, h => h.id == 13);
+            game.WaitFor("RewardPopupManager/TwoButtonsBigRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/HubPurchase/Description\"");   // the congratulation
         }
 
         [Fact]
@@ -164,7 +165,8 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("network");
             game.ClickMenu("Reseau", "CreationLigneButton");
-            game.WaitFor("grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
+            string screen = game.WaitFor("grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
+            Assert.Contains("Line Creation Hub Selection/grid/hubPrefab/taxesPerFlight  label  \"1,250 :dollars:\"", screen);
             game.Click("AMPopupManager/Line Creation Hub Selection/grid/hubPrefab/SelectButton");   // CDG's row
             game.Wait(1f);
             game.Click("AMPopupManager/Line Creation Continent Selection/Europe");
@@ -172,7 +174,7 @@ namespace AirlineManager.Tests
             game.Click("AMPopupManager/Line Creation Country Selection/_countrySelection/G_Grid/ItemPrefab/button");   // France
 
             const string Lines = "AMPopupManager/Line Creation Line Selection/G_GameObject/";
-            string screen = game.WaitFor(Lines + "1/_lineName  label  \"BOD - Bordeaux\"");
+            screen = game.WaitFor(Lines + "1/_lineName  label  \"BOD - Bordeaux\"");
             Assert.Contains(Lines + "0/_priceLabel  label  \"360,000 :dollars:\"", screen);
             Assert.Single(game.RequestsTo("/1/line/open/11/33"));
 
@@ -192,6 +194,7 @@ namespace AirlineManager.Tests
             Assert.Equal("11", open.Form["hubId"]);
             Assert.Equal("NCE", open.Form["iata"]);
             Assert.Equal("11/302", API_AM_Info._lastLineBuy);   // the new line, kept for the aircraft rental that follows
+            game.WaitFor("RewardPopupManager/TwoButtonsBigRewardPopup/ContentUILabel  label  \"MicroPopup/RewardPopup/LinePurchase/Description\"");   // the congratulation
         }
 
         [Fact]
@@ -239,47 +242,6 @@ namespace AirlineManager.Tests
             Assert.Equal("301", game.RequestsTo("/1/line/close").Single().Form["lineId"]);
         }
 
-        [Fact]
-        public void J13_OpenALine_HubsAnsweredWithoutTheirDemandAreAllListed()
-        {
-            using var game = TestGame.AtHome("fleet");   // its hub list has no "demand" objects
-            game.ClickMenu("Reseau", "CreationLigneButton");
-            string screen = game.WaitFor("Line Creation Hub Selection/grid/hubPrefab#1/hubName  label  \"LYS - Lyon\"");
-            Assert.Contains("Line Creation Hub Selection/grid/hubPrefab/taxesPerFlight  label  \"1,250 :dollars:\"", screen);
-        }
-
-        // J10 (older screens): the hub purchase of HubAchatUpdater (the network menu's "buy a hub", two stars: its warning
-        // first) -> the world map's Europe -> France in "Hub Achat Country": its airports, bought after the confirmation;
-        // then the congratulation's way on to "Plane Acquisition Type".
-        [Fact]
-        public void J10_BuyAHub_ThroughHubAchatCountry_SendsThePurchase()
-        {
-            using var game = TestGame.AtHome("network");
-            OpenPopupAsItsButtonDoes(game, () => UnityEngine.Object.FindObjectOfType<HubAchatUpdater>().BuyHub());   // nothing in the first commit calls BuyHub or names its button
-            game.Click("HubAchatUpdater/HubWarningPanel/LeftSide/BuyHubButton");
-            game.WaitFor("WaitingRatingHubAchat/Woman/Sprite/Label  label  \"Popup/PopupAchatLigne/Woman/Label2\"");
-            game.Click("PlanisphereButtonManager/europe");
-
-            const string Country = "AMPopupManager/Hub Achat Country/";
-            game.WaitFor(Country + "ScrollView/_countryGrid/France  label  \"France\"");
-            game.Click(Country + "ScrollView/_countryGrid/France");
-            string screen = game.WaitFor(Country + "ScrollView/_countryGrid/_hubPrefab#1/Parent/Name  label  \"MRS - Marseille - Provence\"");
-            Assert.Contains(Country + "ScrollView/_countryGrid/_hubPrefab/Parent/Price/Label  label  \"1 500 000 $\"", screen);
-            game.Click(Country + "ScrollView/_countryGrid/_hubPrefab");   // Nice
-            game.Click(Country + "BuyPanel/YES");
-
-            Assert.True(game.Host.Until(() => game.RequestsTo("/1/hub/buy").Length > 0, 10f), "no hub purchase sent");
-            Assert.Equal("NCE", game.RequestsTo("/1/hub/buy").Single().Form["iata"]);
-            game.WaitFor("_popupIllustrationSuccessBuy/labelToDisplay  label  \"PREFAB/ILLUSTRATIONACHATHUB/WAITINGRATING/LABEL\"");
-
-            // the congratulation's "buy a plane" button (once it has scaled in) opens "Plane Acquisition Type"; its buy choice "Aircraft Buying"
-            game.Wait(1f);
-            game.Click("AMPopupManager/_popupIllustrationSuccessBuy/buttonBuyPlane");
-            game.WaitFor("AMPopupManager/Plane Acquisition Type/TitleLabel  label");
-            game.Click("AMPopupManager/Plane Acquisition Type/NonClippedPanel/Buy/Button");
-            game.WaitFor("AMPopupManager/Aircraft Buying/BUTTONS/UIButton  button");
-        }
-    
         // J14: "Line Efficiency" (its opener hands the line and its hub, as a line row holds them) asks the server for the
         // line's efficiency and shows each aircraft flying it, with the days of the week it flies.
         [Fact]

@@ -197,6 +197,7 @@ public class LinePurchaseRecap : PurchaseRecap
             return;
         }
 
+        FullScreenLoader.InfiniteLoader.StaticEndLoading();
         APIJSON.BFA_LINE.Route route = new Route()
         {
             id = json.line.id,

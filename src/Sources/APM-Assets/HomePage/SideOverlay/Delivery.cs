@@ -56,6 +56,7 @@ namespace HomePage.SideOverlay
 				AMLocalNotification.ScheduleLocalNotification(@event.label, RemainingTimeSpan, Id, LocalizationManager.GetTermTranslation("MenuRoot/WaitingList/Notification/Title"));
 			}
 			RefreshTime();
+			WaitingList.RefreshDeliverAllSystem();
 		}
 
 		private void Update()

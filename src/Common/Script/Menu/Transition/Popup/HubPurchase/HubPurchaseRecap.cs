@@ -123,6 +123,7 @@ public class HubPurchaseRecap : PurchaseRecap
 			return;
 		}
 
+		FullScreenLoader.InfiniteLoader.StaticEndLoading();
 		AM.API.Agenda.RequestAgendaEndedObjectives();
 
 		ResourcesUpdater.UpdateResources();
