@@ -148,6 +148,7 @@ namespace AirlineManager.Tests
             string details = game.WaitFor("prefabDetails/Panel/Bot/Aircraft/Name  label  \"Blue One\"");
             Assert.Contains("prefabDetails/Panel/Middle/AirportEnd/Name  label  \"Lyon\"", details);
             Assert.Equal("501", Assert.Single(game.RequestsTo("/1/aircraft/41/currentFlight")).Query["flightId"]);
+            Assert.True(game.Host.Until(() => game.RequestsTo("/images/aircraft/atr72-600.png").Length == 1, 5f));   // its picture
 
             // The day's flights (Transition Popup, Planning)
             OpenFromTransitionPopup(game, "Planning", "PlanningJourButton");

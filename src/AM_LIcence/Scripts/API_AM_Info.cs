@@ -30,7 +30,7 @@ public static class API_AM_Info
 	public static string OAUTH_URL { get { return Server + "/oauth/token"; } }      // login (POST), token refresh (GET)
 	public static string REGISTER_URL { get { return Server + "/register"; } }      // guest account creation (POST)
 	public static string URL_SPONSORSHIP { get { return Server + "/sponsorship"; } }
-	public static string BASE_IMAGE_DOWNLOAD { get { return Server + "/images"; } }
+	public static string BASE_IMAGE_DOWNLOAD { get { return Server + "/images/"; } }
 
 	#endregion
 

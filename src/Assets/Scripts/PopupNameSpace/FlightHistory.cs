@@ -12,7 +12,7 @@ public class Airport {
 		this.coord = coord;
 	}
 
-	public string ToString () {
+	public override string ToString () {
 		return IATA;
 	}
 }
