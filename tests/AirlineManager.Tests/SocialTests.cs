@@ -81,6 +81,8 @@ namespace AirlineManager.Tests
             game.Click("Profile/Ranking/G_GameObject/2/_button");
             screen = game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
             Assert.Contains("Profile/OtherProfile/allianceName  label  \"-\"", screen);   // in no alliance
+            Assert.Contains("resumeCompagnie/companyLabel  label  \"Ada\"", screen);   // my home page keeps my CEO's name
+            Assert.Equal((3, 2), (API_AM_Info._id_alliance, API_AM_Info.NbStars));     // and my alliance and stars stay mine
             var report = game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>();
             Assert.True(report.IsEnabled);
 
@@ -128,6 +130,20 @@ namespace AirlineManager.Tests
             game.WaitFor("You have already reported an airline today");   // the error popup
             Assert.Equal("1", game.RequestsTo("/1/airline/9/report").Single().Form["reason1"]);
             Assert.True(game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>().IsEnabled);
+        }
+
+        // J24: a competitor's profile that the server refuses shows the server's reason, my home page unchanged
+        [Fact]
+        public void J24_RefusedProfile_ShowsTheServersReason()
+        {
+            using var game = TestGame.AtHome("social");
+            game.Click("ProfileButton");
+            game.Click("Profile/_rankingButton");
+            game.WaitFor("Profile/Ranking/G_GameObject/3/_name  label  \"Closed Air\"");
+            game.Click("Profile/Ranking/G_GameObject/3/_button");
+            string screen = game.WaitFor("This airline has been closed");   // the error popup
+            Assert.Contains("resumeCompagnie/companyLabel  label  \"Ada\"", screen);
+            Assert.Single(game.RequestsTo("/5/airline"));
         }
 
         [Fact]

@@ -77,6 +77,7 @@ public class ResumeCompagnie : MonoBehaviour {
             Debug.Log("Pouet");
             return;
         }
+		if (node.status == 0 || node.profile.id != API_AM_Info._id_player) return;   // another airline's answer, or a refusal (AirlineInfo's rule)
 		AM.API.Agenda.RequestEndedAgendaEvents();
 		nodeTemp = node;
 		ClockUpdater.Instance.SetDate(node.GetInGameDateTime());
