@@ -135,6 +135,7 @@ namespace AirlineManager.Tests
             game.Click("AMPopupManager/Tuto Planning Hub Selection/_hubElement/button");
             WaitForStep(game, "Tuto Planning Aircraft Selection");
             game.WaitFor("Tuto Planning Aircraft Selection/_aircraftElement/_nameLabel  label  \"Sky One\"");
+            Assert.Null(AMPopupManager.instance.GetLoadedPopup("Planning Aircraft Selection"));   // the tutorial's planning screen alone
             Assert.Equal("13", game.RequestsTo("/1/bfa/aircraft").Last().Query["hubId"]);   // the aircraft of the tutorial's hub
             game.Click("AMPopupManager/Tuto Planning Aircraft Selection/_selectionButton");
             WaitForStep(game, "Tuto Planning Line Selection");

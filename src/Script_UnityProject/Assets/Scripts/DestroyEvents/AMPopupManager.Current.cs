@@ -28,6 +28,10 @@ public partial class AMPopupManager
 	// withLoadingBegin/withLoadingEnd: the full-screen loader runs from the request until the popup stands in the middle.
 	public void OpenPopupWithParams(string name, Hashtable hash, bool closeAllBefore, bool skipToBackward, bool withLoadingBegin, bool withLoadingEnd)
 	{
+		if (API_AM_Info._isInTuto && GetPopup(name) != null && !GetPopup(name).canOpenInTuto)
+		{
+			return;   // as OpenPopupWithParams does when it opens at once: a popup that cannot open in the tutorial does not, even when it waits its turn
+		}
 		if (withLoadingBegin && GetLoadedPopup(name) == null)
 		{
 			FullScreenLoader.InfiniteLoader.StaticBeginLoading("");
