@@ -38,7 +38,7 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
-        public void J40_Settings_OpensOnTheGameSettingsAndAsksBeforeLoggingOut()
+        public void J40_Settings_OpensOnTheGameSettingsAndAsksBeforeLoggingOutBackToTheLaunchScreen()
         {
             using var game = TestGame.AtHome("account");
             game.Click("SettingsButton");
@@ -52,6 +52,11 @@ namespace AirlineManager.Tests
             game.Wait(1f);
             Assert.Empty(game.RequestsTo("/1/account/delete/tokens"));
             Assert.Contains("WaitingListButton  button", game.Show());
+
+            game.Click("Options/_logoutButton");   // this time confirmed: back to the launch screen
+            game.WaitFor(confirmation + "ContentUILabel  label  \"MenuRoot/Overlay/SidePanel/Settings/Logout/Desc\"");
+            game.Click(confirmation + "Action1Button");
+            game.WaitFor("_launchScreenParent/_launchScreenPrefab(Clone)/_loginButton  button");
         }
 
         [Fact]

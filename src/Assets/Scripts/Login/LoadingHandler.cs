@@ -67,9 +67,14 @@ public class LoadingHandler : MonoBehaviour
 		_menuRoot.SetActive(enable);
 	}
 
+	// The start object shown again (a logout) shows the launch screen again, as at the start
 	public void EnableStartObject(bool enable)
 	{
 		_startObject.SetActive(enable);
+		if (enable && !LaunchScreen.Instance)
+		{
+			LaunchScreenCreator.Instance.InstantiateLaunchScreen();
+		}
 	}
 
 	// No account signed in (or its login failed): the launch screen, with the message
@@ -82,10 +87,6 @@ public class LoadingHandler : MonoBehaviour
 		}
 		EnableMenuRoot(false);
 		EnableStartObject(true);
-		if (!LaunchScreen.Instance)
-		{
-			LaunchScreenCreator.Instance.InstantiateLaunchScreen();
-		}
 		FullScreenLoader.InfiniteLoader.StaticEndLoading(0f);
 		StartLoader.StaticKillLoading();
 		FadeOutLoadingScene();
