@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Callania.Utils;
 using UnityEngine;
 
 public class ModifyServicesGuidedTourLegacy : GuidedTourLegacy

@@ -3,7 +3,7 @@ using APIJSON.AGENDA;
 using UnityEngine;
 using UnityEngine.Networking;
 
-public class API_AM_AGENDA : MonoBehaviour
+public class API_AM_AGENDA : APIHandler
 {
     public delegate void OnAgendaAchievmentListRequestFinishedHandler(Agendas agendas);
 
@@ -147,28 +147,13 @@ public class API_AM_AGENDA : MonoBehaviour
     public delegate void OnRequestRouteFinishedHandler();
     public event OnRequestRouteFinishedHandler OnRequestRouteFinished;
 
-    // The newer name of the ended objectives' request
-    // answered as the current API classes answer (APIHandler.HandleResponse): new resources saved, ended objectives rewarded
+    // The newer name of the ended objectives' request: new resources saved, ended objectives rewarded (APIHandler.HandleResponse)
+    private float requestStartAgendaEndedObjectives;
+
     public void RequestAgendaEndedObjectives()
     {
-		float start = Time.time;
-		string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/agenda/achieved" + "?access_token=");
-		new API_Request(UnityWebRequest.Get(url), this, (response, passedParams) =>
-		{
-			if (response.state == API_Response.State.OK)
-			{
-				APIJSON.GLOBAL.BaseMessage result = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(response.responseMessage);
-				ResourcesUpdater.SaveResources(result);
-				ObjectiveManager.CheckForAchievements(result);
-				AM.SendEvent("AgendaEndedObjectives", Time.time - start);
-			}
-			else
-			{
-				AM.RequestFailed("AgendaEndedObjectives", response.responseMessage);
-				if (response.isUnauthorized())
-					AM.API.User.Refresh(() => RequestAgendaEndedObjectives());
-			}
-		});
+        StartGetRequest("/agenda/achieved", ref requestStartAgendaEndedObjectives, "AgendaEndedObjectives", (response, passedParams) =>
+            HandleResponse<APIJSON.GLOBAL.BaseMessage>(response, passedParams, null, RequestAgendaEndedObjectives, "AgendaEndedObjectives", requestStartAgendaEndedObjectives));
     }
 
     public void RequestAgendaObjectiveList()

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using AccountSwitcherNamespace;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.SavedGame;
 using System.Text;
