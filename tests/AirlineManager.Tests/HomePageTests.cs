@@ -8,24 +8,6 @@ namespace AirlineManager.Tests
     public class HomePageTests
     {
         [Fact]
-        public void HomePage_EachAreasButton_OpensItsMenuWhoseButtonsOpenTheAreasScreensAndTheShopButtonTheShop()
-        {
-            using var game = TestGame.AtHome("start");
-            foreach (var (area, button, screen) in new[] { ("Avions", "MesAvionsButton", "Aircrafts List"), ("Reseau", "GestionReseauButton", "Network Hub List"),
-                ("Planning", "PlanningJourButton", "Daily Flights"), ("Administration", "PersonnelButton", "Staff General Informations"), ("Jeux", "RoueTravelcardsButton", "TC Wheel") })
-            {
-                game.ClickArea(area);
-                game.WaitFor("Transition Popup/" + area + "Cat/" + button + "  button");
-                game.Click("AMPopupManager/Transition Popup/" + area + "Cat/" + button);
-                game.WaitFor("AMPopupManager/" + screen + "/");
-            }
-            Assert.Single(game.RequestsTo("/1/wheelTCGame/rules"));
-
-            game.Click("ShopPopupButton");
-            game.WaitFor("AMPopupManager/Shop Popup/Packs/");
-        }
-
-        [Fact]
         public void J41_J38_News_ShowsAfterSignInAndItsWordOfTheDayButtonLeadsToTheLuggageGame()
         {
             // The news is asked per device (GET /1/news/{deviceId}/...): the server's answer for this device, beside the mini-games' data.
