@@ -101,7 +101,7 @@ namespace AirlineManager.Tests
 
             game.Click("Profile/OtherProfile/MailButton");   // a message to him: the mailbox's writing page, addressed to his airline
             const string write = "AMPopupManager/Mail/WriteMailCat/";
-            game.WaitFor(write + "InputSubject  input");
+            game.WaitFor(write + "DestinataireInput  input  \"[7] Bjorn (Nordic Wings)\"");   // addressed to him
             game.Type(write + "InputSubject", "Codeshare?");
             game.Type(write + "InputMailContent", "Shall we share Oslo?");
             game.Click(write + "SendButton");

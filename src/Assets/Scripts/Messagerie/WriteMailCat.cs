@@ -63,7 +63,8 @@ public class WriteMailCat : AMPopupCat {
 			Debug.Log ("Deleting previous event");
 			EventDelegate.Remove (DestinataireInput.GetComponent<UIEventTrigger> ().onClick, StartListeningToInput);
 		}
-		StartListeningToInput ();
+		if(catParams == null || catParams["id"] == null) // a reply keeps the recipient set above
+			StartListeningToInput ();
 	}
 
 	public void ManuallyAssignSettings(int recipientID, string recipientName, string subject, int mailId) {
