@@ -97,6 +97,8 @@ namespace AirlineManager.Tests
             game.Click("Profile/Ranking/G_GameObject/2/_button");
             screen = game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
             Assert.Contains("Profile/OtherProfile/allianceName  label  \"-\"", screen);   // in no alliance
+            Assert.Contains("resumeCompagnie/companyLabel  label  \"Ada\"", screen);   // my home page keeps my CEO's name
+            Assert.Equal((3, 2), (API_AM_Info._id_alliance, API_AM_Info.NbStars));     // and my alliance and stars stay mine
             var report = game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>();
             Assert.True(report.IsEnabled);
 
@@ -115,7 +117,7 @@ namespace AirlineManager.Tests
 
             game.Click("Profile/OtherProfile/MailButton");   // a message to him: the mailbox's writing page, addressed to his airline
             const string write = "AMPopupManager/Mail/WriteMailCat/";
-            game.WaitFor(write + "InputSubject  input");
+            game.WaitFor(write + "DestinataireInput  input  \"[7] Bjorn (Nordic Wings)\"");   // addressed to him
             game.Type(write + "InputSubject", "Codeshare?");
             game.Type(write + "InputMailContent", "Shall we share Oslo?");
             game.Click(write + "SendButton");
@@ -149,6 +151,20 @@ namespace AirlineManager.Tests
             var second = game.RequestsTo("/1/airline/9/report").Single().Form;
             Assert.Equal(("1", "0"), (second["reason1"], second["reason3"]));   // its own reason, not the first report's
             Assert.True(game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>().IsEnabled);
+        }
+
+        // J24: a competitor's profile that the server refuses shows the server's reason, my home page unchanged
+        [Fact]
+        public void J24_RefusedProfile_ShowsTheServersReason()
+        {
+            using var game = TestGame.AtHome("social");
+            game.Click("ProfileButton");
+            game.Click("Profile/_rankingButton");
+            game.WaitFor("Profile/Ranking/G_GameObject/3/_name  label  \"Closed Air\"");
+            game.Click("Profile/Ranking/G_GameObject/3/_button");
+            string screen = game.WaitFor("This airline has been closed");   // the error popup
+            Assert.Contains("resumeCompagnie/companyLabel  label  \"Ada\"", screen);
+            Assert.Single(game.RequestsTo("/5/airline"));
         }
 
         [Fact]
