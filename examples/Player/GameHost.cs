@@ -86,7 +86,7 @@ namespace Player
                     if (line.StartsWith("depth ")) { Resources.RegisterDepth(line.Substring(6, eq - 6), int.Parse(line.Substring(eq + 1))); continue; }   // "depth Class=N": filled at least N levels deep
                     if (line.StartsWith("ref ")) { Resources.RegisterReference(line.Substring(4, eq - 4), line.Substring(eq + 1).Trim()); continue; }   // "ref Class.field=name": an existing object of that name
                     if (line.StartsWith("position ")) { var xy = line.Substring(eq + 1).Split(',').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray(); Resources.RegisterPosition(line.Substring(9, eq - 9), new Vector3(xy[0], xy[1], 0f)); continue; }   // "position name=x,y": where the scene places it
-                    if (line.StartsWith("click ") || line.StartsWith("change ") || line.StartsWith("submit ") || line.StartsWith("event "))   // "click Class.path=Method(arg)": what the prefab wires
+                    if (line.StartsWith("click ") || line.StartsWith("change ") || line.StartsWith("submit ") || line.StartsWith("press ") || line.StartsWith("release ") || line.StartsWith("event "))   // "click Class.path=Method(arg)": what the prefab wires
                     {
                         int space = line.IndexOf(' '), paren = line.IndexOf('(', eq), dot = line.LastIndexOf('.', eq);
                         string kind = line.Substring(0, space), method = paren < 0 ? line.Substring(eq + 1).Trim() : line.Substring(eq + 1, paren - eq - 1);
@@ -225,14 +225,61 @@ namespace Player
             foreach (var input in go.GetComponents<UIInput>()) text.Append(path).Append("  input  ").AppendLine(Quote(input.value));
             foreach (var toggle in go.GetComponents<UIToggle>()) text.Append(path).Append("  toggle  ").AppendLine(toggle.value ? "on" : "off");
             foreach (var button in go.GetComponents<UIButton>()) text.Append(path).Append("  button").AppendLine(button.isEnabled ? "" : "  (disabled)");
+            if (go.GetComponents<UIButton>().Length == 0 && go.GetComponents<UIEventTrigger>().Any(t => t.enabled && (t.onClick.Count > 0 || t.onPress.Count > 0)))   // a control with only a click or press trigger
+                text.Append(path).Append("  button").AppendLine(Clickable(go) ? "" : "  (disabled)");
             foreach (var (child, childPath) in WithPaths(Children(go).ToList(), path + "/"))
                 Describe(child, childPath, text);
         }
 
         static string Quote(string? s) => "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"") + "\"";
 
-        /// <summary>An NGUI click: OnClick sent to the object (UIButton, UIEventTrigger, UIEventListener react).</summary>
-        public void Click(string path) { UICamera.Notify(Require(path), "OnClick", null); RunCommandFrames(); }
+        /// <summary>A tap as NGUI delivers it: OnPress(true), OnPress(false), then OnClick (UIButton, UIEventTrigger, UIEventListener
+        /// react); an object whose collider is disabled is not hit and gets nothing.</summary>
+        public void Click(string path)
+        {
+            var go = Require(path);
+            if (Clickable(go))
+            {
+                Input.mousePosition = ScreenPosition(go);
+                UICamera.Notify(go, "OnPress", true);
+                UICamera.Notify(go, "OnPress", false);
+                UICamera.Notify(go, "OnClick", null);
+            }
+            RunCommandFrames();
+        }
+
+        static bool Clickable(GameObject go) => go.GetComponents<Collider>().All(c => c.enabled);
+
+        /// <summary>Where the object is on the screen, through the camera of its layer.</summary>
+        static Vector3 ScreenPosition(GameObject go)
+        {
+            Camera? camera = NGUITools.FindCameraForLayer(go.layer);
+            return camera != null ? camera.WorldToScreenPoint(go.transform.position) : go.transform.position;
+        }
+
+        /// <summary>A drag as NGUI delivers it: press on the object, the pointer moves (Input.mousePosition follows it, OnDrag gets
+        /// each move) to the target's place or by (dx, dy) pixels, then OnDragEnd and the release, both to the pressed object.</summary>
+        public void Drag(string path, string? targetPath, Vector2 offset = default)
+        {
+            var go = Require(path);
+            if (!Clickable(go)) { RunCommandFrames(); return; }
+            Vector3 from = ScreenPosition(go), to = targetPath != null ? ScreenPosition(Require(targetPath)) : from + (Vector3)offset;
+            Input.mousePosition = from;
+            UICamera.Notify(go, "OnPress", true);
+            EngineHost.Step();
+            UICamera.Notify(go, "OnDragStart", null);
+            const int moves = 10;
+            for (int i = 1; i <= moves; i++)
+            {
+                Vector3 at = Vector3.Lerp(from, to, i / (float)moves);
+                UICamera.Notify(go, "OnDrag", (Vector2)(at - Input.mousePosition));
+                Input.mousePosition = at;
+                EngineHost.Step();
+            }
+            UICamera.Notify(go, "OnDragEnd", null);
+            UICamera.Notify(go, "OnPress", false);
+            RunCommandFrames();
+        }
 
         /// <summary>Selects the input and sets its value; the game reads it when it wants (key Return submits it).</summary>
         public void Type(string path, string text)
@@ -295,6 +342,13 @@ namespace Player
                     string path = PathAndRest(out string after);
                     var rest = after.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
                     Send(path, rest.Length > 0 ? rest[0] : Arg(2), rest.Length > 1 ? rest[1] : null); break;
+                case "drag":   // drag PATH TOPATH, or drag PATH DX DY (pixels)
+                    string from = PathAndRest(out string to);
+                    var xy = to.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float dx) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float dy))
+                        Drag(from, null, new Vector2(dx, dy));
+                    else Drag(from, to.Length > 0 ? to.Trim('"') : Arg(2));
+                    break;
                 case "key": Key(Arg(1)); break;
                 case "wait": Wait(float.Parse(Arg(1), CultureInfo.InvariantCulture)); break;
                 case "quit": return false;
@@ -303,7 +357,7 @@ namespace Player
             return true;
         }
 
-        public const string Usage = "show | click PATH | type PATH TEXT | send PATH METHOD [ARG] | key NAME | wait SECONDS | quit (a PATH with spaces in quotes)";
+        public const string Usage = "show | click PATH | type PATH TEXT | drag PATH TOPATH | drag PATH DX DY | send PATH METHOD [ARG] | key NAME | wait SECONDS | quit (a PATH with spaces in quotes)";
 
         /// <summary>Ends the game (every object destroyed, scenes forgotten) and stops the server.</summary>
         public void Dispose()

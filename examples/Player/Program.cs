@@ -17,10 +17,13 @@ namespace Player
                 Console.Error.WriteLine("Player: root components not in the build, skipped: " + string.Join(", ", host.Missing));
             Console.Write(host.Show());
             string? line;
+            int opened = 0;
             while ((line = Console.ReadLine()) != null)
             {
                 try { if (!host.Execute(line)) break; }
                 catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+                lock (UnityEngine.Application.openedURLs)   // each address the game opens (a mail, a store page), as the server's requests are printed
+                    for (; opened < UnityEngine.Application.openedURLs.Count; opened++) Console.Error.WriteLine("OpenURL " + UnityEngine.Application.openedURLs[opened]);
                 Console.WriteLine("----");
                 Console.Write(host.Show());
                 if (UnityEngine.Application.quitRequested) { Console.WriteLine("the game quit"); break; }

@@ -86,6 +86,21 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J16_AFlightDraggedOntoTheWeek_IsAddedAtTheHourAndDayWhereItIsDropped()
+        {
+            using var game = TestGame.AtHome("planning");
+            OpenTheWeekOfNice(game, 2);   // Red Five, its week empty
+            Assert.DoesNotContain(Week + "PlanningFlight#1/", game.Show());
+
+            game.Drag(Week + "_lineLabelBackground", Week + "PlanningTuesday/10h");   // the line's label dropped on Tuesday 10:00
+            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_ADD_FLIGHT/Success\"");
+            var form = game.RequestsTo("/1/planning/add/105").Single().Form;
+            Assert.Equal("22", form["lineId"]);
+            Assert.Equal("122400", form["takeOffTime"]);   // 1 day and 10 hours after Monday 00:00
+            Assert.Contains(Week + "PlanningFlight#1/_nameLabel  label  \"CDG - NCE\"", game.Show());
+        }
+
+        [Fact]
         public void J16_RefusedAutoPlanning_TakesItsFlightsOffTheWeekAndDeletingAllEmptiesIt()
         {
             using var game = TestGame.AtHome("planning");

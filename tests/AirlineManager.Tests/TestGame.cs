@@ -48,6 +48,8 @@ namespace AirlineManager.Tests
         public string Show() => Host.Show();
         public void Click(string path) => Host.Click(path);
         public void Type(string path, string text) => Host.Type(path, text);
+        public void Drag(string path, string toPath) => Host.Drag(path, toPath);
+        public void Drag(string path, float dx, float dy) => Host.Drag(path, null, new UnityEngine.Vector2(dx, dy));
         public void Send(string path, string method, string? arg = null) => Host.Send(path, method, arg);
         public void Key(string name) => Host.Key(name);
         public void Wait(float seconds) => Host.Wait(seconds);

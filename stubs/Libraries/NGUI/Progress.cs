@@ -1,6 +1,6 @@
 // Stand-in for NGUI (Tasharen): UIProgressBar, UISlider and UIScrollBar keep a 0..1 value (with steps), fire onChange
 // (once when the bar starts, so a value set before Start is announced, then on each change) and size their foreground
-// sprite; a drag on the thumb or background (UIEventListener) moves the value.
+// sprite; a drag on the thumb or background (UIEventListener; the slider's own object without one) moves the value.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -104,7 +104,7 @@ public class UIProgressBar : MonoBehaviour
 
     protected void OnDragBy(Vector2 delta)
     {
-        UIWidget w = mBG != null ? mBG : mFG;
+        UIWidget w = mBG != null ? mBG : mFG != null ? mFG : GetComponent<UIWidget>();   // the slider's own widget, where its collider is
         if (w == null) return;
         float d = isHorizontal ? delta.x / Mathf.Max(1, w.width) : delta.y / Mathf.Max(1, w.height);
         value = mValue + (isInverted ? -d : d);
@@ -128,10 +128,11 @@ public class UISlider : UIProgressBar
         base.Start();
     }
 
-    /// <summary>Hooks the thumb and the background drags again, after the listeners were removed (game's NGUI edit).</summary>
+    /// <summary>Hooks the thumb and the background drags again, after the listeners were removed (game's NGUI edit);
+    /// without a background the slider's own object takes the drags.</summary>
     public void ResetDragEvent()
     {
-        foreach (Component c in new Component[] { mBG, thumb })
+        foreach (Component c in new Component[] { mBG != null ? mBG : (Component)this, thumb })
         {
             if (c == null) continue;
             UIEventListener l = UIEventListener.Get(c.gameObject);
