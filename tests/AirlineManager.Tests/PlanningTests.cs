@@ -52,7 +52,7 @@ namespace AirlineManager.Tests
             screen = game.WaitFor(week + "_lineAndHubLabel  label  \"CDG - NCE\"");
             Assert.Contains(week + "_aircraftSeatsLabel  label  \"74 (70, 4, 0)\"", screen);
             Assert.Contains(week + "PlanningFlight#1/_nameLabel  label  \"CDG - LYS\"", screen);   // the flight already planned
-            game.Click("Footer/buttonsParent/button/button");   // the footer's auto planning button
+            game.Click("Footer/buttonsParent/button");   // the footer's auto planning button
             game.Click("AMPopupManager/Planning Weekly Flights/_autoPlanningPopup/_validateButton");
 
             // 300 economy seats a day are two round trips of 70 seats; Saturday's 100 are not enough: the popup says so
@@ -63,7 +63,7 @@ namespace AirlineManager.Tests
             Assert.Equal("523800", form["takeOffTime[]"]);   // the last one: Sunday 01:30
 
             // then the week is copied to the hub's other aircraft: it is ticked, the warning names it, confirming sends it
-            game.Click("Footer/buttonsParent/button#1/button");   // the footer's copy button
+            game.Click("Footer/buttonsParent/button#1");   // the footer's copy button
             const string copy = "AMPopupManager/Planning Copy/";
             screen = game.WaitFor(copy + "G_GameObject/0/_nameLabel  label  \"Green Three\"");   // not the aircraft copied from
             Assert.Contains(copy + "_hubLabel  label  \"CDG\"", screen);
@@ -77,9 +77,9 @@ namespace AirlineManager.Tests
 
             // the copy's success popup leads back to the week, whose footer deletes it
             game.Click(copy + "_copySuccessfulPopup/CloseWidget");
-            game.WaitFor("Footer/buttonsParent/button#2/button");
+            game.WaitFor("Footer/buttonsParent/button#2  button");
             Assert.DoesNotContain(copy, game.Show());
-            game.Click("Footer/buttonsParent/button#2/button");
+            game.Click("Footer/buttonsParent/button#2");
             game.Click("AMPopupManager/Planning Weekly Flights/_deletePlanningPopup/Action1Button");
             game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_DELETE_PLANNING/Success\"");
             Assert.Single(game.RequestsTo("/1/planning/delete/101"));
@@ -105,7 +105,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("planning");
             OpenTheWeekOfNice(game, 1);   // Green Three, whose new flights the server refuses
-            game.Click("Footer/buttonsParent/button/button");   // auto planning
+            game.Click("Footer/buttonsParent/button");   // auto planning
             game.Click("AMPopupManager/Planning Weekly Flights/_autoPlanningPopup/_validateButton");
 
             game.WaitFor("InGameNotifHandler/FailObject  label  \"InGameNotification/PLANNING_AUTOPLANNING/Failed\"");
@@ -115,14 +115,14 @@ namespace AirlineManager.Tests
             Assert.Contains(Week + "PlanningFlight#1/_nameLabel  label  \"CDG - LYS\"", screen);   // the week's own flight stays
             Assert.Equal("22", game.RequestsTo("/1/planning/add/103").Single().Form["lineId"]);
 
-            game.Click("Footer/buttonsParent/button#2/button");   // delete the week, once confirmed
+            game.Click("Footer/buttonsParent/button#2");   // delete the week, once confirmed
             game.Click("AMPopupManager/Planning Weekly Flights/_deletePlanningPopup/Action1Button");
             game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_DELETE_PLANNING/Success\"");
             Assert.Single(game.RequestsTo("/1/planning/delete/103"));
             game.Wait(0.2f);
             Assert.DoesNotContain(Week + "PlanningFlight#1/", game.Show());
 
-            game.Click("Footer/buttonsParent/button#3/button");   // the footer's finish button: back home, the next flight told
+            game.Click("Footer/buttonsParent/button#3");   // the footer's finish button: back home, the next flight told
             string home = game.WaitFor("_nextFlightFactory/_popupPrefab(Clone)/ContentUILabel  label  \"Popup/NextFlight/NoFlight\"");
             Assert.DoesNotContain("AMPopupManager/Planning Weekly Flights/", home);
         }

@@ -152,15 +152,17 @@ namespace AirlineManager.Tests
             ClickOnceEnabled(game, explanation + "/_nextButton03/_collider");
             WaitForStep(game, "Tuto Planning");
             game.WaitFor("Tuto Planning/_planningWeeklyFlights/_lineAndHubLabel  label  \"NCE/ORY\"");
-            game.Click("Footer/buttonsParent/button/button");                           // the footer's auto planning button
-            game.Click("AMPopupManager/Tuto Planning/_autoPlanningPopup/_validateButton");
-            Assert.True(game.Host.Until(() => game.RequestsTo("/1/planning/add/901").Length == 1, 10f), "no planning sent");
+            // The step goes on only once a flight is dragged onto the week by hand: the footer stays off until then.
+            string week = PathTo(Popup("Tuto Planning")!) + "/_planningWeeklyFlights/";
+            Assert.Contains("Footer/buttonsParent/button#2  button  (disabled)", game.Show());
+            game.Click("Footer/buttonsParent/button#2");                                 // the finish button, off: nothing
+            Assert.DoesNotContain("Popup/Tuto/Planning/FillPlanningExplanation", game.Show());
+            game.Drag(week + "_lineLabelBackground", week + "PlanningTuesday/10h");     // the line's label dropped on Tuesday 10:00
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/planning/add/901").Length == 1, 10f), "no flight sent");
             Assert.Equal("302", game.RequestsTo("/1/planning/add/901").Single().Form["lineId"]);
-            // The step goes on when a flight is added by hand, a drag on the week that the Player cannot do: the weekly flights'
-            // event that the drop raises is raised here (the prefab wires it to the step).
-            game.Host.Find(PathTo(Popup("Tuto Planning")!) + "/_planningWeeklyFlights")!.GetComponent<PlanningWeeklyFlights>().OnFlightAddedEvent.Invoke();
+            Assert.Equal("122400", game.RequestsTo("/1/planning/add/901").Single().Form["takeOffTime"]);
             game.WaitFor("SophiaHelp/Top/label  label  \"Popup/Tuto/Planning/FillPlanningExplanation\"");
-            game.Click("Footer/buttonsParent/button#2/button");                         // the footer's finish button: the next flight told
+            game.Click("Footer/buttonsParent/button#2");                         // the footer's finish button: the next flight told
             game.WaitFor("_nextFlightFactory/_popupPrefab(Clone)/ContentUILabel  label  \"Popup/NextFlight/Content\"");
             game.Click("HomePopupManager/_nextFlightFactory/_popupPrefab(Clone)/CloseWidget");   // its close button
 
