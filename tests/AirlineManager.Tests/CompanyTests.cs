@@ -78,13 +78,15 @@ namespace AirlineManager.Tests
             game.Click(Administration + "RechercheButton");
             game.WaitFor("3,000 :rdollars:");
 
-            // The player drags the budget slider to half of the 100,000 maximum.
+            // The budget unchanged (20,000), its confirm is off; the player drags the slider by 10 % of the 100,000 maximum and presses + (20,000).
             const string home = "AMPopupManager/Research Center/ResearchCenterHomeCat/";
-            game.Host.Find(home + "_budgetSlider")!.GetComponent<UISlider>().value = 0.5f;
+            game.Click(home + "_confirmBudgetButtonToggler/_collider");
+            game.Drag(home + "_budgetSlider", 10, 0);
+            game.Click(home + "_plusBudgetButton/_buttonToggler/_collider");
             string screen = game.WaitFor(home + "_dailyBudgetLabel  label  \"50,000 :dollars:\"");
             Assert.Contains(home + "_dailyConversionLabel  label  \"75,000 :rdollars:\"", screen);
 
-            game.Click(home + "_confirmBudgetButton");
+            game.Click(home + "_confirmBudgetButtonToggler/_collider");
             game.Host.Until(() => game.RequestsTo("/1/airline/researchbudget").Length > 0, 10f);
             Assert.Equal("50000", game.RequestsTo("/1/airline/researchbudget").Single().Form["amount"]);
         }
@@ -102,14 +104,14 @@ namespace AirlineManager.Tests
             Assert.Contains(lab + "_minConvert  label  \"1,000 :rdollars:\"", screen);
             Assert.Single(game.RequestsTo("/1/research/mafia"));
 
-            game.Host.Find(lab + "_slider")!.GetComponent<UISlider>().value = 1f;   // all 10,000 R$; the airline has 3,000
+            game.Drag(lab + "_slider", 100, 0);   // all 10,000 R$; the airline has 3,000
             game.WaitFor(lab + "_currentConvertRD  label  \"10,000 :rdollars:\"");
             game.Click(lab + "ConvertButton");
             game.WaitFor("MissingResources/RDollars/Description");
             Assert.DoesNotContain(game.RequestsTo("/1/research/mafia"), r => r.Method == "POST");
 
             // 2,800 R$ rounds to the 500 R$ step: 3,000, all the airline has; converted without travel cards.
-            game.Host.Find(lab + "_slider")!.GetComponent<UISlider>().value = 0.2f;
+            game.Drag(lab + "_slider", -80, 0);
             game.WaitFor(lab + "_currentConvertRD  label  \"3,000 :rdollars:\"");
             game.Click(lab + "ConvertButton");
             game.WaitFor(lab + "_popup/_currentConvertTC  label  \"1 :tc:\"");
@@ -157,7 +159,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(detail + "_titleLabel  label  \"Hot meal\"");
             Assert.Contains(detail + "_confirmButtonLabel  label  \"Popup/ServicesPopup/Details/Confirm\"", screen);
 
-            game.Click(detail + "_confirmButton");
+            game.Click(detail + "_confirmButtonToggler/_collider");
             game.WaitFor(detail + "_confirmationPopup/ContentUILabel  label  \"Popup/ServicesPopup/Details/AreYouSureToActivate\"");
             game.Click(detail + "_confirmationPopup/Action1Button");
             Assert.Equal("1002", Posted(game, "/1/services/bonus").Form["serviceBonusId"]);
@@ -172,11 +174,13 @@ namespace AirlineManager.Tests
             game.Click(entertainment + "Bonus1/_button");   // the service was changed lately: 1h30 left before another change
             game.WaitFor(entertainment + "Bonus1/_activationPopup/_titleLabel  label  \"Magazines\"");
             Assert.Contains(entertainment + "Bonus1/_activationPopup/_confirmButtonLabel  label  \"01:30:00\"", game.Show());
+            game.Click(entertainment + "Bonus1/_activationPopup/_confirmButtonToggler/_collider");   // off during the cool-down: nothing
+            Assert.DoesNotContain("Popup/ServicesPopup/Details/AreYouSureToActivate", game.Show());
 
             game.Click(Meals + "Bonus3/_button");   // the gourmet meal is not researched yet: the R&D button instead of confirm
             string screen = game.WaitFor(Meals + "Bonus3/_activationPopup/_titleLabel  label  \"Gourmet meal\"");
             Assert.Contains(Meals + "Bonus3/_activationPopup/_rdButton  button", screen);
-            Assert.DoesNotContain(Meals + "Bonus3/_activationPopup/_confirmButton  button", screen);
+            Assert.DoesNotContain(Meals + "Bonus3/_activationPopup/_confirmButtonToggler/_collider  button", screen);
             Assert.Empty(game.RequestsTo("/1/services/bonus"));
         }
 
@@ -207,11 +211,17 @@ namespace AirlineManager.Tests
 
             // The player drags the slider to a fifth of the 250 agency workers.
             const string hiring = "AMPopupManager/Staff Hiring";
-            game.Host.Find(hiring + "/_slider")!.GetComponent<UISlider>().value = 0.2f;
+            game.Click(hiring + "/_hiringButtonToggler/_collider");   // nobody chosen yet: the hiring button is off
+            Assert.DoesNotContain(hiring + "/_confirmationPopup/ContentUILabel", game.Show());
+            game.Drag(hiring + "/_slider", 20, 0);
+            game.WaitFor(hiring + "/_hiredStaffNumberLabel  label  \"50\"");
+            game.Click(hiring + "/_plusButton/_buttonToggler/_collider");    // one more, then one less
+            game.WaitFor(hiring + "/_hiredStaffNumberLabel  label  \"51\"");
+            game.Click(hiring + "/_minusButton/_buttonToggler/_collider");
             string screen = game.WaitFor(hiring + "/_hiredStaffNumberLabel  label  \"50\"");
             Assert.Contains(hiring + "/_hiringCostLabel  label  \"25,000 :dollars:\"", screen);   // 50 x the recruits' 500 training cost
 
-            game.Click(hiring + "/_hiringButton");
+            game.Click(hiring + "/_hiringButtonToggler/_collider");
             game.WaitFor(hiring + "/_confirmationPopup/ContentUILabel  label  \"Popup/StaffHiringPopup/ConfirmationPopup/Description\"");
             game.Click(hiring + "/_confirmationPopup/Action1Button");
             Assert.Equal("50", Posted(game, "/1/staff/iata/hire").Form["totalWorkersToHire"]);
@@ -243,7 +253,7 @@ namespace AirlineManager.Tests
             const string element = Training + "StaffTrainingRetirementDistributionListElement/";
             Assert.Contains(element + "_courseLabel  label  \"Pilot 3\"", game.Show());
 
-            game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.5f;
+            game.Drag(element + "_slider", 50, 0);
             string screen = game.WaitFor(element + "_workersLabel  label  \"100 / 200\"");
             Assert.Contains(Training + "_costAmountLabel  label  \"800,000 :dollars:\"", screen);   // 100 x the 8,000 course
 
@@ -261,10 +271,10 @@ namespace AirlineManager.Tests
             const string element = Training + "StaffTrainingRetirementDistributionListElement/";
 
             // 600 beginners + 200 professionals need 800 / 25 = 32 managers; 30 are there: 2 more are fine, 3 are one too many.
-            game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.01f;
+            game.Drag(element + "_slider", 1, 0);
             game.WaitFor(element + "_workersLabel  label  \"2 / 200\"");
             Assert.DoesNotContain("TrainingTooManyManagers", game.Show());
-            game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.015f;
+            game.Drag(element + "_slider", 0.5f, 0);
             game.WaitFor(element + "_workersLabel  label  \"3 / 200\"");
             Assert.Contains(Training + "_warningLabel  label  \"Popup/StaffTrainingRetirementDistributionPopup/TrainingTooManyManagers\"", game.Show());
         }
@@ -276,7 +286,7 @@ namespace AirlineManager.Tests
             const string element = Training + "StaffTrainingRetirementDistributionListElement/";
             Assert.Contains(Training + "_trainButtonLabel  label  \"BaseTranslation/Retire\"", game.Show());
 
-            game.Host.Find(element + "_slider")!.GetComponent<UISlider>().value = 0.5f;
+            game.Drag(element + "_slider", 50, 0);
             game.WaitFor(element + "_workersLabel  label  \"15 / 30\"");
             game.Click(Training + "_trainButtonToggler/_collider");
             game.Click(Training + "_retirementConfirmationPopup/Action2Button");

@@ -102,12 +102,19 @@ public class UIProgressBar : MonoBehaviour
         thumb.localPosition = p != null ? p.InverseTransformPoint(worldPos) : worldPos;
     }
 
+    float mPressValue;
+    Vector2 mDragged;
+
+    /// <summary>The pointer pressed on the bar: a drag moves the value from here by the pointer's way over the bar's size.</summary>
+    protected void OnPressAt() { mPressValue = mValue; mDragged = Vector2.zero; }
+
     protected void OnDragBy(Vector2 delta)
     {
         UIWidget w = mBG != null ? mBG : mFG != null ? mFG : GetComponent<UIWidget>();   // the slider's own widget, where its collider is
         if (w == null) return;
-        float d = isHorizontal ? delta.x / Mathf.Max(1, w.width) : delta.y / Mathf.Max(1, w.height);
-        value = mValue + (isInverted ? -d : d);
+        mDragged += delta;
+        float d = isHorizontal ? mDragged.x / Mathf.Max(1, w.width) : mDragged.y / Mathf.Max(1, w.height);
+        value = mPressValue + (isInverted ? -d : d);
     }
 
     protected void DragEnded()
@@ -137,7 +144,7 @@ public class UISlider : UIProgressBar
             if (c == null) continue;
             UIEventListener l = UIEventListener.Get(c.gameObject);
             l.onDrag = (go, delta) => OnDragBy(delta);
-            l.onPress = (go, pressed) => { if (!pressed) DragEnded(); };
+            l.onPress = (go, pressed) => { if (pressed) OnPressAt(); else DragEnded(); };
         }
     }
 }
