@@ -54,11 +54,13 @@ namespace AirlineManager.Tests
             Assert.Contains(auto + "MediumHaul/_thumb  label  \"55%\"", screen);
             Assert.Contains(auto + "LongHaul/_thumb  label  \"20%\"", screen);   // 10 % asked: raised to the 20 % minimum
             game.Click(auto + "MediumHaul/_checkButton");                           // medium haul switched on
+            game.Drag(auto + "ShortHaul/_slider", 20, 0);                           // the short haul's threshold dragged 20 % up
+            game.WaitFor(auto + "ShortHaul/_thumb  label  \"60%\"");
             game.Click(auto + "ValidateButton");
 
             game.WaitFor("MicroPopup/RewardPopup/MaintenanceAuto/Title");
             var form = game.RequestsTo("/1/maintenance/auto").Single(r => r.Method == "POST").Form;
-            Assert.Equal(("40", "1"), (form["checkA"], form["checkAEnabled"]));
+            Assert.Equal(("60", "1"), (form["checkA"], form["checkAEnabled"]));
             Assert.Equal(("55", "1"), (form["checkC"], form["checkCEnabled"]));
             Assert.Equal(("20", "1"), (form["checkD"], form["checkDEnabled"]));
         }
@@ -304,13 +306,14 @@ namespace AirlineManager.Tests
 
             const string lease = "AMPopupManager/Aircraft Lease Reconfiguration/";
             game.WaitFor(lease + "_configDisplay/_ecoLabel");
+            game.Click(lease + "_leasePeriodManager/_plusButton/_buttonToggler/_collider");   // the slider's second step
             game.Click(lease + "ValidateButton");
             game.WaitFor(lease + "_confirmationPopup/ContentUILabel  label  \"Popup/PopupReconfigAvion/ConfirmPanel/Rental\"");
             game.Click(lease + "_confirmationPopup/Action1Button");
 
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/aircraft/102").Length == 2   // back to the details, asked again
                 && !game.Show().Contains("Aircraft Lease Reconfiguration/"), 10f));
-            Assert.Equal("14", game.RequestsTo("/1/aircraft/102/extendRent").Single().Form["days"]);   // the slider's first step: the shortest the server allows
+            Assert.Equal("28", game.RequestsTo("/1/aircraft/102/extendRent").Single().Form["days"]);   // the slider's second step
         }
 
         [Fact]
@@ -406,10 +409,15 @@ namespace AirlineManager.Tests
             const string list = "AMPopupManager/Aircraft Purchase Model Choice/Rental/G_GameObject/";
             string screen = game.WaitFor(list + "0/PriceLabel  label  \"620,000:dollars:\"");   // deposit + first week
             Assert.Contains(list + "1/UnavailableLabel  label  \"Popup/PopupAircraftPurchaseModelChoice/UnavailableForRent\"", screen);
+            Assert.Contains(list + "1/PurchaseButton  button  (disabled)", screen);
+            game.Click(list + "1/PurchaseButton");   // unavailable for rent: its button is off
+            Assert.DoesNotContain("AMPopupManager/Aircraft Lease Configuration/", game.Show());
             game.Click(list + "0/PurchaseButton");   // the row's lease button
 
             const string lease = "AMPopupManager/Aircraft Lease Configuration/";
             game.WaitFor(lease + "_detailDisplay/_hubList/label  label  \"LYS - Lyon Saint-Exupery\"");   // the latest hub bought
+            game.Click(lease + "_leasePeriodManager/_minusButton/_buttonToggler/_collider");   // a week less than the longest
+            game.WaitFor(lease + "_leasePeriodManager/_leaseTimeLabel  label  \"11 Popup/PopupAircraftPurchaseConfiguration/Week\"");
             game.Type(lease + "_detailDisplay/_nameInput", "Sky Three");
             game.Click(lease + "LeaseButton");
             game.Click(lease + "_confirmationPopup/Action1Button");
@@ -418,7 +426,7 @@ namespace AirlineManager.Tests
             var form = game.RequestsTo("/1/aircraft/rent").Single().Form;
             Assert.Equal("55", form["aircraftRetailerOfferId"]);
             Assert.Equal("Sky Three", form["name"]);
-            Assert.Equal("12", form["weeks"]);   // the longest lease the offer allows
+            Assert.Equal("11", form["weeks"]);
             Assert.Equal("12", form["hubId"]);
         }
 
