@@ -211,8 +211,9 @@ namespace AirlineManager.Tests
 
             // The player drags the slider to a fifth of the 250 agency workers.
             const string hiring = "AMPopupManager/Staff Hiring";
+            Assert.Contains(hiring + "/_hiringButtonToggler/_collider  button  (disabled)", game.Show());
             game.Click(hiring + "/_hiringButtonToggler/_collider");   // nobody chosen yet: the hiring button is off
-            Assert.DoesNotContain(hiring + "/_confirmationPopup/ContentUILabel", game.Show());
+            Assert.DoesNotContain("Popup/StaffHiringPopup/ConfirmationPopup/Description", game.Show());
             game.Drag(hiring + "/_slider", 20, 0);
             game.WaitFor(hiring + "/_hiredStaffNumberLabel  label  \"50\"");
             game.Click(hiring + "/_plusButton/_buttonToggler/_collider");    // one more, then one less

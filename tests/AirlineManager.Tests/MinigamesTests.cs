@@ -104,6 +104,7 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => GameCreator.isAvailable, 10f));          // asked once the home page is up
             Assert.Single(game.RequestsTo("/1/minigame/available"));
             OpenShopGifts(game);
+            Assert.Contains(LuggageButton + "  button", game.Show());                // a click trigger only: shown as a button
 
             game.Click(LuggageButton);                                               // the luggage game's button: fade, then the "Valises" scene
             game.WaitFor("LuggagesGenerator/bigLuggageHandler/tableauAffichageLabel  label  \"\"");
