@@ -92,6 +92,9 @@ namespace AirlineManager.Tests
             OpenTheWeekOfNice(game, 2);   // Red Five, its week empty
             Assert.DoesNotContain(Week + "PlanningFlight#1/", game.Show());
 
+            game.Drag(Week + "_lineLabelBackground", Week + "_deleteFlightPanel/_deletionArea");   // dropped on the deletion area: no flight
+            Assert.Empty(game.RequestsTo("/1/planning/add/105"));
+            Assert.DoesNotContain(Week + "PlanningFlight#1/", game.Show());
             game.Drag(Week + "_lineLabelBackground", Week + "PlanningTuesday/10h");   // the line's label dropped on Tuesday 10:00
             game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_ADD_FLIGHT/Success\"");
             var form = game.RequestsTo("/1/planning/add/105").Single().Form;
