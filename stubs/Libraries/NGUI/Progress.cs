@@ -1,6 +1,6 @@
 // Stand-in for NGUI (Tasharen): UIProgressBar, UISlider and UIScrollBar keep a 0..1 value (with steps), fire onChange
 // (once when the bar starts, so a value set before Start is announced, then on each change) and size their foreground
-// sprite; a drag on the thumb or background (UIEventListener) moves the value.
+// sprite; a drag on the thumb or background (UIEventListener; the slider's own object without one) moves the value.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -102,12 +102,19 @@ public class UIProgressBar : MonoBehaviour
         thumb.localPosition = p != null ? p.InverseTransformPoint(worldPos) : worldPos;
     }
 
+    float mPressValue;
+    Vector2 mDragged;
+
+    /// <summary>The pointer pressed on the bar: a drag moves the value from here by the pointer's way over the bar's size.</summary>
+    protected void OnPressAt() { mPressValue = mValue; mDragged = Vector2.zero; }
+
     protected void OnDragBy(Vector2 delta)
     {
-        UIWidget w = mBG != null ? mBG : mFG;
+        UIWidget w = mBG != null ? mBG : mFG != null ? mFG : GetComponent<UIWidget>();   // the slider's own widget, where its collider is
         if (w == null) return;
-        float d = isHorizontal ? delta.x / Mathf.Max(1, w.width) : delta.y / Mathf.Max(1, w.height);
-        value = mValue + (isInverted ? -d : d);
+        mDragged += delta;
+        float d = isHorizontal ? mDragged.x / Mathf.Max(1, w.width) : mDragged.y / Mathf.Max(1, w.height);
+        value = mPressValue + (isInverted ? -d : d);
     }
 
     protected void DragEnded()
@@ -128,15 +135,16 @@ public class UISlider : UIProgressBar
         base.Start();
     }
 
-    /// <summary>Hooks the thumb and the background drags again, after the listeners were removed (game's NGUI edit).</summary>
+    /// <summary>Hooks the thumb and the background drags again, after the listeners were removed (game's NGUI edit);
+    /// without a background the slider's own object takes the drags.</summary>
     public void ResetDragEvent()
     {
-        foreach (Component c in new Component[] { mBG, thumb })
+        foreach (Component c in new Component[] { mBG != null ? mBG : (Component)this, thumb })
         {
             if (c == null) continue;
             UIEventListener l = UIEventListener.Get(c.gameObject);
             l.onDrag = (go, delta) => OnDragBy(delta);
-            l.onPress = (go, pressed) => { if (!pressed) DragEnded(); };
+            l.onPress = (go, pressed) => { if (pressed) OnPressAt(); else DragEnded(); };
         }
     }
 }
