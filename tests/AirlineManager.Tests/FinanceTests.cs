@@ -173,7 +173,7 @@ namespace AirlineManager.Tests
             Assert.Contains(book + "_middleGrid/_middleElementPrefab#1/Day3  label  \"-90,000 :dollars:\"", screen);     // salaries
             Assert.Contains(book + "Dates/Date1/Date  label  \"12/08/2026\"", screen);
             Assert.Contains(book + "Dates/Date3/Date  label  \"12/10/2026\"", screen);
-            Assert.Contains(book + "_balance/Day2  label  \"12,340,000 :dollars:\"", screen);   // today's cash less today's result
+            Assert.Contains(book + "_balance/Day2  label  \"17,340,000 :dollars:\"", screen);   // today's cash (the home page's resources) less today's result
             Assert.Equal("daily", game.RequestsTo("/1/finance/accounting/history").Single().Query["period"]);
 
             game.Click(book + "_prevButtonObject");

@@ -47,6 +47,8 @@ namespace AirlineManager.Tests
                 game.LogIn();
                 game.WaitFor(TestGame.HomePage + "NewsUpdater/dayNotif/popupText  label  \"Try your luck at the luggage belt\"");
                 Assert.StartsWith("/1/news/", game.Requests.Single(r => r.Path.Contains("/news/")).Path);
+                Assert.NotEmpty(game.RequestsTo("/1/airline/ressources"));   // the home page's resources and notifications too, and nothing for airline 0
+                Assert.DoesNotContain(game.Requests, r => r.Path.StartsWith("/0/"));
 
                 Assert.True(game.Host.Until(() => game.RequestsTo("/1/minigame/available").Length > 0, 10f));   // the home map asks whether the mini-game is open today
                 game.Wait(1f);
@@ -70,7 +72,7 @@ namespace AirlineManager.Tests
 
             game.Type("AMPopupManager/Mail/WriteMailCat/InputMailContent", "Shall we share CDG?");
             game.Click("AMPopupManager/Mail/WriteMailCat/SendButton");   // no subject: refused on the spot, by the mailbox's notice
-            game.WaitFor("MessagerieNotificationHandler/FailObject  label  \"Popup/PopupIncomeMessages/PanelWriteMessage/Message2\"");
+            game.WaitFor("MessagerieNotificationHandler/tween/FailObject  label  \"Popup/PopupIncomeMessages/PanelWriteMessage/Message2\"");
             game.Wait(1f);
             Assert.Empty(game.RequestsTo("/1/message/send"));
         }
@@ -91,13 +93,14 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.Start("wordoftheday");
             game.LogIn();
-            game.WaitFor("WordOfTheDayReconnectionPopup/_wordOfTheDayGrid/_textualWordOfTheDayObject/_labelContent  label  \"Spin the travel-cards wheel today\"");
-            game.WaitFor("WordOfTheDayReconnectionPopup/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GoThere\"");
+            game.WaitFor("WordOfTheDayReconnectionPopup/RootObject/_wordOfTheDayGrid/_textualWordOfTheDayObject/_labelContent  label  \"Spin the travel-cards wheel today\"");
+            game.WaitFor("WordOfTheDayReconnectionPopup/RootObject/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GoThere\"");
             Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
 
-            game.Click("WordOfTheDayReconnectionPopup/_mainButton");   // its link "minigame": the travel-cards wheel
+            game.Click("WordOfTheDayReconnectionPopup/RootObject/_mainButton");   // its link "minigame": the travel-cards wheel
             game.WaitFor("AMPopupManager/TC Wheel/");
             Assert.True(game.Host.Until(() => !WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day is still open");
+            Assert.Empty(game.Show().Split('\n').Where(l => l.StartsWith("WordOfTheDayReconnectionPopup/")));   // its texts and buttons close with it
             Assert.Equal("12", game.RequestsTo("/1/alert/seen").Single().Form["ids"]);
         }
     }

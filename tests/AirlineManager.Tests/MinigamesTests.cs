@@ -70,6 +70,20 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J35_Bob_AdButton_ShowsTheNoAdMessageAndTheBackKeyStillWorks()
+        {
+            using var game = TestGame.AtHome("minigames-nofreebob");   // the free game played: the ad's button
+            game.ClickMenu("Jeux", "JeuMaintenanceButton");
+            game.WaitFor("Bob Intro/_playButtonSwitcher/AdGame/gameObject  button");
+            game.Click("AMPopupManager/Bob Intro/_playButtonSwitcher/AdGame/gameObject");   // "watch an ad": the ad SDK has none
+            game.WaitFor("_errorPopupFactory/_popupPrefab(Clone)/ContentUILabel  label  \"MenuRoot/ErrorPopup/AdError\"");   // the game's "no ad" message
+            game.Click("HomePopupManager/_errorPopupFactory/_popupPrefab(Clone)/errorButton");
+            game.Wait(1f);
+            game.Key("Escape");                                                                // the back key still works: the intro closes
+            Assert.True(game.Host.Until(() => !game.Show().Contains("AMPopupManager/Bob Intro/"), 5f), "the back key did nothing");
+        }
+
+        [Fact]
         public void J37_TCWheel_ShowsTheServersWheelAndSpinsIt()
         {
             using var game = TestGame.AtHome("minigames");

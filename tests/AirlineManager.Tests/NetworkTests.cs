@@ -101,7 +101,7 @@ namespace AirlineManager.Tests
             var sale = game.RequestsTo("/1/hub/sell").Single();
             Assert.Equal("12", sale.Form["hubId"]);
             Assert.Equal("11", sale.Form["assignAircraftToHubId"]);
-            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/SELLHUB/Success\"");   // the sale's banner
+            game.WaitFor("InGameNotifHandler/tween/SuccessObject  label  \"InGameNotification/SELLHUB/Success\"");   // the sale's banner
         }
 
         const string Subsidiary = "AMPopupManager/Subsidiary Details";
@@ -205,6 +205,12 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(row + "IataCityLabel  label  \"LYS - Lyon\"");
             Assert.Contains(row + "BusDemandLabel  label  \"-30\"", screen);
             Assert.Equal("11", game.RequestsTo("/1/bfa/lines").Single().Query["hubId"]);
+            game.Key("Escape");
+            game.Key("Escape");                                                      // back to the hub list, then home
+            game.ClickMenu("Reseau", "GestionReseauButton");                          // the hub list again, after a route list was seen: its hubs
+            game.WaitFor("Network Hub List/G_GameObject/1/IataCityLabel  label  \"LYS - Lyon\"");
+            game.Click("AMPopupManager/Network Hub List/G_GameObject/0/uiButton");
+            game.WaitFor(row + "IataCityLabel  label  \"LYS - Lyon\"");
 
             game.Click(row + "uiButton");
             const string details = "AMPopupManager/Line Details/";
@@ -229,13 +235,15 @@ namespace AirlineManager.Tests
             screen = game.WaitFor(week + "_grid/_aircraftPrefab/_aircraftNameLabel  label  \"ATR 72-600\\nBlue One\"");
             Assert.Contains(week + "Tuesday/_collider  button  (disabled)", screen);
             game.Click(week + "Monday/_collider");
-            game.WaitFor("Line Typical Day/G_GameObject/2026-12-14 08:15:00.000000/_ecoRemaining  label  \"260\"");   // 400 asked, 2 x 70 carried
+            screen = game.WaitFor("Line Typical Day/G_GameObject/2026-12-14 08:15:00.000000/_ecoRemaining  label  \"260\"");   // 400 asked, 2 x 70 carried
+            Assert.Contains("Line Typical Day/ecoPaxLabel  label  \"260\"", screen);   // the day's totals: what remains of the demand at its end
+            Assert.Contains("Line Typical Day/busPaxLabel  label  \"52\"", screen);
             game.Key("Escape");
             game.Key("Escape");
 
             game.Click(details + "SellButton");
             game.Click(game.PathOf("_confirmationFactory/_popupPrefab(Clone)/Action1Button"));
-            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/SELLROUTE/Success\"");
+            game.WaitFor("InGameNotifHandler/tween/SuccessObject  label  \"InGameNotification/SELLROUTE/Success\"");
             Assert.Equal("301", game.RequestsTo("/1/line/close").Single().Form["lineId"]);
         }
 

@@ -81,7 +81,7 @@ namespace AirlineManager.Tests
             Assert.DoesNotContain(copy, game.Show());
             game.Click("Footer/buttonsParent/button#2/button");
             game.Click("AMPopupManager/Planning Weekly Flights/_deletePlanningPopup/Action1Button");
-            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_DELETE_PLANNING/Success\"");
+            game.WaitFor("InGameNotifHandler/tween/SuccessObject  label  \"InGameNotification/PLANNING_DELETE_PLANNING/Success\"");
             Assert.Single(game.RequestsTo("/1/planning/delete/101"));
         }
 
@@ -93,7 +93,7 @@ namespace AirlineManager.Tests
             game.Click("Footer/buttonsParent/button/button");   // auto planning
             game.Click("AMPopupManager/Planning Weekly Flights/_autoPlanningPopup/_validateButton");
 
-            game.WaitFor("InGameNotifHandler/FailObject  label  \"InGameNotification/PLANNING_AUTOPLANNING/Failed\"");
+            game.WaitFor("InGameNotifHandler/tween/FailObject  label  \"InGameNotification/PLANNING_AUTOPLANNING/Failed\"");
             game.Wait(0.5f);   // the flights go a few a frame
             string[] screen = game.Show().Split('\n');
             Assert.DoesNotContain(screen, l => l.StartsWith(Week) && l.Contains("_nameLabel  label  \"CDG - NCE\""));
@@ -102,7 +102,7 @@ namespace AirlineManager.Tests
 
             game.Click("Footer/buttonsParent/button#2/button");   // delete the week, once confirmed
             game.Click("AMPopupManager/Planning Weekly Flights/_deletePlanningPopup/Action1Button");
-            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_DELETE_PLANNING/Success\"");
+            game.WaitFor("InGameNotifHandler/tween/SuccessObject  label  \"InGameNotification/PLANNING_DELETE_PLANNING/Success\"");
             Assert.Single(game.RequestsTo("/1/planning/delete/103"));
             game.Wait(0.2f);
             Assert.DoesNotContain(Week + "PlanningFlight#1/", game.Show());

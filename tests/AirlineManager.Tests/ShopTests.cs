@@ -74,6 +74,9 @@ namespace AirlineManager.Tests
             var payment = game.RequestsTo("/1/subscription/validate").Single();
             Assert.Equal("5", payment.Form["id"]);
             Assert.Equal("120", payment.Form["amount"]);
+            game.WaitFor("RewardPopupManager/smallRewardPopup/ContentUILabel  label  \"Popup/PopupShop/AmPlus/Subscribed\"");   // the subscription's reward
+            game.Click("RewardPopupManager/smallRewardPopup/button");
+            Assert.True(game.Host.Until(() => !game.Show().Contains("RewardPopupManager/smallRewardPopup/"), 5f), "the reward popup stays open");
         }
 
         // J29 J31: the shop's left menu from the home page's shop button: each page shows alone, the cards wallet its packs,
@@ -122,6 +125,8 @@ namespace AirlineManager.Tests
             var purchase = game.RequestsTo("/1/shop/offer/purchase").Single();
             Assert.Equal("12", purchase.Form["offerId"]);
             game.WaitFor("Popup/PopupShop/TransactionSuccess");                             // the server's answer: paid, the reward shows
+            game.Click("RewardPopupManager/smallRewardPopup/button");                         // and closes on its button
+            Assert.True(game.Host.Until(() => !game.Show().Contains("Popup/PopupShop/TransactionSuccess"), 5f), "the reward popup stays open");
         }
 
         [Fact]

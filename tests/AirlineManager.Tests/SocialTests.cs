@@ -7,9 +7,9 @@ namespace AirlineManager.Tests
 {
     public class SocialTests
     {
-        const string AllianceBadge = "AllianceNotificationBadge/BadgeCountLabel  label  ";
-        const string MailBadge = "MailNotificationBadge/BadgeCountLabel  label  ";
-        const string GazetteBadge = "GazetteNotificationBadge/BadgeCountLabel  label  ";
+        const string AllianceBadge = "AllianceNotificationBadge/BadgeSpriteObject/BadgeCountLabel  label  ";
+        const string MailBadge = "MailNotificationBadge/BadgeSpriteObject/BadgeCountLabel  label  ";
+        const string GazetteBadge = "GazetteNotificationBadge/BadgeSpriteObject/BadgeCountLabel  label  ";
 
         [Fact]
         public void J22_Ranking_ListsTheAirlinesAndOpensACompetitorsProfile()
@@ -133,9 +133,9 @@ namespace AirlineManager.Tests
         [Fact]
         public void J41_Notification_ShowsTheUnreadCountsAndTheWordOfTheDay()
         {
-            using var game = TestGame.AtHome("social");
-
-            game.WaitFor("Fuel prices fall by 12% this week");   // the word of the day in the reconnection popup
+            using var game = TestGame.Start("social");
+            game.LogIn();
+            game.WaitFor("Fuel prices fall by 12% this week");   // the word of the day in the popup that opens over the home page
             string screen = game.WaitFor(MailBadge + "\"4\"");
             Assert.Single(screen.Split('\n'), l => l.Contains("Fuel prices fall by 12% this week"));   // once in its grid
             Assert.Contains(AllianceBadge + "\"2\"", screen);
@@ -214,7 +214,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor("GazetteComingSoon/_detail/_description  label  \"A new tax on every departing passenger.\"");
             Assert.Contains("GazetteComingSoon/_detail/G_GameObject/2/_title  label  \"Raise ticket prices\"", screen);
             Assert.Single(game.RequestsTo("/1/gazette/article/41"));
-            Assert.False(game.Host.Find("GazetteNotificationBadge/BadgeSpriteObject")!.activeSelf);
+            Assert.DoesNotContain(GazetteBadge, screen);   // the badge and its "!" hidden
 
             game.Click("GazetteManager/GazetteComingSoon/_detail/G_GameObject/2");
             Assert.True(game.Host.Until(() => game.Host.Find("GazetteManager/GazetteComingSoon/_detail/G_GameObject/2/_check")!.activeSelf, 10f), "the reaction is not checked");
@@ -222,6 +222,8 @@ namespace AirlineManager.Tests
             Assert.Equal("POST", choice.Method);
             Assert.Equal("12", choice.Form["reactionId"]);
             Assert.False(game.Host.Find("GazetteManager/GazetteComingSoon/_detail/G_GameObject/1/_check")!.activeSelf);
+            game.WaitFor("InGameNotifHandler/tween/SuccessObject  label  \"InGameNotification/GAZETTE/Success\"");
+            Assert.True(game.Host.Until(() => !game.Show().Contains("InGameNotifHandler/"), 10f), "the success banner stays after it hides");
         }
     }
 }

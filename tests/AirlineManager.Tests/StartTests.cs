@@ -37,6 +37,17 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J41_RefusedNotification_LeavesTheStartupSummaryAndTheProfile()
+        {
+            using var game = TestGame.Start("notification-refused");
+            game.LogIn();
+            string screen = game.WaitFor("StartupNotif/CACount  label  \"+420 000$\"", 30f);   // once the loading stopped waiting for the refused notifications (18 s)
+            Assert.Contains("StartupNotif/PAXCount  label  \"2 310 MenuRoot/PanelDayNotif/Left/PAX\"", screen);
+            Assert.Contains("ResumeCompagnie/companyLabel  label  \"Ada\"", screen);
+            Assert.Single(game.RequestsTo("/1/loading/notification"));
+        }
+
+        [Fact]
         public void J01_EmptyEmail_ShowsTheMissingMessageAndSendsNothing()
         {
             using var game = TestGame.Start("start");

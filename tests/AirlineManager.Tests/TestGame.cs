@@ -120,7 +120,7 @@ namespace AirlineManager.Tests
         public void CloseWordOfTheDay()
         {
             if (!Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f)) return;
-            Click("WordOfTheDayReconnectionPopup/CloseWidget");
+            Click("WordOfTheDayReconnectionPopup/RootObject/CloseWidget");
             Assert.True(Host.Until(() => !WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day is still open");
         }
 

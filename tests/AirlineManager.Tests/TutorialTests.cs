@@ -175,7 +175,7 @@ namespace AirlineManager.Tests
             Assert.Equal("Nice Wings", game.RequestsTo("/1/welcome/step1/company").Single().Form["companyName"]);
             Assert.True(game.Host.Until(() => AMPopupManager.instance.popupOpenList.Count == 0, 10f), "the tutorial's steps stay open:\n" + game.Show());
             Assert.False(API_AM_Info.IsInTuto);
-            game.WaitFor("420,000 :dollars:", 15f);                                    // the home page, with the airline's news
+            game.WaitFor("StartupNotif/CACount  label  \"+420 000$\"", 15f);          // the home page, with the airline's start-up summary
         }
 
         // The hub's purchase refused by the server: its message shows, the airports stay to choose another, no reward.

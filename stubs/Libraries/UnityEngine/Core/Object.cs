@@ -101,15 +101,15 @@ namespace UnityEngine
                 CopyDeclared(t, src, dst, map);
         }
 
-        // Serialized fields (and the engine stand-ins' own) are copied deep like Unity does; other fields keep the same reference.
+        // Serialized fields (and the engine stand-ins' own) are copied deep like Unity does; the others keep what the copy's
+        // initializers gave them (Unity copies only serialized data).
         static void CopyDeclared(Type t, object src, object dst, Dictionary<object, object> map)
         {
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                 bool deep = t.Assembly == typeof(Object).Assembly || !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
-                object v = f.GetValue(src);
-                f.SetValue(dst, deep ? CopyValue(v, map) : v is Object o && map.TryGetValue(o, out var m) ? m : v);
+                if (deep) f.SetValue(dst, CopyValue(f.GetValue(src), map));
             }
         }
 
@@ -119,7 +119,7 @@ namespace UnityEngine
             if (map.TryGetValue(v, out var done)) return done;
             Type t = v.GetType();
             if (v is Delegate d && d.Target is Object o && map.TryGetValue(o, out var copy)) return Delegate.CreateDelegate(t, copy, d.Method);   // a listener of the copied hierarchy: the copy's
-            if (v is Object || v is string || t.IsValueType || v is Delegate) return v;
+            if (v is Object || v is string || t.IsValueType && (t.IsPrimitive || t.IsEnum || !t.IsSerializable || t.Assembly == typeof(Object).Assembly) || v is Delegate) return v;   // a [Serializable] struct is copied field by field
             if (v is Array a)
             {
                 var na = Array.CreateInstance(t.GetElementType(), a.Length);
@@ -136,7 +136,8 @@ namespace UnityEngine
             }
             if (t.Assembly != typeof(object).Assembly && (t.IsSerializable || t.Assembly == typeof(Object).Assembly))
             {
-                object n = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                object n = t.Assembly != typeof(Object).Assembly && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                 map[v] = n;
                 for (Type b = t; b != null && b != typeof(object); b = b.BaseType) CopyDeclared(b, v, n, map);
                 return n;

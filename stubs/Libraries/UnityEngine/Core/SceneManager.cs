@@ -66,6 +66,13 @@ namespace UnityEngine.SceneManagement
                 if (LazyScene.companions.TryGetValue(type.Name, out var others)) foreach (var other in others) root.AddWithRequired(other, created);   // "component Class=A,B"
             }
             for (int i = 0, n = created.Count; i < n; i++) LazyScene.Fill(created[i], LazyScene.Depth, created);
+            foreach (var type in scene.roots)   // "path Class=a/b": the scene's object of that class sits at that path (the home page's, below the menu root)
+                if (LazyScene.paths.TryGetValue(type.Name, out var path))
+                {
+                    GameObject root = EngineHost.RootObjects.First(g => g.name == type.Name && g.m_Scene == handle), holder = null;
+                    foreach (var g in EngineHost.RootObjects) if (g.name == path.Split('/')[0] && g.m_Scene == handle) holder = g;
+                    root.transform.SetParent(path.Contains('/') ? holder.transform.Find(path.Substring(path.IndexOf('/') + 1)) : holder.transform, false);
+                }
             Engine.Awaken(created);
         }
 

@@ -93,16 +93,39 @@ namespace UnityEngine
 
     public class AnimationClip : Object { public float length { get; set; } }
     public class RuntimeAnimatorController : Object { public AnimationClip[] animationClips { get; set; } = new AnimationClip[0]; }
-    /// <summary>Keeps the state it was told to play and its speed; it animates nothing.</summary>
+    /// <summary>Keeps the state it was told to play and its speed; it animates nothing. Its clips are scene data: each clip's
+    /// length, and the method that the clip's event calls on the animator's object at its end.</summary>
     public class Animator : Behaviour
     {
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
+        /// <summary>Scene data ("wire Animator.clips", "value Animator.clips=Clip:seconds[:Method],..."): the controller's clips.</summary>
+        public string[] clips;
+        RuntimeAnimatorController controller;
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => controller ??= new RuntimeAnimatorController { animationClips = Array.ConvertAll(clips ?? new string[0], c => new AnimationClip { name = c.Split(':')[0], length = Length(c) }) };
+            set => controller = value;
+        }
         /// <summary>Stand-in only: the last state given to Play.</summary>
         public string playingState { get; private set; }
-        public void Play(string stateName) => playingState = stateName;
-        public void Play(string stateName, int layer) => playingState = stateName;
-        public void Play(string stateName, int layer, float normalizedTime) => playingState = stateName;
+        public void Play(string stateName) { playingState = stateName; RaiseEvent(stateName); }
+        public void Play(string stateName, int layer) => Play(stateName);
+        public void Play(string stateName, int layer, float normalizedTime) => Play(stateName);
+
+        static float Length(string clip) => float.Parse(clip.Split(':')[1], System.Globalization.CultureInfo.InvariantCulture);
+
+        // The played clip's event: its method is called on the animator's object once the clip has run (an Invoke of each script there).
+        void RaiseEvent(string stateName)
+        {
+            foreach (string clip in clips ?? new string[0])
+            {
+                string[] parts = clip.Split(':');
+                if (parts[0] != stateName || parts.Length < 3) continue;
+                foreach (Component c in m_GameObject.m_Components)
+                    if (c is MonoBehaviour mb && Engine.FindMethod(mb.GetType(), parts[2], false) != null)
+                        Engine.invokes.Add(new Engine.Invocation { owner = mb, method = parts[2], due = Time.time + Length(clip) / (speed > 0f ? speed : 1f), rate = -1f });
+            }
+        }
     }
 
     [Serializable]

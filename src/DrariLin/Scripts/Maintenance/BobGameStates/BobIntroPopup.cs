@@ -275,6 +275,7 @@ public class BobIntroPopup : AMPopupStandard
     {
         FullScreenLoader.InfiniteLoader.StaticEndLoading();
         CleanAdRequest();
+        AndroidExit.DoNotClose = false;
         ErrorPopup.DisplayAdError(errorCode);
     }
 }
