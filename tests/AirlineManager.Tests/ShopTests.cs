@@ -78,9 +78,9 @@ namespace AirlineManager.Tests
             var payment = game.RequestsTo("/1/subscription/validate").Single();
             Assert.Equal("5", payment.Form["id"]);
             Assert.Equal("120", payment.Form["amount"]);
-
-            game.WaitFor("smallRewardPopup/ContentUILabel  label  \"Popup/PopupShop/AmPlus/Subscribed\"");
+            game.WaitFor("RewardPopupManager/smallRewardPopup/ContentUILabel  label  \"Popup/PopupShop/AmPlus/Subscribed\"");   // the subscription's reward
             game.Click("RewardPopupManager/smallRewardPopup/button");                          // the page again, subscribed: its days counter
+            Assert.True(game.Host.Until(() => !game.Show().Contains("RewardPopupManager/smallRewardPopup/"), 5f), "the reward popup stays open");
             game.Wait(2f);                                                                       // the digits roll, then stop on 30 days
             Assert.Contains(amPlus + "/Hundreds  label  \"0\"\n" + amPlus + "/Tens  label  \"3\"\n" + amPlus + "/Ones  label  \"0\"", game.Show());
         }
@@ -131,6 +131,8 @@ namespace AirlineManager.Tests
             var purchase = game.RequestsTo("/1/shop/offer/purchase").Single();
             Assert.Equal("12", purchase.Form["offerId"]);
             game.WaitFor("Popup/PopupShop/TransactionSuccess");                             // the server's answer: paid, the reward shows
+            game.Click("RewardPopupManager/smallRewardPopup/button");                         // and closes on its button
+            Assert.True(game.Host.Until(() => !game.Show().Contains("Popup/PopupShop/TransactionSuccess"), 5f), "the reward popup stays open");
         }
 
         [Fact]
