@@ -150,11 +150,11 @@ namespace AirlineManager.Tests
             {
                 using var game = TestGame.Start(data);
                 game.LogIn();
-                game.WaitFor("WordOfTheDayReconnectionPopup/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GetGift\"");
+                game.WaitFor("WordOfTheDayReconnectionPopup/RootObject/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GetGift\"");
                 Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
                 int resources = game.RequestsTo("/1/airline/ressources").Length;
 
-                game.Click("WordOfTheDayReconnectionPopup/_mainButton");   // "get the gift": the link's code sent
+                game.Click("WordOfTheDayReconnectionPopup/RootObject/_mainButton");   // "get the gift": the link's code sent
                 game.WaitFor("PromoCodeHandlerFromScheme/InfoText  label  \"Code accepted\"");
                 Assert.Equal("PILOT50", game.RequestsTo("/1/account/codeCoupon").Single().Form["codeCoupon"]);
                 Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/ressources").Length > resources, 10f));   // the gift's resources

@@ -96,7 +96,7 @@ namespace AirlineManager.Tests
             Assert.Empty(game.RequestsTo("/1/planning/add/105"));
             Assert.DoesNotContain(Week + "PlanningFlight#1/", game.Show());
             game.Drag(Week + "_lineLabelBackground", Week + "PlanningTuesday/10h");   // the line's label dropped on Tuesday 10:00
-            game.WaitFor("InGameNotifHandler/SuccessObject  label  \"InGameNotification/PLANNING_ADD_FLIGHT/Success\"");
+            game.WaitFor("InGameNotifHandler/tween/SuccessObject  label  \"InGameNotification/PLANNING_ADD_FLIGHT/Success\"");
             var form = game.RequestsTo("/1/planning/add/105").Single().Form;
             Assert.Equal("22", form["lineId"]);
             Assert.Equal("122400", form["takeOffTime"]);   // 1 day and 10 hours after Monday 00:00

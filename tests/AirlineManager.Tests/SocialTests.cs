@@ -190,10 +190,10 @@ namespace AirlineManager.Tests
             {
                 using var game = TestGame.Start(data);
                 game.LogIn();
-                game.WaitFor("WordOfTheDayReconnectionPopup/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GoThere\"");
+                game.WaitFor("WordOfTheDayReconnectionPopup/RootObject/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GoThere\"");
                 Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
 
-                game.Click("WordOfTheDayReconnectionPopup/_mainButton");   // the word of the day's "go there": the gazette's headlines
+                game.Click("WordOfTheDayReconnectionPopup/RootObject/_mainButton");   // the word of the day's "go there": the gazette's headlines
                 string screen = game.WaitFor("Article Title  label  \"Pilots strike in Europe\"");
                 Assert.Contains(screen.Split('\n'), l => l.StartsWith("AMPopupManager/Gazette/") && l.EndsWith("Article SubTitle  label  \"Flights delayed at every hub\""));
                 Assert.Single(game.RequestsTo("/1/gazette"));
