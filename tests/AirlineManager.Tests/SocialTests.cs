@@ -97,7 +97,7 @@ namespace AirlineManager.Tests
             game.Click("Profile/Ranking/G_GameObject/2/_button");
             screen = game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
             Assert.Contains("Profile/OtherProfile/allianceName  label  \"-\"", screen);   // in no alliance
-            Assert.Contains("resumeCompagnie/companyLabel  label  \"Ada\"", screen);   // my home page keeps my CEO's name
+            Assert.Contains("ResumeCompagnie/companyLabel  label  \"Ada\"", screen);   // my home page keeps my CEO's name
             Assert.Equal((3, 2), (API_AM_Info._id_alliance, API_AM_Info.NbStars));     // and my alliance and stars stay mine
             var report = game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>();
             Assert.True(report.IsEnabled);
@@ -163,7 +163,7 @@ namespace AirlineManager.Tests
             game.WaitFor("Profile/Ranking/G_GameObject/3/_name  label  \"Closed Air\"");
             game.Click("Profile/Ranking/G_GameObject/3/_button");
             string screen = game.WaitFor("This airline has been closed");   // the error popup
-            Assert.Contains("resumeCompagnie/companyLabel  label  \"Ada\"", screen);
+            Assert.Contains("ResumeCompagnie/companyLabel  label  \"Ada\"", screen);
             Assert.Single(game.RequestsTo("/5/airline"));
         }
 
