@@ -56,6 +56,17 @@ namespace AirlineManager.Tests
             game.WaitFor(Shop + "_cardPackOpeningPopup/_cardRewardsGridContainer/_cardRewardPrefab/_cardEffectLabel  label  \"+5% income\"");   // the pack's cards
             Assert.Equal("6", game.RequestsTo("/1/shop/cardHolder/buy").Single().Form["cardHolderId"]);
             Assert.True(game.Host.Until(() => !game.Show().Contains("_cardPackDetails/_titleLabel"), 3f), "the pack's details stay open");   // closed behind the opened pack
+            const string opening = Shop + "_cardPackOpeningPopup/";
+            game.Click(opening + "_cardPackTexture");                                       // the pack opens
+            game.Wait(2f);
+            game.Click(opening + "_cardRewardsGridContainer/_cardRewardPrefab");             // its only card turned: no more to open, the close button
+            game.WaitFor(opening + "_closeButton  button");
+            Assert.DoesNotContain(opening + "_openAllCardsButtonObject", game.Show());
+            int agenda = game.RequestsTo("/1/agenda/objectives").Length;
+            game.Click(opening + "_closeButton");                                           // the opening screen fades out, back to the wallet
+            Assert.True(game.Host.Until(() => game.Host.Find(Shop + "_cardPackOpeningPopup")!.GetComponent<UIPanel>().alpha == 0f, 3f), "the opened pack stays shown");
+            Assert.Equal(agenda + 1, game.RequestsTo("/1/agenda/objectives").Length);
+            Assert.Contains(packs + "#1/_buyButton  button", game.Show());
 
             game.Click(Shop + "CardsWallet/CardsCollectionButton");                          // every card of the collection
             game.WaitFor("AMPopupManager/Shop Cards Collection Popup/_gridContainer/_greenCardPrefab/_firstLabel  label  \"+5% income\"");
