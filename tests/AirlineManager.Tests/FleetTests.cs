@@ -207,6 +207,7 @@ namespace AirlineManager.Tests
             Assert.Contains(row + "Seats/AircraftSeatConfigLabel  label  \"74(70/4/0)\"", screen);
             Assert.Contains(row + "AircraftBenefitsLabel  label  \"1.25 M :dollars:\"", screen);
             Assert.DoesNotContain("Red Two", screen);                                                         // the leased one is in the other list
+            Assert.DoesNotContain("QuickExtend", screen);                                                     // a bought aircraft's lease is not extended
             Assert.Single(game.RequestsTo("/1/bfa/aircraft/model"));                                         // loaded once, at the start
             Assert.Single(game.RequestsTo("/1/bfa/aircraft"));
         }
