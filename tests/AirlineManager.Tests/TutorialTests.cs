@@ -293,9 +293,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("network");
             const string Box = "GuidedTourManager/boxObject/Label  label  ";
-            game.ClickArea("Reseau");   // the network menu open (a popup: the tour points at its line creation button once it exists)
-            game.WaitFor("Transition Popup/ReseauCat/CreationLigneButton  button");
-            game.Click("AgendaButton");
+            game.Click("AgendaButton");   // the network menu never opened yet: the tour takes its line creation button once it opens
             game.WaitFor("_objectiveItemGuidedTourPrefab/_objectiveTitle  label  \"Open a line\"");
             game.Click("LeftOverlayPanelManager/Agenda/_objectiveTable/_objectiveItemGuidedTourPrefab/_subObjectivesTable/_objectiveButton");
             game.WaitFor(Box + "\"GuidedTour/OpenLine/Network\"");

@@ -67,6 +67,16 @@ public class OpenLineGuidedTour : GuidedTour
 
 	private void OpenLineCreationStep()
 	{
+		StartCoroutine( OpenLineCreationRoutine() );
+	}
+
+	private IEnumerator OpenLineCreationRoutine()
+	{
+		yield return StartCoroutine(WaitForPopup<TransitionPopup>("Transition Popup",(result) =>
+		{
+			lineCreationMenuButton = result.GetComponentInChildren<ReseauCat>(true).CreationLigneButton.GetComponent<UIEventTrigger>();
+		}));
+
 		StartCoroutine( SetStopButtonOnMenu(lineCreationMenuButton.transform, reseauMenuButton.transform ) );
 		StartCoroutine( SetNextRoutine(lineCreationMenuButton, 0, reseauMenuButton) ); 
 	}
