@@ -31,6 +31,7 @@ namespace Player
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
             "CashFlowButton",   // J18 the home page's cash-flow button (the left drawer's cash-flow page)
             "ComplexLoader", "PlanisphereButtonManager", "TutoClassic",   // issue 22: the older purchase screens find them
+            "NoAdsHandler",   // the no-ads offer FlightsInit shows on coming back from the luggage game
         };
 
         /// <summary>Scene 2, the hop between scenes (SceneLoader.LoadScene("UnloadingScene", parameters with "nextScene")).</summary>
@@ -125,10 +126,12 @@ namespace Player
                 }
             Type? manager = types.FirstOrDefault(t => t.Name == "AMPopupManager"), data = manager?.Assembly.GetType("AMPopupData");
             if (manager == null || data == null) return;
-            void Fill()
+            object? filled = null;
+            void Fill()   // each main scene's popup manager (the scene is loaded again after a mini-game)
             {
                 var instance = manager.GetField("instance")?.GetValue(null);
-                if (instance == null || (instance is UnityEngine.Object o && o == null)) return;
+                if (instance == null || (instance is UnityEngine.Object o && o == null) || instance == filled) return;
+                filled = instance;
                 var list = (System.Collections.IList)manager.GetField("popupList")!.GetValue(instance)!;
                 foreach (var (name, _) in popups)
                 {
@@ -139,10 +142,10 @@ namespace Player
                     data.GetField("assetsData")!.SetValue(entry, new AssetBundles.AssetData(name, "GameObject"));
                     list.Add(entry);
                 }
-                EngineHost.FrameUpdate -= Fill;
             }
-            EngineHost.FrameUpdate += Fill;
+            EngineHost.FrameUpdate += _fill = Fill;
         }
+        Action? _fill;
 
         Type[] Resolve(string[] names)
         {
@@ -362,6 +365,7 @@ namespace Player
         /// <summary>Ends the game (every object destroyed, scenes forgotten) and stops the server.</summary>
         public void Dispose()
         {
+            EngineHost.FrameUpdate -= _fill;
             EngineHost.Reset();
             Server.Dispose();
         }
