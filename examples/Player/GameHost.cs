@@ -241,6 +241,7 @@ namespace Player
         public void Click(string path)
         {
             var go = Require(path);
+            EngineHost.Step();   // the tap reaches the game in a frame's input, after the Start of what has just been shown
             if (Clickable(go))
             {
                 Input.mousePosition = ScreenPosition(go);

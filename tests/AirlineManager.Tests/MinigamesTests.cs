@@ -206,6 +206,8 @@ namespace AirlineManager.Tests
             game.Click("QuitMiniGameHandler/QuitButton");                                   // back: fade, then the main scene's home page
             game.WaitFor(TestGame.HomePage + "JeuxButton  button", 20f);
             Assert.DoesNotContain("LuggagesGenerator", game.Show());
+            game.ClickArea("Jeux");                                                          // the main scene's popups open again
+            game.WaitFor("AMPopupManager/Transition Popup/JeuxCat/");
         }
 
         [Fact]
