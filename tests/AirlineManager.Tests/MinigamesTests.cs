@@ -77,6 +77,11 @@ namespace AirlineManager.Tests
             Assert.Equal("0", game.RequestsTo("/1/maintenance/bob/play").Single().Form["hadAd"]);
             // the game is made, with the workshop tool box of the rules running until 14:00 (server time 12:00)
             Assert.StartsWith("01:5", Label(game, "BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_workshopClock/timeLabel"));
+            // the game leaves the loader, the play answer's AM coins shown in the x2 (two) and x4 (one) containers
+            Assert.True(game.Host.Until(() => !FullScreenLoader.BasicLoader.IsLoading, 3f), "the game stays under the loader");
+            string containers = "BobGameCreator/_bobGamePrefab(Clone)/_initManager/";
+            Assert.Equal((true, true, false, true, false), (game.Host.Find(containers + "Score2/AMCoin1")!.activeSelf, game.Host.Find(containers + "Score2/AMCoin2")!.activeSelf,
+                game.Host.Find(containers + "Score2/AMCoin3")!.activeSelf, game.Host.Find(containers + "Score4/AMCoin1")!.activeSelf, game.Host.Find(containers + "Score1/AMCoin1")!.activeSelf));
 
             game.Click("BobGameCreator/_bobGamePrefab(Clone)/_uiManager/_playButton");       // the game's play button: the nut is released
             string screen = game.Show();
@@ -110,8 +115,11 @@ namespace AirlineManager.Tests
             game.Click("HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/Action1Button");
             game.WaitFor("HeaderTitleLabel  label  \"MissingResources/TravelCards/Title\"");   // the missing travel cards' offer
             game.Wait(1f);
+            Assert.Contains("_confirmationFactory/_popupPrefab(Clone)/ContentLabel  label  \"MissingResources/TravelCards/Description\"", game.Show());   // stays open
             Assert.Empty(game.RequestsTo("/1/maintenance/bob/play"));
             Assert.DoesNotContain("_bobGamePrefab(Clone)", game.Show());
+            game.Click("HomePopupManager/_confirmationFactory/_popupPrefab(Clone)/Action2Button");   // "no": the offer closes
+            Assert.True(game.Host.Until(() => !game.Show().Contains("_confirmationFactory/_popupPrefab(Clone)/ContentLabel"), 3f), "the offer stays open");
         }
 
         [Fact]

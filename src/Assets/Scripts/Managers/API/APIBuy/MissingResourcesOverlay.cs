@@ -1,5 +1,7 @@
 // The "not enough resources" prompt, written from its callers: it tells how much of a currency is missing and, on
 // confirmation, runs the caller's action and opens the shop's page of that currency.
+using System.Collections;
+
 public static class MissingResourcesOverlay
 {
 	public enum ResourceType
@@ -13,6 +15,13 @@ public static class MissingResourcesOverlay
 	public static void OpenMissingResource(ResourceType type, double missingAmount, EventDelegate beforeShop = null)
 	{
 		ConfirmationPopup popup = HomePopupManager.ConfirmationPopup();
+		popup.StartCoroutine(OpenOnNextFrame(popup, type, missingAmount, beforeShop));
+	}
+
+	// The message opens on the next frame, in the confirmation popup that its caller may still close after this call.
+	private static IEnumerator OpenOnNextFrame(ConfirmationPopup popup, ResourceType type, double missingAmount, EventDelegate beforeShop)
+	{
+		yield return null;
 		popup.Open("MissingResources/" + type + "/Title");
 		popup.UpdatePopupContentLabel(I2.Loc.LocalizationManager.GetTermTranslation("MissingResources/" + type + "/Description")
 			.Replace("#AMOUNT#", missingAmount.AddCurrencyAndFormat(Currency(type))));
