@@ -169,8 +169,26 @@ namespace AirlineManager.Tests
             Assert.Equal("false", purchase.Form["isGiftBonus"]);
             Assert.Equal(loads + 1, game.RequestsTo("/1/shop/workshop/offers").Length);       // the workshop reloaded from the server
 
-            game.Click(Shop + "Workshop/BonusEffectsButton");                                 // the bonuses running now
-            game.WaitFor("AMPopupManager/Shop Bonus Effects Popup/_uiGrid/_bonusEffectPrefab/_titleLabel  label  \"+10% ticket sales\"");
+            game.Click(Shop + "_workshopFooterSorter");                                      // the footer's sorter: aircraft only
+            game.Click(Shop + "_workshopFooterSorter/items/1");
+            screen = game.Show();
+            Assert.Contains(Shop + "_workshopFooterSorter  label  \"Popup/PopupShop/Workshop/Sorting/AircraftOnly\"", screen);
+            Assert.Contains(offers + "#1/_title  label  \"Extra aircraft\"", screen);
+            Assert.DoesNotContain("\"Fuel saver\"", screen);
+            Assert.DoesNotContain("\"Daily gift\"", screen);
+
+            game.Click(Shop + "Workshop/BonusEffectsButton");                                 // the bonuses running now: the workshop's and the cards'
+            const string effects = "AMPopupManager/Shop Bonus Effects Popup/_uiGrid/_bonusEffectPrefab";
+            game.WaitFor(effects + "#1/_titleLabel  label  \"+10% ticket sales\"");
+            Assert.Contains(effects + "/_titleLabel  label  \"+5% cargo (card)\"", game.Show());
+            game.Click("Footer/buttonsParent/WorkshopOnly");                                  // the footer: the workshop's only
+            screen = game.Show();
+            Assert.Contains("\"+10% ticket sales\"", screen);
+            Assert.DoesNotContain("\"+5% cargo (card)\"", screen);
+            game.Click("Footer/buttonsParent/CardsWalletOnly");                               // the cards' only
+            screen = game.Show();
+            Assert.Contains("\"+5% cargo (card)\"", screen);
+            Assert.DoesNotContain("\"+10% ticket sales\"", screen);
         }
 
         [Fact]

@@ -11,9 +11,17 @@ public class EventDelegate
 
     public class Parameter
     {
-        public object value;
+        public UnityEngine.Object obj;      // a parameter bound to a member of an object (what the inspector wires): read at each call
+        public string field;
+        object mValue;
+        public object value
+        {
+            get => obj != null && @field != null ? (obj.GetType().GetProperty(@field)?.GetValue(obj) ?? obj.GetType().GetField(@field)?.GetValue(obj)) : mValue;
+            set => mValue = value;
+        }
         public Parameter() { }
         public Parameter(object value) { this.value = value; }
+        public Parameter(UnityEngine.Object obj, string field) { this.obj = obj; this.field = field; }
     }
 
     MonoBehaviour mTarget;

@@ -34,8 +34,8 @@ public class ShopPopup : AMPopupWithCat
 	{
 		All,
 		AircraftOnly,
-		ResourcesOnly,
-		BonusesOnly
+		BonusesOnly,
+		ResourcesOnly
 	}
 
 	public enum BonusEffectOrigin
