@@ -200,7 +200,7 @@ namespace Player
             return objects.Where(o => o.name == part);
         }
 
-        /// <summary>Every active label, button, input and toggle, one a line: "path  kind  value".</summary>
+        /// <summary>Every active label, button, input, toggle and slider, one a line: "path  kind  value".</summary>
         public string Show()
         {
             var text = new StringBuilder();
@@ -228,6 +228,7 @@ namespace Player
             foreach (var input in go.GetComponents<UIInput>()) text.Append(path).Append("  input  ").AppendLine(Quote(input.value));
             foreach (var toggle in go.GetComponents<UIToggle>()) text.Append(path).Append("  toggle  ").AppendLine(toggle.value ? "on" : "off");
             foreach (var button in go.GetComponents<UIButton>()) text.Append(path).Append("  button").AppendLine(button.isEnabled ? "" : "  (disabled)");
+            foreach (var slider in go.GetComponents<UISlider>()) text.Append(path).Append("  slider  ").AppendLine(slider.value.ToString("0.##", CultureInfo.InvariantCulture));
             if (go.GetComponents<UIButton>().Length == 0 && go.GetComponents<UIEventTrigger>().Any(t => t.enabled && (t.onClick.Count > 0 || t.onPress.Count > 0)))   // a control with only a click or press trigger
                 text.Append(path).Append("  button").AppendLine(Clickable(go) ? "" : "  (disabled)");
             foreach (var (child, childPath) in WithPaths(Children(go).ToList(), path + "/"))
@@ -237,7 +238,7 @@ namespace Player
         static string Quote(string? s) => "\"" + (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\"", "\\\"") + "\"";
 
         /// <summary>A tap as NGUI delivers it: OnPress(true), OnPress(false), then OnClick (UIButton, UIEventTrigger, UIEventListener
-        /// react); an object whose collider is disabled is not hit and gets nothing.</summary>
+        /// react); an inactive object, or one whose collider is disabled, is not hit and gets nothing.</summary>
         public void Click(string path)
         {
             var go = Require(path);
@@ -252,7 +253,7 @@ namespace Player
             RunCommandFrames();
         }
 
-        static bool Clickable(GameObject go) => go.GetComponents<Collider>().All(c => c.enabled);
+        static bool Clickable(GameObject go) => go.activeInHierarchy && go.GetComponents<Collider>().All(c => c.enabled);
 
         /// <summary>Where the object is on the screen, through the camera of its layer.</summary>
         static Vector3 ScreenPosition(GameObject go)

@@ -22,7 +22,7 @@ namespace Player
             {
                 try { if (!host.Execute(line)) break; }
                 catch (Exception e) { Console.WriteLine("error: " + e.Message); }
-                lock (UnityEngine.Application.openedURLs)   // each address the game opens (a mail, a store page), as the server's requests are printed
+                lock (UnityEngine.Application.openedURLs)   // each address the game opens (a mail, a store page, an in-app browser's page), as the server's requests are printed
                     for (; opened < UnityEngine.Application.openedURLs.Count; opened++) Console.Error.WriteLine("OpenURL " + UnityEngine.Application.openedURLs[opened]);
                 Console.WriteLine("----");
                 Console.Write(host.Show());

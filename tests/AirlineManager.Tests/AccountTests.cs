@@ -66,10 +66,8 @@ namespace AirlineManager.Tests
             game.Click("SettingsButton");
             game.WaitFor("Options/GameSettings/_helpButton");
 
-            game.Click("Options/GameSettings/_helpButton");
-            // The in-app browser stand-in keeps no page on screen; it logs the page the game asked for.
-            string log = System.IO.File.ReadAllText(UnityEngine.Debug.logFile);
-            Assert.Contains("InAppBrowser: open https://help.example/help_video/?locale=English&token=token-airline-1", log);
+            game.Click("Options/GameSettings/_helpButton");   // the in-app browser's page, among the addresses the game opened
+            Assert.Contains("https://help.example/help_video/?locale=English&token=token-airline-1", UnityEngine.Application.openedURLs);
         }
 
         [Fact]
@@ -199,7 +197,7 @@ namespace AirlineManager.Tests
             game.WaitFor(help + "_helpLabel  label  \"Info/Placeholder\"");      // the wheel gives no help text of its own
 
             game.Click(help + "_moreHelpButton");
-            Assert.Contains("InAppBrowser: open https://help.support-portal.example?lang=en", System.IO.File.ReadAllText(UnityEngine.Debug.logFile));
+            Assert.Contains("https://help.support-portal.example?lang=en", UnityEngine.Application.openedURLs);
 
             game.Click(help + "_helpPanelContent/ReportBugButton");
             game.Click(help + "_reportBugMicroPopup/Action2Button");               // without a screenshot: the player's mail app

@@ -53,6 +53,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(auto + "ShortHaul/_thumb  label  \"40%\"");
             Assert.Contains(auto + "MediumHaul/_thumb  label  \"55%\"", screen);
             Assert.Contains(auto + "LongHaul/_thumb  label  \"20%\"", screen);   // 10 % asked: raised to the 20 % minimum
+            Assert.Contains(auto + "ShortHaul/_slider  slider  0.4", screen);
             game.Click(auto + "MediumHaul/_checkButton");                           // medium haul switched on
             game.Drag(auto + "ShortHaul/_slider", 20, 0);                           // the short haul's threshold dragged 20 % up
             game.WaitFor(auto + "ShortHaul/_thumb  label  \"60%\"");

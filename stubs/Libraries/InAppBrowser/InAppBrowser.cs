@@ -1,4 +1,5 @@
-// Stand-in for the InAppBrowser plug-in: no browser here; the page asked for and its options are kept and logged.
+// Stand-in for the InAppBrowser plug-in: no browser here; the page asked for and its options are kept and logged, and the
+// page is among the addresses the game opened (Application.openedURLs).
 using UnityEngine;
 
 public static class InAppBrowser
@@ -22,5 +23,6 @@ public static class InAppBrowser
         openedURL = url;
         openedOptions = displayOptions;
         Debug.Log("InAppBrowser: open " + url);
+        Application.OpenURL(url);
     }
 }
