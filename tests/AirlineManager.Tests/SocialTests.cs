@@ -63,6 +63,7 @@ namespace AirlineManager.Tests
             string screen = game.WaitFor(seasons + "0/_rank  label  \"5\"");
             Assert.Contains(seasons + "0/_tc  label  \"40 :tc:\"", screen);
             Assert.Contains(seasons + "1/_noParticipationMessage  label  \"You did not take part in this season\"", screen);   // season 2: not taken part
+            Assert.DoesNotContain("Profile/TycoonRankCat/_rankingPage/SeasonRewardsButton", screen);   // the ranking page is hidden until a season opens it
 
             game.Click(seasons + "0/_goToRanking");   // season 3's ranking
 
@@ -180,6 +181,10 @@ namespace AirlineManager.Tests
             var notification = game.RequestsTo("/1/loading/notification");
             Assert.NotEmpty(notification);
             Assert.Equal("android", notification.Last().Query["mobileOS"]);
+            Assert.Single(screen.Split('\n'), l => l.StartsWith("WordOfTheDayReconnectionPopup/RootObject/CloseWidget  button"));
+            game.CloseWordOfTheDay();
+            game.Wait(0.5f);
+            Assert.Single(game.RequestsTo("/1/alert/seen"));   // one tap on its close: one "seen"
         }
 
         [Fact]

@@ -97,7 +97,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
         {
             foreach (var c in Collect(type, true, includeInactive, false)) return c;
-            return m_SceneMade ? LazyScene.Make(this, type) : null;
+            return Find(type) ?? (m_SceneMade ? LazyScene.Make(this, type) : null);   // the object itself is searched even when inactive, as in Unity
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.ToArray<T>(Collect(typeof(T), true, includeInactive, false));
