@@ -12,7 +12,7 @@ namespace AirlineManager.Tests
         public void J39_WaitingList_ListsTheEventsAndDeliversAFinishedOne()
         {
             using var game = TestGame.AtHome("account");
-            game.Click("WaitingListButton");
+            game.Click(TestGame.HomePage + "WaitingListButton");
             string screen = game.WaitFor("IATA training: pilots");
             Assert.Contains(Deliveries + "DeliveryItem/TitleLabel  label  \"A320 delivered to Paris\"", screen);
             Assert.Contains(Deliveries + "DeliveryItem/RemainingTimeLabel  label  \"MenuRoot/WaitingList/Ended\"", screen);
@@ -29,7 +29,7 @@ namespace AirlineManager.Tests
         public void J39_DeliveringEarlyWithoutEnoughAmCoins_OpensTheMissingResourcesPopupAndSendsNothing()
         {
             using var game = TestGame.AtHome("account");
-            game.Click("WaitingListButton");
+            game.Click(TestGame.HomePage + "WaitingListButton");
             game.WaitFor("IATA training: pilots");
 
             game.Click(Deliveries + "DeliveryItem#2/DeliverButton");   // 500 AM coins, the airline has 150
@@ -41,7 +41,7 @@ namespace AirlineManager.Tests
         public void J40_Settings_OpensOnTheGameSettingsAndAsksBeforeLoggingOutBackToTheLaunchScreen()
         {
             using var game = TestGame.AtHome("account");
-            game.Click("SettingsButton");
+            game.Click(TestGame.HomePage + "SettingsButton");
             string screen = game.WaitFor("Options/GameSettings/_musicCheckbox/_toggleButton");
             Assert.Contains("Options/_logoutButton  button", screen);
 
@@ -57,13 +57,14 @@ namespace AirlineManager.Tests
             game.WaitFor(confirmation + "ContentUILabel  label  \"MenuRoot/Overlay/SidePanel/Settings/Logout/Desc\"");
             game.Click(confirmation + "Action1Button");
             game.WaitFor("_launchScreenParent/_launchScreenPrefab(Clone)/_loginButton  button");
+            Assert.False(StartTests.ShowsAHomeButton(game.Show()));   // the home page's buttons are hidden with it
         }
 
         [Fact]
         public void J44_SettingsHelp_OpensTheHelpVideoPageWithTheLanguageAndTheAccountsToken()
         {
             using var game = TestGame.AtHome("account");
-            game.Click("SettingsButton");
+            game.Click(TestGame.HomePage + "SettingsButton");
             game.WaitFor("Options/GameSettings/_helpButton");
 
             game.Click("Options/GameSettings/_helpButton");
@@ -96,13 +97,29 @@ namespace AirlineManager.Tests
             Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt("RatingAsked"));
             Assert.Equal(30070, UnityEngine.PlayerPrefs.GetInt("LastRatedVersion"));
             Assert.Contains("https://play.google.com/store/apps/details?id=com.Zendara.AirlinesManager2", UnityEngine.Application.openedURLs);
+
+            // 51 days later on a newer version the game asks again after a big win: "I don't like it", then "write to us"
+            UnityEngine.PlayerPrefs.SetString("LastRatedAskedDate", System.DateTime.UtcNow.AddDays(-51).ToString(System.Globalization.CultureInfo.InvariantCulture));
+            UnityEngine.PlayerPrefs.SetInt("LastRatedVersion", 30069);
+            game.ClickMenu("Jeux", "RoueTravelcardsButton");
+            game.WaitFor("TC Wheel/_playParent/PlayButton");
+            game.Click("AMPopupManager/TC Wheel/_playParent/PlayButton");
+            game.WaitFor("TC Wheel/_rewardTotal  label  \"1,500 :tc:\"", 12f);
+            game.Key("Escape");
+            game.WaitFor(step1 + "Action2Button");
+            game.Click(step1 + "Action2Button");
+            const string dontLike = "RatingPopupManager/_dontLikeAppFactory/_popupPrefab(Clone)/";
+            game.WaitFor(dontLike + "Action1Button");
+            game.Click(dontLike + "Action1Button");   // "write to us": a mail to the support with the app's version; the popup closes
+            Assert.Contains(UnityEngine.Application.openedURLs, u => u.StartsWith("mailto:feedback@support.example") && u.Contains("3.0.70"));
+            Assert.DoesNotContain("_dontLikeAppFactory", game.Show());
         }
 
         [Fact]
         public void J40_SettingsLanguage_SwitchesTheGamesLanguageAndTellsTheServer()
         {
             using var game = TestGame.AtHome("account");
-            game.Click("SettingsButton");
+            game.Click(TestGame.HomePage + "SettingsButton");
             game.WaitFor("Options/GameSettings/French/Selector/_selectButton  button");
 
             game.Click("Options/GameSettings/French/Selector/_selectButton");
@@ -204,6 +221,13 @@ namespace AirlineManager.Tests
             game.Click(help + "_helpPanelContent/ReportBugButton");
             game.Click(help + "_reportBugMicroPopup/Action2Button");               // without a screenshot: the player's mail app
             Assert.Contains(UnityEngine.Application.openedURLs, u => u.StartsWith("mailto:") && u.Contains("TC%20Wheel"));   // the screen the bug is on
+
+            game.Click(help + "_helpPanelContent/CloseButton");   // the panel's close: gone; opened again, one tap opens the page once
+            Assert.DoesNotContain("_helpPanelFactory", game.Show());
+            game.Click("MenuHeaderHandler/InfoButton");
+            game.WaitFor(help + "_moreHelpButton");
+            game.Click(help + "_moreHelpButton");
+            Assert.Equal(2, System.IO.File.ReadAllText(UnityEngine.Debug.logFile).Split("InAppBrowser: open https://help.support-portal.example?lang=en").Length - 1);
         }
     }
 }

@@ -147,7 +147,7 @@ namespace AirlineManager.Tests
         public void J18_CashFlow_ShowsYesterdayTodayAndTomorrowFromTheServer()
         {
             using var game = TestGame.AtHome("finance");
-            game.Click("CashFlowButton");
+            game.Click(TestGame.HomePage + "CashFlowButton");
 
             const string page = "LeftOverlayPanelManager/CashFlow/";
             string screen = game.WaitFor(page + "Today/SellBuyLabel  label  \"-24,500,000 :dollars:\"");

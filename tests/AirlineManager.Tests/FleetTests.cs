@@ -472,7 +472,7 @@ namespace AirlineManager.Tests
         public void J39_DeliverAll_PaysTheWaitingDeliveriesInAmCoinsOnceConfirmed()
         {
             using var game = TestGame.AtHome("fleet");
-            game.Click("WaitingListButton");
+            game.Click(TestGame.HomePage + "WaitingListButton");
             string screen = game.WaitFor("WaitingList/G_GameObject/DeliveryItem/TitleLabel  label  \"Sky Three\"");
             Assert.Contains("WaitingList/DeliverAllButtonLabel  label  \"MenuRoot/WaitingList/DeliveryAll\"", screen);   // labelled once the list is in
             game.Click("LeftOverlayPanelManager/WaitingList/DeliverAllButton");

@@ -35,7 +35,7 @@ namespace AirlineManager.Tests
         public void J25_SendingWithoutASubject_IsRefusedWithTheMailboxsNoticeAndNothingIsSent()
         {
             using var game = TestGame.AtHome("social");
-            game.Click("ProfileButton");
+            game.Click(TestGame.HomePage + "ProfileButton");
             game.Click("Profile/_rankingButton");
             game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
             game.Click("Profile/Ranking/G_GameObject/2/_button");
@@ -54,7 +54,7 @@ namespace AirlineManager.Tests
         public void J40_SettingsAccountTab_OpensTheAccountManagementWithTheSignedInEmailAndSendsATypedCouponCode()
         {
             using var game = TestGame.AtHome("account");
-            game.Click("SettingsButton");
+            game.Click(TestGame.HomePage + "SettingsButton");
             game.WaitFor("Options/_accountManagementButton  button");
             game.Click("Options/_accountManagementButton");
             string screen = game.WaitFor("AMPopupManager/Account Gestion/mailAdress  label  \"ada@example.com\"");

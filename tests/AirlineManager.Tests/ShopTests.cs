@@ -14,7 +14,7 @@ namespace AirlineManager.Tests
         static TestGame OpenShop(string data, string category)
         {
             var game = TestGame.AtHome(data);
-            game.Click("ShopPopupButton");
+            game.Click(TestGame.HomePage + "ShopPopupButton");
             game.Wait(1f);
             if (category != "Packs")
                 game.Click(Shop + (category == "CardsWallet" ? "_cardsWalletButtonObject" : "_leftMenuGrid/" + category));
@@ -102,7 +102,7 @@ namespace AirlineManager.Tests
         public void J29_AmPlusPage_AfterTheWorkshopAndCardsPages_ShowsTheOfferAlone()
         {
             using var game = TestGame.AtHome("shop");
-            game.Click("ShopPopupButton");
+            game.Click(TestGame.HomePage + "ShopPopupButton");
             game.WaitFor(Shop + "Packs/container/_purchasablePackItemPrefab#1/_buyPrice  label  \"30 :amc:\"");
             game.Click(Shop + "_leftMenuGrid/Workshop");
             game.WaitFor(Shop + "Workshop/container/UIGrid/_workshopPurchasablePrefab/_title  label  \"Fuel saver\"");
@@ -177,7 +177,7 @@ namespace AirlineManager.Tests
         public void J28_RealMoneyOffer_TheStoreAnswersUnpaidSoTheGameShowsItsFailureAndSendsNothing()
         {
             using var game = TestGame.AtHome("shop");
-            game.Click("ShopPopupButton");                                                   // the home page's shop button: the packs
+            game.Click(TestGame.HomePage + "ShopPopupButton");                                                   // the home page's shop button: the packs
             const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
             game.WaitFor(tile + "/_title  label  \"Starter pack\"");                      // the store has the game's products: the real-money offer shows
 
@@ -193,7 +193,7 @@ namespace AirlineManager.Tests
             try
             {
                 using var game = TestGame.AtHome("shop");
-                game.Click("ShopPopupButton");                                                   // the home page's shop button: the packs
+                game.Click(TestGame.HomePage + "ShopPopupButton");                                                   // the home page's shop button: the packs
                 const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
                 game.WaitFor(tile + "/_title  label  \"Starter pack\"");
                 Assert.Contains(tile + "/_buyPrice  label  \"5.00 EUR\"", game.Show());      // the store's price, as the game writes it

@@ -15,7 +15,7 @@ namespace AirlineManager.Tests
         public void J22_Ranking_ListsTheAirlinesAndOpensACompetitorsProfile()
         {
             using var game = TestGame.AtHome("social");
-            game.Click("ProfileButton");
+            game.Click(TestGame.HomePage + "ProfileButton");
             game.WaitFor("Profile/MyProfile/companyName  label  \"Sky Test Air\"");
 
             game.Click("Profile/_rankingButton");
@@ -55,7 +55,7 @@ namespace AirlineManager.Tests
             game.WaitFor("420,000 :dollars:");
             game.WaitFor(TestGame.HomePage + "AvionsButton");
             game.CloseWordOfTheDay();
-            game.Click("ProfileButton");
+            game.Click(TestGame.HomePage + "ProfileButton");
             game.WaitFor("Profile/_rankingTycoonButton  button");
             game.Click("Profile/_rankingTycoonButton");
 
@@ -86,7 +86,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("social");
 
-            game.Click("ProfileButton");
+            game.Click(TestGame.HomePage + "ProfileButton");
 
             string screen = game.WaitFor("Profile/MyProfile/allianceName  label  \"Star Club\"");
             Assert.Contains("Profile/MyProfile/valorization  label  \"48,000,000 :dollars:\"", screen);
@@ -132,7 +132,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("social");
             const string popup = "HomePopupManager/_reportPlayerPopupFactory/_popupPrefab(Clone)/";
-            game.Click("ProfileButton");
+            game.Click(TestGame.HomePage + "ProfileButton");
             foreach (var (rank, name, id, reason) in new[] { ("2", "Nordic Wings", "7", "Reason3"), ("1", "Aurora Jet", "9", "Reason1") })
             {
                 game.Click("Profile/_rankingButton");
@@ -158,7 +158,7 @@ namespace AirlineManager.Tests
         public void J24_RefusedProfile_ShowsTheServersReason()
         {
             using var game = TestGame.AtHome("social");
-            game.Click("ProfileButton");
+            game.Click(TestGame.HomePage + "ProfileButton");
             game.Click("Profile/_rankingButton");
             game.WaitFor("Profile/Ranking/G_GameObject/3/_name  label  \"Closed Air\"");
             game.Click("Profile/Ranking/G_GameObject/3/_button");
@@ -213,7 +213,7 @@ namespace AirlineManager.Tests
             using var game = TestGame.AtHome("social");
             game.WaitFor(AllianceBadge + "\"2\"");
 
-            game.Click("AllianceButton");
+            game.Click(TestGame.HomePage + "AllianceButton");
 
             game.WaitFor(AllianceBadge + "\"5\"");
             Assert.Single(game.RequestsTo("/1/alliance/wall/unread"));
@@ -227,7 +227,7 @@ namespace AirlineManager.Tests
             var badge = game.Host.Find("AllianceNotificationBadge/BadgeSpriteObject")!;
             Assert.True(badge.activeSelf);
 
-            game.Click("AllianceButton");
+            game.Click(TestGame.HomePage + "AllianceButton");
 
             Assert.True(game.Host.Until(() => !badge.activeSelf, 10f), "the alliance badge is still shown");
             Assert.Single(game.RequestsTo("/1/alliance/wall/unread"));
@@ -237,7 +237,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("social");
 
-            game.Click("MailboxButton");
+            game.Click(TestGame.HomePage + "MailboxButton");
 
             string screen = game.WaitFor("Mail/OutcomeMailCat/mailList/prefabMail/Subject  label  \"Hub sharing in Paris\"");
             Assert.Contains("Mail/OutcomeMailCat/mailList/prefabMail/Emitter  label  \"SkyBlue Airways\"", screen);
@@ -307,7 +307,7 @@ namespace AirlineManager.Tests
         public void J09_ProfileMap_OpensTheBigMapOfTheAirlinesLines()
         {
             using var game = TestGame.AtHome("social");
-            game.Click("ProfileButton");
+            game.Click(TestGame.HomePage + "ProfileButton");
             string screen = game.WaitFor("Profile/MyProfile/companyName  label  \"Sky Test Air\"");
             const string bigMap = "HomePopupManager/_bigMapPopupFactory/_popupPrefab(Clone)/";
             Assert.DoesNotContain(bigMap, screen);

@@ -11,6 +11,8 @@ namespace AirlineManager.Tests
         public void J01_LogIn_SendsTheCredentialsAndLeavesTheLaunchScreen()
         {
             using var game = TestGame.Start("start");
+            game.WaitFor("_loginButton");
+            Assert.False(ShowsAHomeButton(game.Show()));   // the home page's buttons are not there before sign-in
             game.LogIn("Ada@Example.com", "secret1");
 
             game.WaitFor("420,000 :dollars:");
@@ -22,6 +24,10 @@ namespace AirlineManager.Tests
             Assert.Equal("30070", login.Query["version"]);
             Assert.DoesNotContain("_loginButton", game.Show());   // the launch screen is gone
         }
+
+        /// <summary>Whether the screen lists one of the home page's own buttons (a scene root or below the menu root).</summary>
+        internal static bool ShowsAHomeButton(string screen) => screen.Split('\n').Any(line => new[] { "AgendaButton", "WaitingListButton", "SettingsButton",
+            "ProfileButton", "MailboxButton", "AllianceButton", "ShopPopupButton", "CashFlowButton" }.Any(b => line.StartsWith(b + "  ") || line.Contains("/" + b + "  ")));
 
         [Fact]
         public void J02_AfterLogin_LoadsTheAccountAndShowsTheHomePageFiguresFromTheServer()

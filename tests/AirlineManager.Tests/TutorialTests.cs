@@ -234,7 +234,7 @@ namespace AirlineManager.Tests
             game.LogIn();
             game.WaitFor("420,000 :dollars:", 15f);                       // the home page
             game.CloseWordOfTheDay();
-            game.Click("AgendaButton");
+            game.Click(TestGame.HomePage + "AgendaButton");
 
             string screen = game.WaitFor("_objectiveTitle  label  \"Open 3 routes\"");
             Assert.Contains("_objectiveTable/_objectiveItemPrefab/_objectiveDescription  label  \"Open routes from your hub\"", screen);
@@ -253,7 +253,7 @@ namespace AirlineManager.Tests
             game.LogIn();
             game.WaitFor("420,000 :dollars:", 15f);                       // the home page
             game.CloseWordOfTheDay();
-            game.Click("AgendaButton");
+            game.Click(TestGame.HomePage + "AgendaButton");
 
             const string objective = "LeftOverlayPanelManager/Agenda/_objectiveTable/_objectiveItemGuidedTourPrefab/";
             string screen = game.WaitFor(objective + "_objectiveTitle  label  \"Claim your welcome gift\"");
@@ -293,7 +293,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("network");
             const string Box = "GuidedTourManager/boxObject/Label  label  ";
-            game.Click("AgendaButton");   // the network menu never opened yet: the tour takes its line creation button once it opens
+            game.Click(TestGame.HomePage + "AgendaButton");   // the network menu never opened yet: the tour takes its line creation button once it opens
             game.WaitFor("_objectiveItemGuidedTourPrefab/_objectiveTitle  label  \"Open a line\"");
             game.Click("LeftOverlayPanelManager/Agenda/_objectiveTable/_objectiveItemGuidedTourPrefab/_subObjectivesTable/_objectiveButton");
             game.WaitFor(Box + "\"GuidedTour/OpenLine/Network\"");

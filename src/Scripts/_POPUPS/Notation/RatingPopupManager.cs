@@ -35,7 +35,7 @@ public class RatingPopupManager : MonoBehaviour
 
 	private static int APIVersionCode => int.Parse(_instance._apiVersionData.VersionCode);
 
-	private static int APIVersion => int.Parse(_instance._apiVersionData.Version);
+	private static string APIVersion => _instance._apiVersionData.Version;
 
 	private static string MyEscapeURL(string url)
 	{
