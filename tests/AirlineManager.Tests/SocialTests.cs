@@ -274,7 +274,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("social");
 
-            game.Click("GazetteButton");
+            game.Click(TestGame.HomePage + "GazetteButton");
 
             string screen = game.WaitFor("GazetteHeadlines/G_GameObject/0/_title  label  \"Pilots strike in Europe\"");
             Assert.Contains("GazetteHeadlines/G_GameObject/0/_subtitle  label  \"Flights delayed at every hub\"", screen);
@@ -286,7 +286,7 @@ namespace AirlineManager.Tests
         {
             using var game = TestGame.AtHome("social");
             game.WaitFor(GazetteBadge + "\"!\"");
-            game.Click("GazetteButton");
+            game.Click(TestGame.HomePage + "GazetteButton");
             game.Click("GazetteManager/_newSelector");
             game.WaitFor("GazetteComingSoon/G_GameObject/0/_title  label  \"Airport tax reform\"");
 

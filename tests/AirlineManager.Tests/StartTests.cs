@@ -27,7 +27,7 @@ namespace AirlineManager.Tests
 
         /// <summary>Whether the screen lists one of the home page's own buttons (a scene root or below the menu root).</summary>
         internal static bool ShowsAHomeButton(string screen) => screen.Split('\n').Any(line => new[] { "AgendaButton", "WaitingListButton", "SettingsButton",
-            "ProfileButton", "MailboxButton", "AllianceButton", "ShopPopupButton", "CashFlowButton" }.Any(b => line.StartsWith(b + "  ") || line.Contains("/" + b + "  ")));
+            "ProfileButton", "MailboxButton", "AllianceButton", "ShopPopupButton", "CashFlowButton", "GazetteButton" }.Any(b => line.StartsWith(b + "  ") || line.Contains("/" + b + "  ")));
 
         [Fact]
         public void J02_AfterLogin_LoadsTheAccountAndShowsTheHomePageFiguresFromTheServer()
