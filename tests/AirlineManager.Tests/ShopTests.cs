@@ -195,7 +195,7 @@ namespace AirlineManager.Tests
         public void J28_RealMoneyOffer_TheStoreAnswersUnpaidSoTheGameShowsItsFailureAndSendsNothing()
         {
             using var game = TestGame.AtHome("shop");
-            game.Click(TestGame.HomePage + "ShopPopupButton");                                                   // the home page's shop button: the packs
+            game.Click(TestGame.HomePage + "ShopPopupButton");                              // the home page's shop button: the packs
             const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
             game.WaitFor(tile + "/_title  label  \"Starter pack\"");                      // the store has the game's products: the real-money offer shows
 
@@ -211,7 +211,7 @@ namespace AirlineManager.Tests
             try
             {
                 using var game = TestGame.AtHome("shop");
-                game.Click(TestGame.HomePage + "ShopPopupButton");                                                   // the home page's shop button: the packs
+                game.Click(TestGame.HomePage + "ShopPopupButton");                              // the home page's shop button: the packs
                 const string tile = Shop + "Packs/container/_purchasablePackItemPrefab";
                 game.WaitFor(tile + "/_title  label  \"Starter pack\"");
                 Assert.Contains(tile + "/_buyPrice  label  \"5.00 EUR\"", game.Show());      // the store's price, as the game writes it

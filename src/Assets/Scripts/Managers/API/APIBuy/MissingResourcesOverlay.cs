@@ -15,10 +15,11 @@ public static class MissingResourcesOverlay
 	public static void OpenMissingResource(ResourceType type, double missingAmount, EventDelegate beforeShop = null)
 	{
 		ConfirmationPopup popup = HomePopupManager.ConfirmationPopup();
-		popup.StartCoroutine(OpenOnNextFrame(popup, type, missingAmount, beforeShop));
+		AMPopupManager.instance.StartCoroutine(OpenOnNextFrame(popup, type, missingAmount, beforeShop));
 	}
 
-	// The message opens on the next frame, in the confirmation popup that its caller may still close after this call.
+	// The message opens on the next frame (run by the popup manager: the popup may be closed, so inactive), in the confirmation
+	// popup that its caller may still close after this call.
 	private static IEnumerator OpenOnNextFrame(ConfirmationPopup popup, ResourceType type, double missingAmount, EventDelegate beforeShop)
 	{
 		yield return null;
