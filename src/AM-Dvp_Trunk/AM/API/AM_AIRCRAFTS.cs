@@ -193,7 +193,7 @@ public class API_AM_AIRCRAFTS : MonoBehaviour
             AM.RequestFailed("Aircrafts", response.responseMessage);
             if (response.isUnauthorized())
             {
-                AM.API.User.Refresh(() => RequestAircrafts((int)passedParams["hubID"], (string)passedParams["type"]));
+                AM.API.User.Refresh(() => RequestAllAircrafts((int)passedParams["hubID"], (string)passedParams["type"]));
             }
         }
     }
@@ -214,6 +214,12 @@ public class API_AM_AIRCRAFTS : MonoBehaviour
 
     void AllAircraftSubDelegate(API_Response response, Hashtable passedParams)
     {
+        if (response.state != API_Response.State.success)
+        {
+            AM.RequestFailed("Aircrafts", response.responseMessage);
+            nbAircraftPageLoaded++;
+            return;
+        }
         AircraftsListResult tAircraftsList = JsonUtility.FromJson<AircraftsListResult>(response.responseMessage);
         List<AircraftProfile> noDuplicated = new List<AircraftProfile>();
 
