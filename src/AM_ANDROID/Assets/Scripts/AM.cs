@@ -34,7 +34,7 @@ public class FormContent : IMultipartFormSection
     {
         get
         {
-            return System.Text.Encoding.ASCII.GetBytes(value);
+            return System.Text.Encoding.UTF8.GetBytes(value);
         }
     }
 
