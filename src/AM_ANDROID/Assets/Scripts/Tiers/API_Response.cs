@@ -78,6 +78,7 @@ public class API_Response
 
 			Debug.Log("NO FATAL ERROR IN REQUEST");
 			state = (myAPIRequest.request.responseCode == 200 ? State.OK : State.ERROR);
+			myDatas = new List<byte>(myAPIRequest.request.downloadHandler.data);
 			responseMessage = (System.Text.Encoding.UTF8.GetString(myAPIRequest.request.downloadHandler.data));
 		}
 	}
