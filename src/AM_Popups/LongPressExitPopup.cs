@@ -52,6 +52,7 @@ public class LongPressExitPopup : MonoBehaviour
                 AMPopupManager.CloseAllPopupWithoutAnimation(true);
                 LongPressFeedback.instance.StopFeedback();
                 m_isPressed = false;
+                m_totalPressTime = 0;
                 if (GuidedTourManagerLegacy.instance.currentGuidedTourLegacy != null)
                     GuidedTourManagerLegacy.instance.Stop();
             }
