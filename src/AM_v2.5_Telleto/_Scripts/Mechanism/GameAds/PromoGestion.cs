@@ -189,6 +189,9 @@ public class PromoGestion : MonoBehaviour
 
             CacheHandler.OnTextureCached -= this.CheckForTexture;
             CacheHandler.OnTextureFailedToCache -= this.OnTextureFailedToCache;
+
+            FindObjectOfType<StartupNotif>().DisplayButtons();
+            Destroy(this.gameObject);
         }
     }
 
