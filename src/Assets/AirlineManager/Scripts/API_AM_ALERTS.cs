@@ -76,7 +76,7 @@ public class API_AM_ALERTS : MonoBehaviour
 	void RequestAlertsRoutine ()
     {
         string uri = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/alert/" + API_AM_Info._deviceId + "/" + API_AM_Info.VERSION_CODE + "?access_token=");
-		Debug.Log ("Alerts:" + uri);
+		Debug.Log ("Alerts:" + API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/alert/" + API_AM_Info._deviceId + "/" + API_AM_Info.VERSION_CODE);
 
         API_Request alertsRequest = new API_Request(UnityWebRequest.Get(uri), this, HandleAlertsDelegate, null);
 
