@@ -45,12 +45,14 @@ public class API_AM_LINES : MonoBehaviour
             RequestLinesCoroutine = null;
         }
 
+        linesRequestId++;
         RequestLinesCoroutine = RequestLinesRoutine(hub, page, orderby, destinationIATA);
         StartCoroutine(RequestLinesCoroutine);
     }
 
     IEnumerator RequestLinesCoroutine;
     bool stopCoroutine;
+    int linesRequestId;
     
     IEnumerator RequestLinesRoutine(int hub, int page, string orderby = "iataAsc", string destinationIATA = "")
     {
@@ -68,6 +70,7 @@ public class API_AM_LINES : MonoBehaviour
         hashForm.Add("page", page);
         hashForm.Add("orderby", orderby);
         hashForm.Add("destinationIATA", destinationIATA);
+        hashForm.Add("requestId", linesRequestId);
 
         API_Request request = new API_Request(UnityWebRequest.Get(url), this, HandleLinesDelegate, hashForm);
         yield return null;
@@ -77,6 +80,7 @@ public class API_AM_LINES : MonoBehaviour
 
     void HandleLinesDelegate(API_Response response, Hashtable passedParams)
     {
+        stopCoroutine = (int)passedParams["requestId"] != linesRequestId;
         if (response.state == API_Response.State.OK && !stopCoroutine)
         {
             LinesProfileResult linesProfileResult = JsonUtility.FromJson<LinesProfileResult>(response.responseMessage);
@@ -181,8 +185,15 @@ public class API_AM_LINES : MonoBehaviour
 
     void HandleAllLineSubDelegate(API_Response response, Hashtable passedParams)
     {
-        LinesProfileResult linesProfileResult = JsonUtility.FromJson<LinesProfileResult>(response.responseMessage);
-        ((LinesProfileResult)passedParams["linesProfileResult"]).AddLines(linesProfileResult.lines);
+        if (response.state == API_Response.State.OK)
+        {
+            LinesProfileResult linesProfileResult = JsonUtility.FromJson<LinesProfileResult>(response.responseMessage);
+            ((LinesProfileResult)passedParams["linesProfileResult"]).AddLines(linesProfileResult.lines);
+        }
+        else
+        {
+            Debug.Log("Error in RequestLinesRoutine:" + response.responseMessage);
+        }
         nbLineLoaded++;
     }
 
