@@ -29,6 +29,7 @@ public class CardHolderCat : AMPopupCat
 		
 		((BoutiqueUpdater)this.parent).PopupTitle.text = ScriptLocalization.Get("Popup/PopupBoutique/Sprite/Title4");
 		
+		AM.API.User.OnBadConnection -= HandleOnBadCardHolderConnection;
 		AM.API.User.OnBadConnection += HandleOnBadCardHolderConnection;
 		isLoading = true;
 		API.Shop.SendCardHolderRequest();
@@ -95,6 +96,7 @@ public class CardHolderCat : AMPopupCat
 	public override void CloseCategory()
 	{
 		base.CloseCategory();
+		AM.API.User.OnBadConnection -= HandleOnBadCardHolderConnection;
 
 	}
 	
