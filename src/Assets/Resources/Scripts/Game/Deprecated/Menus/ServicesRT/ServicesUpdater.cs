@@ -333,7 +333,7 @@ public class ServicesUpdater : AMPopup {
             count++;
         }
 
-        if (_reserve[_category].childCount > 1) {
+        if (_reserve[_category].childCount > 0) {
             List<Transform> lstChild = new List<Transform>();
             foreach (Transform child in _reserve[_category]) { lstChild.Add(child); }
             lstChild.ForEach(delegate (Transform child) { child.parent = _serviceGrid.transform; });
@@ -529,6 +529,8 @@ public class ServicesUpdater : AMPopup {
             AMTools.DestroyIndicator(_indicator.transform.parent.gameObject);
         }
         AM.API.Services.OnServicesRequestFinished -= OnServicesRequestFinished;
+        AM.API.Services.OnServicesCategoryRequestFinished -= OnServicesCategoryRequestFinished;
+        AM.API.Services.OnServiceBonusSendFinished -= OnServiceBonusSendFinished;
         AM.API.User.OnBadConnection -= HandleOnBadConnection;
     }
 
