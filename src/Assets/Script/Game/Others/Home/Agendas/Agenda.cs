@@ -33,6 +33,11 @@ namespace HomePage {
 			ObjectiveManager.OnObjectiveListUpdated += OnAgendaObjectiveListRequestFinished;
 		}
 
+		private void OnDestroy()
+		{
+			ObjectiveManager.OnObjectiveListUpdated -= OnAgendaObjectiveListRequestFinished;
+		}
+
         private void Start()
         {
 			_buttons = new List<ButtonSelector>()
