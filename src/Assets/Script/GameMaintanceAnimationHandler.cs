@@ -92,6 +92,7 @@ public class GameMaintanceAnimationHandler : MonoBehaviour
 	{
 		PlayButton.SetActive(value: false);
 		PlayButtonFree.SetActive(value: false);
+		AM.API.Maintenance.OnBobPlayLoaded -= Maintenance_OnBobPlayLoaded;
 		AM.API.Maintenance.OnBobPlayLoaded += Maintenance_OnBobPlayLoaded;
 		AM.API.Maintenance.PlayBob(false);
 		LoadingHandler.Instance.gameNotificationHandler.DisableFreeBob();
