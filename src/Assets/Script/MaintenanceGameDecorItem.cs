@@ -30,6 +30,14 @@ public class MaintenanceGameDecorItem : MonoBehaviour
 		savedScale = base.transform.localScale;
 	}
 
+	private void OnDestroy()
+	{
+		if (list != null)
+		{
+			list.Remove(this);
+		}
+	}
+
 	public void Disable()
 	{
 		if (!ItemSelected)
