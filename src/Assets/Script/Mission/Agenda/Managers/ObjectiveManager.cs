@@ -99,7 +99,7 @@ public class ObjectiveManager : MonoBehaviour
             if (Instance._achievements.Count < 3)
                 Instance._achievements.Add(new Achievement(objective));
             
-            if (GuidedTourManager.Instance && GuidedTourManager.Instance.InProgress && objective.appName.Equals(GuidedTourManager.Instance.CurrentGuidedTour.ObjectiveId))
+            if (GuidedTourManager.Instance && GuidedTourManager.Instance.InProgress && string.Equals(objective.appName, GuidedTourManager.Instance.CurrentGuidedTour.ObjectiveId))
                 GuidedTourManager.EndGuidedTour();
         }
 
