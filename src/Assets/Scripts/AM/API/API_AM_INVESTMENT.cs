@@ -33,7 +33,7 @@ public class API_AM_INVESTMENT : MonoBehaviour
 		if (API_AM_Info.internetReachable)
 		{
             string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/investment/intro?access_token=");
-            Debug.Log(url);
+            Debug.Log(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/investment/intro");
             API_Request req = new API_Request(UnityWebRequest.Get(url), this, EndedInvestmentIntroDelegate);
 		}
 	}
@@ -76,7 +76,7 @@ public class API_AM_INVESTMENT : MonoBehaviour
 		if (API_AM_Info.internetReachable)
 		{
             string url = AM.API.User.CheckAccessToken(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/investment?access_token=");
-            Debug.Log(url);
+            Debug.Log(API_AM_Info.BASE_URL + "/" + API_AM_Info._id_player + "/investment");
             API_Request req = new API_Request(UnityWebRequest.Get(url), this, EndedInvestmentDelegate);
 		}
 	}
