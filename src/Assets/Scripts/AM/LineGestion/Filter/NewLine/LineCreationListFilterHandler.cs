@@ -18,6 +18,11 @@ public class LineCreationListFilterHandler : FilterHandler<SortableLineItem>
         FooterSelectAircraftModelButton.OnModelChanged -= OnAircraftModelChanged;
     }
 
+    public void RemoveListeners()
+    {
+        FooterSelectAircraftModelButton.OnModelChanged -= OnAircraftModelChanged;
+    }
+
     private void OnAircraftModelChanged(APIJSON.AIRCRAFTS.Model model)
     {
         if ((object)ReferralAircraft == (object)model)
