@@ -503,6 +503,8 @@ public class SkinsShopUpdater : AMPopupStandard
 
 	private void OnRemoveSkinFinished(APIJSON.SKINSSHOP.RemovedSkin removedSkin)
 	{
+		AM.API.User.OnBadConnection -= HandleOnBuySkinBadConnection;
+		AM.API.SkinsShop.OnRemoveSkinRequestFinished -= OnRemoveSkinFinished;
 		_loading = false;
 		if (_indicator != null)
 		{
@@ -925,6 +927,7 @@ public class SkinsShopUpdater : AMPopupStandard
 			confirmPanel.errorLabel.text = LocalizationManager.GetTermTranslation("Popup/PopupSkinsShop/BuyDone", true, 0, true, false, null, null);
 			ResourcesUpdater.UpdateResources();
 			RefreshCurrentSkin();
+			_loading = false;
 			StartCoroutine(RefreshSkinListWhenAvaliable());
 		}
 		confirmPanel.CloseWithArgs(closeNGUIPanel);
@@ -1137,6 +1140,7 @@ public class SkinsShopUpdater : AMPopupStandard
 		AM.API.SkinsShop.OnSkinsRequestFinished -= OnSkinsRequestFinished;
 		AM.API.SkinsShop.OnBuySkinRequestFinished -= OnBuySkinRequestFinished;
 		AM.API.SkinsShop.OnApplySkinRequestFinished -= OnApplySkinRequestFinished;
+		AM.API.SkinsShop.OnRemoveSkinRequestFinished -= OnRemoveSkinFinished;
 	}
 
 	public override void ReturnButtonUse()
