@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using UnityEngine.Networking;
 using LitJson;
 using APIJSON.FINANCES;
@@ -348,8 +349,8 @@ public class API_AM_FINANCE : MonoBehaviour
         Hashtable postHeaderBeforeSorted = new Hashtable();
         postHeaderBeforeSorted.Add("amount", amount.ToString());
         postHeaderBeforeSorted.Add("duration", duration.ToString());
-        postHeaderBeforeSorted.Add("growthRate", growthRate.ToString());
-        postHeaderBeforeSorted.Add("estimatedStructuralProfit", ts.ToString());
+        postHeaderBeforeSorted.Add("growthRate", growthRate.ToString(CultureInfo.InvariantCulture));
+        postHeaderBeforeSorted.Add("estimatedStructuralProfit", ts.ToString(CultureInfo.InvariantCulture));
 
         var postHeader = new Hashtable(postHeaderBeforeSorted);
         postHeader.Add("bankId", id);
@@ -372,7 +373,7 @@ public class API_AM_FINANCE : MonoBehaviour
 
             if (response.isUnauthorized())
             {
-                AM.API.User.Refresh(() => { this.SendMarketLoanEstimation(passedParams["bankId"].ToString(), long.Parse(passedParams["amount"].ToString()), int.Parse(passedParams["duration"].ToString()), float.Parse(passedParams["growthRate"].ToString()), double.Parse(passedParams["estimatedStructuralProfit"].ToString())); });
+                AM.API.User.Refresh(() => { this.SendMarketLoanEstimation(passedParams["bankId"].ToString(), long.Parse(passedParams["amount"].ToString()), int.Parse(passedParams["duration"].ToString()), float.Parse(passedParams["growthRate"].ToString(), CultureInfo.InvariantCulture), double.Parse(passedParams["estimatedStructuralProfit"].ToString(), CultureInfo.InvariantCulture)); });
 				return;
             }
         }
@@ -403,8 +404,8 @@ public class API_AM_FINANCE : MonoBehaviour
         postHeader.Add("bankId", id);
         postHeader.Add("amount", amount.ToString());
         postHeader.Add("duration", duration.ToString());
-        postHeader.Add("growthRate", growthRate.ToString());
-        postHeader.Add("estimatedStructuralProfit", ts.ToString());
+        postHeader.Add("growthRate", growthRate.ToString(CultureInfo.InvariantCulture));
+        postHeader.Add("estimatedStructuralProfit", ts.ToString(CultureInfo.InvariantCulture));
 
         API_Request request = new API_Request(UnityEngine.Networking.UnityWebRequest.Post(url, AM.CreateFormLegacy(postHeader)), this, HandleMarketLoanDelegate, postHeader);
     }
@@ -424,7 +425,7 @@ public class API_AM_FINANCE : MonoBehaviour
 
             if (response.isUnauthorized())
             {
-                AM.API.User.Refresh(() => { this.SendMarketLoan(passedParams["bankId"].ToString(), long.Parse(passedParams["amount"].ToString()), int.Parse(passedParams["duration"].ToString()), float.Parse(passedParams["growthRate"].ToString()), double.Parse(passedParams["estimatedStructuralProfit"].ToString())); });
+                AM.API.User.Refresh(() => { this.SendMarketLoan(passedParams["bankId"].ToString(), long.Parse(passedParams["amount"].ToString()), int.Parse(passedParams["duration"].ToString()), float.Parse(passedParams["growthRate"].ToString(), CultureInfo.InvariantCulture), double.Parse(passedParams["estimatedStructuralProfit"].ToString(), CultureInfo.InvariantCulture)); });
 				return;
             }
         }
