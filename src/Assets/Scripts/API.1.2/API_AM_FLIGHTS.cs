@@ -71,6 +71,7 @@ public class API_AM_FLIGHTS : MonoBehaviour
 				AM.API.User.Refresh(() => { this.RequestFlights(); });
 				return;
 			}
+			FlightsRequestFailed();
         }
     }
 
