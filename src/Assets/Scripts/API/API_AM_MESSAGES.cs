@@ -19,6 +19,7 @@ public class API_AM_MESSAGES : MonoBehaviour
     public delegate void OnMailSendedFinishedHandler();
     public delegate void OnOutcomeMessagesFinishedHandler(MessageOutcome outcomeMessage);
     public delegate void OnRecipientNotFoundHandler();
+    public delegate void OnMailSendFailedHandler(string message);
 
     #endregion Delegates
 
@@ -36,6 +37,8 @@ public class API_AM_MESSAGES : MonoBehaviour
     public event OnMailSendedFinishedHandler OnMailSended;
 
     public event OnRecipientNotFoundHandler OnRecipientNotFound;
+
+    public event OnMailSendFailedHandler OnMailSendFailed;
 
     public event OnMailMarkAsReadedFinishedHandler OnMailMarkAsReadedRequestFinished;
 
@@ -89,6 +92,11 @@ public class API_AM_MESSAGES : MonoBehaviour
                 {
                     RecipientNotFound();
                 }
+                else
+                {
+                    AM.RequestFailed("SendMessage", resultNode["message"].Value, passedParams);
+                    MailSendFailed(!string.IsNullOrEmpty(resultNode["fullErrorMessage"].Value) ? resultNode["fullErrorMessage"].Value : resultNode["message"].Value);
+                }
             }
             else
             {
@@ -120,6 +128,14 @@ public class API_AM_MESSAGES : MonoBehaviour
         if (OnRecipientNotFound != null)
         {
             OnRecipientNotFound();
+        }
+    }
+
+    private void MailSendFailed(string message)
+    {
+        if (OnMailSendFailed != null)
+        {
+            OnMailSendFailed(message);
         }
     }
 
