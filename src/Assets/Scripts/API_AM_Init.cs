@@ -163,7 +163,8 @@ public class API_AM_Init : MonoBehaviour {
 			PlanisphereProperties.PLANISPHERE_HEIGHT = 756;
 		}
 
-		if (DatabaseHandler.database == null) {
+		bool databaseReady = DatabaseHandler.database != null;
+		if (!databaseReady) {
 			AskAndroidPermission (defaultLogin, defaultMdp);
 			CacheHandler.InitCachePool (20);
 		}
@@ -173,7 +174,7 @@ public class API_AM_Init : MonoBehaviour {
 		/// reset notif count to 0
 		AMLocalNotification.ResetNotifCount ();
 
-		if (DatabaseHandler.database != null) {
+		if (databaseReady) {
 			Login (defaultLogin, defaultMdp);
 		}
 
@@ -735,6 +736,8 @@ public class API_AM_Init : MonoBehaviour {
 		}
 		PopupServerChoice.PlayReverse ();
 
+		AM.API.User.OnSubscribeSuccess -= OnSubscribeSuccessFinished;
+		AM.API.User.OnSubscribeFailed -= AM_API_User_OnSubscribeFailed;
 		AM.API.User.OnSubscribeSuccess += OnSubscribeSuccessFinished;
 		AM.API.User.OnSubscribeFailed += AM_API_User_OnSubscribeFailed;
 		AM.API.User.RequestSubscribe ();
@@ -838,6 +841,8 @@ public class API_AM_Init : MonoBehaviour {
 		if (text.ToUpper () != "RESET") {
 			return;
 		}
+		AM.API.Account.OnAccountReset -= ResetAccountFinised;
+		AM.API.User.OnBadConnection -= HandleOnBadConnectionResetAccount;
 		AM.API.Account.OnAccountReset += ResetAccountFinised;
 		AM.API.User.OnBadConnection += HandleOnBadConnectionResetAccount;
 		AM.API.Account.ResetAccount ();
@@ -847,6 +852,8 @@ public class API_AM_Init : MonoBehaviour {
 	{
 		if (reset.status == 0) {
 			resetPopup.transform.Find ("Error").GetComponent<UILabel> ().text = !string.IsNullOrEmpty (reset.fullErrorMessage) ? reset.fullErrorMessage : reset.message;
+			AM.API.Account.OnAccountReset -= ResetAccountFinised;
+			AM.API.User.OnBadConnection -= HandleOnBadConnectionResetAccount;
 		} else {
 			BugHandler.instance.CloseResetCompanyPanel ();
 			if (CompanyInfoUpdater.instance == null) {
@@ -931,6 +938,7 @@ public class API_AM_Init : MonoBehaviour {
 		ErrorHandler errorH = MainRouter.ErrorHandler;
 		Hashtable param = new Hashtable ();
 		param.Add ("Request", "ResetAccount");
+		AM.API.User.OnBadConnection -= HandleOnBadConnectionResetAccount;
 		errorH.OpenError (param);
 	}
 
