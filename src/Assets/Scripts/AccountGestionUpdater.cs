@@ -168,7 +168,7 @@ public class AccountGestionUpdater : AMPopup
 
     public override void Close()
     {
-        
+        LocalizationManager.OnLocalizeEvent -= this.LocalizeEvent;
     }
 
     #endregion
@@ -249,6 +249,8 @@ public class AccountGestionUpdater : AMPopup
             myEvent.parameters[1].value = child.GetComponent<LanguageEnum>().language;
             EventDelegate.Add(child.GetComponent<UIEventTrigger>().onClick, myEvent);
         }
+
+        EventDelegate.Add(transform.Find("AccountPage/Langue/ValiderButton").GetComponent<UIEventTrigger>().onClick, () => ChangeLanguage(transform.Find("AccountPage/Langue/LangueSelection/Closed/SELECTION").GetComponent<LanguageEnum>().language));
 
         if (LocalizationManager.CurrentLanguage == "French")
         {
