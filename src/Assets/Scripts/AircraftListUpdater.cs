@@ -174,7 +174,7 @@ public class AircraftsListUpdater : AMPopup {
 
         MainRouter.ComplexLoader.StartLoading();
 
-        AM.API.Aircrafts.RequestAircrafts(-1, "all", 1, orderby, PlaneAcquisitionTypeStaticHandler.planeAcquisitionType == PlaneAcquisitionTypeStaticHandler.PlaneAcquisitionType.Buy ? "false" : "true");
+        AM.API.Aircrafts.RequestAircrafts(hubID, category, 1, orderby, PlaneAcquisitionTypeStaticHandler.planeAcquisitionType == PlaneAcquisitionTypeStaticHandler.PlaneAcquisitionType.Buy ? "false" : "true");
     }
 
     void OnDragFinished() {
