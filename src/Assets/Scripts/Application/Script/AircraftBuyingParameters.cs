@@ -969,6 +969,8 @@ public class AircraftBuyingParameters : AMPopup {
         AM.API.Aircrafts.OnBuyAircraftRequestFinished -= this.OnBuyingAircraftFinished;
         AM.API.Aircrafts.OnRentAircraftRequestFinished -= this.OnRentingAircraftFinished;
         AM.API.Hubs.OnHubsRequestFinished -= this.OnHubsRequestFinished;
+        AM.API.User.OnBadConnection -= HandleOnBadConnectionHubs;
+        AM.API.User.OnBadConnection -= HandleOnBadConnectionAchat;
     }
    
     private IEnumerator DisableBuyingPopup(float duration)
