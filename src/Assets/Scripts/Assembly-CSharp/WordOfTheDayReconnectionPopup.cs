@@ -94,7 +94,10 @@ public class WordOfTheDayReconnectionPopup : MicroPopup
             _wordOfTheDayList = new List<WordOfTheDay>(wordOfTheDayArray.Length);
             for (int i = 0; i < wordOfTheDayArray.Length; ++i)
             {
-                _wordOfTheDayList.Add(wordOfTheDayArray[i]);
+                if (wordOfTheDayArray[i].message.IsNotNullEmpty() || wordOfTheDayArray[i].image.IsNotNullEmpty())
+                {
+                    _wordOfTheDayList.Add(wordOfTheDayArray[i]);
+                }
             }
             _webTextureHelperList = new List<WebTextureHelper>(_wordOfTheDayList.Count);
             _wordOfTheDayContentList = new List<WordOfTheDayContent>(_wordOfTheDayList.Count);
@@ -618,7 +621,7 @@ public class WordOfTheDayReconnectionPopup : MicroPopup
         {
             return;
         }
-        _elementResizer.SetSize(_reconnectionProfile.flightsSince.flightsCount > 0, _reconnectionProfile.money != 0L, _reconnectionProfile.structuralProfit != 0L);
+        _elementResizer.SetSize(_reconnectionProfile.flightsSince?.flightsCount > 0, _reconnectionProfile.money != 0L, _reconnectionProfile.structuralProfit != 0L);
     }
     
     private void RefreshPopupHeader()
