@@ -202,6 +202,7 @@ public class AudioManager : MonoBehaviour
         if (audioClips.ContainsKey(eventName))
         {
             clip = audioClips[eventName];
+            clip.Stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
             clip.Release();
             clip = new KeepLoadedAudioClip(eventName);
             clip.Start();
