@@ -207,7 +207,7 @@ public class AircraftConfigTools : MonoBehaviour {
                     _sliders[tmp].GetComponent<UISlider>().value = 0.33f;
                 }
                 else { //Start Recap
-                    _sliders[tmp].GetComponent<UISlider>().value = (_currentInfos[tmp]) / MaxSiegeValue(tmp);
+                    _sliders[tmp].GetComponent<UISlider>().value = (_currentInfos[tmp] * _steps[tmp]) / (float)_nbrSieges;
                 }
 
                 _sliders[tmp].GetComponent<UISlider>().ForceUpdate();
@@ -229,7 +229,7 @@ public class AircraftConfigTools : MonoBehaviour {
             yield return new WaitForEndOfFrame();
             if (_currentInfos != null)
             {
-                _sieges[0] = (int)((float)_currentInfos[0] * _steps[0]);
+                _sieges[0] = (int)_currentInfos[0];
                 _sliders[0].GetComponent<UISlider>().value = (float)_currentInfos[0] * _steps[0] / (float)_nbrSieges;
             }
             else
