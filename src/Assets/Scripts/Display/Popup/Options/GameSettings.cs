@@ -99,7 +99,8 @@ public class GameSettings : SideOverlayCat
                 selector = languageSelector.Selector;
             }
         }
-        _selectorTransform.localPosition = selector.transform.localPosition;
+        if (selector != null)
+            _selectorTransform.localPosition = selector.transform.localPosition;
     }
 
     #endregion
