@@ -2,11 +2,14 @@ using UnityEngine;
 
 public class EnableAlliance : MonoBehaviour {
 	void Update() {
-		if (API_AM_Info._id_alliance == -1 && gameObject.activeSelf) {
-			gameObject.SetActive(false);
-		} else
-		if (!gameObject.activeSelf && API_AM_Info._id_alliance != -1) {
-			gameObject.SetActive(true);
+		SetChildrenActive(API_AM_Info._id_alliance != -1);
+	}
+
+	private void SetChildrenActive(bool active) {
+		foreach (Transform child in transform) {
+			if (child.gameObject.activeSelf != active) {
+				child.gameObject.SetActive(active);
+			}
 		}
 	}
 }
