@@ -151,7 +151,7 @@ public class PlanningLineSelection : AMPopupStandard
 
 	private void OnLineListChanged(SortableLinePlanning[] result)
 	{
-		if (_filteredLineItems != result || _currentListData.Grid.IsEmpty)
+		if (result != null && (_filteredLineItems != result || _currentListData.Grid.IsEmpty))
 		{
 			_filteredLineItems = result;
 			_currentListData.Grid.Clear();
