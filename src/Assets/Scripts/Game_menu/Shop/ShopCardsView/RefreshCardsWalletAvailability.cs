@@ -7,6 +7,10 @@ public class RefreshCardsWalletAvailability : MonoBehaviour {
         AirlineInfo.OnPlayerAirlineUpdated += new AirlineInfo.OnPlayerAirlineUpdatedHandler(SetCardsWalletAvailability);
     }
 
+    private void OnDestroy() {
+        AirlineInfo.OnPlayerAirlineUpdated -= new AirlineInfo.OnPlayerAirlineUpdatedHandler(SetCardsWalletAvailability);
+    }
+
     private void SetCardsWalletAvailability(APIJSON.AIRLINE.Airline airline) {
         CardsWalletGameObject.SetActive(LoadingHandler.Instance.loading1.cardHolderStatus.enabled);
     }
