@@ -27,5 +27,13 @@ namespace Vectrosity
 
         /// <summary>Would mesh the line in 3D space; nothing is drawn here.</summary>
         public void Draw3D() { }
+
+        /// <summary>Destroys the line's GameObject and clears the reference.</summary>
+        public static void Destroy(ref VectorLine line)
+        {
+            if (line == null) return;
+            Object.Destroy(line.vectorObject);
+            line = null;
+        }
     }
 }

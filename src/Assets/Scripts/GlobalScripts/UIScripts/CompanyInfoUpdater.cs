@@ -1,6 +1,7 @@
 using I2.Loc;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using GameAnalyticsSDK;
@@ -114,6 +115,8 @@ public class CompanyInfoUpdater : AMPopup
     bool planeEventAlreadySended;
 
     public int numberStars;
+
+    string defaultStarSprite;
 
     public static CompanyInfoUpdater instance;
 
@@ -268,6 +271,7 @@ public class CompanyInfoUpdater : AMPopup
         AM.API.Airline.RequestAirlineInfos((int)hash["id"]);
         springPanel.CenterOn(page1.transform);
 
+        contactButton.GetComponent<UIEventTrigger>().onClick.Clear();
         EventDelegate.Add(contactButton.GetComponent<UIEventTrigger>().onClick, delegate
         {
             GoToMessage((int)hash["id"]);
@@ -279,16 +283,17 @@ public class CompanyInfoUpdater : AMPopup
         {
             rankingButton.SetActive(true);
             contactButton.SetActive(false);
+
+            rankingButton.GetComponent<UIEventTrigger>().onClick.Clear();
+            EventDelegate.Add(rankingButton.GetComponent<UIEventTrigger>().onClick, delegate
+            {
+                AMPopupManager.instance.OpenPopup("Ranking");
+            });
         }
         else
         {
             rankingButton.SetActive(false);
             contactButton.SetActive(true);
-
-            EventDelegate.Add(rankingButton.GetComponent<UIEventTrigger>().onClick, delegate
-            {
-                AMPopupManager.instance.OpenPopup("Ranking");
-            });
         }
 
         AM.API.User.OnBadConnection += new API_AM_USER.OnBadConnectionHandler(HandleOnBadConnection);
@@ -574,6 +579,16 @@ public class CompanyInfoUpdater : AMPopup
         companyName.text = companyName.text.ToUpper();
         numberStars = node.profile.stars;
 
+        if (defaultStarSprite == null && starsSprite.Length > 0)
+        {
+            defaultStarSprite = starsSprite[0].spriteName;
+        }
+        for (int i = 0; i < starsSprite.Length; i++)
+        {
+            starsSprite[i].spriteName = defaultStarSprite;
+            starsSprite[i].gameObject.SetActive(false);
+        }
+
         if (numberStars <= 5)
         {
             for (int i = 0; i < numberStars; i++)
@@ -722,7 +737,14 @@ public class CompanyInfoUpdater : AMPopup
     {
         if (lines.Count > 0)
         {
-            yield break;
+            lines.Clear();
+            listLineRenderer.Clear();
+            bigLines.Clear();
+            bigListLineRenderer.Clear();
+            VectorLine.Destroy(ref vectorLine);
+            VectorLine.Destroy(ref vectorLine2);
+            VectorLine.Destroy(ref bigVectorLine);
+            VectorLine.Destroy(ref bigVectorLine2);
         }
 
         APIJSON.AIRLINE.Profile airline = node.profile;
@@ -743,10 +765,10 @@ public class CompanyInfoUpdater : AMPopup
         for (int i = 0; i < linesInfo.Length; i++)
         {
 
-            float startLatitude = float.Parse(linesInfo[i].airports.start.latitude);
-            float startLongitude = float.Parse(linesInfo[i].airports.start.longitude);
-            float endLatitude = float.Parse(linesInfo[i].airports.end.latitude);
-            float endLongitude = float.Parse(linesInfo[i].airports.end.longitude);
+            float startLatitude = float.Parse(linesInfo[i].airports.start.latitude, CultureInfo.InvariantCulture);
+            float startLongitude = float.Parse(linesInfo[i].airports.start.longitude, CultureInfo.InvariantCulture);
+            float endLatitude = float.Parse(linesInfo[i].airports.end.latitude, CultureInfo.InvariantCulture);
+            float endLongitude = float.Parse(linesInfo[i].airports.end.longitude, CultureInfo.InvariantCulture);
 
 
             string startingIATA = linesInfo[i].airports.start.iata;
