@@ -208,7 +208,7 @@ public class GuidedTour : MonoBehaviour {
 
     public void SetArrowState(List<BoxDirection> directions, bool state)
     {
-        BoxDirection dir = directions[0];
+        BoxDirection dir = directions.Count > 0 ? directions[0] : BoxDirection.NONE;
 
         for(int i = 1; i < directions.Count; i++) {
             dir |= directions[i];
@@ -774,7 +774,7 @@ public class GuidedTour : MonoBehaviour {
 				EventDelegate.Add(eT.onClick, nextDelegate);
 			}
 
-			lastTriggerNext = nextEventTrigger;
+			lastTriggerNext.AddRange(nextEventTrigger);
 		}
 
 		if(indexExitStep != -1 || exitEventTrigger != null) {
@@ -806,7 +806,7 @@ public class GuidedTour : MonoBehaviour {
 			}
 		}
 		
-		lastTriggerNext = nextEventTrigger;
+		lastTriggerNext.AddRange(nextEventTrigger);
 	}
 
     protected IEnumerator SetNextRoutine(UIEventTrigger nextEventTrigger, int indexExitStep, List<UIEventTrigger> exitEventTrigger) {
@@ -843,7 +843,7 @@ public class GuidedTour : MonoBehaviour {
 				EventDelegate.Add(eT.onClick, nextDelegate);
 			}
 
-			lastTriggerNext = nextEventTrigger;
+			lastTriggerNext.AddRange(nextEventTrigger);
 		}
 		
 		if(indexExitStep != -1 || exitEventTrigger != null) {
@@ -857,6 +857,8 @@ public class GuidedTour : MonoBehaviour {
 
     protected IEnumerator SetExitRoutine(int index, UIEventTrigger eventTrigger) {
         yield return null;
+
+        if(eventTrigger == null) yield break;
 
         EventDelegate del = new EventDelegate(exitDelegate.target, exitDelegate.methodName);
 
@@ -878,7 +880,7 @@ public class GuidedTour : MonoBehaviour {
             EventDelegate.Add(eT.onClick, del);
 		}
 
-		lastTriggerExit = eventTrigger;
+		lastTriggerExit.AddRange(eventTrigger);
 	}
 
 	#endregion
