@@ -717,7 +717,7 @@ public abstract class GuidedTourLegacy : MonoBehaviour
 				nextDelegates.Add(element);
 				EventDelegate.Add(temp.onClick, element);
 			}
-			lastTriggerNext = nextEventTrigger;
+			lastTriggerNext.AddRange(nextEventTrigger);
 		}
 
 		if (indexExitStep != -1 || exitEventTrigger != null)
@@ -745,7 +745,7 @@ public abstract class GuidedTourLegacy : MonoBehaviour
 				EventDelegate.Add(temp.onClick, element);
 			}
 		}
-		lastTriggerNext = nextEventTrigger;
+		lastTriggerNext.AddRange(nextEventTrigger);
 	}
 
 	protected IEnumerator SetNextRoutine(UIEventTrigger nextEventTrigger, int indexExitStep, List<UIEventTrigger> exitEventTrigger)
@@ -778,7 +778,7 @@ public abstract class GuidedTourLegacy : MonoBehaviour
 				nextDelegates.Add(element);
 				EventDelegate.Add(temp.onClick, element);
 			}
-			lastTriggerNext = nextEventTrigger;
+			lastTriggerNext.AddRange(nextEventTrigger);
 		}
 
 		if (indexExitStep != -1 || exitEventTrigger != null)
@@ -801,6 +801,9 @@ public abstract class GuidedTourLegacy : MonoBehaviour
 	{	
 		yield return null;
 
+		if (eventTrigger == null)
+			yield break;
+
 		Debug.Log("SET EXIT ROUTINE+"+eventTrigger, eventTrigger.gameObject);
 
 		EventDelegate element = new EventDelegate(exitDelegate.target, exitDelegate.methodName);
@@ -818,7 +821,7 @@ public abstract class GuidedTourLegacy : MonoBehaviour
 		foreach (UIEventTrigger temp in eventTrigger)
 			EventDelegate.Add(temp.onClick, element);
 
-		lastTriggerExit = eventTrigger;
+		lastTriggerExit.AddRange(eventTrigger);
 	}
 
 	void LocalizeEvent()
