@@ -197,9 +197,14 @@ public class ScheduleFlightGuidedTourLegacy : GuidedTourLegacy
 
     public void LowCapacityLine()
     {
+        StartCoroutine(LowCapacityLineRoutine());
+    }
+
+    private IEnumerator LowCapacityLineRoutine()
+    {
         if (lineAgendaProgUpdater == null)
         {
-            StartCoroutine(WaitForPopup<LineAgendaProgUpdater>("Line Agenda", delegate (LineAgendaProgUpdater result) { lineAgendaProgUpdater = result; }));
+            yield return StartCoroutine(WaitForPopup<LineAgendaProgUpdater>("Line Agenda", delegate (LineAgendaProgUpdater result) { lineAgendaProgUpdater = result; }));
         }
 
         StartCoroutine(SetNextRoutine(3, lineAgendaProgUpdater.transform.Find("WarningPanel/ChangerAvionButton").GetComponent<UIEventTrigger>()));
