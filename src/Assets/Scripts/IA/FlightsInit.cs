@@ -263,6 +263,12 @@ public partial class FlightsInit : MonoBehaviour
 
         }
 
+        if (vectorLine != null)
+        {
+            Destroy(vectorLine.vectorObject);
+            vectorLine = null;
+        }
+
         if (vectorPoints.Count > 0 && vectorPoints.Count < 30000)
         {
             vectorLine = new VectorLine("Flight", vectorPoints.ToArray(), Color.white, _mat, AMTools.isHD ? 1600 : 800, LineType.Discrete);
