@@ -681,7 +681,8 @@ public class CockpitASousUpdater : AMPopup {
 
 	private IEnumerator ShowGrosJackpot(float timeToWait)
 	{
-		particleGain.GetComponent<RenderQueueModifier>().widget = grosJackpotLowerWidget;
+		if(particleGain!=null)
+			particleGain.GetComponent<RenderQueueModifier>().widget = grosJackpotLowerWidget;
 
 		nbOfTicketsLabel.text = saveTicketValue;
 		yield return new WaitForSeconds (timeToWait);
@@ -725,16 +726,22 @@ public class CockpitASousUpdater : AMPopup {
 
 		grosJackpotObj.transform.Find ("GrosJackpotSpr/Gain").gameObject.SetActive(true);
 		grosJackpotObj.transform.Find ("BackgroundStripe").gameObject.SetActive(true);
-		particleGain.transform.localPosition = new Vector3(0f,0,0);
-		particleGain.SetActive(true);
-		particleGain.GetComponent<ParticleSystem>().Play();
+		if(particleGain!=null)
+		{
+			particleGain.transform.localPosition = new Vector3(0f,0,0);
+			particleGain.SetActive(true);
+			particleGain.GetComponent<ParticleSystem>().Play();
+		}
 
 		yield return new WaitForSeconds (3f);
 
 		jackpotPanel.GetComponent<TweenAlpha>().PlayReverse();
 
-		particleGain.GetComponent<ParticleSystem>().Stop();
-		particleGain.SetActive(false);
+		if(particleGain!=null)
+		{
+			particleGain.GetComponent<ParticleSystem>().Stop();
+			particleGain.SetActive(false);
+		}
 
 		yield return new WaitForSeconds(jackpotPanel.GetComponent<TweenAlpha>().duration);
 
@@ -859,6 +866,14 @@ public class CockpitASousUpdater : AMPopup {
 			int tickets = System.Convert.ToInt32 (nbOfTicketsLabel.text);
 			tickets = tickets + 1;
 			nbOfTicketsLabel.text = tickets.ToString ();
+
+			for (int i = 0; i < 3; i++)
+				overRoulette [i] = true;
+			isPlaying = false;
+			AudioManager.Instance.StopSound ("event:/Specials/slot_machine", STOP_MODE.ALLOWFADEOUT);
+			buttonDetailsLots.GetComponent<BoxCollider>().enabled = true;
+			ticketPubButton.GetComponent<BoxCollider>().enabled = true;
+			ticketCoinButton.GetComponent<BoxCollider>().enabled = true;
 		} else {
 			saveTicketValue = playResults.result.nbOfTickets.ToString ();
 			isAllowToPlay = playResults.result.isAllowToPlay;
