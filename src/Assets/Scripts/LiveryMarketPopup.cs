@@ -150,6 +150,7 @@ public class LiveryMarketPopup : AMPopupStandard
     public override void Close()
     {
         base.Close();
+        AM.API.SkinsShop.OnHistoryRequestFinished -= OnHistoryRequestFinishedInit;
         AM.API.SkinsShop.OnHistoryRequestFinished -= OnHistoryRequestFinished;
         liveryScrollView.onDragFinished -= OnDragFinished;
     }
