@@ -49,8 +49,8 @@ public static class Connection
                 GetCredentialsFromDatabaseAndFillCredentialsInputs(launchScreen, localProCredentialsExists, localSpeedCredentialsExists, out var login, out var password);
 
                 API_AM_USER.Authenticate(login, password,
-                    "Login from local: " + login + "/" + AMTools.Base64Encode(password) + " and GPS contains:" +
-                    defaultLogin + "/" + AMTools.Base64Encode(defaultMdp));
+                    "Login from local: " + login + " and GPS contains:" +
+                    defaultLogin);
 
                 return;
             }
@@ -71,7 +71,7 @@ public static class Connection
             }
 
             API_AM_USER.Authenticate(defaultLogin, defaultMdp,
-                "Login from GPG: " + defaultLogin + "/" + AMTools.Base64Encode(defaultMdp) + " Nothing in local");
+                "Login from GPG: " + defaultLogin + " Nothing in local");
             return;
         }
         
