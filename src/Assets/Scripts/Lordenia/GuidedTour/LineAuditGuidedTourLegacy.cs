@@ -98,7 +98,6 @@ public class LineAuditGuidedTourLegacy : GuidedTourLegacy
 
     private void ChooseLigneStep()
     {
-        waitForLine = true;
         StartCoroutine(ChooseLigneRoutine());
     }
 
@@ -114,6 +113,7 @@ public class LineAuditGuidedTourLegacy : GuidedTourLegacy
             {
                 yield return null;
             }
+            waitForLine = false;
         }
 
         StartCoroutine(SetExitRoutine(2, ligneListUpdater.hubContainer.transform.GetChild(0).GetComponent<UIEventTrigger>()));
@@ -245,7 +245,7 @@ public class LineAuditGuidedTourLegacy : GuidedTourLegacy
         SetStopToButton();
         
         UIEventTrigger inputPrice = ratingManagerUpdater._inputs[0].GetComponent<UIEventTrigger>();
-        UIEventTrigger applyPrice = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Eco/ApplyAdvisedPriceButton").GetComponent<UIEventTrigger>();
+        UIEventTrigger applyPrice = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Eco/ApplyAdvisedPriceButton")?.GetComponent<UIEventTrigger>();
         if (applyPrice != null)
         {
             StartCoroutine(SetNextRoutine(8, applyPrice, 3, ratingManagerUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
@@ -260,7 +260,7 @@ public class LineAuditGuidedTourLegacy : GuidedTourLegacy
         SetStopToButton();
 
         UIEventTrigger inputPrice = ratingManagerUpdater._inputs[1].GetComponent<UIEventTrigger>();
-        UIEventTrigger applyPrice = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Aff/ApplyAdvisedPriceButton").GetComponent<UIEventTrigger>();
+        UIEventTrigger applyPrice = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Aff/ApplyAdvisedPriceButton")?.GetComponent<UIEventTrigger>();
         if (applyPrice != null)
         {
             StartCoroutine(SetNextRoutine(9, applyPrice, 3, ratingManagerUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
@@ -275,7 +275,7 @@ public class LineAuditGuidedTourLegacy : GuidedTourLegacy
         SetStopToButton();
 
         UIEventTrigger inputPrice = ratingManagerUpdater._inputs[2].GetComponent<UIEventTrigger>();
-        UIEventTrigger applyPrice = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Cla/ApplyAdvisedPriceButton").GetComponent<UIEventTrigger>();
+        UIEventTrigger applyPrice = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Cla/ApplyAdvisedPriceButton")?.GetComponent<UIEventTrigger>();
         if (applyPrice != null)
         {
             StartCoroutine(SetNextRoutine(10, applyPrice, 3, ratingManagerUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
