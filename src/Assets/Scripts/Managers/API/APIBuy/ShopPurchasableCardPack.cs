@@ -160,8 +160,8 @@ public class ShopPurchasableCardPack : ShopPurchasable
 				_timeSpanUntilAvailable = _timeSpanUntilAvailable.Add(TimeSpan.FromSeconds(-1));
 
 				_countdownLabel.text = AMTools.FormatTime(_timeSpanUntilAvailable, false);
-				_countdownGaugeFillSprite.fillAmount = (float)(_myCardPack.freeAfterDate.GetDateTime().TimeOfDay - _timeSpanUntilFree).TotalSeconds /
-				                                       (float)_myCardPack.freeAfterDate.GetDateTime().TimeOfDay.TotalSeconds;
+				_countdownGaugeFillSprite.fillAmount = (float)(_myCardPack.availableAfterDate.GetDateTime().TimeOfDay - _timeSpanUntilAvailable).TotalSeconds /
+				                                       (float)_myCardPack.availableAfterDate.GetDateTime().TimeOfDay.TotalSeconds;
 				
 				if (_timeSpanUntilAvailable.TotalSeconds <= 0)
 				{
