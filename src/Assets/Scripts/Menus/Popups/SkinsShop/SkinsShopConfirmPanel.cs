@@ -79,6 +79,8 @@ public class SkinsShopConfirmPanel : MonoBehaviour
 
 
         // Set buy getButton label
+        confirmButtonLabel.gameObject.SetActive(true);
+        confirmButtonPromoLabel.gameObject.SetActive(false);
         if (skin.price == 0)
         {
             confirmButtonLabel.text = LocalizationManager.GetTermTranslation("Popup/PopupSkinsShop/ConfirmPanel/UnlockButtonFree");
