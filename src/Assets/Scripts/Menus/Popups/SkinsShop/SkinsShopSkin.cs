@@ -70,8 +70,8 @@ public class SkinsShopSkin : MonoBehaviour
         }
         else
         {
-            buyLabel.gameObject.SetActive(!isFree);
-            promoLabel.gameObject.SetActive(isFree);
+            buyLabel.gameObject.SetActive(!(isFree && skin.price != 0 && !skin.isPromo));
+            promoLabel.gameObject.SetActive(isFree && skin.price != 0 && !skin.isPromo);
 
             if (skin.price == 0)
             {
