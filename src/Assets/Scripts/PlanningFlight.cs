@@ -122,7 +122,7 @@ public partial class PlanningFlight : MonoBehaviour {
 
     private void ComputeNextObjects () {
       
-        if (info.takeOffTime + info.duration < (int) info.flightDay * (secondInHour * 24)) {
+        if (info.takeOffTime + info.duration < ((int) info.flightDay + 1) * (secondInHour * 24)) {
             if (nextDay.gameObject.activeInHierarchy) {
                 nextDay.gameObject.SetActive(false);
             }
@@ -142,7 +142,7 @@ public partial class PlanningFlight : MonoBehaviour {
          
         }
 
-        if (info.takeOffTime + info.duration > 604800 && info.flightDay == Planning.DAYS.Dimanche) {
+        else if (info.takeOffTime + info.duration > 604800 && info.flightDay == Planning.DAYS.Dimanche) {
            
             if (!nextWeek.gameObject.activeInHierarchy) {
                 nextWeek.gameObject.SetActive(true);
@@ -589,6 +589,7 @@ public partial class PlanningFlight : MonoBehaviour {
             GetComponent<UIWidget>().alpha = 1f;
             ScheduleFlightAt(savedInfo.flightDay, savedInfo.dailyTakeOffTime, false);
             
+            RemoveInProgress = false;
             locked = false;
             GameObject.FindObjectOfType<PlanningNotificationHandler>().NotifyFailed();
             AM.API.Planning.OnAircraftPlanningDeleteSingle -= AM_API_Planning_OnAircraftPlanningDeleteSingle;
@@ -649,6 +650,9 @@ public partial class PlanningFlight : MonoBehaviour {
     private void AM_API_Planning_OnAircraftPlanningSaveFailed (APIJSON.PLANNING.PlanningAdd planningAdd, FlightInfo flight) {
         Debug.LogError("Error when registering flight taking off at :" + flight + "\nTrying to send event to flight taking off at :" + sentInfo);
         if (flight.Equals(sentInfo) && this != null) {
+            if (savedInfo == null) {
+                AircraftPlanningUpdater.GetPlanning().weekFlights[info.flightDay].Remove(info);
+            }
             
             GameObject.FindObjectOfType<PlanningNotificationHandler>().NotifyFailed();
        
