@@ -68,6 +68,14 @@ public class LigneAchatElement : MonoBehaviour {
         LocalizationManager.OnLocalizeEvent -= LocalizeEvent;
     }
 
+    void OnDespawned() {
+        LocalizationManager.OnLocalizeEvent -= LocalizeEvent;
+    }
+
+    void OnDestroy() {
+        LocalizationManager.OnLocalizeEvent -= LocalizeEvent;
+    }
+
     void LocalizeEvent() {
         if (isLineSelected)
         {
