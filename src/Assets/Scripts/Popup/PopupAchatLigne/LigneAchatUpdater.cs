@@ -135,6 +135,7 @@ public class LigneAchatUpdater : AMPopup {
             AMTools.DestroyIndicator(_indicator.transform.parent.gameObject);
         }
         AM.API.Hubs.OnHubsRequestFinished -= OnHubsRequestFinished;
+        AM.API.User.OnBadConnection -= HandleOnBadConnection;
         hubs.Clear();
         Destroy(_woman);
     }
@@ -174,6 +175,7 @@ public class LigneAchatUpdater : AMPopup {
 
     void OnDestroy() {
         AM.API.Hubs.OnHubsRequestFinished -= OnHubsRequestFinished;
+        AM.API.User.OnBadConnection -= HandleOnBadConnection;
         LocalizationManager.OnLocalizeEvent -= LocalizeEvent;
     }
 }
