@@ -64,8 +64,6 @@ public class DetailsAircraftGuidedTour : GuidedTour {
 			Debug.Log("OR THIS ONE?");
 			StartCoroutine(SetNextRoutine(3, this.listPlanesMenuButton, 0, this.avionsMenuButton));
 		}
-			
-		StartCoroutine(SetNextRoutine(this.listPlanesMenuButton, 0, this.avionsMenuButton));
 	}
 
 	private void SelectPlaneStep(bool wait = true){
