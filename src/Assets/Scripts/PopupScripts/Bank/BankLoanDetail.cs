@@ -128,7 +128,8 @@ public class BankLoanDetail : AMPopup
 	{
 		string number = _remboursement.Find("Price").GetComponent<UIInput>().value;
 		number = number.Replace(" ", string.Empty);
-		_money = double.Parse(number);
+		if(!double.TryParse(number, out _money))
+			_money = 0;
 		print(_money);
 	}
 	
