@@ -257,13 +257,13 @@ public class WorkersRepartitionUpdater : AMPopupStandard {
             case 1:
                 return y.GetComponent<WorkersRepartitionElement>().desc1.text.CompareTo(x.GetComponent<WorkersRepartitionElement>().desc1.text);
             case 2:
-                return y.GetComponent<WorkersRepartitionElement>().employeeCount.CompareTo(x.GetComponent<WorkersRepartitionElement>().employeeCount);
-            case 3:
                 return x.GetComponent<WorkersRepartitionElement>().employeeCount.CompareTo(y.GetComponent<WorkersRepartitionElement>().employeeCount);
+            case 3:
+                return y.GetComponent<WorkersRepartitionElement>().employeeCount.CompareTo(x.GetComponent<WorkersRepartitionElement>().employeeCount);
             case 4:
-                return y.GetComponent<WorkersRepartitionElement>().retailPrice.CompareTo(x.GetComponent<WorkersRepartitionElement>().retailPrice);
-            case 5:
                 return x.GetComponent<WorkersRepartitionElement>().retailPrice.CompareTo(y.GetComponent<WorkersRepartitionElement>().retailPrice);
+            case 5:
+                return y.GetComponent<WorkersRepartitionElement>().retailPrice.CompareTo(x.GetComponent<WorkersRepartitionElement>().retailPrice);
             default:
                 return 1;
         }
@@ -271,6 +271,15 @@ public class WorkersRepartitionUpdater : AMPopupStandard {
 
     public override void ReturnButtonUse() {
         AMPopupManager.ClosePopup();
+    }
+
+    private void OnDestroy() {
+        AM.API.IATA.OnWorkersRepartitionHubRequestFinished -= OnWorkersRepartitionHubRequestFinished;
+        AM.API.IATA.OnWorkersRepartitionLineRequestFinished -= OnWorkersRepartitionLineRequestFinished;
+        AM.API.IATA.OnWorkersRepartitionAircraftRequestFinished -= OnWorkersRepartitionAircraftRequestFinished;
+        AM.API.User.OnBadConnection -= new API_AM_USER.OnBadConnectionHandler(HandleOnBadConnectionHub);
+        AM.API.User.OnBadConnection -= new API_AM_USER.OnBadConnectionHandler(HandleOnBadConnectionLine);
+        AM.API.User.OnBadConnection -= new API_AM_USER.OnBadConnectionHandler(HandleOnBadConnectionAircraft);
     }
 
     private string GetFilterName() {
