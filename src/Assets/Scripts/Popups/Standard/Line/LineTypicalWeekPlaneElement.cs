@@ -92,6 +92,7 @@ public class LineTypicalWeekPlaneElement : MonoBehaviour
     
     private void HandleOnBadConnection()
     {
+        CleanRequests();
         ErrorPopup.DisplayConnectionError(StartRequestPlanning);
     }
     
