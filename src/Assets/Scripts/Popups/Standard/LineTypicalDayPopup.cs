@@ -240,15 +240,15 @@ public class LineTypicalDayPopup : AMPopupStandard
 
             _gridWithScrollView.Clear();
             _currentPage = 1;
-            RequestFlights();
+            StartRequestFlights();
         }
 
-        if (uiSpringPanel.target.y < scrollViewPosition.y && _currentPage + 1 < _pageCount)
+        if (uiSpringPanel.target.y < scrollViewPosition.y && _currentPage < _pageCount)
         {
             FullScreenLoader.InfiniteLoader.StaticBeginLoading(string.Empty);
             _currentPage++;
             uiSpringPanel.enabled = false;
-            RequestFlights();
+            StartRequestFlights();
         }
     }
 
