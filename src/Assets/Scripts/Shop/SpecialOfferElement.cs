@@ -135,11 +135,11 @@ public class SpecialOfferElement : MonoBehaviour
             }
             else if (type == TypeContent.Currency)
             {
-                itemShopContent.value.text = AMTools.FormatNumberWithSpace(amount, false, false);
+                itemShopContent.value.text = AMTools.FormatNumberWithSpace(Math.Max(amount, promoAmount), false, false);
             }
             else
             {
-                itemShopContent.value.text = AMTools.FormatNumberWithSpace(amount, false, false) + " " + ScriptLocalization.Get("Prefab/ShopItemVar/Type");
+                itemShopContent.value.text = AMTools.FormatNumberWithSpace(Math.Max(amount, promoAmount), false, false) + " " + ScriptLocalization.Get("Prefab/ShopItemVar/Type");
             }
         }
     }
