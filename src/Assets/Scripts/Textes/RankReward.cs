@@ -53,7 +53,7 @@ public class RankReward : MonoBehaviour
             companies.text = LocalizationManager.GetTermTranslation("Popup/PopupRankingTycoon/Companies").Replace("#START", firstID.ToString() + LocalizationManager.GetTermTranslation("Number/ValueGlobalRank")).Replace("#END", lastID.ToString() + LocalizationManager.GetTermTranslation("Number/ValueGlobalRank"));
 
         if (badgeName != null)
-            badgeName.text = badge.title;
+            badgeName.text = badge != null ? badge.title : string.Empty;
     }
 
     #region TEXTURE
