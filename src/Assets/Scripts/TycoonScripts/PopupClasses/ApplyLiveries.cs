@@ -135,7 +135,7 @@ public class ApplyLiveries : AMPopupStandard
             item.Select();
             SelectAircraft(item.IsSelected, item.Id);
         }
-        _sendAllAircraft = true;
+        UpdateSelectButton();
     }
 
 
