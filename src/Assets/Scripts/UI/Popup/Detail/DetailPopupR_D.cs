@@ -59,6 +59,7 @@ public class DetailPopupR_D : MonoBehaviour
             this.levelDescription[i].descriptionLabel.text = item.steps[i].details;
             this.levelDescription[i].descriptionLabel.width = (AMTools.IsHd ? 1080 : 540);
             this.levelDescription[i].toggleHighlight.SetActive(value: false);
+            this.levelDescription[i].toggle.SetActive(value: false);
             if (!item.steps[i].unlocked && num == 0.0)
             {
                 num = item.steps[i].price;
@@ -100,6 +101,8 @@ public class DetailPopupR_D : MonoBehaviour
         for (int i = item.steps.Length; i < 4; i++)
         {
             this.levelDescription[i].descriptionLabel.text = "";
+            this.levelDescription[i].toggle.SetActive(value: false);
+            this.levelDescription[i].toggleHighlight.SetActive(value: false);
         }
 
         this.priceLabel.text = AMTools.FormatNumberWithSeparator(num, false, false, false);
@@ -136,6 +139,7 @@ public class DetailPopupR_D : MonoBehaviour
 
             string str = API_AM_Info.IsSpeed ? " :time_irl:" : string.Empty;
 
+            this.levelDescription[num2].toggle.SetActive(value: false);
             if (!item.steps[num2].unlocked && num == 0.0)
             {
                 num = item.steps[num2].price;
@@ -177,6 +181,8 @@ public class DetailPopupR_D : MonoBehaviour
         for (int num2 = item.steps.Length; num2 < 4; num2++)
         {
             this.levelDescription[num2].descriptionLabel.text = "";
+            this.levelDescription[num2].toggle.SetActive(value: false);
+            this.levelDescription[num2].toggleHighlight.SetActive(value: false);
         }
 
         this.priceLabel.text = AMTools.FormatNumberWithSeparator(num, false, false, false);
