@@ -81,13 +81,14 @@ public class LignesListUpdater : AMPopup
 	void Sort_OnOrderClicked(string sortMode)
 	{
 		actualPage = 1;
+		orderby = sortMode;
 		foreach (GameObject g in lines)
 		{
 			DestroyImmediate(g);
 		}
 		lines.Clear();
 
-		AM.API.Lines.RequestLines(hubId, actualPage, sortMode ,string.Empty);
+		AM.API.Lines.RequestLines(hubId, actualPage, orderby, _btnList.transform.Find("Recherche/Closed").GetComponent<UIInput>().value);
 	}
 
 
@@ -181,7 +182,7 @@ public class LignesListUpdater : AMPopup
 				
 				actualPage++;
 				loadingNextPage = true;
-				AM.API.Lines.RequestLines(hubId, actualPage, orderby, string.Empty);
+				AM.API.Lines.RequestLines(hubId, actualPage, orderby, _btnList.transform.Find("Recherche/Closed").GetComponent<UIInput>().value);
 				linesRoot.GetComponent<SpringPanel>().enabled = false;
 				if (_indicator == null)
 					_indicator = AMTools.SpawnLoadingPrefab(PrefabLoading, this._loadingContainer, 1.0f, 11000);
@@ -581,7 +582,11 @@ public class LignesListUpdater : AMPopup
 	{
 		if (lines != null && lines.Count > 0 && !loadingNextPage)
 		{
-			return;
+			foreach (GameObject g in lines)
+			{
+				DestroyImmediate(g);
+			}
+			lines.Clear();
 		}
 
 		pageCount = linesProfileResult.paging.pageCount;
