@@ -63,6 +63,10 @@ public class ResearchCenterCaractBonusElement : MonoBehaviour
             for (int i = 0; i < researchEffects.Length; i++)
             {
                 var researchEffect = researchEffects[i];
+                if (researchEffect == null)
+                {
+                    continue;
+                }
 
                 elements[i].gameObject.SetActive(true);
 
