@@ -206,6 +206,7 @@ public class PlaneAgendaProgUpdater : AMPopup {
 
 	private IEnumerator CreatePlanes(AircraftsListResult aircraftPage) {
 		panelPlanes.GetComponent<UIPanel>().alpha = 0;
+		_lineNames = new Dictionary<int, string>();
 
 		for (int i = 0; i < aircraftPage.aircrafts.Length; ++i) {
 			GameObject planePref;
@@ -241,6 +242,11 @@ public class PlaneAgendaProgUpdater : AMPopup {
 	   	_isChangingGrid = false;
 		panelPlanes.GetComponent<UIPanel>().alpha = 1;
 		(panelPlanes.transform.FindChild("Grid")).GetComponent<UIGrid>().animateSmoothly = true;
+		planeReady = true;
+		if (API_AM_Info._fromIllust == true && isDone == true) {
+			AffByLine(_distFind, _nameFind, _catFind);
+			GetComponent<HamburgerMenu>().SwitchStateHamburgerMenu();
+		}
 	}
 
 	private void CheckAffichage(bool resetposition = false) {
