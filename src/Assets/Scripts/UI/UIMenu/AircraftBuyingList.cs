@@ -205,6 +205,8 @@ public class AircraftBuyingList : AMPopup
 		if( _btnList == null )
 			SetParameters();
 		GameObject obj = _btnList.transform.Find("Ligne/Opened/ScrollView/Grid").gameObject;
+		for(int c = obj.transform.childCount - 1; c >= 0; --c)
+			GameObject.DestroyImmediate(obj.transform.GetChild(c).gameObject);
 		GameObject lastLineBuy = null;
 		GameObject lineDefault = NGUITools.AddChild(obj, _lineNamePrefab);
 		lineDefault.GetComponent<UILabel>().text = "Aucune ligne";
