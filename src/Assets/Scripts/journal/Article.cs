@@ -103,6 +103,11 @@ public class Article : MonoBehaviour
 
     }
 
+    void OnDestroy()
+    {
+        CacheHandler.OnTextureCached -= CheckForArticleTexture;
+    }
+
     private void CheckForArticleTexture(string itemName, Texture2D texture)
     {
         if (itemName == cachedPlaneTextureName)
