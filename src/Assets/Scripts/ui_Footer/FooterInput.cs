@@ -14,6 +14,7 @@ public class FooterInput : FooterButtonBehaviour {
 
     protected void Awake()
     {
+        base.Awake();
         input.onChange.Add(new EventDelegate(InputChanged));
     }
 
