@@ -9,8 +9,11 @@ public class MaintenanceGameTapManager : MonoBehaviour
 
     public void Start()
     {
-        UICamera.onClick += delegate (GameObject go)
-        {
+        UICamera.onClick += OnMaintenanceClick;
+    }
+
+    private void OnMaintenanceClick(GameObject go)
+    {
             FollowStartingPoint followStartingPoint = FindObjectOfType<FollowStartingPoint>();
             if (followStartingPoint != null && followStartingPoint.gameStart)
             {
@@ -35,7 +38,11 @@ public class MaintenanceGameTapManager : MonoBehaviour
                     }
                 }
             }
-        };
+    }
+
+    private void OnDestroy()
+    {
+        UICamera.onClick -= OnMaintenanceClick;
     }
 
     void Update()
