@@ -37,7 +37,7 @@ public class MaintenanceScoreManager : MonoBehaviour
 
     public static void AddToAmCoins(int value)
     {
-        instance.amCoins = value;
+        instance.amCoins += value;
     }
 
     public static int GetCurrentScore()
