@@ -193,7 +193,7 @@ public class TutoElementSpeed27 : ATutoElement
 		}
 		if (centeredObject != springPanel.transform.Find("Page" + actualPill.name).gameObject)
 		{
-			int index = int.Parse(centeredObject.name[centeredObject.name.Length - 1].ToString());
+			int index = int.Parse(centeredObject.name.Substring("Page".Length));
 			if (index >= 3 && !planeEventAlreadySended)
 			{
 				planeEventAlreadySended = true;
@@ -261,12 +261,12 @@ public class TutoElementSpeed27 : ATutoElement
 		if (API_AM_Info._id_player == (int)hash["id"]) {
 			rankingButton.SetActive(true);
 			contactButton.SetActive(false);
-		} else {
-			rankingButton.SetActive(false);
-			contactButton.SetActive(true);
 			EventDelegate.Add(rankingButton.GetComponent<UIEventTrigger>().onClick, delegate() {
 				PopupOpener.OpenRanking(true, true);
 			});
+		} else {
+			rankingButton.SetActive(false);
+			contactButton.SetActive(true);
 		}
 		AM.API.User.OnBadConnection += HandleOnBadConnection;
 	}
