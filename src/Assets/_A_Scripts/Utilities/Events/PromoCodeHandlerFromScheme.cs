@@ -17,6 +17,12 @@ public class PromoCodeHandlerFromScheme : MonoBehaviour
         instance = this;
     }
 
+    void OnDestroy()
+    {
+        AM.API.Account.OnValidateCodeCoupon -= AM_API_Account_OnValidateCodeCoupon;
+        AM.API.Account.OnValidateCodeCouponFailed -= AM_API_Account_OnValidateCodeCouponFailed;
+    }
+
     public static void UsePromoCode(string code)
     {
         instance.ValidateButton.SetActive(false);
@@ -24,6 +30,8 @@ public class PromoCodeHandlerFromScheme : MonoBehaviour
         instance.GetComponent<TweenScale>().PlayForward();
         instance.LoadingIndicator = AMTools.SpawnLoadingPrefab(instance.LoadingIndicatorPrefab,instance.gameObject, 1f, 11000);
 
+        AM.API.Account.OnValidateCodeCoupon -= instance.AM_API_Account_OnValidateCodeCoupon;
+        AM.API.Account.OnValidateCodeCouponFailed -= instance.AM_API_Account_OnValidateCodeCouponFailed;
         AM.API.Account.OnValidateCodeCoupon += instance.AM_API_Account_OnValidateCodeCoupon;
         AM.API.Account.OnValidateCodeCouponFailed += instance.AM_API_Account_OnValidateCodeCouponFailed;
         AM.API.Account.ValidateCodeCoupon(code);  
