@@ -75,6 +75,8 @@ public class TutoElement14 : ATutoElement
         if (node.status == 0)
         {
             Debug.Log("Error stauts 0 on tuto15 step9:" + node.ToString());
+            transform.Find("BtnValider").gameObject.SetActive(true);
+            isAction = false;
         }
         else
         {
