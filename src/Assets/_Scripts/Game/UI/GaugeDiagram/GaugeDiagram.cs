@@ -24,6 +24,10 @@ public class GaugeDiagram : MonoBehaviour
 	public void setGauges()
 	{
 		float total = GetTotal();
+		if (total == 0f)
+		{
+			total = 1f;
+		}
 
 		for (int i = 0; i < gauges.Length; i++)
 		{
