@@ -36,7 +36,7 @@ public class UIGauge : MonoBehaviour
         if (!_canWork)
         {
             savedFill = fill;
-            savedStr = str;
+            if (str != null) savedStr = str;
             return;
         }
         fill = Mathf.Clamp(fill, 0, alreadyAPercentage ? 1 : 100);
