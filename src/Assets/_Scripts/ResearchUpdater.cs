@@ -173,7 +173,7 @@ public class ResearchUpdater : AMPopup {
 
     public void OpenResearchWithCat(string cat, ResearchIds researchIds = null)
     {
-        Init();
+        base.Init();
         BugHandler.SetCurrentPosition("Recherche et Développement");
         loading = true;
         if (_indicator == null)
@@ -358,7 +358,7 @@ public class ResearchUpdater : AMPopup {
         else
         {
             hash.Add("Request", "ResearchBudget");
-            hash.Add("budget", steps[currentValueSelected]);
+            hash.Add("budget", amountBudget);
         }
         error.OpenError(hash);
     }
