@@ -92,7 +92,7 @@ namespace Bank.BankList
             else
             {
                 int slotUpdated = 0;
-                for (int i = 0; i < _banks.Length; i++)
+                for (int i = 0; i < Math.Min(_banks.Length, banksResult.list.Length); i++)
                 {
                     _banks[i].SetBank(banksResult.list[i], banksResult.airlineScoresInStockMarket);
                     _banks[i].name = i.ToString();
