@@ -107,7 +107,7 @@ namespace Helper
 
         private IEnumerator WaitUntilCurrentTextureProcessIsFinished(MonoBehaviour useCustomBehaviourToHoldCoroutine = null)
         {
-            yield return new WaitUntil(() => CacheHandler.IsItemExisting(_textureData.name, out _textureData.texture) || CacheHandler.SessionTextureCache.Contains(_textureData.name) || _beingProcessed);
+            yield return new WaitUntil(() => CacheHandler.IsItemExisting(_textureData.name, out _textureData.texture) || CacheHandler.SessionTextureCache.Contains(_textureData.name) || !_currentTexturesBeingProcessed.Contains(_textureData.name));
 
             if (CacheHandler.SessionTextureCache.Contains(_textureData.name))
             {
@@ -141,7 +141,12 @@ namespace Helper
             if (name == _textureData.name)
             {
                 _delegate(texture);
+                if (_textureData.texture == null)
+                {
+                    _textureData.SetTexture(texture);
+                }
                 CacheHandler.OnTextureCached -= OnTextureCached;
+                CacheHandler.OnTextureFailedToCache -= OnTextureFailedToCache;
                 CacheHandler.SessionTextureCache.Add(_textureData);
 
                 if (_currentTexturesBeingProcessed.Contains(name))
@@ -155,6 +160,12 @@ namespace Helper
 
         private void OnTextureFailedToCache(string name)
         {
+            if (name == _textureData.name)
+            {
+                CacheHandler.OnTextureCached -= OnTextureCached;
+                CacheHandler.OnTextureFailedToCache -= OnTextureFailedToCache;
+            }
+
             if (name == _textureData.name && _currentTexturesBeingProcessed.Contains(name))
             {
                 _currentTexturesBeingProcessed.Remove(name);
