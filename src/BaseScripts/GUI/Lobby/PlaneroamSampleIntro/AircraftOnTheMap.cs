@@ -360,6 +360,7 @@ public class AircraftOnTheMap : MonoBehaviour
 
   private void RequestCurrentFlight()
   {
+    AM.API.Aircrafts.OnCurrentFlight -= OnMoreFlightInfoFinished;
     AM.API.Aircrafts.OnCurrentFlight += OnMoreFlightInfoFinished;
     AM.API.Aircrafts.CurrentFlight(_flightHandler.flight.aircraftId, _flightHandler.idDetail.ToString(), _flightHandler.isPlanningId);
   }
@@ -407,6 +408,7 @@ public class AircraftOnTheMap : MonoBehaviour
 
   private void StartUpdateRoutines(APIJSON.AIRCRAFTS.CurrentFlightInfo currentFlightInfo)
   {
+    StopUpdateRoutines();
     _secondUpdateRoutine = UpdateSecondsRoutine(currentFlightInfo);
     _minuteUpdateRoutine = UpdateMinutesRoutine(currentFlightInfo);
     
