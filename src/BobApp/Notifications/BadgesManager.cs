@@ -23,6 +23,7 @@ public static class BadgesManager
             return;
         }
 
+        badges.RemoveAll(b => b == null);
         foreach(NotificationBadge notificationBadge in badges)
         {
             notificationBadge.SetBadge();
