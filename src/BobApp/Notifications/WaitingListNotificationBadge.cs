@@ -9,6 +9,7 @@ public class WaitingListNotificationBadge : NotificationBadge
         if (_instance != null && _instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         _instance = this;
