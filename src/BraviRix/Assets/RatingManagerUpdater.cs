@@ -50,6 +50,8 @@ public class RatingManagerUpdater : AMPopup
 
     private bool succeed;
 
+    private EventDelegate.Callback _flightsCallback;
+
     private Color default_color = new Color(87f / 255f, 93f / 255f, 105f / 255f); //default color for the lines
 
 	void Start () {
@@ -383,7 +385,12 @@ public class RatingManagerUpdater : AMPopup
         Hashtable hash = new Hashtable();
         hash.Add("ligneId", lineProfile.id);
         hash.Add("timestamp", AMTools.TimeStamp(lineProfileResult.GetInGameDateTime()).ToString());
-        EventDelegate.Add(transform.FindChild("Flights").GetComponent<UIButton>().onClick, () => { AMPopupManager.instance.OpenPopupWithParams("Vols Ligne", hash, false); });
+        if (_flightsCallback != null)
+        {
+            EventDelegate.Remove(transform.FindChild("Flights").GetComponent<UIButton>().onClick, _flightsCallback);
+        }
+        _flightsCallback = () => { AMPopupManager.instance.OpenPopupWithParams("Vols Ligne", hash, false); };
+        EventDelegate.Add(transform.FindChild("Flights").GetComponent<UIButton>().onClick, _flightsCallback);
         sellingPrice = lineProfile.sellingPrice.ToString();
         lineID = lineProfile.id;
         _name.GetComponent<UILabel>().text = lineProfile.name;
