@@ -121,7 +121,7 @@ public class LineFlights : AMPopupStandard
             _page = 1;
             RequestFlights();
         }
-        if (spring.target.y < scrollViewPosition.y && _page + 1 < _pageCount)
+        if (spring.target.y < scrollViewPosition.y && _page < _pageCount)
         {
             FullScreenLoader.InfiniteLoader.StaticBeginLoading(string.Empty);
             _page++;
