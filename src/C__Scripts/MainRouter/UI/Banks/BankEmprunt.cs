@@ -479,8 +479,8 @@ public class BankEmprunt : AMPopup
     {
         string Value = _marche.Find("Ts/Sprite").GetComponent<UIInput>().value;
         Value = Value.Replace(" ", string.Empty);
-        _userTs = double.Parse(Value);
-        _marche.Find("Ts/Sprite").GetComponent<UIInput>().value = AMTools.FormatNumberWithSpace(double.Parse(Value), false);
+        double.TryParse(Value, out _userTs);
+        _marche.Find("Ts/Sprite").GetComponent<UIInput>().value = AMTools.FormatNumberWithSpace(_userTs, false);
     }
 
     void EstimationForMarche()
@@ -544,6 +544,11 @@ public class BankEmprunt : AMPopup
 
     void MarcheValidation()
     {
+        if (_loading)
+        {
+            return;
+        }
+        _loading = true;
         _loadingContainer = NGUITools.AddChild(_estim.gameObject, PrefabLoading);
         AM.API.Finance.OnSendMarketLoanFinished += OnSendExpressLoanFinished;
         AM.API.Finance.SendMarketLoan(_save.id.ToString(), _userPrice, _weekSelected, _purcent, _userTs);
