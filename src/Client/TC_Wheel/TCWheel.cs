@@ -251,6 +251,7 @@ public class TCWheel : AMPopupStandard
         FullScreenLoader.InfiniteLoader.StaticEndLoading();
         if (playResult.status == 0)
         {
+            AM.API.WheelTCGame.OnWheelTCGamePlayRequestFinished -= WheelTCGame_OnWheelTCGamePlayRequestFinished;
             ErrorPopup.DisplayErrorFromServer(playResult);
             _playParent.SetActive(true);
             _isPlaying = false;
