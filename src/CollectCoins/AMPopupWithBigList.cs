@@ -83,9 +83,10 @@ public abstract class AMPopupWithBigList<TElement, TApiObject, TSortableElement>
         var currentGridWithScrollView = _currentListData.Grid;
         //The last page will not be full
         var itemsCountForThisPage = NumberOfLinesDisplayedPerPage;
-        if (currentPage == _totalPageCount - 1 && FilteredLineItems.Length % NumberOfLinesDisplayedPerPage != 0)
+        var remainingItemsCount = FilteredLineItems.Length - NumberOfLinesDisplayedPerPage * currentPage;
+        if (remainingItemsCount < itemsCountForThisPage)
         {
-            itemsCountForThisPage = FilteredLineItems.Length % NumberOfLinesDisplayedPerPage;
+            itemsCountForThisPage = UnityEngine.Mathf.Max(remainingItemsCount, 0);
         }
 
         for (var i = 0; i < itemsCountForThisPage; i++)
