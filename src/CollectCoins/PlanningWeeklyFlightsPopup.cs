@@ -117,6 +117,7 @@ public class PlanningWeeklyFlightsPopup : AMPopupStandard
         if (_filteredLineItems != result || _lineGrid.Grid.IsEmpty)
         {
             _filteredLineItems = result;
+            _pageIndex = 0;
 
             _lineGrid.Grid.Clear();
             _lineListEntries = new List<PlanningWeeklyFlightLineElement>(result.Length);
