@@ -252,7 +252,7 @@ public class CopyPlanningPopup : AMPopupStandard
             }
         }
 
-        m_minRange = ranges.Values.Max();
+        m_minRange = ranges.Count > 0 ? ranges.Values.Max() : 0;
     }
 
     void FindAndDisplayUsedRoutes()
@@ -347,6 +347,7 @@ public class CopyPlanningPopup : AMPopupStandard
             }
         }
 
+        SetMinimumAircraftRange();
         m_aircraftCopyFilterHandler.CurrentAircraft.minRange = m_minRange;
         m_aircraftCopyFilterHandler.CurrentAircraft.speed = API_AM_Info.currentPlaneInPlanning.model.speed;
 
@@ -398,6 +399,7 @@ public class CopyPlanningPopup : AMPopupStandard
     {
         NGUITools.DestroyChildren(ScrollList.panel.transform);
 
+        pageIndex = 0;
         aircraftElements = new List<CopyPlanningAircraftItem>();
 
         for (int i = 0; i < filteredAircrafts.Length && i < MAX_AIRCRAFT_NAME; i++)
@@ -857,6 +859,9 @@ public class CopyPlanningPopup : AMPopupStandard
 
     public override void Close()
     {
+        CacheHandler.OnTextureCached -= HubFlagLoaded;
+        AM.API.Hubs.OnHubsRequestFinished -= Hubs_OnHubsRequestFinished;
+        AM.API.Aircrafts.OnAircraftsRequestFinished -= InitAircraftsCreation;
         base.Close();
     }
 }
