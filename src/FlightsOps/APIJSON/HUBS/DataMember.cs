@@ -82,7 +82,7 @@ namespace APIJSON.HUBS
             CaracCategory[] result = new CaracCategory[a.Length];
             for (var i = 0; i < a.Length; i++)
             {
-                result[i] = a[i] + b.Where(x => x.name == a[i].name).FirstOrDefault();
+                result[i] = a[i] + (b.Where(x => x.name == a[i].name).FirstOrDefault() ?? new CaracCategory { name = a[i].name });
             }
 
             return result;
@@ -104,8 +104,7 @@ namespace APIJSON.HUBS
                 throw new ArgumentException();
             }
 
-            a.value += b.value;
-            return a;
+            return new CaracCategory { name = a.name, label = a.label, image = a.image, value = a.value + b.value };
         }
     }
 
