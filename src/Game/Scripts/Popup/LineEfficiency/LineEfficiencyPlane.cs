@@ -94,6 +94,12 @@ public class LineEfficiencyPlane : MonoBehaviour
         }
     }
     
+    void OnDestroy()
+    {
+        CacheHandler.OnTextureCached -= CheckForTexture;
+        CacheHandler.OnTextureFailedToCache -= OnTextureFailedToCache;
+    }
+
     void OpenPlanning()
     {
         Hashtable args = new Hashtable();
