@@ -259,6 +259,11 @@ public class NetworkRouteListMenu : AMPopupStandard
                 newlistItem.Value.name = i.ToString();
                 newlistItem.Key.SetRouteProfile(_filteredRouteItems[i].Route, _hubId, _currentNetworkRouteListData.ListDisplayMode == ListData.DisplayMode.Vertical);
                 _routeListEntries.Add(newlistItem.Key);
+                int routeId = _filteredRouteItems[i].Route.id;
+                newlistItem.Key.SelectButton.uiButton.onClick.Add(new EventDelegate(() =>
+                {
+                    OnGoToLineDetailsPage(routeId);
+                }));
                 if (i % 5 == 0)
                     yield return null;
             }
