@@ -163,7 +163,7 @@ public class API_AM_LOADING : APIHandler
 			AM.RequestFailed("Notification", response.responseMessage);
 			if (response.IsUnauthorized())
 			{
-				AM.API.User.Refresh(RequestLoading1);
+				AM.API.User.Refresh(RequestNotification);
 			}
 			else if (response.responseCode == 408)
 			{
