@@ -11,6 +11,7 @@ public class LiveryPopupManager : MonoBehaviour {
 		if (_instance != null && _instance != this)
 		{
 			Destroy(gameObject);
+			return;
 		}
 		_instance = this;
 	}
