@@ -13,6 +13,7 @@ public class LiverySalesHistory : AMPopupStandard
     public UIGauge nextLevelGauge;
     int _pageIndex = 1;
     int maxPage;
+    int _itemCount;
     [SerializeField] private ListData[] _listData;
     private ListData _currentListData;
 
@@ -50,6 +51,7 @@ public class LiverySalesHistory : AMPopupStandard
             : _currentListData.Grid.G_ScrollView.verticalScrollBar.onChange, ScrollChanged);
         _currentListData.Grid.SetActive(true);
         _pageIndex = 1;
+        _itemCount = 0;
         RequestHistory();
     }
 
@@ -96,7 +98,7 @@ public class LiverySalesHistory : AMPopupStandard
         {
             KeyValuePair<LiverySalesElement, GameObject> element =
                 _currentListData.Grid.AddGameObject<LiverySalesElement>(_currentListData.ItemPrefab);
-            element.Value.name = (i + _pageIndex - 1).ToString();
+            element.Value.name = (_itemCount++).ToString();
             element.Key.Init(result.history[i]);
         }
 
