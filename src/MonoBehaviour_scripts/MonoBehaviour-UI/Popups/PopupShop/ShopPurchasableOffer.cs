@@ -432,7 +432,7 @@ public class ShopPurchasableOffer : ShopPurchasable
       {
         this.AddListeners();
         FullScreenLoader.InfiniteLoader.StaticBeginLoading(LocalizationManager.GetTermTranslation("Popup/PopupShop/TransactionOngoing", true, 0, true));
-        this.RequestSwap(this._myOffer.price);
+        this.RequestSwap(this._isInPromo ? this._myIapObject.offer.promo.price : this._myIapObject.offer.price);
       }));
     }
     else
