@@ -313,7 +313,10 @@ public class CacheHandler : MonoBehaviour
 			string fileName = absolutePath;
 			fileName = WWW.UnEscapeURL(fileName);
 			string[] splittedFileName = fileName.Split ('/');
-			fileName = splittedFileName [splittedFileName.Length-2] + "-" + splittedFileName [splittedFileName.Length-1];
+			if (splittedFileName.Length > 1)
+				fileName = splittedFileName [splittedFileName.Length-2] + "-" + splittedFileName [splittedFileName.Length-1];
+			else
+				fileName = splittedFileName [0];
 			string[] minimisedSplitted = fileName.Split('?');
 
 			if (absolutePath.Contains(".png"))
@@ -345,6 +348,7 @@ public class CacheHandler : MonoBehaviour
 			
 			//add the texture to database
 			DatabaseHandler.database.InsertValues ("Cache", datas);
+			lastItemName = null;
 			
 			TextureCached(name, www.texture);
 			
