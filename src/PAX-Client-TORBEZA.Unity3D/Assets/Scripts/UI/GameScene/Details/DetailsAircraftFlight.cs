@@ -88,7 +88,9 @@ public class DetailsAircraftFlight : MonoBehaviour {
         firstRunMinute = true;
         this.flightHandler = flightHandler;
         transform.localPosition = new Vector3(-304, 0, 0) * (!AMTools.isHD ? 1 : 2);
+        AM.API.Aircrafts.OnCurrentFlight -= OnMoreFlightInfoFinished;
         AM.API.Aircrafts.OnCurrentFlight += OnMoreFlightInfoFinished;
+        AM.API.User.OnBadConnection -= HandleOnBadConnection;
         AM.API.User.OnBadConnection += HandleOnBadConnection;
         AM.API.Aircrafts.CurrentFlight(flightHandler.flight.aircraftId, flightHandler.idDetail.ToString(), flightHandler.isPlanningId);
         if (indicator == null)
@@ -500,10 +502,12 @@ public class DetailsAircraftFlight : MonoBehaviour {
     private void OnDestroy()
     {
         AM.API.Aircrafts.OnCurrentFlight -= OnMoreFlightInfoFinished;
+        AM.API.User.OnBadConnection -= HandleOnBadConnection;
     }
 
     public void Close()
     {
+        AM.API.User.OnBadConnection -= HandleOnBadConnection;
         if(SecondUpdate != null)
             StopCoroutine(SecondUpdate);
         if(MinuteUpdate != null)
