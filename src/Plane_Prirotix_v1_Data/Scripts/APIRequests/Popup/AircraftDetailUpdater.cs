@@ -201,6 +201,8 @@ public class AircraftDetailUpdater : AMPopup {
         CacheHandler.OnTextureCached -= this.CheckForPlaneTexture;
 
 		AM.API.User.OnBadConnection -= this.HandleOnBadConnection;
+		AM.API.Aircrafts.OnSellAircraftRequestFinished -= this.OnSellingAircraftFinished;
+		AM.API.User.OnBadConnection -= this.HandleOnBadConnectionVente;
 	}
 
 	private void OnDetailAircraftRequestFinished (AircraftId aircraftId) {
@@ -360,7 +362,7 @@ public class AircraftDetailUpdater : AMPopup {
 			int fir = this.currentAircraft.seats.first;
 			float ecoRate = (float)eco / (float)this.totalSieges;
 			float bizRate = ecoRate + biz*1.8f / this.totalSieges;
-			float firRate = ecoRate + bizRate + fir*4.2f / this.totalSieges; 
+			float firRate = bizRate + fir*4.2f / this.totalSieges; 
 			
 			Transform childEco = child.Find("BackgroundEco");
 			childEco.GetChild(0).gameObject.SetActive(eco>0);
@@ -498,6 +500,7 @@ public class AircraftDetailUpdater : AMPopup {
 			StartCoroutine(this.waitConnectionRoutine);
 		}
 		
+		AM.API.Aircrafts.OnSellAircraftRequestFinished -= this.OnSellingAircraftFinished;
 		AM.API.Aircrafts.OnSellAircraftRequestFinished +=  this.OnSellingAircraftFinished;
 		AM.API.Aircrafts.RequestSellAircraft((int)this.id);
 		AM.API.User.OnBadConnection += this.HandleOnBadConnectionVente;
@@ -641,14 +644,16 @@ public class AircraftDetailUpdater : AMPopup {
 		child = this.sieges.transform;
 		if (this.totalSieges != 0) child.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/Plane/Sieges").Replace("XXX",this.totalSieges.ToString());
 		
-		string myConcat = string.Empty;
-		if (AircraftInTheList.current.isRental) {
-			myConcat = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Action");
-		} else {
-			myConcat = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Action2");
+		string myConcat = this.sellPanel.transform.FindChild("Action").GetComponent<UILabel>().text;
+		if (AircraftInTheList.current != null) {
+			if (AircraftInTheList.current.isRental) {
+				myConcat = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Action");
+			} else {
+				myConcat = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Action2");
+			}
+			myConcat = myConcat.Replace("#NAME", AircraftInTheList.current.planeName.text);
+			myConcat = myConcat.Replace("#PRICE", AMTools.FormatNumberWithSpace(AircraftInTheList.current.sellPrice));
 		}
-		myConcat = myConcat.Replace("#NAME", AircraftInTheList.current.planeName.text);
-		myConcat = myConcat.Replace("#PRICE", AMTools.FormatNumberWithSpace(AircraftInTheList.current.sellPrice));
 
 		this.sellPanel.transform.FindChild("Action").GetComponent<UILabel>().text = myConcat;
 		
