@@ -132,12 +132,12 @@ public class HubAchatCountry : AMPopup {
 
             Country[] countries = continents.list[0].countries;
 
-            foreach (Transform t in _countryMenuGrid.transform) {
-                DestroyImmediate(t.gameObject);
+            for (int c = _countryMenuGrid.transform.childCount - 1; c >= 0; c--) {
+                DestroyImmediate(_countryMenuGrid.transform.GetChild(c).gameObject);
             }
 
-            foreach (Transform t in _countryGrid.transform) {
-                DestroyImmediate(t.gameObject);
+            for (int c = _countryGrid.transform.childCount - 1; c >= 0; c--) {
+                DestroyImmediate(_countryGrid.transform.GetChild(c).gameObject);
             }
 
             countryNbToLoad = countries.Length;
@@ -251,6 +251,9 @@ public class HubAchatCountry : AMPopup {
 
         if (hubToBuy.status == 0) {
             Debug.LogError("Error status 0 when requesting hub to buy");
+            _loading = false;
+            _countryGrid.transform.parent.GetComponent<UIPanel>().alpha = 1;
+            MainRouter.ComplexLoader.EndLoading();
         }
         else {
             StartCoroutine(SlowlyCreateHubs(hubs));
