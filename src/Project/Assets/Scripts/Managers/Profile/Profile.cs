@@ -23,6 +23,11 @@ public class Profile : SideOverlayWithCat
         }
     }
 
+    private void OnDestroy()
+    {
+        AirlineInfo.OnPlayerAirlineUpdated -= OnPlayerAirlineUpdated;
+    }
+
     private void OnPlayerAirlineUpdated(Airline airline)
     {
         _rankingTycoonButton.gameObject.SetActive(API_AM_Info.IsSpeed);
