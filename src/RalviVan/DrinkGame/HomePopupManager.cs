@@ -24,6 +24,7 @@ public class HomePopupManager : MonoBehaviour
         if (instance != null && instance != this)
         {
             Destroy(gameObject);
+            return;
         }
 
         instance = this;
