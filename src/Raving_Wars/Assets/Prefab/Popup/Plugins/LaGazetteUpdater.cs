@@ -561,9 +561,11 @@ public class LaGazetteUpdater : AMPopup
                     d.Find("ButtonBackground/Button").GetComponent<UISprite>().spriteName = "coche_rempli";
                     choiceSaving = true;
                     AM.API_INSTANCE.Gazette.GiveGazetteReactionChoice(lastReactionID);
+                    AM.API_INSTANCE.Gazette.OnGazetteReactionChoiceRequestFinished -= OnReactionChoiceRequestFinished;
                     AM.API_INSTANCE.Gazette.OnGazetteReactionChoiceRequestFinished += OnReactionChoiceRequestFinished;
 
                     // liste des erreurs
+                    AM.API.User.OnBadConnection -= HandleOnBadConnectionReactionChoiceRequest;
                     AM.API.User.OnBadConnection += HandleOnBadConnectionReactionChoiceRequest;
                 }
                 else
@@ -578,6 +580,7 @@ public class LaGazetteUpdater : AMPopup
     private void OnReactionChoiceRequestFinished()
     {
         AM.API_INSTANCE.Gazette.OnGazetteReactionChoiceRequestFinished -= OnReactionChoiceRequestFinished;
+        AM.API.User.OnBadConnection -= HandleOnBadConnectionReactionChoiceRequest;
         MainRouter.Instance.gazetteNotificationHandler.NotifySuccess();
         choiceSaving = false;
     }
@@ -662,17 +665,17 @@ public class LaGazetteUpdater : AMPopup
                 {
                     ReactionChoice(lastArticleToLoadCopy.transform.Find("Contenu"), objReaction.GetInstanceID());
                 });
-
-                lastArticleToLoadCopy.transform.Find("IsNew").gameObject.SetActive(false);
-                lastArticleToLoadCopy.transform.Find("VoirPlusButton").GetComponent<UIEventTrigger>().onClick.Clear();
-
-                int lastArticleIndexCopy = lastArticleIndex;
-                string lastArticleCatCopy = lastArticleCat;
-                EventDelegate.Add(lastArticleToLoadCopy.transform.Find("VoirPlusButton").GetComponent<UIEventTrigger>().onClick, () =>
-                {
-                    OpenArticle(lastArticleCatCopy, lastArticleIndexCopy);
-                });
             }
+
+            lastArticleToLoad.transform.Find("IsNew").gameObject.SetActive(false);
+            lastArticleToLoad.transform.Find("VoirPlusButton").GetComponent<UIEventTrigger>().onClick.Clear();
+
+            int lastArticleIndexCopy = lastArticleIndex;
+            string lastArticleCatCopy = lastArticleCat;
+            EventDelegate.Add(lastArticleToLoad.transform.Find("VoirPlusButton").GetComponent<UIEventTrigger>().onClick, () =>
+            {
+                OpenArticle(lastArticleCatCopy, lastArticleIndexCopy);
+            });
             OpenArticle(lastArticleCat, lastArticleIndex);
 
             if(lastArticleCat == "AVenir") {
@@ -730,6 +733,8 @@ public class LaGazetteUpdater : AMPopup
         AM.API.Gazette.OnGazetteNewArticlesRequestFailed -= OnLoadNewArticleFailed;
         // liste des erreurs
         AM.API.User.OnBadConnection -= HandleOnBadConnectionNewArticleRequest;
+        lastArticleToLoad.transform.Find("VoirPlusButton").GetComponent<BoxCollider>().enabled = true;
+        alreadyLoaddingNewArticle = false;
     }
 
     // erreur de connexaion pour la requete des articles
