@@ -13,6 +13,7 @@ namespace Header
         public UIButton CloseButton;
 
         private readonly List<EventDelegate.Callback> _infoClickActions = new List<EventDelegate.Callback>();
+        private EventDelegate _closeAction;
         
         private void Start()
         {
@@ -75,7 +76,8 @@ namespace Header
 
         public override void SetCloseAction(System.Action closeAction)
         {
-            EventDelegate.Add(CloseButton.onClick, closeAction.Invoke);
+            CloseButton.onClick.Remove(_closeAction);
+            _closeAction = EventDelegate.Add(CloseButton.onClick, closeAction.Invoke);
         }
 
         public void RemoveLastPopupInfoAction()
