@@ -89,13 +89,13 @@ public class FinancialSummary : AMPopupStandard
     private void OnGlobalAccountingRequestFinished(APIJSON.FINANCES.SummaryRequest summaryRequest)
     {
         FullScreenLoader.InfiniteLoader.StaticEndLoading();
-        AM.API.Finance.OnGlobalAccountingRequestFinished -= OnGlobalAccountingRequestFinished;
 
         if (summaryRequest.status == 0)
         {
             ErrorPopup.DisplayErrorFromServer(summaryRequest);
             return;
         }
+        AM.API.Finance.OnGlobalAccountingRequestFinished -= OnGlobalAccountingRequestFinished;
         APIJSON.FINANCES.Summary summary = summaryRequest.summary;
 
 
@@ -156,7 +156,7 @@ public class FinancialSummary : AMPopupStandard
 
     private void InitDailyFees(APIJSON.FINANCES.Summary summary)
     {
-        for (int i = 0; i < summary.maintenanceCosts.Length; i++)
+        for (int i = 0; summary.maintenanceCosts != null && i < summary.maintenanceCosts.Length; i++)
         {
             var access = maintenanceGrid.AddGameObject<FinancialSummaryListElement>(maintenanceGridElement);
 
@@ -188,6 +188,7 @@ public class FinancialSummary : AMPopupStandard
     /// </summary>
     private void OnTaxesRequestFinished(APIJSON.FINANCES.TaxesRequest taxesRequest)
     {
+        AM.API.Finance.OnTaxesRequestFinished -= OnTaxesRequestFinished;
         // Init tax details panel
         calculateDetails.SetActive(false);
         selectDetails.SetActive(true);
@@ -241,7 +242,7 @@ public class FinancialSummary : AMPopupStandard
         sum += summary.rental;
         lastTax.text = FormatWithDollars(summary.incomeTax);
         sum += summary.incomeTax;
-        double salarySum = summary.salary.Sum(x => x.amount);
+        double salarySum = AMTools.IsNullEmpty(summary.salary) ? 0 : summary.salary.Sum(x => x.amount);
         salaries.text = FormatWithDollars(salarySum);
         sum += salarySum;
         weeklyFees.text = FormatWithDollars(sum);
@@ -256,7 +257,7 @@ public class FinancialSummary : AMPopupStandard
             access.Key.Init(summary.loan.list[i].weeklyAmount, summary.loan.list[i].bank.name);
         }
 
-        for (int i = 0; i < summary.salary.Length; i++)
+        for (int i = 0; summary.salary != null && i < summary.salary.Length; i++)
         {
             var access = salaryGrid.AddGameObject<FinancialSummaryListElement>(salaryGridElement);
 
