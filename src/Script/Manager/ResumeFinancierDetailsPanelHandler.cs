@@ -26,18 +26,21 @@ public class ResumeFinancierDetailsPanelHandler : MonoBehaviour
             title.text = LocalizationManager.GetTermTranslation("Popup/PopupResumeFinancier/DetailsPanel/Title/Maintenance");
         } else {
             title.text =  LocalizationManager.GetTermTranslation("Popup/PopupResumeFinancier/DetailsPanel/Title/TresoStruct");
-            description.GetComponent<UIEventListener>().onClick += (GameObject a) =>
-            {
-                string url = description.GetComponent<UILabel>().GetUrlAtPosition(UICamera.lastHit.point);
-                if(!string.IsNullOrEmpty(url))
-                    OpenWebView(url);
-            };
+            description.GetComponent<UIEventListener>().onClick -= OnDescriptionClick;
+            description.GetComponent<UIEventListener>().onClick += OnDescriptionClick;
         }
         description.text = infos;
         SetDatas(datas);
         gameObject.SetActive(true);
         tween.PlayForward();
         AM.API.Agenda.RequestAgendaEndedObjectives();
+    }
+
+    private void OnDescriptionClick(GameObject a)
+    {
+        string url = description.GetComponent<UILabel>().GetUrlAtPosition(UICamera.lastHit.point);
+        if(!string.IsNullOrEmpty(url))
+            OpenWebView(url);
     }
 
     private void SetDatas(SummaryData[] datas)
