@@ -43,6 +43,7 @@ public class BobRepairDetailsPopup : MicroPopup
     {
         foreach (Transform item in _grid.GetChildList())
         {
+            item.parent = null;
             Object.Destroy(item.gameObject);
         }
     }
