@@ -106,4 +106,9 @@ public class CardHolderActiveBonusResume : MonoBehaviour
             CacheHandler.OnTextureCached -= CacheHandler_OnTextureCached;
         }
     }
+
+    private void OnDestroy()
+    {
+        CacheHandler.OnTextureCached -= CacheHandler_OnTextureCached;
+    }
 }
