@@ -301,7 +301,7 @@ public partial class AMPopupManager : MonoBehaviour
 	{
 		AMPopupData popup = instance.GetPopup(name);
 
-		if (popup != null && !instance.popupMoving)
+		if (popup != null && !instance.popupMoving && instance.popupOpenList.Contains(popup))
 		{
 			instance.openAfterDestroy = false;
 			instance.StartCoroutine(instance.DestroyPopup(popup));
@@ -581,6 +581,14 @@ public partial class AMPopupManager : MonoBehaviour
 			yield return null;
 		
 		AMPopupData popup = GetPopup(name);
+
+		if (GetLoadedPopup(name) != null || (!popup.canOpenInTuto && API_AM_Info._isInTuto))
+		{
+			currentTicket++;
+			yield break;
+		}
+
+		currentPopupCreationName = name;
 		StartCoroutine(CreatePopup(popup, false, hash));
 	}
 	
