@@ -27,7 +27,7 @@ namespace APIJSON.FLIGHT.FLIGHT_DETAIL_1_17
             {
                 for (int i = 0; i < flightList.Length; i++)
                 {
-                    if (aircraft == flightList[i].aircraft)
+                    if (aircraft == flightList[i].aircraft || (aircraft != null && flightList[i].aircraft != null && aircraft.id == flightList[i].aircraft.id))
                     {
                         return flightList[i];
                     }
