@@ -450,6 +450,7 @@ public class RoueTCPopup : AMPopupStandard {
         RatingHandler.DisplayRatingPopup();
 
         AM.API.User.OnBadConnection -= this.HandleOnBadConnection;
+        AM.API.WheelTCGame.OnWheelTCGameRulesRequestFinished -= WheelTCGame_OnWheelTCGameRulesRequestFinished;
     }
 
     public void CloseWheel()
