@@ -55,8 +55,8 @@ namespace AirlineManager.Tests
             const string detail = "AMPopupManager/Bank Make Loan Detail/";
             screen = game.WaitFor(detail + "AskedLoanAmountLabel  label  \"5,000,000 :dollars:\"");
             Assert.Contains(detail + "HebdoInterestRateLabel  label  \"3.1%\"", screen);          // the server's rate
-            Assert.Contains(detail + "LoanTotalCostLabel  label  \"5,125,000 :dollars:\"", screen);  // 2.5% charges for 4 weeks
-            Assert.Contains(detail + "HebdoPaymentsLabel  label  \"1,281,250 :dollars:\"", screen);
+            Assert.Contains(detail + "LoanTotalCostLabel  label  \"5,155,000 :dollars:\"", screen);  // the server's 3.1% charges for 4 weeks
+            Assert.Contains(detail + "HebdoPaymentsLabel  label  \"1,288,750 :dollars:\"", screen);
             var estimate = game.RequestsTo("/1/finance/bank/1/expressLoan/estimation").Single();
             Assert.Equal("5000000", estimate.Form["amount"]);
             Assert.Equal("4", estimate.Form["duration"]);

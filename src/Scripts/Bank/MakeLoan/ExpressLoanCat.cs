@@ -91,7 +91,7 @@ namespace Bank.Loan
 			}
 
 			// Else we can move on
-			var loanCharges = (long)(_interestRate/100f * _choosedLoanAmount);
+			var loanCharges = (long)(loanEstimation.loan.loanRate/100f * _choosedLoanAmount);
 			var totalLoanCost = _choosedLoanAmount + loanCharges;
 			var weeklyPayments = (totalLoanCost) / _weekDuration;
 
