@@ -42,7 +42,7 @@ public class iPhoneXMicroManagement : MonoBehaviour
                 Value = iPhoneXLayout.iPhoneXLayout.bottom;
                 break;
             case Side.Top:
-                Value = iPhoneXLayout.iPhoneXLayout.right;
+                Value = iPhoneXLayout.iPhoneXLayout.top;
                 break;
             default:
                 break;
