@@ -78,6 +78,9 @@ public class TimerScriptNextPlane : MonoBehaviour {
       }
     }
 
+    if (flightInfoResult == null)
+      return;
+
     lastTime = Time.time - 1;
     date = TimeSpan.FromSeconds((flightInfoResult.takeOffTime - secondsSinceSunday) / APIJSON.USER.AuthenticatedUser.Instance.multiplier);
     if (date.TotalSeconds < 0)
