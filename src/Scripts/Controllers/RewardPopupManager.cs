@@ -372,8 +372,6 @@ public class RewardPopupManager : MonoBehaviour
         ShowReward(type: RewardType.Aircraft,
                    action: () =>
                    {
-                       customActionCallback?.Invoke();
-                       ResourcesUpdater.UpdateResources();
                        instance.bigRewardPopup.Close();
                    },
                    title: titleText,
@@ -475,8 +473,6 @@ public class RewardPopupManager : MonoBehaviour
         ShowReward(RewardType.ObjectiveCompleted,
                    () =>
                    {
-                       onClose();
-                       ResourcesUpdater.UpdateResources();
                        CloseSmallReward();
                    },
                    title: "",
