@@ -36,9 +36,9 @@ public class GazetteDetail : MonoBehaviour
         CultureInfo ci = CultureInfo.CreateSpecificCulture(localPref);
         _durationDate.text = LocalizationManager.GetTermTranslation("Popup/Gazette/Date")
             .Replace("#STARTDATE", companyEvent.startPublishDate.GetDateTime().ToString("d", ci))
-            .Replace("#STARTTIME", companyEvent.startPublishDate.GetDateTime().ToString("hh:mm", ci))
+            .Replace("#STARTTIME", companyEvent.startPublishDate.GetDateTime().ToString("HH:mm", ci))
             .Replace("#ENDDATE", companyEvent.endPublishDate.GetDateTime().ToString("d", ci))
-            .Replace("#ENDTIME", companyEvent.endPublishDate.GetDateTime().ToString("hh:mm", ci));
+            .Replace("#ENDTIME", companyEvent.endPublishDate.GetDateTime().ToString("HH:mm", ci));
         for (int i = 0; i < companyEvent.reactions.Length; i++)
         {
             Reaction reaction = companyEvent.reactions[i];
