@@ -23,8 +23,8 @@ public class GazetteElement : MonoBehaviour
 
         _durationDate.text = LocalizationManager.GetTermTranslation("Popup/Gazette/Date")
             .Replace("#STARTDATE", companyEvent.startPublishDate.GetDateTime().ToString("d", ci))
-            .Replace("#STARTTIME", companyEvent.startPublishDate.GetDateTime().ToString("hh:mm", ci))
+            .Replace("#STARTTIME", companyEvent.startPublishDate.GetDateTime().ToString("HH:mm", ci))
             .Replace("#ENDDATE", companyEvent.endPublishDate.GetDateTime().ToString("d", ci))
-            .Replace("#ENDTIME", companyEvent.endPublishDate.GetDateTime().ToString("hh:mm", ci));
+            .Replace("#ENDTIME", companyEvent.endPublishDate.GetDateTime().ToString("HH:mm", ci));
     }
 }
