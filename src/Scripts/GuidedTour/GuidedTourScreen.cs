@@ -163,7 +163,7 @@ public class GuidedTourScreen : MonoBehaviour
         {
             if (button.onClick.Count > 0)
             {
-                EventDelegate.Remove(button.onClick, 0);
+                EventDelegate.Remove(button.onClick, button.onClick.Count - 1);
             }
         }
     }
@@ -290,10 +290,10 @@ public class GuidedTourScreen : MonoBehaviour
         foreach (GuidedTourExitButton exitButtonInfo in _currentExitButtons)
         {
             UIButton exitButton = exitButtonInfo.ExitButton;
-            exitButton.onClick.Clear();
             List<EventDelegate> originalActions = exitButtonInfo.OriginalActions;
             if (originalActions != null)
             {
+                exitButton.onClick.Clear();
                 SetBackOriginalActions(exitButton, originalActions);
             }
         }
