@@ -9,6 +9,7 @@ public class TextureHD : MonoBehaviour
 
     public string path = "UITexture";
     private string assetBundleName = "texturehd";
+    private bool borderDoubled = false;
 
     void Awake()
     {
@@ -48,9 +49,10 @@ public class TextureHD : MonoBehaviour
                 Rect newUvRect = new Rect(texture.uvRect.x , texture.uvRect.y, texture.uvRect.width, texture.uvRect.height);
                 texture.uvRect = newUvRect;
 
-                if (texture.type == UIBasicSprite.Type.Sliced || texture.type == UIBasicSprite.Type.Tiled)
+                if (!borderDoubled && (texture.type == UIBasicSprite.Type.Sliced || texture.type == UIBasicSprite.Type.Tiled))
                 {
                     texture.border *= 2;
+                    borderDoubled = true;
                 }
             }
         }
