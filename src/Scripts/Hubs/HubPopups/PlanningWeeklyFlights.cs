@@ -944,7 +944,7 @@ public class PlanningWeeklyFlights : MonoBehaviour
             PlanningFlight flightIntersecting = FlightIntersectAnotherFlight(planningFlight);
 
             //If the new flight is Monday maybe it intersects the last added flight (Monday)
-            if (!flightIntersecting && startTime + planningFlight.Flight.duration > EndOfSunday)
+            if (!flightIntersecting && startTime + planningFlight.Flight.duration > EndOfSunday && _automaticFlights.Count > 0)
             {
                 //Monday flight will always be the first flight in the monday flights list
                 PlanningFlight flightFromTheList = _automaticFlights[0];
@@ -1009,7 +1009,7 @@ public class PlanningWeeklyFlights : MonoBehaviour
             return (startTime, false);
         }
 
-        return (startTime, false);
+        return (startTime, true);
     }
 
     /// <returns>Stop and return. Continue to next flight</returns>
