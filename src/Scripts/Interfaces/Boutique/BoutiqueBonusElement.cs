@@ -60,11 +60,11 @@ public class BoutiqueBonusElement : MonoBehaviour
 
                 if (I2.Loc.LocalizationManager.CurrentLanguage == "French")
                 {
-                    this._date.text = string.Format("{0:00}J {1:00}H {2:00}M {3:00}S", _time.TotalDays, _time.Hours, _time.Minutes, _time.Seconds);
+                    this._date.text = string.Format("{0:00}J {1:00}H {2:00}M {3:00}S", _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
                 }
                 else
                 {
-                    this._date.text = string.Format("{0:00}D {1:00}H {2:00}M {3:00}S", _time.TotalDays, _time.Hours, _time.Minutes, _time.Seconds);
+                    this._date.text = string.Format("{0:00}D {1:00}H {2:00}M {3:00}S", _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
                 }
 
                 shouldAbortTimeCalculations = false;
@@ -204,6 +204,11 @@ public class BoutiqueBonusElement : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        CacheHandler.OnTextureCached -= CheckForItem;
+    }
+
 
     private void LateUpdate()
     {
@@ -221,11 +226,11 @@ public class BoutiqueBonusElement : MonoBehaviour
 
             if (I2.Loc.LocalizationManager.CurrentLanguage == "French")
             {
-                this._date.text = string.Format("{0:00}J {1:00}H {2:00}M {3:00}S", _time.TotalDays, _time.Hours, _time.Minutes, _time.Seconds);
+                this._date.text = string.Format("{0:00}J {1:00}H {2:00}M {3:00}S", _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
             }
             else
             {
-                this._date.text = string.Format("{0:00}D {1:00}H {2:00}M {3:00}S", _time.TotalDays, _time.Hours, _time.Minutes, _time.Seconds);
+                this._date.text = string.Format("{0:00}D {1:00}H {2:00}M {3:00}S", _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
             }
 
             if (_time.TotalSeconds <= 0)
