@@ -199,11 +199,11 @@ public class BoutiqueElement : MonoBehaviour
                 {
                     if (type == TypeContent.Currency)
                     {
-                        theItem.value.text = AMTools.FormatNumberWithSpace(amount, false, false);
+                        theItem.value.text = AMTools.FormatNumberWithSpace(amount > 0 ? amount : promoAmount, false, false);
                     }
                     else
                     {
-                        theItem.value.text = AMTools.FormatNumberWithSpace(amount, false, false) + " " + I2.Loc.ScriptLocalization.Get("Prefab/ShopItemVar/Type");
+                        theItem.value.text = AMTools.FormatNumberWithSpace(amount > 0 ? amount : promoAmount, false, false) + " " + I2.Loc.ScriptLocalization.Get("Prefab/ShopItemVar/Type");
                     }
                 }
             }
