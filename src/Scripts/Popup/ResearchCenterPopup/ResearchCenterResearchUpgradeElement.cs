@@ -254,7 +254,7 @@ public class ResearchCenterResearchUpgradeElement : MonoBehaviour {
             AMPopupManager.CloseAllPopup(true);
         }
 
-        AM.API.Research.OnSendResearchToBuyFinished -= HandleOnSendResearchToBuyFinished;
+        RemoveListeners();
     }
 
     public void RemoveListeners() {
