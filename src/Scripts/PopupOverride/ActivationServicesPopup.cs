@@ -45,7 +45,6 @@ public class ActivationServicesPopup : MicroPopup
 
     public void Display(Bonus bonus, Service service, ServicesConstants.ServiceLevel serviceLevel, CaracFull[] bonusCaracs, int categoryId)
     {
-        AM.API.User.OnBadConnection += HandleOnBadConnection;
         _bonus = bonus;
         _serviceLevel = serviceLevel;
         _service = service;
@@ -178,6 +177,8 @@ public class ActivationServicesPopup : MicroPopup
     private void SendServicesBonusRequest()
     {
         AM.API.Services.OnServiceBonusSendFinished += OnServiceBonusSendFinished;
+        AM.API.User.OnBadConnection -= HandleOnBadConnection;
+        AM.API.User.OnBadConnection += HandleOnBadConnection;
         StartSendServicesBonusRequest();
     }
 
@@ -191,6 +192,7 @@ public class ActivationServicesPopup : MicroPopup
     {
         APIJSON.GLOBAL.BaseMessage node = JsonUtility.FromJson<APIJSON.GLOBAL.BaseMessage>(json.ToString());
         AM.API.Services.OnServiceBonusSendFinished -= OnServiceBonusSendFinished;
+        AM.API.User.OnBadConnection -= HandleOnBadConnection;
         if (node.status == 0)
         {
             InfiniteLoader.StaticEndLoading();
