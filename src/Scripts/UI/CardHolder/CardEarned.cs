@@ -145,12 +145,19 @@ public class CardEarned : MonoBehaviour
         contentDisplayed = false;
 
         CacheHandler.OnTextureCached -= CacheHandler_OnTextureCached;
+        CacheHandler.OnTextureCached -= CacheHandler_OnAircraftTextureCached;
 
         if (firstParent != null)
         {
             transform.parent.GetComponent<UIGrid>().RemoveChild(transform);
             transform.SetParent(firstParent);
         }
+    }
+
+    void OnDestroy()
+    {
+        CacheHandler.OnTextureCached -= CacheHandler_OnTextureCached;
+        CacheHandler.OnTextureCached -= CacheHandler_OnAircraftTextureCached;
     }
 
     public bool IsAvailable
