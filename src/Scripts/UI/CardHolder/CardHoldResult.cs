@@ -116,6 +116,11 @@ public class CardHoldResult : MonoBehaviour {
     //close button
     public void CloseResults()
     {
+        if (AnimationSequence != null)
+        {
+            AnimationSequence.Kill();
+        }
+        AnimationSequence = DOTween.Sequence();
         AnimationSequence.Append(DOTween.To(x => {
             CardHolderResultPanel.alpha = x;
         }, 1f, 0f, 0.3f));
