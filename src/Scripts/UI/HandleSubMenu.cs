@@ -84,6 +84,11 @@ public class HandleSubMenu : MonoBehaviour {
         subMenuBuffer.opened = true;
         foreach (UITweener weenerBuffer in subMenuBuffer.tweeners)
         {
+          if (!weenerBuffer.gameObject.activeSelf)
+          {
+            weenerBuffer.gameObject.SetActive(true);
+          }
+          weenerBuffer.onFinished.Clear();
           weenerBuffer.PlayForward();
           weenerBuffer.GetComponent<BoxCollider>().enabled = true;
 
