@@ -287,6 +287,7 @@ public class WorkshopEffectHandler : MonoBehaviour
     {
         var particle = DefaultExplosion.transform.GetChild(0).GetComponent<ParticleSystem>();
         particle.Play();
+        WaitForEndAnimBeforeUpdateResources = false;
     }
 
     private void OnDestroy()
