@@ -47,6 +47,7 @@ public class RatingPopupManager : MonoBehaviour
 		if ((bool)_instance && _instance != this)
 		{
 			UnityEngine.Object.Destroy(base.gameObject);
+			return;
 		}
 		_instance = this;
 	}
