@@ -132,7 +132,7 @@ public class StaffHiringPopup : AMPopupStandard
 
 		_recruitsSalaryLabel.text = LocalizationManager.GetTermTranslation(DailySalaryTranslationKey)
 			.Replace("#VALUE",
-				AMTools.FormatNumberWithSeparator(_staffData.totalSalaryPerDay));
+				AMTools.FormatNumberWithSeparator(_staffData.totalSalaryPerDay - _staffData.totalSalaryAgencyWorkers));
 	}
 
 	private void InitHirePanel()
