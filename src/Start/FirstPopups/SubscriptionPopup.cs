@@ -56,6 +56,7 @@ public class SubscriptionPopup : MicroPopup
     void Init()
     {
         _didSelectFacebook = false;
+        _isMail = true;
 
         _descriptionLabel.text = LocalizationManager.GetTranslation(DescriptionKey).Replace("#AMOUNT", AMTools.FormatNumberWithSeparator(AirlineInfo.RegisterMailGift));
 
@@ -73,6 +74,7 @@ public class SubscriptionPopup : MicroPopup
         EventDelegate.Add(_topInput.onChange, () => ListenInputChange(_topInput, _laterButton, _confirmInput));
         EventDelegate.Add(_confirmInput.onChange, ListenConfirmInputChange);
 
+        _okButton.onClick.Clear();
         _okButton.onClick.Add(new EventDelegate(() =>
         {
             ChangeMail(_topInput, _confirmInput);
