@@ -56,6 +56,7 @@ public class PlaneAcquisitionTypeAnimation : MonoBehaviour
             if (planeIndice >= Textures.Length)
                 planeIndice = 0;
 
+            DOTween.Kill(Plane.transform);
             Plane.transform.localPosition = AMTools.isHD ? new Vector3(-1134f, 0, 0) : new Vector3(-567f, 0, 0);
             MovePlane();
         });
