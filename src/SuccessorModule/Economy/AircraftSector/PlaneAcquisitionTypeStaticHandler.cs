@@ -257,10 +257,10 @@ public static class PlaneAcquisitionTypeStaticHandler
             weekLabelToUpdate.text = possibleRentSteps[currentDaySelection] + " " + I2.Loc.ScriptLocalization.Get("Popup/PopupReconfigAvion/Day");
         }
 
-        if (currentDaySelection == 0)
+        if (currentDaySelection < 0)
             rentLabelToUpdate.text = AMTools.FormatNumberWithSpace((possibleRentSteps[possibleRentSteps.Length - 1] / 7 * rentPerWeek)) + " $";
         else
-            rentLabelToUpdate.text = AMTools.FormatNumberWithSpace((possibleRentSteps[possibleRentSteps.Length - 1] / 7 * rentPerWeek)) + " $";
+            rentLabelToUpdate.text = AMTools.FormatNumberWithSpace((possibleRentSteps[currentDaySelection] / 7 * rentPerWeek)) + " $";
             
     }
 
