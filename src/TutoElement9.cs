@@ -158,6 +158,9 @@ public class TutoElement9 : ATutoElement
 				HubToBuyHub[] hubs = hubToBuy.hubs;
 				if (hubToBuy.status == 0) {
 						Debug.Log ("Error stauts 0 on tuto9 step4");
+						MainRouter.ComplexLoader.EndLoading ();
+						_countryGrid.transform.parent.GetComponent<UIPanel> ().alpha = 1;
+						gameObject.transform.Find ("Empty").gameObject.SetActive (true);
 				} else {
 						StartCoroutine (SlowlyCreateHubs (hubs));
 				}
@@ -396,6 +399,7 @@ public class TutoElement9 : ATutoElement
 
 		public void ConfirmSelection (string iata)
 		{
+				API.Hubs.OnHubToBuySendFinished -= OnHubBuyFinished;
 				API.Hubs.OnHubToBuySendFinished += OnHubBuyFinished;
 				API.Hubs.SendHubToBuy (iata);
 				Debug.Log (iata);
@@ -407,6 +411,7 @@ public class TutoElement9 : ATutoElement
 		{
 				API.User.OnBadConnection	-= HandleOnBadConnection;
 				API.Hubs.OnHubToBuyRequestFinished	-= OnHubFinished;
+				API.Hubs.OnHubToBuySendFinished -= OnHubBuyFinished;
 				if (hubBuy.status == 0) {
 						// Add all locals in dic
 			Dictionary<string, object> locals = new Dictionary<string, object>();
@@ -445,6 +450,7 @@ public class TutoElement9 : ATutoElement
 		void OnDestroy ()
 		{
 				I2.Loc.LocalizationManager.OnLocalizeEvent -= LocalizeEvent;
+				API.Hubs.OnHubToBuySendFinished -= OnHubBuyFinished;
 		}
 		private void LocalizeEvent ()
 		{
