@@ -32,6 +32,7 @@ public class UIDoubleGauge : MonoBehaviour
 		_canWork = true;
 		InitSide(true);
 		InitSide(false);
+		savedStr = "";
 	}
 
 	private void InitSide(bool isRight)
@@ -40,7 +41,6 @@ public class UIDoubleGauge : MonoBehaviour
 		{
 			SetGaugeFill(GetSavedFillAmount(isRight), isRight, savedStr, false);
 			SavedFill(-1, isRight);
-			savedStr = "";
 		}
 	}
 
@@ -56,7 +56,7 @@ public class UIDoubleGauge : MonoBehaviour
 	{
 		if (!_canWork)
 		{
-			SavedFill(fill, isRight);
+			SavedFill(alreadyAPercentage ? fill * 100 : fill, isRight);
 			return;
 		}
 
