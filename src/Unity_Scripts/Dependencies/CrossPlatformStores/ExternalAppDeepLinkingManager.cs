@@ -63,8 +63,8 @@ public class ExternalAppDeepLinkingManager : MonoBehaviour
     public void OpenPainter()
     {
         bool appIsInstalled = IsPackageInstalled( Application.platform == RuntimePlatform.IPhonePlayer
-            ? PainterBundleId
-            : PainterDeepLink);
+            ? PainterDeepLink
+            : PainterBundleId);
         
         if (!appIsInstalled)
         {
