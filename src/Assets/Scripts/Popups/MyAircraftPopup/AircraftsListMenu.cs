@@ -67,6 +67,7 @@ public class AircraftsListMenu : AMPopupStandard
         RemoveListeners();
         FooterSwitchDisplayButton.OnDisplayChanged += OnDisplayModeChanged;
         FooterSelectOwnModeButton.OnOwnModeChanged += OnOwnModeChanged;
+        FooterSelectHubButton.OnHubChanged += _filter.HubChanged;
         _filter.OnFilterChanged += OnAircraftsListChanged;
     }
 
@@ -292,6 +293,7 @@ public class AircraftsListMenu : AMPopupStandard
     {
         FooterSwitchDisplayButton.OnDisplayChanged -= OnDisplayModeChanged;
         FooterSelectOwnModeButton.OnOwnModeChanged -= OnOwnModeChanged;
+        FooterSelectHubButton.OnHubChanged -= _filter.HubChanged;
         AM.API.Aircrafts.OnAllAircraftsOptimizedRequestFinished -= OnAircraftsRequestFinished;
         _filter.OnFilterChanged -= OnAircraftsListChanged;
     }

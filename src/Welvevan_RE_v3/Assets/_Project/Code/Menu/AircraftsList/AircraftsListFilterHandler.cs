@@ -11,17 +11,7 @@ public class AircraftsListFilterHandler: FilterHandler<SortableAircraftItem>
     public int HubID;
     public AircraftListModeData.OwnMode OwnMode;
 
-    public AircraftsListFilterHandler()
-    {
-        FooterSelectHubButton.OnHubChanged += HubChanged;
-    }
-
-    ~AircraftsListFilterHandler()
-    {
-        FooterSelectHubButton.OnHubChanged -= HubChanged;
-    }
-
-    void HubChanged(BFA_HUBS.Hub hub)
+    public void HubChanged(BFA_HUBS.Hub hub)
     {
         var hubId = hub != null ? hub.id : 0;
         if (hubId != HubID)
