@@ -92,7 +92,7 @@ public class IATAExcessStaff : MonoBehaviour
             bonusLostObject.SetActive(true);
             noBonusLostLabel.SetActive(false);
 
-            for (int i = 0; i < characsImpact.Length; i++)
+            for (int i = 0; i < characsImpact.Length && i < idleWorker.retireInformations.lostCaracs.Length; i++)
             {
                 characsImpact[i].characName.text = idleWorker.retireInformations.lostCaracs[i].label;
                 characsImpact[i].characValue.text = idleWorker.retireInformations.lostCaracs[i].value.ToString();
