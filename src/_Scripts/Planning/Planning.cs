@@ -57,6 +57,13 @@ public partial class Planning
         {
             this.weekFlights.Add (day, flights);
         }
+        for (DAYS d = DAYS.Lundi; d <= DAYS.Dimanche; d++)
+        {
+            if (!this.weekFlights.ContainsKey (d))
+            {
+                this.weekFlights.Add (d, new List<FlightInfo> ());
+            }
+        }
     }
 
     public bool doFlightExist(DAYS day, float dailyTakeOffTime)
