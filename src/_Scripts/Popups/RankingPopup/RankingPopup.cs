@@ -175,6 +175,7 @@ public class RankingPopup : AMPopup {
             PrefabLoading, _loadingContainer, 1.0f, 11000);
             UpdateList = false;
             CleanPlayers();
+            RankedAirlineListScrollView.ResetPosition();
             AM.API.Ranking.RequestRanking(-1);
         }
     }
