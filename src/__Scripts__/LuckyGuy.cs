@@ -88,6 +88,7 @@ public class TutoPlanningNuage : MonoBehaviour
 	{
 		yield return new WaitForSeconds(0.8f);
 
+		seq = DOTween.Sequence();
 		seq.Append(DOTween.To(()=> CapacityContainer.alpha,x=> CapacityContainer.alpha = x,1,0.3f).SetEase(MaterialCurve));
 
 		maxCapacity = Mathf.Max(new int[]{planeConfig.eco,planeConfig.buisness,planeConfig.first});
