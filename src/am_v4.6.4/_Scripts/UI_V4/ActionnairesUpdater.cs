@@ -541,6 +541,8 @@ public class ActionnairesUpdater : AMPopup {
 	//__________________________________________________________________________________________________________
 	private void RefundInvestmentFinished(APIJSON.INVESTMENT.InvestmentStepResult result)
 	{
+		AM.API.Investment.OnInvestmentRefunded -= RefundInvestmentFinished;
+		AM.API.User.OnBadConnection -= HandleOnRefundInvestementConnection;
 		if (_indicator != null)
 			AMTools.DestroyIndicator(_indicator.transform.parent.gameObject);
 
@@ -758,6 +760,8 @@ public class ActionnairesUpdater : AMPopup {
 	//__________________________________________________________________________________________________________
 	public void CreateInvestmentFinished(APIJSON.INVESTMENT.InvestmentStepResult result)
 	{
+		AM.API.Investment.OnNewInvestmentDone -= CreateInvestmentFinished;
+		AM.API.User.OnBadConnection -= HandleOnNewInvestementConnection;
 		if (_indicator != null)
 			AMTools.DestroyIndicator(_indicator.transform.parent.gameObject);
 
@@ -792,6 +796,8 @@ public class ActionnairesUpdater : AMPopup {
 	//_________________________________________________________________________________________________________
 	public void CreateFirstInvestmentFinished(APIJSON.INVESTMENT.InvestmentStepResult result)
 	{
+		AM.API.Investment.OnNewInvestmentDone -= CreateFirstInvestmentFinished;
+		AM.API.User.OnBadConnection -= HandleOnNewInvestementConnection;
 		if (_indicator != null)
 			AMTools.DestroyIndicator(_indicator.transform.parent.gameObject);
 
