@@ -51,6 +51,7 @@ public class API_AM_PLANNING : MonoBehaviour
         
         Hashtable passedParams = new Hashtable();
         passedParams.Add("type", type);
+        passedParams.Add("page", page);
         API_Request request = new API_Request(UnityWebRequest.Get(siteUrl), this, HandlePlanningDelegate, passedParams);
     }
 
@@ -74,7 +75,7 @@ public class API_AM_PLANNING : MonoBehaviour
                 AM.API.User.Refresh(
                     () =>
                     {
-                        RequestPlanning(passedParams["type"].ToString(), 1);
+                        RequestPlanning(passedParams["type"].ToString(), (int)passedParams["page"]);
 
                     }
                 );
