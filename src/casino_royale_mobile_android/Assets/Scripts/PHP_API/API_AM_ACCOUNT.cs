@@ -104,6 +104,7 @@ public class API_AM_ACCOUNT : MonoBehaviour
             var passingParams = new Hashtable();
             passingParams.Add("newMail", newMail);
             passingParams.Add("passwordText", passwordText);
+            passingParams.Add("facebookId", facebookId);
             passingParams.Add("hash", hash);
             #endregion
 
@@ -140,7 +141,7 @@ public class API_AM_ACCOUNT : MonoBehaviour
             if (response.isUnauthorized())
             {
                 Debug.Log(response.responseMessage);
-                AM.API.User.Refresh(() => ChangeMail(passedParams["newMail"].ToString()));
+                AM.API.User.Refresh(() => ChangeMail(passedParams["newMail"].ToString(), passedParams["facebookId"] as string));
             }
             else
             {
@@ -369,7 +370,7 @@ public class API_AM_ACCOUNT : MonoBehaviour
             AM.RequestFailed("ValidateCodeCouponRoutine", response.responseMessage, passedParams["hash"] as Hashtable);
             if (response.isUnauthorized())
             {
-                AM.API.User.Refresh(() => ValidateCodeCouponFailed(passedParams["code"].ToString()));
+                AM.API.User.Refresh(() => ValidateCodeCoupon(passedParams["code"].ToString()));
             }
 
             else
