@@ -707,6 +707,14 @@ public class SlotCockpit : AMPopupStandard
         FullScreenLoader.InfiniteLoader.StaticEndLoading(0f);
         CleanFetchAdRequest();
         AndroidExit.DoNotClose = false;
+        if (isFromPopup)
+        {
+            SetRetryAction(LaunchVideoFromPopup);
+        }
+        else
+        {
+            SetRetryAction(LaunchVideo);
+        }
         ErrorPopup.DisplayConnectionError(RetryAction);
     }
 
