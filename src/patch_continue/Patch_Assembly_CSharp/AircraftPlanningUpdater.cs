@@ -299,10 +299,16 @@ public class AircraftPlanningUpdater : AMPopup {
 					{
 						lInfoAgenda.remainingDemand[(int) info.flightDay] += GetCurrentPlanePAX() * 2;
 					}
-				}
+					if (planning.weekFlights.ContainsKey(info.flightDay))
+						planning.weekFlights[info.flightDay].RemoveAll(f => f.takeOffTime == info.takeOffTime);
 
-				Destroy(linesList[i]);
-				i++;
+					Destroy(linesList[i]);
+					linesList.RemoveAt(i);
+				}
+				else
+				{
+					i++;
+				}
 			}
 
 			linesList.TrimExcess();
