@@ -19,6 +19,7 @@ public class VolLigneUpdater : AMPopup {
 
 	private string					lineID = string.Empty;
 	private string					timestamp = string.Empty;
+	private string					currentTimestamp = string.Empty;
 	List<GameObject>				Flights = null;
 	private int						page = 1;
 	private int						pageCount = 0;
@@ -69,7 +70,8 @@ public class VolLigneUpdater : AMPopup {
                 AMTools.DestroyIndicator(_indicator.transform.parent.gameObject);
             }
             _indicator              = AMTools.SpawnLoadingPrefab(PrefabLoading, _loadingContainer, 1.0f);
-            AM.API.Lines.ShowFlight(lineID, (int.Parse(timestamp) + 3600 * 24 * nbDayFromTimestamp).ToString(), page);
+            currentTimestamp = (int.Parse(timestamp) + 3600 * 24 * nbDayFromTimestamp).ToString();
+            AM.API.Lines.ShowFlight(lineID, currentTimestamp, page);
 
             foreach (UIButton button in DaysParent.GetComponentsInChildren<UIButton>())
             {
@@ -97,6 +99,7 @@ public class VolLigneUpdater : AMPopup {
         }
         lineID = hash["ligneId"].ToString();
         timestamp = hash["timestamp"].ToString();
+        currentTimestamp = timestamp;
 		
 
 		BugHandler.SetCurrentPosition("Vols sur la ligne");
@@ -135,7 +138,7 @@ public class VolLigneUpdater : AMPopup {
                 {
                     Unpopulate();
                     page = 1;
-                    AM.API.Lines.ShowFlight(lineID, timestamp, page);
+                    AM.API.Lines.ShowFlight(lineID, currentTimestamp, page);
                     _indicator = AMTools.SpawnLoadingPrefab(PrefabLoading, _loadingContainer, 1.0f);
                     
                 }
@@ -146,7 +149,7 @@ public class VolLigneUpdater : AMPopup {
                 {
                     Debug.Log("Loading next Statements");
                     page++;
-                    AM.API.Lines.ShowFlight(lineID, timestamp, page);
+                    AM.API.Lines.ShowFlight(lineID, currentTimestamp, page);
                     FlightParent.GetComponent<SpringPanel>().enabled = false;
                     _indicator = AMTools.SpawnLoadingPrefab(PrefabLoading, this.gameObject, 1.0f);
                 
@@ -161,7 +164,7 @@ public class VolLigneUpdater : AMPopup {
 		Hashtable hash = new Hashtable();
 		hash.Add("Request", "ShowFlights");
 		hash.Add("lineID", lineID);
-		hash.Add("timestamp", timestamp);
+		hash.Add("timestamp", currentTimestamp);
 		hash.Add("page", page);
         hand.OpenError(hash);
 	}
