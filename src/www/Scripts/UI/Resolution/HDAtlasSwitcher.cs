@@ -13,8 +13,11 @@ public class HDAtlasSwitcher : MonoBehaviour
 
 	public float gameObjectScale = 1.0f;
 
+	bool routineRunning;
+
 	IEnumerator AwakeRoutine ()
 	{
+		routineRunning = true;
 		while(!RefAtlasTool.isAllAtlasLoaded)
 		{
 			yield return null;
@@ -52,6 +55,7 @@ public class HDAtlasSwitcher : MonoBehaviour
 
 			transform.localScale = new Vector3(gameObjectScale, gameObjectScale, gameObjectScale);
 		}
+		routineRunning = false;
 
 	}
 
@@ -77,10 +81,14 @@ public class HDAtlasSwitcher : MonoBehaviour
 		if (sprite == null) {
 			sprite = GetComponent<UISprite>(); 
 		}
-		if (sprite.atlas == null) {
+		if (sprite.atlas == null && !routineRunning) {
 			saveWidth = sprite.width;
 			saveHeight = sprite.height;
 			StartCoroutine(AwakeRoutine ());
 		}
 	}	
+
+	void OnDisable() {
+		routineRunning = false;
+	}
 }
