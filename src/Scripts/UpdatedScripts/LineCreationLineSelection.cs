@@ -52,6 +52,11 @@ public class LineCreationLineSelection : AMPopupWithBigList<LineCreationLineElem
         InitializeFilters();
     }
 
+    private void OnDestroy()
+    {
+        _filter.RemoveListeners();
+    }
+
     private void RequestRoutes()
     {
         FullScreenLoader.InfiniteLoader.StaticBeginLoading("");
