@@ -240,6 +240,8 @@ public class WriteMailCat : AMPopupCat {
 		AM.API.Messages.OnMailSended += AM_API_Messages_OnMailSended;
 		AM.API.Messages.OnRecipientNotFound -= AM_API_Messages_OnRecipientNotFound;
 		AM.API.Messages.OnRecipientNotFound += AM_API_Messages_OnRecipientNotFound;
+		AM.API.Messages.OnMailSendFailed -= AM_API_Messages_OnMailSendFailed;
+		AM.API.Messages.OnMailSendFailed += AM_API_Messages_OnMailSendFailed;
 		SpriteInputDestinataire.color 							= Color.grey;
 		InputMailContent.GetComponent<UISprite>().color 		= Color.grey;
 		InputSubject.GetComponent<UISprite>().color 			= Color.grey;
@@ -272,6 +274,17 @@ public class WriteMailCat : AMPopupCat {
 		InputMailContent.GetComponent<BoxCollider>().enabled    	= true;
 		InputSubject.GetComponent<BoxCollider>().enabled  		= true;
 		SpriteInputDestinataire.color 		= InputFailColor;
+	}
+
+	private void AM_API_Messages_OnMailSendFailed(string message){
+		MainRouter.MessagerieNotificationHandler.NotifyFailed (message);
+		SendingIndicatorMail.PlayReverse ();
+		SpriteInputDestinataire.color 							= Color.white;
+		InputMailContent.GetComponent<UISprite>().color 		= Color.white;
+		InputSubject.GetComponent<UISprite>().color 			= Color.white;
+		SpriteInputDestinataire.GetComponent<BoxCollider>().enabled = true;
+		InputMailContent.GetComponent<BoxCollider>().enabled    	= true;
+		InputSubject.GetComponent<BoxCollider>().enabled  		= true;
 	}
 
 	private void Messages_EmptySubject(){
@@ -376,5 +389,6 @@ public class WriteMailCat : AMPopupCat {
 	{
 		AM.API.Messages.OnMailSended -= AM_API_Messages_OnMailSended;
 		AM.API.Messages.OnRecipientNotFound -= AM_API_Messages_OnRecipientNotFound;
+		AM.API.Messages.OnMailSendFailed -= AM_API_Messages_OnMailSendFailed;
 	}
 }
