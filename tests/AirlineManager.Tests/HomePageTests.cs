@@ -51,6 +51,32 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J25_AMailTheServerRefuses_ShowsItsReasonAndTheFormCanBeEditedAgain()
+        {
+            string data = AccountTests.DataWith("social", ("POST/1/message/send.json", "{\"status\":0,\"message\":\"message.tooManyMessages\",\"fullErrorMessage\":\"Too many messages today\"}"));
+            try
+            {
+                using var game = TestGame.AtHome(data);
+                game.Click(TestGame.HomePage + "ProfileButton");
+                game.Click("Profile/_rankingButton");
+                game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
+                game.Click("Profile/Ranking/G_GameObject/2/_button");
+                game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
+                game.Click("Profile/OtherProfile/MailButton");
+                game.WaitFor("Mail/WriteMailCat/SendButton");
+
+                const string write = "AMPopupManager/Mail/WriteMailCat/";
+                game.Type(write + "InputSubject", "Codeshare?");
+                game.Type(write + "InputMailContent", "Shall we share CDG?");
+                game.Click(write + "SendButton");
+                game.WaitFor("MessagerieNotificationHandler/tween/FailObject  label  \"Too many messages today\"");   // the server's reason
+                Assert.True(game.Host.Find(write + "InputSubject")!.GetComponent<UnityEngine.BoxCollider>().enabled, "the form stays locked");
+                Assert.Single(game.RequestsTo("/1/message/send"));
+            }
+            finally { System.IO.Directory.Delete(data, true); }
+        }
+
+        [Fact]
         public void J40_SettingsAccountTab_OpensTheAccountManagementWithTheSignedInEmailAndSendsATypedCouponCode()
         {
             using var game = TestGame.AtHome("account");
@@ -81,6 +107,22 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => !WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day is still open");
             Assert.Empty(game.Show().Split('\n').Where(l => l.StartsWith("WordOfTheDayReconnectionPopup/")));   // its texts and buttons close with it
             Assert.Equal("12", game.RequestsTo("/1/alert/seen").Single().Form["ids"]);
+        }
+
+        [Fact]
+        public void J41_WordOfTheDay_AfterAnEmptyEntry_ShowsTheNextOne()
+        {
+            string data = AccountTests.DataWith("wordoftheday", ("1/loading/notification.json", "{\"status\":1,\"news\":{\"count\":0},\"messages\":{\"unread\":0},\"wordOfTheDay\":["
+                + "{\"id\":11,\"message\":\"\",\"image\":\"\",\"link\":\"\"},{\"id\":12,\"message\":\"Spin the travel-cards wheel today\",\"image\":\"\",\"link\":\"minigame\"}],"
+                + "\"sponsorship\":{\"sponsorshipStatus\":{}},\"bobIsFree\":false,\"wheelTCGame\":{\"isAllowToPlay\":false,\"multiplierList\":[],\"multiplierBonus\":0}}"));
+            try
+            {
+                using var game = TestGame.Start(data);
+                game.LogIn();
+                game.WaitFor("WordOfTheDayReconnectionPopup/RootObject/_wordOfTheDayGrid/_textualWordOfTheDayObject/_labelContent  label  \"Spin the travel-cards wheel today\"");
+                Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
+            }
+            finally { System.IO.Directory.Delete(data, true); }
         }
     }
 }
