@@ -93,7 +93,6 @@ public class LineAuditGuidedTourLegacyOld : GuidedTourLegacy
 
     private void ChooseLigneStep()
     {
-        waitForLine = true;
         StartCoroutine(ChooseLigneRoutine());
     }
 
@@ -112,6 +111,7 @@ public class LineAuditGuidedTourLegacyOld : GuidedTourLegacy
             {
                 yield return null;
             }
+            waitForLine = false;
         }
 
         List<UIEventTrigger> buyLineTrigger = new List<UIEventTrigger>();
