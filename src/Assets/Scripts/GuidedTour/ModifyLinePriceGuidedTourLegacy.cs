@@ -85,7 +85,6 @@ public class ModifyLinePriceGuidedTourLegacy : GuidedTourLegacy
 
     private void ChooseLigneStep()
     {
-        waitForLine = true;
         StartCoroutine(ChooseLigneRoutine());
     }
 
@@ -100,6 +99,7 @@ public class ModifyLinePriceGuidedTourLegacy : GuidedTourLegacy
                 yield return null;
             while (ligneListUpdater._loading)
                 yield return null;
+            waitForLine = false;
         }
 
         List<UIEventTrigger> ligneTriggers = new List<UIEventTrigger>();
