@@ -186,7 +186,7 @@ public class ModifyLinePriceGuidedTourLegacy : GuidedTourLegacy
         SetStopToButton();
 
         UIEventTrigger button = ratingManagerUpdater._inputs[0].GetComponent<UIEventTrigger>();
-        UIEventTrigger applyTicket = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Eco/ApplyAdvisedPriceButton").GetComponent<UIEventTrigger>();
+        UIEventTrigger applyTicket = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Eco/ApplyAdvisedPriceButton")?.GetComponent<UIEventTrigger>();
         if (applyTicket != null && applyTicket.gameObject.activeInHierarchy)
         {
             StartCoroutine(SetNextRoutine(applyTicket, 6, ratingManagerUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
@@ -199,7 +199,7 @@ public class ModifyLinePriceGuidedTourLegacy : GuidedTourLegacy
     {
         SetStopToButton();
         UIEventTrigger button = ratingManagerUpdater._inputs[1].GetComponent<UIEventTrigger>();
-        UIEventTrigger applyTicket = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Aff/ApplyAdvisedPriceButton").GetComponent<UIEventTrigger>();
+        UIEventTrigger applyTicket = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Aff/ApplyAdvisedPriceButton")?.GetComponent<UIEventTrigger>();
         if (applyTicket != null && applyTicket.gameObject.activeInHierarchy)
         {
             StartCoroutine(SetNextRoutine(applyTicket, 7, ratingManagerUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
@@ -212,7 +212,7 @@ public class ModifyLinePriceGuidedTourLegacy : GuidedTourLegacy
     {
         SetStopToButton();
         UIEventTrigger button = ratingManagerUpdater._inputs[2].GetComponent<UIEventTrigger>();
-        UIEventTrigger applyTicket = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Cla/ApplyAdvisedPriceButton").GetComponent<UIEventTrigger>();
+        UIEventTrigger applyTicket = ratingManagerUpdater.transform.Find("Rating/EntetePanel/Grid/Cla/ApplyAdvisedPriceButton")?.GetComponent<UIEventTrigger>();
         if (applyTicket != null && applyTicket.gameObject.activeInHierarchy)
         {
             StartCoroutine(SetNextRoutine(applyTicket, 8, ratingManagerUpdater.transform.Find("Close").GetComponent<UIEventTrigger>()));
