@@ -610,7 +610,7 @@ public class PlanningFlightLegacy : MonoBehaviour
 	{
 		///////////////////////
 		// On gère le reste
-		if (this.info.takeOffTime + this.info.duration < (int)this.info.flightDay * (this.secondInHour * 24))
+		if (this.info.takeOffTime + this.info.duration < ((int)this.info.flightDay + 1) * (this.secondInHour * 24))
 		{
 			if (this.nextDay.gameObject.activeInHierarchy ) this.nextDay.gameObject.SetActive(false);
 			if (this.nextWeek.gameObject.activeInHierarchy) this.nextWeek.gameObject.SetActive(false);
@@ -618,7 +618,7 @@ public class PlanningFlightLegacy : MonoBehaviour
 			if (this.nextDayDay.gameObject.activeInHierarchy) this.nextDayDay.gameObject.SetActive(false);
 		}
 
-		if (this.info.takeOffTime + this.info.duration > 7 * (this.secondInHour * 24) && this.info.flightDay == Planning.DAYS.Sunday)
+		else if (this.info.takeOffTime + this.info.duration > 7 * (this.secondInHour * 24) && this.info.flightDay == Planning.DAYS.Sunday)
 		{
 			if (!this.nextWeek.gameObject.activeInHierarchy) this.nextWeek.gameObject.SetActive(true);
 			if (!this.nextWeekDay.gameObject.activeInHierarchy) this.nextWeekDay.gameObject.SetActive(true);
