@@ -431,6 +431,7 @@ public class PlanningFlightLegacy : MonoBehaviour
 
 			this.ScheduleFlightAt(this.savedInfo.flightDay, this.savedInfo.dailyTakeOffTime, false);
 
+			this.RemoveInProgress = false;
 			this.locked = false;
 
 			AM.API.Planning.OnAircraftPlanningDeleteSingle -= AM_API_Planning_OnAircraftPlanningDeleteSingle;
