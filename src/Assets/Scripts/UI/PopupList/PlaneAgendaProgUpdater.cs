@@ -138,6 +138,8 @@ public class PlaneAgendaProgUpdater : AMPopup {
 		dict.Add("_btnList", _btnList);
 		AMTools.CallBackFunction<System.NullReferenceException>("OnLinesRequestFinished", gameObject, dict, delegate() {
 		GameObject productParent = _btnList.transform.Find("Ligne/Opened/ScrollView/Grid").gameObject;
+		for (int c = productParent.transform.childCount - 1; c >= 0; --c)
+			GameObject.DestroyImmediate(productParent.transform.GetChild(c).gameObject);
 		for (int i = 0; i < linesProfile.Length; ++i) {
 			GameObject newChild = NGUITools.AddChild(productParent, _lineNamePrefab);
 			newChild.GetComponent<UILabel>().text = linesProfile[i].name;
