@@ -177,7 +177,7 @@ public class CompanyInfoUpdater : AMPopup
         }
         if (centeredObject != springPanel.transform.FindChild("Page" + actualPill.name).gameObject)
         {
-            int newPill = int.Parse(centeredObject.name[centeredObject.name.Length - 1].ToString());
+            int newPill = int.Parse(centeredObject.name.Substring("Page".Length));
             if (newPill >= 3 && !planeEventAlreadySended)
             {
                 planeEventAlreadySended = true;
