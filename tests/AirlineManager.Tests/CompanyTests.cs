@@ -71,6 +71,32 @@ namespace AirlineManager.Tests
             Assert.Equal("21", Posted(game, "/1/research/buy").Form["itemId"]);
         }
 
+        // A research step (not a service's) with an effect that the tree's effect list does not name: its other effects still show.
+        [Fact]
+        public void J19_ResearchStep_WithAnEffectMissingFromTheEffectList_ShowsItsOtherEffects()
+        {
+            string tree = System.IO.File.ReadAllText(System.IO.Path.Combine(TestGame.DataFolder("company"), "1/research/tree.json"))
+                .Replace("\"researchType\":\"service\",\"researchCode\":221,\"effects\":[{\"slug\":\"comfort\",\"value\":9}]",
+                    "\"researchType\":\"research\",\"researchCode\":221,\"effects\":[{\"slug\":\"speed\",\"value\":3},{\"slug\":\"comfort\",\"value\":9}]");
+            string data = AccountTests.DataWith("company", ("1/research/tree.json", tree));
+            try
+            {
+                using var game = TestGame.AtHome(data);
+                game.ClickArea("Administration");
+                game.WaitFor(Administration + "RechercheButton");
+                game.Click(Administration + "RechercheButton");
+                game.WaitFor("3,000 :rdollars:");
+                const string center = "AMPopupManager/Research Center/";
+                game.Click(center + "ServicesMenu/GameObject");
+                game.Click(center + "ResearchCenterListCat/Level1/Research2/_accessButton");
+                const string step = center + "ResearchCenterResearchDetailsCat/Step1/";
+                string screen = game.WaitFor(step + "_nameLabel  label  \"1/1 - Chef\"");
+                Assert.Contains(step + "Bonus2/_valueLabel  label  \"+9\"", game.WaitFor(step + "Bonus2/_nameLabel  label  \"Comfort\""));
+                Assert.DoesNotContain(step + "Bonus1/", screen);
+            }
+            finally { System.IO.Directory.Delete(data, true); }
+        }
+
         [Fact]
         public void J19_NewDailyBudget_IsShownConvertedAndSentToTheServer()
         {
