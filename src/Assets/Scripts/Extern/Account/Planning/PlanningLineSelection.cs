@@ -154,6 +154,7 @@ public class PlanningLineSelection : AMPopupStandard
 		if (result != null && (_filteredLineItems != result || _currentListData.Grid.IsEmpty))
 		{
 			_filteredLineItems = result;
+			_pageIndex = 0;
 			_currentListData.Grid.Clear();
 			_lineListEntries = new List<PlanningLineElement>(result.Length);
 			_noLinePopup.SetActive(AMTools.IsNullEmpty(result));
