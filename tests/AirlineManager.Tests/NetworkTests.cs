@@ -161,6 +161,33 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J12_SubsidiaryBonus_ShowsTheSameSumsWhenOpenedAgain()
+        {
+            using var game = TestGame.AtHome("network-subsidiary");
+            OpenSubsidiary(game, 1);
+            const string Bonus = "AMPopupManager/Subsidiary Details Bonus/";
+            game.Click(Subsidiary + "/BonusButton");
+            string screen = game.WaitFor(Bonus + "_researchItem/SubsidiaryDetailsCarac/_value  label  \"60\"");   // research 50 + achievement 10
+            Assert.Contains(Bonus + "_generalItem/SubsidiaryDetailsCarac/_value  label  \"260\"", screen);       // + services 120 + IATA 80
+            game.Key("Escape");
+            game.Wait(1f);
+            game.Click(Subsidiary + "/BonusButton");   // the same hub's bonuses again: the same sums
+            screen = game.WaitFor(Bonus + "_researchItem/SubsidiaryDetailsCarac/_value  label  \"60\"");
+            Assert.Contains(Bonus + "_generalItem/SubsidiaryDetailsCarac/_value  label  \"260\"", screen);
+        }
+
+        [Fact]
+        public void J12_SubsidiaryBonus_WithoutAnAchievementBonus_ShowsTheResearchAlone()
+        {
+            using var game = TestGame.AtHome("network-subsidiary");
+            OpenSubsidiary(game, 2);
+            game.Click(Subsidiary + "/BonusButton");
+            const string Bonus = "AMPopupManager/Subsidiary Details Bonus/";
+            string screen = game.WaitFor(Bonus + "_researchItem/SubsidiaryDetailsCarac/_value  label  \"40\"");   // research 40, no achievement
+            Assert.Contains(Bonus + "_generalItem/SubsidiaryDetailsCarac/_value  label  \"90\"", screen);       // + services 30 + IATA 20
+        }
+
+        [Fact]
         public void J13_OpenALine_FromAHubToAnAirportOfACountry()
         {
             using var game = TestGame.AtHome("network");
