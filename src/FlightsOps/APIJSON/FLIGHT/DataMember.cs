@@ -47,7 +47,7 @@ namespace APIJSON.FLIGHT.FlightDetail
             {
                 for (int i = 0; i < flightList.Length; i++)
                 {
-                    if (aircraft == flightList[i].aircraft)
+                    if (aircraft == flightList[i].aircraft || (aircraft != null && flightList[i].aircraft != null && aircraft.id == flightList[i].aircraft.id))
                         return flightList[i];
                 }
 
