@@ -122,11 +122,11 @@ public class BoutiqueElement : MonoBehaviour
 
             if (I2.Loc.LocalizationManager.CurrentLanguage == "French")
             {
-                this._date.text = string.Format("{0:0}j {1:00}h {2:00}m {3:00}s", _time.TotalDays, _time.Hours, _time.Minutes, _time.Seconds);
+                this._date.text = string.Format("{0:0}j {1:00}h {2:00}m {3:00}s", _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
             }
             else
             {
-                this._date.text = string.Format("{0:0}d {1:00}h {2:00}m {3:00}s", _time.TotalDays, _time.Hours, _time.Minutes, _time.Seconds);
+                this._date.text = string.Format("{0:0}d {1:00}h {2:00}m {3:00}s", _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
             }
         }
 
