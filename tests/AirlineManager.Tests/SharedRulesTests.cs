@@ -118,6 +118,21 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void APopupTappedTwiceWhileAnotherOpens_OpensOnce()
+        {
+            using var game = TestGame.AtHome("fleet");
+            game.ClickArea("Avions");
+            game.Wait(1f);
+            const string menu = "AMPopupManager/Transition Popup/AvionsCat/";
+            game.Host.SecondsPerCommand = 0f;           // quick taps: one menu button, then another one twice
+            game.Click(menu + "MesAvionsButton");
+            game.Click(menu + "CarnetEntretienButton");
+            game.Click(menu + "CarnetEntretienButton");
+            game.Wait(2f);
+            Assert.Single(AMPopupManager.instance.popupOpenList, p => p.name == "Carnet Maintenance");
+        }
+
+        [Fact]
         public void BackKey_ClosesTheOpenPopupFirst_ThenTheHomePageAsksToQuit()
         {
             using var game = TestGame.AtHome("rules");
