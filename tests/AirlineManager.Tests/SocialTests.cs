@@ -212,6 +212,54 @@ namespace AirlineManager.Tests
             finally { System.IO.Directory.Delete(data, true); }
         }
 
+        // The word of the day's link opens the older gazette; its coming article, new to the player, is asked for on its button.
+        static void TapTheGazettesNewArticle(TestGame game)
+        {
+            game.LogIn();
+            game.WaitFor("WordOfTheDayReconnectionPopup/RootObject/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GoThere\"");
+            Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
+            game.Click("WordOfTheDayReconnectionPopup/RootObject/_mainButton");
+            game.WaitFor("Article Title  label  \"Pilots strike in Europe\"");
+            game.Click("AMPopupManager/Gazette/buttonAVenir");
+            game.Click(GazetteNewArticleButton);
+            Assert.True(game.Host.Until(() => game.RequestsTo("/1/gazette/article/41").Length == 1, 10f), "the article was not asked for");
+            game.Wait(1f);
+        }
+
+        const string GazetteNewArticleButton = "AMPopupManager/Gazette/articleAVenir/articlePrefab/VoirPlusButton";
+
+        [Fact]
+        public void J41_GazetteNewArticle_ThatFailedToLoad_IsAskedAgainOnItsButton()
+        {
+            string data = AccountTests.DataWith("social", ("1/loading/notification.json", AccountTests.WordOfTheDay("gazette")), ("1/gazette/article/41.json", "HTTP 500\n{}"));
+            try
+            {
+                using var game = TestGame.Start(data);
+                TapTheGazettesNewArticle(game);   // the server fails
+                game.Click(GazetteNewArticleButton);
+                Assert.True(game.Host.Until(() => game.RequestsTo("/1/gazette/article/41").Length == 2, 10f), "the article was not asked again");
+            }
+            finally { System.IO.Directory.Delete(data, true); }
+        }
+
+        [Fact]
+        public void J41_GazetteNewArticle_WithoutReactions_IsAskedOnceThenClosesOnItsButton()
+        {
+            const string article = "{\"status\":1,\"article\":{\"id\":41,\"title\":\"Airport tax reform\",\"description\":\"A new tax on every departing passenger.\",\"reactions\":[],\"selectedReactionId\":0}}";
+            string data = AccountTests.DataWith("social", ("1/loading/notification.json", AccountTests.WordOfTheDay("gazette")), ("1/gazette/article/41.json", article));
+            try
+            {
+                using var game = TestGame.Start(data);
+                TapTheGazettesNewArticle(game);
+                game.WaitFor(GazetteNewArticleButton + "/Label  label  \"Prefab/Article/VoirPlusButton/Label -\"");
+                game.Click(GazetteNewArticleButton);
+                game.WaitFor(GazetteNewArticleButton + "/Label  label  \"Prefab/Article/VoirPlusButton/Label +\"");
+                game.Wait(1f);
+                Assert.Single(game.RequestsTo("/1/gazette/article/41"));
+            }
+            finally { System.IO.Directory.Delete(data, true); }
+        }
+
         [Fact]
         public void J27_AllianceButton_RefreshesTheUnreadAllianceNews()
         {
