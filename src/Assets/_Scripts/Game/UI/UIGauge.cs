@@ -35,7 +35,7 @@ public class UIGauge : MonoBehaviour
     {
         if (!_canWork)
         {
-            savedFill = fill;
+            savedFill = alreadyAPercentage ? fill * 100 : fill;
             if (str != null) savedStr = str;
             return;
         }
