@@ -177,6 +177,30 @@ namespace AirlineManager.Tests
             finally { System.IO.Directory.Delete(data, true); }
         }
 
+        [Fact]
+        public void J40_CouponCode_SentWithAnExpiredToken_IsSentAgainOnTheRefreshedServerAndItsAnswerShown()
+        {
+            string rules = TestGame.DataFolder("rules");
+            string data = DataWith("account", ("1/loading/notification.json", WordOfTheDay("code=PILOT50")),
+                ("POST/1/account/codeCoupon.json", "HTTP 202\n{\"status\":0,\"message\":\"token expired\"}"),
+                ("POST/oauth/token.json", System.IO.File.ReadAllText(System.IO.Path.Combine(rules, "POST", "oauth", "token.json"))),
+                ("oauth/token.json", System.IO.File.ReadAllText(System.IO.Path.Combine(rules, "oauth", "token.json"))),   // the refresh: gameServer {server}/refreshed
+                ("refreshed/ping.json", System.IO.File.ReadAllText(System.IO.Path.Combine(rules, "refreshed", "ping.json"))),
+                ("POST/refreshed/1/account/codeCoupon.json", "{\"status\":1,\"message\":\"Code accepted\"}"));
+            try
+            {
+                using var game = TestGame.Start(data);
+                game.LogIn();
+                game.WaitFor("WordOfTheDayReconnectionPopup/RootObject/_mainButtonLabel  label  \"Popup/WordOfTheDay/Button/GetGift\"");
+                Assert.True(game.Host.Until(() => WordOfTheDayReconnectionPopup.Instance.IsOpen(), 3f), "the word of the day did not open");
+
+                game.Click("WordOfTheDayReconnectionPopup/RootObject/_mainButton");   // the code sent with the expired token (202)
+                game.WaitFor("PromoCodeHandlerFromScheme/InfoText  label  \"Code accepted\"");
+                Assert.Equal("PILOT50", game.RequestsTo("/refreshed/1/account/codeCoupon").Single().Form["codeCoupon"]);
+            }
+            finally { System.IO.Directory.Delete(data, true); }
+        }
+
         /// <summary>The news asked per device (GET /1/news/{deviceId}/{version}/{os}), served for this device.</summary>
         internal static string News => "1/news/" + UnityEngine.SystemInfo.deviceUniqueIdentifier + "/30070/android.json";
         internal static string NewsLink(string link) => "{\"status\":1,\"wordOfTheDay\":{\"id\":5,\"message\":\"Have a look\",\"image\":\"\",\"link\":\"" + link + "\"}}";

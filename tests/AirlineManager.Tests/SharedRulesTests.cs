@@ -33,6 +33,21 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void ExpiredToken_OnALaterPageOfTheDailyFlights_ReplaysThatPage()
+        {
+            using var game = TestGame.AtHome("rules");
+            APIJSON.PLANNING.PlanningTypePage? result = null;
+            AM.API.Planning.OnPlanningRequestFinished += r => result = r;
+
+            AM.API.Planning.RequestPlanning("all", 2);   // answered 202: the token expired
+
+            Assert.True(game.Host.Until(() => result != null, 10f), "no result:\n" + string.Join("\n", game.Requests));
+            Assert.Equal("Green Three", result!.planning.aircrafts.Single().name);
+            Assert.Single(game.RequestsTo("/refreshed/1/planning/all/2"));
+            Assert.Empty(game.RequestsTo("/refreshed/1/planning/all/1"));
+        }
+
+        [Fact]
         public void ErrorAnswer_ReachesTheFailureEvents_AndTheErrorPopupsRetryReplaysTheRequest()
         {
             using var game = TestGame.AtHome("rules");
