@@ -299,6 +299,11 @@ public class NetworkRouteListMenu : AMPopupStandard
         FooterSwitchDisplayButton.OnDisplayChanged -= OnDisplayModeChanged;
     }
 
+    private void OnDestroy()
+    {
+        _filter.RemoveListeners();
+    }
+
     public void GoToLinePurchase()
     {
         var hub = (Hub)LoadingHandler.Hubs.GetHubWithId(_hubId).Target;

@@ -20,6 +20,12 @@ public class NetworkHubsListFilterHandler : FilterHandler<SortableNetworkHubItem
         FooterSearchButton.OnSearchChanged -= NameFilterChanged;
     }
 
+    public override void RemoveListeners()
+    {
+        base.RemoveListeners();
+        FooterSearchButton.OnSearchChanged -= NameFilterChanged;
+    }
+
     private void NameFilterChanged(string nameFilterString)
     {
         if (_nameFilterString == nameFilterString)

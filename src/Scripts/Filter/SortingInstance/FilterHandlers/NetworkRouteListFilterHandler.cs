@@ -17,6 +17,12 @@ public class NetworkRouteListFilterHandler : FilterHandler<SortableNetworkRouteI
     {
         FooterSearchButton.OnSearchChanged -= NameFilterChanged;
     }
+
+    public override void RemoveListeners()
+    {
+        base.RemoveListeners();
+        FooterSearchButton.OnSearchChanged -= NameFilterChanged;
+    }
     
     private void NameFilterChanged(string nameFilterString)
     {

@@ -18,8 +18,9 @@ public class LineCreationListFilterHandler : FilterHandler<SortableLineItem>
         FooterSelectAircraftModelButton.OnModelChanged -= OnAircraftModelChanged;
     }
 
-    public void RemoveListeners()
+    public override void RemoveListeners()
     {
+        base.RemoveListeners();
         FooterSelectAircraftModelButton.OnModelChanged -= OnAircraftModelChanged;
     }
 

@@ -52,6 +52,13 @@ public abstract class FilterHandler<T> where T : SortableContent
         FooterSelectCategoryButton.Category = 0;
     }
 
+    public virtual void RemoveListeners()
+    {
+        FooterSearchButton.OnSearchChanged -= OnResearchChange;
+        FooterSelectCategoryButton.OnCategoryChanged -= OnCategoryChange;
+        FooterSelectFilterTypeButton.OnFilterTypeChanged -= OnFilterTypeChange;
+    }
+
     protected void OnResearchChange(string input)
     {
         if (nameFilter != input)

@@ -150,6 +150,11 @@ public class NetworkHubListMenu : AMPopupWithBigList<NetworkHubListEntry, Hub, S
         API.Hubs.OnSellHubFinished -= HandlerOnSellHubFinished;
     }
 
+    private void OnDestroy()
+    {
+        _filter.RemoveListeners();
+    }
+
     protected override void InitNewFilteredItem(KeyValuePair<NetworkHubListEntry, GameObject> entry, SortableNetworkHubItem sortableElement)
     {
         entry.Key.SetHubProfile(sortableElement.HubProfile);
