@@ -29,8 +29,8 @@ namespace Player
             "AllianceNotificationBadge", "MailNotificationBadge", "GazetteNotificationBadge", "HomePageProfilePicture", "ClockUpdater", "MessageCountUpdater", "CacheHandler", "IAPHandlerV2", "ResourcesUpdater", "ShopPopupButton",
             "InGameNotifHandler", "MessagerieNotificationHandler", "HubBuyMicroPopup", "StartupNotif", "CameraFade", "PromoCodeHandlerFromScheme", "InfoDisplayHandler",
             "Zoom", "PlaneDisplay",   // the home map's zoom and its planes' switch (FlightsInit finds them)
-            "CashFlowButton",   // J18 the home page's cash-flow button (the left drawer's cash-flow page)
-            "ComplexLoader", "PlanisphereButtonManager", "TutoClassic",   // issue 22: the older purchase screens find them
+            "CashFlowButton",   // the home page's cash-flow button (the left drawer's cash-flow page)
+            "ComplexLoader", "PlanisphereButtonManager", "TutoClassic",   // the older purchase screens find them
             "NoAdsHandler",   // the no-ads offer FlightsInit shows on coming back from the luggage game
         };
 

@@ -1,4 +1,4 @@
-// J39 waiting list, J40 account settings, J43 rating, J44 help: from the home page, by the home-page buttons.
+// The waiting list, the account settings, the rating, the help: from the home page, by the home-page buttons.
 using System.Linq;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J19 research, J20 services, J21 staff: from the home page through the Transition Popup's Administration category.
+// Research, services, staff: from the home page through the Transition Popup's Administration category.
 using System.Linq;
 using Xunit;
 

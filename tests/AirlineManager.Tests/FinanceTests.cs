@@ -1,4 +1,4 @@
-// J17, J18, J42: the banks, a loan taken and repaid, the financial summary and the tax payment choice, from the logged-in game;
+// The banks, a loan taken and repaid, the financial summary and the tax payment choice, from the logged-in game;
 // the shareholders' introduction during the tutorial.
 using System.Linq;
 using UnityEngine;
@@ -142,7 +142,7 @@ namespace AirlineManager.Tests
         }
     
 
-        // J18: the home page's cash-flow button opens the left drawer's cash-flow page with the server's three days.
+        // The home page's cash-flow button opens the left drawer's cash-flow page with the server's three days.
         [Fact]
         public void J18_CashFlow_ShowsYesterdayTodayAndTomorrowFromTheServer()
         {
@@ -194,7 +194,7 @@ namespace AirlineManager.Tests
             Assert.Equal("weekly", game.RequestsTo("/1/finance/accounting/forecast").Single().Query["period"]);
         }
 
-        // J18: the treasury lists today's entries; its footer's period shows yesterday's instead
+        // The treasury lists today's entries; its footer's period shows yesterday's instead
         [Fact]
         public void J18_Treasury_ListsTodaysEntriesThenYesterdaysChosenInItsFooter()
         {

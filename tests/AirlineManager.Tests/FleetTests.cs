@@ -1,4 +1,4 @@
-// Fleet and planning (J06, J07, J08, J09, J33, J34, J39 the waiting list): from the home page's transition buttons (AMPopupManagerLink.OpenTransitionPopup, what
+// Fleet and planning (and the waiting list): from the home page's transition buttons (AMPopupManagerLink.OpenTransitionPopup, what
 // a TransitionPopupButton does) through the Transition Popup's categories, to each screen and the server's data it shows.
 using System.Linq;
 using Xunit;

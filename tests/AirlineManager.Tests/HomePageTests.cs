@@ -1,4 +1,4 @@
-// The home page and its menus (issue 23): each area's screen opens by clicks on the home page's buttons; the home page's
+// The home page and its menus: each area's screen opens by clicks on the home page's buttons; the home page's
 // objects start when the game shows the home page.
 using System.Linq;
 using Xunit;

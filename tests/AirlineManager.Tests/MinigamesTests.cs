@@ -1,5 +1,5 @@
-// J35, J36, J37: the mini-games of the games menu (JeuxCat, from the home page's games button): Bob the mechanic, the slot machine and the travel-cards wheel, from the logged-in game;
-// J38: the luggage mini-game of the older shop's gift category; J32: that category's gift.
+// The mini-games of the games menu (JeuxCat, from the home page's games button): Bob the mechanic, the slot machine and the travel-cards wheel, from the logged-in game;
+// The luggage mini-game of the older shop's gift category; that category's gift.
 using System;
 using System.IO;
 using System.Linq;

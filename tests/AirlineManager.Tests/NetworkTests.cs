@@ -1,4 +1,4 @@
-// J10, J11, J12, J13, J14, J15 (and the helpers the finance tests share): buying a hub, the hub list and a hub's sale, a subsidiary
+// Hubs and lines (and the helpers the finance tests share): buying a hub, the hub list and a hub's sale, a subsidiary
 // (frozen hub) and its retrieval, opening a line, a line's details, audits.
 using System.Linq;
 using Xunit;
@@ -280,7 +280,7 @@ namespace AirlineManager.Tests
             Assert.Equal("301", game.RequestsTo("/1/line/close").Single().Form["lineId"]);
         }
 
-        // J14: "Line Efficiency" (its opener hands the line and its hub, as a line row holds them) asks the server for the
+        // "Line Efficiency" (its opener hands the line and its hub, as a line row holds them) asks the server for the
         // line's efficiency and shows each aircraft flying it, with the days of the week it flies.
         [Fact]
         public void J14_LineEfficiency_ShowsTheAircraftOfTheLineAndTheirDays()
@@ -300,7 +300,7 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/line/301/efficiency"));
         }
     
-        // J06 (older screens): "Line Efficiency"'s buy button opens "Aircraft Buying"; its short-haul button opens
+        // The older screens: "Line Efficiency"'s buy button opens "Aircraft Buying"; its short-haul button opens
         // "Aircraft Buying List", which shows the models of that category that the server lists.
         [Fact]
         public void J06_LineEfficiency_BuyButton_OpensTheAircraftBuyingListOfACategory()

@@ -1,4 +1,4 @@
-// Planning (J16): from the home page's Planning transition button to the hub, its aircraft, the line and the week's
+// Planning: from the home page's Planning transition button to the hub, its aircraft, the line and the week's
 // flights, planned automatically (the footer's auto planning button), sent to the server, then copied to another aircraft.
 using System.Linq;
 using Xunit;

@@ -1,4 +1,4 @@
-// J28-J32: the shop (offers, AM+ and ads, workshop, cards wallet, gifts) from the logged-in game. The store stand-in answers
+// The shop (offers, AM+ and ads, workshop, cards wallet, gifts) from the logged-in game. The store stand-in answers
 // unpaid (no product, no ad): what shows is the game's own handling of that; what the server grants works from its answers.
 using System.Collections;
 using System.Linq;
@@ -96,7 +96,7 @@ namespace AirlineManager.Tests
             Assert.Contains(amPlus + "/Hundreds  label  \"0\"\n" + amPlus + "/Tens  label  \"3\"\n" + amPlus + "/Ones  label  \"0\"", game.Show());
         }
 
-        // J29 J31: the shop's left menu from the home page's shop button: each page shows alone, the cards wallet its packs,
+        // The shop's left menu from the home page's shop button: each page shows alone, the cards wallet its packs,
         // then the AM+ page the server's offer.
         [Fact]
         public void J29_AmPlusPage_AfterTheWorkshopAndCardsPages_ShowsTheOfferAlone()

@@ -1,4 +1,4 @@
-// J22 to J27 and J41: the rankings and the airline profiles (the home page's profile overlay), the mailbox, the gazette, the home page's alliance
+// The rankings and the airline profiles (the home page's profile overlay), the mailbox, the gazette, the home page's alliance
 // button and the notifications of the start (unread counts on the badges, word of the day).
 using System.Linq;
 using Xunit;
@@ -154,7 +154,7 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Find("Profile/OtherProfile/_reportToggler")!.GetComponent<UIElementToggler>().IsEnabled);
         }
 
-        // J24: a competitor's profile that the server refuses shows the server's reason, my home page unchanged
+        // A competitor's profile that the server refuses shows the server's reason, my home page unchanged
         [Fact]
         public void J24_RefusedProfile_ShowsTheServersReason()
         {
@@ -355,7 +355,7 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => !game.Show().Contains("InGameNotifHandler/"), 10f), "the success banner stays after it hides");
         }
 
-        // J09: the profile's small map of the airline's lines opens the big map; the big map is hidden until then
+        // The profile's small map of the airline's lines opens the big map; the big map is hidden until then
         [Fact]
         public void J09_ProfileMap_OpensTheBigMapOfTheAirlinesLines()
         {

@@ -1,4 +1,4 @@
-// J01 and J02: the start, from the launch screen to the home page, signing in or creating a company; a refused login.
+// The start, from the launch screen to the home page, signing in or creating a company; a refused login.
 using System;
 using System.Linq;
 using Xunit;

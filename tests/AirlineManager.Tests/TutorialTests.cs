@@ -1,4 +1,4 @@
-// J03, J04, J05: the tutorial of a new airline (after the login, an airline whose tutorial is unfinished in loading/1 is led
+// The tutorial of a new airline (after the login, an airline whose tutorial is unfinished in loading/1 is led
 // through the tutorial's steps instead of reaching the home page), the guided-tour agenda and the agenda's objectives.
 using System.Collections.Generic;
 using System.Linq;
@@ -226,7 +226,7 @@ namespace AirlineManager.Tests
             Assert.NotNull(Popup("Tuto Introduction"));
         }
     
-        // J05: the agenda of the home page lists the objectives that came with loading/2: name, description, progress, reward.
+        // The agenda of the home page lists the objectives that came with loading/2: name, description, progress, reward.
         [Fact]
         public void J05_AgendaButton_ShowsTheObjectivesOfTheServersAgenda()
         {
@@ -244,7 +244,7 @@ namespace AirlineManager.Tests
             Assert.Single(game.RequestsTo("/1/loading/2"));
         }
     
-        // J04: a guided-tour agenda (isTuto) shows its current objective with its action; the welcome gift's claim sends
+        // A guided-tour agenda (isTuto) shows its current objective with its action; the welcome gift's claim sends
         // the gift (from the notification) for the airline's first hub, then asks for the ended objectives.
         [Fact]
         public void J04_GuidedTourAgenda_ClaimsTheWelcomeGiftForTheFirstHub()
@@ -270,7 +270,7 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/agenda/achieved").Length > endedAsked, 10f), "no ended objectives asked");
         }
     
-        // J05: the ended objectives that the server reports (agenda/achieved, asked after the airline's info) show their
+        // The ended objectives that the server reports (agenda/achieved, asked after the airline's info) show their
         // reward popup and the answer's new resources; the popup's button asks for the resources again.
         [Fact]
         public void J05_EndedObjective_ShowsItsRewardPopupAndTheNewResources()
@@ -285,7 +285,7 @@ namespace AirlineManager.Tests
             Assert.True(game.Host.Until(() => game.RequestsTo("/1/airline/ressources").Length > asked, 10f), "no resources asked");
         }
 
-        // J04: the agenda's "open a line" objective starts its guided tour, whose box follows the player's clicks on the home page's
+        // The agenda's "open a line" objective starts its guided tour, whose box follows the player's clicks on the home page's
         // network button and the network menu's line creation button. The tour's next step waits for the older line purchase
         // ("Ligne Achat"), which no click opens (the line creation button opens the newer Line Creation Hub Selection): the test stops there.
         [Fact]
