@@ -1,20 +1,4 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-
-public abstract class Filter<TContent, TSelector> : I_Filter<TContent, TSelector>
-    where TContent : SortableContent
+// A filter of sortable content by a key (Filter<TContent, TSelector>), written from its implementer.
+public interface I_Filter<TContent, TSelector>
 {
-    protected Func<TContent, TSelector> keySelector;
-
-    protected Filter()
-    {
-    }
-
-    public Filter(Func<TContent, TSelector> keySelector)
-    {
-        this.keySelector = keySelector;
-    }
-
-    public abstract List<TContent> FilterContent(List<TContent> content);
 }
