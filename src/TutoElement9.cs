@@ -222,7 +222,7 @@ public class TutoElement9 : ATutoElement
 		IEnumerator WaitBeforeReposition ()
 		{
 				for (int i = 0; i < _countryGrid.transform.childCount; i++) {
-						((GameObject)_countryGrid.transform.GetChild (i).GetChild (0).gameObject).SetActive (true);
+						_countryGrid.transform.GetChild (i).GetChild (0).gameObject.SetActive (true);
 
 				}
 				yield return new WaitForSeconds (.2f);

@@ -110,7 +110,7 @@ public class LineFlightElement : MonoBehaviour
         _seatsConfigLabel.text      = AMTools.FormatNumberWithSeparator(ecoCarried + buCarried + firstClassSeats) + " (" +
                                        AMTools.FormatNumberWithSeparator(ecoCarried) + "," + AMTools.FormatNumberWithSeparator(buCarried) + "," +
                                        AMTools.FormatNumberWithSeparator(firstClassSeats) + ")";
-        _seatsConfigCargoLabel.text = string.Format("{0}T", (Object) aircraftPayload);
+        _seatsConfigCargoLabel.text = string.Format("{0}T", aircraftPayload);
 
         for (var i = 0; i < _cargoObjects.Length; i++)
             _cargoObjects[i].SetActive(AirlineInfo.HasCargo);

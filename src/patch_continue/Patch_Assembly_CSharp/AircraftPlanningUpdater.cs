@@ -108,8 +108,8 @@ public class AircraftPlanningUpdater : AMPopup {
 		base.SetParameters();
 
 		root = FindObjectOfType<AircraftPlanningUpdater>().gameObject;
-		rootFlights = ((Transform)transform.FindChild("Flights")).gameObject;
-		rootFlightAnchorTopLeft = ((Transform)rootFlights.transform.FindChild("AnchorTopLeft")).gameObject;
+		rootFlights = transform.FindChild("Flights").gameObject;
+		rootFlightAnchorTopLeft = rootFlights.transform.FindChild("AnchorTopLeft").gameObject;
 
 		planningZone = new Rect(bottomLeftBorder.localPosition.x, bottomLeftBorder.localPosition.y + root.transform.GetComponent<TweenPosition>().to.y, topRightBorder.localPosition.x - bottomLeftBorder.localPosition.x, topRightBorder.localPosition.y - bottomLeftBorder.localPosition.y);
 		mouseAuthorizedZone = new Rect(mouseBottomLeftBorder.localPosition.x, mouseBottomLeftBorder.localPosition.y + root.transform.GetComponent<TweenPosition>().to.y, topRightBorder.localPosition.x - mouseBottomLeftBorder.localPosition.x, topRightBorder.localPosition.y - mouseBottomLeftBorder.localPosition.y);

@@ -35,7 +35,7 @@ public class WorkshopButtonAnimation : MonoBehaviour
         tWidget.localPosition = startPosition;
         Sequence val = DOTween.Sequence();
         val.Append(tWidget.DOLocalMoveX(endPosition.x, (float)AnimDuration, false).SetEase<Tweener>(Curve));
-        val.Join(DOTween.To((DOGetter<float>)(()=>widget.alpha), (DOSetter<float>)delegate(float x)
+        val.Join(DOTween.To(()=>widget.alpha, delegate(float x)
         {
             widget.alpha = x;
         }, 0f, (float)AnimDuration).SetEase<TweenerCore<float, float, FloatOptions>>(Curve));

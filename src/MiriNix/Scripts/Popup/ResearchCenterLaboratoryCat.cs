@@ -83,8 +83,8 @@ public class ResearchCenterLaboratoryCat : AMPopupCat
         _minConvert.text = AMTools.AddCurrencyAndFormat(mafiaResult.mafia.rd.min, ":rdollars:");
         _maxConvert.text = AMTools.AddCurrencyAndFormat(mafiaResult.mafia.rd.max, ":rdollars:");
 
-        _minRate = (float)mafiaResult.mafia.rate.min * 1000f;
-        _maxRate = (float)mafiaResult.mafia.rate.max * 1000f;
+        _minRate = mafiaResult.mafia.rate.min * 1000f;
+        _maxRate = mafiaResult.mafia.rate.max * 1000f;
 
         _exchangeRate.text = I2.Loc.LocalizationManager.GetTermTranslation("Popup/ResearchCenterPopup/Laboratory/ExchangeRate").Replace("#MIN", AMTools.AddCurrencyAndFormat(_minRate, ":dollars:")).Replace("#MAX", AMTools.AddCurrencyAndFormat(_maxRate, ":dollars:"));
 

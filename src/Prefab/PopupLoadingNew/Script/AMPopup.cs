@@ -26,8 +26,8 @@ public partial class AMPopup : MonoBehaviour, I_AMPopup
 	
 	public virtual void Init()
 	{
-		m_hbMenu 		= GetComponent<HamburgerMenu>()as HamburgerMenu;
-		m_pMovement   	= GetComponent<PopupMovement>()as PopupMovement;
+		m_hbMenu 		= GetComponent<HamburgerMenu>();
+		m_pMovement   	= GetComponent<PopupMovement>();
 
 		SetParameters();
 	}
@@ -35,8 +35,8 @@ public partial class AMPopup : MonoBehaviour, I_AMPopup
 	
 	public virtual void InitWithParams(Hashtable hash)
 	{
-		m_hbMenu 		= GetComponent<HamburgerMenu>()as HamburgerMenu;
-		m_pMovement   	= GetComponent<PopupMovement>()as PopupMovement;
+		m_hbMenu 		= GetComponent<HamburgerMenu>();
+		m_pMovement   	= GetComponent<PopupMovement>();
 
 		SetParameters();
 	}

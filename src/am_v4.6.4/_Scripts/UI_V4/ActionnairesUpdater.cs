@@ -266,8 +266,8 @@ public class ActionnairesUpdater : AMPopup {
 		if (!string.IsNullOrEmpty(lineData.line))
 		{
 			LineData convertedData = new LineData(lineData.line,
-				string.IsNullOrEmpty(lineData.startAction) ? (Action)null : (Action)lineData.GetStartAction<ActionnairesUpdater>(this, Type.GetType("ActionnairesUpdater")), lineData.startAction,
-				string.IsNullOrEmpty(lineData.endAction) ? (Action)null : (Action)lineData.GetEndAction<ActionnairesUpdater>(this, Type.GetType("ActionnairesUpdater")), lineData.endAction);
+				string.IsNullOrEmpty(lineData.startAction) ? null : lineData.GetStartAction<ActionnairesUpdater>(this, Type.GetType("ActionnairesUpdater")), lineData.startAction,
+				string.IsNullOrEmpty(lineData.endAction) ? null : lineData.GetEndAction<ActionnairesUpdater>(this, Type.GetType("ActionnairesUpdater")), lineData.endAction);
 			return convertedData;
 		}
 
@@ -641,7 +641,7 @@ public class ActionnairesUpdater : AMPopup {
 		string message = personnageLines[index].line;
 		bulleWriterEffect.StartEffect(message);
 
-		yield return new WaitForSeconds((int)message.Length / (int)bulleWriterEffect.charsPerSecond);
+		yield return new WaitForSeconds(message.Length / bulleWriterEffect.charsPerSecond);
 
 		continueButton.GetComponent<UIEventTrigger>().onClick.Clear();
 		repeatButton.GetComponent<UIEventTrigger>().onClick.Clear();

@@ -101,7 +101,7 @@ public class BankDetail : AMPopup
 		Texture2D tex;
 		if (CacheHandler.IsItemExisting(imageName, out tex))
 		{
-			_texture.GetComponent<UITexture>().mainTexture = tex as Texture;
+			_texture.GetComponent<UITexture>().mainTexture = tex;
 		}
 		else
 		{
@@ -114,7 +114,7 @@ public class BankDetail : AMPopup
 	{
 		if (name == itemName)
 		{
-			_texture.GetComponent<UITexture> ().mainTexture = texture as Texture;
+			_texture.GetComponent<UITexture> ().mainTexture = texture;
 			CacheHandler.OnTextureCached -= CheckForBankLogo;
 		}
 	}

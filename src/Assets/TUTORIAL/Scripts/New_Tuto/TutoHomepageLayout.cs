@@ -26,8 +26,8 @@ public class TutoHomepageLayout : MonoBehaviour
 		_tutoBackground.alpha = isTuto ? 1 : 0;
 		_transparentBackground.alpha = 0;
 		_transparentBackground.transform.position = Vector3.zero;
-		_transparentBackground.height = (int)PerformanceManager.OriginalResolution.ResolutionValue.height * 2 + 10;
-		_transparentBackground.width = (int)PerformanceManager.OriginalResolution.ResolutionValue.width * 2 + 10;
+		_transparentBackground.height = PerformanceManager.OriginalResolution.ResolutionValue.height * 2 + 10;
+		_transparentBackground.width = PerformanceManager.OriginalResolution.ResolutionValue.width * 2 + 10;
 	}
 
 	public void SetBackground(bool display, bool transparentBackground)

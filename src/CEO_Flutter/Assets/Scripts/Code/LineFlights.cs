@@ -186,7 +186,7 @@ public class LineFlights : AMPopupStandard
             return;
         }
         _grid.Clear();
-        _pageCount = (int)json.paging.pageCount;
+        _pageCount = json.paging.pageCount;
         var additionalSeats = new AdditionalSeats();
         for (int i = 0; i < json.flights.Length; i++)
         {

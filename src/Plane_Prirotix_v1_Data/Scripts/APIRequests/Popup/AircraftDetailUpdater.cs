@@ -136,7 +136,7 @@ public class AircraftDetailUpdater : AMPopup {
 		
 		AM.API.Aircrafts.OnDetailAircraftRequestFinished -= this.OnDetailAircraftRequestFinished;
 		AM.API.Aircrafts.OnDetailAircraftRequestFinished += this.OnDetailAircraftRequestFinished;
-		AM.API.Aircrafts.RequestDetailAircraft((int)this.id);
+		AM.API.Aircrafts.RequestDetailAircraft(this.id);
 
 		AM.API.User.OnBadConnection += this.HandleOnBadConnection;
 	}
@@ -152,7 +152,7 @@ public class AircraftDetailUpdater : AMPopup {
 		
 		AM.API.Aircrafts.OnDetailAircraftRequestFinished -= this.OnDetailAircraftRequestFinished;
 		AM.API.Aircrafts.OnDetailAircraftRequestFinished += this.OnDetailAircraftRequestFinished;
-		AM.API.Aircrafts.RequestDetailAircraft((int)this.id);
+		AM.API.Aircrafts.RequestDetailAircraft(this.id);
 
 		AM.API.User.OnBadConnection += this.HandleOnBadConnection;
 	}
@@ -174,7 +174,7 @@ public class AircraftDetailUpdater : AMPopup {
 		AM.API.Aircrafts.OnSellAircraftRequestFinished -= this.OnSellingAircraftFinished;
 		AM.API.Aircrafts.OnSellAircraftRequestFinished += this.OnSellingAircraftFinished;
 		
-		AM.API.Aircrafts.RequestDetailAircraft((int)this.id);
+		AM.API.Aircrafts.RequestDetailAircraft(this.id);
 
 
 		AM.API.User.OnBadConnection += this.HandleOnBadConnection;
@@ -222,12 +222,12 @@ public class AircraftDetailUpdater : AMPopup {
 		String flagPath = this.currentAircraft.hub.flagPath;
 		flagPath = WWW.UnEscapeURL(flagPath);
 		String[] tab = flagPath.Split('/');
-		flagPath = (String)tab[tab.Length-1];
+		flagPath = tab[tab.Length-1];
 		String[] tab2 = flagPath.Split('?');
 		if(tab2[0].Contains("png")){
-			flagPath = (String)tab2[0];
+			flagPath = tab2[0];
 		}else{
-			flagPath = (String)tab2[0] + ".png";
+			flagPath = tab2[0] + ".png";
 		}
 		
 		this.cachedFlagTextureName = flagPath;
@@ -247,12 +247,12 @@ public class AircraftDetailUpdater : AMPopup {
 		planePath = WWW.UnEscapeURL(planePath);
 		tab = planePath.Split('/');
 		
-		planePath = (String)tab[tab.Length-2] + "-" + (String)tab[tab.Length-1];
+		planePath = tab[tab.Length-2] + "-" + tab[tab.Length-1];
 		tab2 = planePath.Split('?');
 		if(tab2[0].Contains("png")){
-			planePath = (String)tab2[0];
+			planePath = tab2[0];
 		}else{
-			planePath = (String)tab2[0] + ".png";
+			planePath = tab2[0] + ".png";
 		}
 		
 		this.cachedPlaneTextureName = planePath;

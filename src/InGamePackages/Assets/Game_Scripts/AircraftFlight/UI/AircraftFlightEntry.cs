@@ -61,7 +61,7 @@ namespace AircraftFlight
 			if (_flight.incidentModel == null || _flight.incidentModel.id == 0)
 			{
 				NoIncidents.gameObject.SetActive(true);
-				((Component)IncidentButton).gameObject.SetActive(false);
+				IncidentButton.gameObject.SetActive(false);
 				MaintenanceColors.SetIncidentLevelOnSprite(IncidentLevelSprite, MaintenanceColors.IncidentState.None);
 				return;
 			}

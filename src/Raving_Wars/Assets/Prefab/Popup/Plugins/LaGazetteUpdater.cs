@@ -263,7 +263,7 @@ public class LaGazetteUpdater : AMPopup
             for (var i = 0; i < gazetteRequest.gazette.publishedEvents.Length; i++)
             {
                 int indice = i;
-                GameObject article = (GameObject)NGUITools.AddChild(articleAVenir, articlePrefab);
+                GameObject article = NGUITools.AddChild(articleAVenir, articlePrefab);
                 if (AMTools.isHD)
                 {
                     article.GetComponent<UISprite>().SetDimensions(1680, 280);
@@ -323,7 +323,7 @@ public class LaGazetteUpdater : AMPopup
             for (var i = 0; i < gazetteRequest.gazette.currentEvents.Length; i++)
             {
                 int indice = i;
-                GameObject article = (GameObject)NGUITools.AddChild(articleALaUne, articlePrefab);
+                GameObject article = NGUITools.AddChild(articleALaUne, articlePrefab);
                 if (AMTools.isHD)
                 {
                     article.GetComponent<UISprite>().SetDimensions(1680, 280);
@@ -378,7 +378,7 @@ public class LaGazetteUpdater : AMPopup
             for (var i = 0; i < gazetteRequest.gazette.oldEvents.Length; i++)
             {
                 int indice = i;
-                GameObject article = (GameObject)NGUITools.AddChild(articleArchive, articlePrefab);
+                GameObject article = NGUITools.AddChild(articleArchive, articlePrefab);
                 if (AMTools.isHD)
                 {
                     article.GetComponent<UISprite>().SetDimensions(1680, 280);

@@ -67,7 +67,7 @@ public class BuyAircraftGuidedTourLegacy : GuidedTourLegacy
     {
         yield return StartCoroutine(WaitForPopup<AircraftBuyingUpdater>("Aircraft Buying", (result) =>
         {
-            aircraftBuyingUpdater = (AircraftBuyingUpdater)result;
+            aircraftBuyingUpdater = result;
         }));
 
         List<UIEventTrigger> buttonList = new List<UIEventTrigger>();
@@ -91,7 +91,7 @@ public class BuyAircraftGuidedTourLegacy : GuidedTourLegacy
     {
         yield return StartCoroutine(WaitForPopup<AircraftBuyingList>("Aircraft Buying List", (result) =>
         {
-            aircraftBuyingList = (AircraftBuyingList)result;
+            aircraftBuyingList = result;
         }));
 
         while (aircraftBuyingList._loading)
@@ -124,7 +124,7 @@ public class BuyAircraftGuidedTourLegacy : GuidedTourLegacy
     {
         yield return StartCoroutine(WaitForPopup<AircraftBuyingParameters>("Aircraft Buying Parameters", (result) =>
         {
-            aircraftBuyingParameters = (AircraftBuyingParameters)result;
+            aircraftBuyingParameters = result;
         }));
 
         UIEventTrigger validateButton = aircraftBuyingParameters._validateBtn.GetComponent<UIEventTrigger>();
@@ -140,7 +140,7 @@ public class BuyAircraftGuidedTourLegacy : GuidedTourLegacy
     {
         yield return StartCoroutine(WaitForPopup<PlaneAcquisitionTypeUpdater>("Plane Acquisition Type", (result) =>
         {
-            planeAcquisitionTypeUpdater = (PlaneAcquisitionTypeUpdater)result;
+            planeAcquisitionTypeUpdater = result;
         }));
 
         List<UIEventTrigger> buyButton = new List<UIEventTrigger>();

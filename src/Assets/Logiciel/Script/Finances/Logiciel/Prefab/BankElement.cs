@@ -55,7 +55,7 @@ public class BankElement : MonoBehaviour
 		Texture2D tex;
 		if (CacheHandler.IsItemExisting(imageName, out tex))
 		{
-			_texture.GetComponent<UITexture>().mainTexture = tex as Texture;
+			_texture.GetComponent<UITexture>().mainTexture = tex;
 		}
 		else
 		{
@@ -68,7 +68,7 @@ public class BankElement : MonoBehaviour
 	{
 		if (name == itemName)
 		{
-			_texture.GetComponent<UITexture> ().mainTexture = texture as Texture;
+			_texture.GetComponent<UITexture> ().mainTexture = texture;
 			CacheHandler.OnTextureCached -= CheckForBankLogo;
 		}
 	}

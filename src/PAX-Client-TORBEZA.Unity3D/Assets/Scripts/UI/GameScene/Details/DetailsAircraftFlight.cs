@@ -195,7 +195,7 @@ public class DetailsAircraftFlight : MonoBehaviour {
             AudioManager.Instance.SetCurrentThemeParamValue("transition", 1);
             AudioManager.Instance.SetLobbyMusicMode(true);
             distanceStartLabel.text = ScriptLocalization.Get("Prefab/DetailsAircraftFlight/Panel/Middle/FlightProgress/Start").Replace("#TIME","00:00").Replace("#DISTANCE","0");
-            distanceEndLabel.text = ScriptLocalization.Get("Prefab/DetailsAircraftFlight/Panel/Middle/FlightProgress/End").Replace("#TIME", (AMTools.TimeBetweenTwoDateHours(endDate, startDate)).ToString("00") + ":" + (endDate - startDate).Minutes.ToString("00")).Replace("#DISTANCE", AMTools.FormatNumberWithSpace((int)distance,false,false));
+            distanceEndLabel.text = ScriptLocalization.Get("Prefab/DetailsAircraftFlight/Panel/Middle/FlightProgress/End").Replace("#TIME", (AMTools.TimeBetweenTwoDateHours(endDate, startDate)).ToString("00") + ":" + (endDate - startDate).Minutes.ToString("00")).Replace("#DISTANCE", AMTools.FormatNumberWithSpace(distance,false,false));
             distanceProgressBar.value = 0;
             nbrSecondsSinceTakeOff = 0;
             distanceStartLabel.gameObject.SetActive(false);
@@ -268,7 +268,7 @@ public class DetailsAircraftFlight : MonoBehaviour {
             AudioManager.Instance.SetCurrentThemeParamValue("transition", 1);
             AudioManager.Instance.SetLobbyMusicMode(true);
             distanceStartLabel.text = ScriptLocalization.Get("Prefab/DetailsAircraftFlight/Panel/Middle/FlightProgress/Start").Replace("#TIME","00:00").Replace("#DISTANCE","0");
-            distanceEndLabel.text = ScriptLocalization.Get("Prefab/DetailsAircraftFlight/Panel/Middle/FlightProgress/End").Replace("#TIME", (AMTools.TimeBetweenTwoDateHours(endDate, startDate)).ToString("00") + ":" + (endDate - startDate).Minutes.ToString("00")).Replace("#DISTANCE", AMTools.FormatNumberWithSpace((int)distance,false,false));
+            distanceEndLabel.text = ScriptLocalization.Get("Prefab/DetailsAircraftFlight/Panel/Middle/FlightProgress/End").Replace("#TIME", (AMTools.TimeBetweenTwoDateHours(endDate, startDate)).ToString("00") + ":" + (endDate - startDate).Minutes.ToString("00")).Replace("#DISTANCE", AMTools.FormatNumberWithSpace(distance,false,false));
             distanceProgressBar.value = 0;
             nbrSecondsSinceTakeOff = 0;
             distanceStartLabel.gameObject.SetActive(false);
@@ -407,7 +407,7 @@ public class DetailsAircraftFlight : MonoBehaviour {
 
     private int CalculateCurrentAltitude(float v1, float v2, float v3, float seconds)
     {
-        int total = (int)((float)(this.altitudeMax) * (90f / 100f));
+        int total = (int)(this.altitudeMax * (90f / 100f));
         int alt = (int)(v1 / 36000f * total * seconds * seconds + v2 / 36000f * total * seconds + v3 / 36000f * total);
         alt = Mathf.Min(alt, total);
         return alt;

@@ -65,7 +65,7 @@ public class BuyAircraftGuidedTourLegacyOld : GuidedTourLegacy
     {
         yield return StartCoroutine(WaitForPopup<AircraftBuyingUpdater>("Aircraft Buying", (result) =>
         {
-            aircraftBuyingUpdater = (AircraftBuyingUpdater)result;
+            aircraftBuyingUpdater = result;
         }));
 
         List<UIEventTrigger> buttonList = new List<UIEventTrigger>();
@@ -90,7 +90,7 @@ public class BuyAircraftGuidedTourLegacyOld : GuidedTourLegacy
     {
         yield return StartCoroutine(WaitForPopup<AircraftBuyingList>("Aircraft Buying List", (result) =>
         {
-            aircraftBuyingList = (AircraftBuyingList)result;
+            aircraftBuyingList = result;
         }));
 
         while (aircraftBuyingList._loading)
@@ -125,7 +125,7 @@ public class BuyAircraftGuidedTourLegacyOld : GuidedTourLegacy
     {
         yield return StartCoroutine(WaitForPopup<AircraftBuyingParameters>("Aircraft Buying Parameters", (result) =>
         {
-            aircraftBuyingParameters = (AircraftBuyingParameters)result;
+            aircraftBuyingParameters = result;
         }));
 
         UIEventTrigger validateButton = aircraftBuyingParameters._validateBtn.GetComponent<UIEventTrigger>();
