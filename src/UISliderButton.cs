@@ -15,7 +15,7 @@ public class UISliderButton : MonoBehaviour
     [Tooltip("Put at true to deal manually of the state on/off of the slider button")]
     [SerializeField] private bool _updateButtonStateManually;
 
-    [SerializeField] private float _minStep = 0.01f;
+    [SerializeField] private float _minStep = MinStepDefault;
     
     private const float FirstStepDuration = 0.5f;
     private float Step => _isPlusButton ? _stepAbs : -_stepAbs;

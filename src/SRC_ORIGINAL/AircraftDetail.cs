@@ -139,9 +139,9 @@ public class AircraftDetail
 	private void SetName(string name, Aircraft model)
 	{
 		string text = model.manufacturer.name + " " + model.name + " / " + name;
-		if (text.Length > 36)
+		if (text.Length > MAX_NAME_LENGTH)
 		{
-			text = text.Substring(0, 36) + "...";
+			text = text.Substring(0, MAX_NAME_LENGTH) + "...";
 		}
 		NameLabel.text = text;
 	}
@@ -261,19 +261,19 @@ public class AircraftDetail
 	{
 		AgeMarkLabel.text = ageMark;
 		double num = double.Parse(ageMark.Split(new string[1] { "/" }, StringSplitOptions.None)[0], System.Globalization.CultureInfo.InvariantCulture);
-		if (num < 2.0)
+		if (num < LOW_AGE_MAX)
 		{
 			AgeMarkLabel.color = MaintenanceColors.GetColorWithSeverity(MaintenanceColors.Severity.Low);
 		}
-		else if (num < 3.0)
+		else if (num < MEDIUM_AGE_MAX)
 		{
 			AgeMarkLabel.color = MaintenanceColors.GetColorWithSeverity(MaintenanceColors.Severity.Medium);
 		}
-		else if (num < 4.0)
+		else if (num < HIGH_AGE_MAX)
 		{
 			AgeMarkLabel.color = MaintenanceColors.GetColorWithSeverity(MaintenanceColors.Severity.High);
 		}
-		else if (num < 5.0)
+		else if (num < ULTRA_AGE_MAX)
 		{
 			AgeMarkLabel.color = MaintenanceColors.GetColorWithSeverity(MaintenanceColors.Severity.Ultra);
 		}
@@ -348,9 +348,9 @@ public class AircraftDetail
 		KeyValuePair<float, string> item = new KeyValuePair<float, string>((float)_profile.payload, AirlineInfo.HasCargo ? (_profile.payload.ToString("0") + " " + LocalizationManager.GetTermTranslation("BaseTranslation/Tons/Short")) : "0");
 		System.Collections.Generic.List<KeyValuePair<float, string>> list = new System.Collections.Generic.List<KeyValuePair<float, string>>
 		{
-			new KeyValuePair<float, string>(_profile.seats.eco * 0.1f, _profile.seats.eco.ToString()),
-			new KeyValuePair<float, string>(_profile.seats.business * 0.125f, _profile.seats.business.ToString()),
-			new KeyValuePair<float, string>(_profile.seats.first * 0.15f, _profile.seats.first.ToString()),
+			new KeyValuePair<float, string>(_profile.seats.eco * ECO_PAYLOAD_FACTOR, _profile.seats.eco.ToString()),
+			new KeyValuePair<float, string>(_profile.seats.business * BUS_PAYLOAD_FACTOR, _profile.seats.business.ToString()),
+			new KeyValuePair<float, string>(_profile.seats.first * FIRST_PAYLOAD_FACTOR, _profile.seats.first.ToString()),
 			item
 		};
 		ConfigurationDiagram.SetGaugeValues(list);
@@ -358,7 +358,7 @@ public class AircraftDetail
 
 	private void SetPayload()
 	{
-		float num = (float)_profile.seats.eco * 0.1f + (float)_profile.seats.business * 0.125f + (float)_profile.seats.first * 0.15f + (float)_profile.payload;
+		float num = (float)_profile.seats.eco * ECO_PAYLOAD_FACTOR + (float)_profile.seats.business * BUS_PAYLOAD_FACTOR + (float)_profile.seats.first * FIRST_PAYLOAD_FACTOR + (float)_profile.payload;
 		float num2 = num / (float)_profile.model.payload;
 		string labelText = num.ToString("0.##") + "/" + _profile.model.payload.ToString("0.##");
 		PayloadGauge.SetGaugeFill(num2 * 100f, labelText);
@@ -464,11 +464,11 @@ public class AircraftDetail
 		RentOrGiveBackAircraftMicroPopup.Close();
 		if (soldaircraft.status == 0)
 		{
-			if (soldaircraft.errorCode == 51201)
+			if (soldaircraft.errorCode == CannotSellAircraftInFlightError)
 			{
 				ErrorPopup.DisplayErrorWithContent("MicroPopup/AircraftDetail/Sell/Error");
 			}
-			else if (soldaircraft.errorCode == 51204)
+			else if (soldaircraft.errorCode == CannotGiveBackAircraftInFlightError)
 			{
 				ErrorPopup.DisplayErrorWithContent("MicroPopup/AircraftDetail/GiveBack/Error");
 			}

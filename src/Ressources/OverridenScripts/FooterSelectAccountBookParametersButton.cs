@@ -42,14 +42,14 @@ public class FooterSelectAccountBookParametersButton : FooterDynamicList
             case 0:
             case 1:
             case 2:
-                return "history";
+                return HistoryType;
 
             case 3:
             case 4:
             case 5:
-                return "forecast";
+                return ForecastType;
             default:
-                return "history";
+                return HistoryType;
         }
     }
 

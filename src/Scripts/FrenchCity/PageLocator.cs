@@ -31,7 +31,7 @@ public class PageLocator : MonoBehaviour
         DOTween.To(() => _currentPageIcon.position, delegate (Vector3 pos)
         {
             _currentPageIcon.position = pos;
-        }, _pageIcons[_currentPageIndex].position, 0.2f).SetEase(Ease.InOutSine);
+        }, _pageIcons[_currentPageIndex].position, MoveDuration).SetEase(Ease.InOutSine);
     }
 
     public void DisplayPageIcons(int pageCount)

@@ -634,7 +634,7 @@ public class PlanningWeeklyFlights : MonoBehaviour
         planningFlight.Flight.dailyTakeOffTime = _hourSnapList[closestSnapPoint.x];
         planningFlight.Flight.takeOffTime = _daySnapList[closestSnapPoint.y] + _hourSnapList[closestSnapPoint.x];
 
-        closestSnapPoint.x += 5f;
+        closestSnapPoint.x += HourGridXOffset;
         planningFlight.SetPosition(closestSnapPoint);
     }
 

@@ -55,9 +55,9 @@ public class RatingPopupManager : MonoBehaviour
 	public static void OpenRatingPopup()
 	{
 		RefreshRatingUserPrefs();
-		if (!PlayerPrefs.HasKey("RatingAsked") && _instance._canDisplayPopup)
+		if (!PlayerPrefs.HasKey(KeyRatingAsked) && _instance._canDisplayPopup)
 		{
-			PlayerPrefs.SetString("LastRatedAskedDate", DateTime.UtcNow.ToString(CultureInfo.InvariantCulture));
+			PlayerPrefs.SetString(KeyLastRatingAskedDate, DateTime.UtcNow.ToString(CultureInfo.InvariantCulture));
 			_instance.OpenLikeAppPopup();
 		}
 	}
@@ -85,13 +85,13 @@ public class RatingPopupManager : MonoBehaviour
 
 	private static void SetRatingAskedPlayerPrefs()
 	{
-		PlayerPrefs.SetInt("RatingAsked", 1);
-		PlayerPrefs.SetInt("LastRatedVersion", APIVersionCode);
+		PlayerPrefs.SetInt(KeyRatingAsked, 1);
+		PlayerPrefs.SetInt(KeyLastRatedVersion, APIVersionCode);
 	}
 
 	private void DontWantToRate()
 	{
-		PlayerPrefs.SetInt("LastRatedVersion", APIVersionCode);
+		PlayerPrefs.SetInt(KeyLastRatedVersion, APIVersionCode);
 	}
 
 	private void OpenDontLikeAppPopup()
@@ -106,7 +106,7 @@ public class RatingPopupManager : MonoBehaviour
 
 	private void OnLikeAppClicked()
 	{
-		PlayerPrefs.SetInt("LoveAPP", 1);
+		PlayerPrefs.SetInt(KeyLikeApp, 1);
 		OpenRateAppPopup();
 	}
 
@@ -131,23 +131,23 @@ public class RatingPopupManager : MonoBehaviour
 	private static void RefreshRatingUserPrefs()
 	{
 		_instance._canDisplayPopup = true;
-		if (PlayerPrefs.HasKey("LastRatedAskedDate"))
+		if (PlayerPrefs.HasKey(KeyLastRatingAskedDate))
 		{
 			try
 			{
-				DateTime t = DateTime.Parse(PlayerPrefs.GetString("LastRatedAskedDate"), CultureInfo.InvariantCulture);
-				_instance._canDisplayPopup = (DateTime.UtcNow - t).TotalDays > 50.0;
+				DateTime t = DateTime.Parse(PlayerPrefs.GetString(KeyLastRatingAskedDate), CultureInfo.InvariantCulture);
+				_instance._canDisplayPopup = (DateTime.UtcNow - t).TotalDays > DaysNumberToAllowAnotherDisplay;
 			}
 			catch (Exception ex)
 			{
-				DateCustomException exception = new DateCustomException("The date key LastRatedAskedDate couldn't be parsed in RatingPopupManager, value is: " + PlayerPrefs.GetString("LastRatedAskedDate") + ", deleting now!", ex);
+				DateCustomException exception = new DateCustomException("The date key LastRatedAskedDate couldn't be parsed in RatingPopupManager, value is: " + PlayerPrefs.GetString(KeyLastRatingAskedDate) + ", deleting now!", ex);
 				Firebase.Crashlytics.Crashlytics.LogException(exception);
-				PlayerPrefs.DeleteKey("LastRatedAskedDate");
+				PlayerPrefs.DeleteKey(KeyLastRatingAskedDate);
 			}
 		}
-		if (_instance._canDisplayPopup && (!PlayerPrefs.HasKey("LastRatedVersion") || PlayerPrefs.GetInt("LastRatedVersion") < APIVersionCode))
+		if (_instance._canDisplayPopup && (!PlayerPrefs.HasKey(KeyLastRatedVersion) || PlayerPrefs.GetInt(KeyLastRatedVersion) < APIVersionCode))
 		{
-			PlayerPrefs.DeleteKey("RatingAsked");
+			PlayerPrefs.DeleteKey(KeyRatingAsked);
 		}
 	}
 }

@@ -126,8 +126,8 @@ public class SubsidiaryDetailsRecap : AMPopupStandard
 
 	private void InitWarnings(UnfreezeProfile profile)
 	{
-		CreateWarning(WarningReason.LineKM, LocalizationManager.GetTermTranslation("MicroPopup/SubsidiaryRetrieveConfirmation/KMWarning").Replace("#SIZE", AMTools.FormatNumberWithSeparator(profile.lineDistances.limit)), profile.lineDistances.limit < profile.lineDistances.after);
-		CreateWarning(WarningReason.Staff, LocalizationManager.GetTermTranslation("MicroPopup/SubsidiaryRetrieveConfirmation/StaffWarning"), profile.workers.before < profile.workers.after);
+		CreateWarning(WarningReason.LineKM, LocalizationManager.GetTermTranslation(LineKMKey).Replace("#SIZE", AMTools.FormatNumberWithSeparator(profile.lineDistances.limit)), profile.lineDistances.limit < profile.lineDistances.after);
+		CreateWarning(WarningReason.Staff, LocalizationManager.GetTermTranslation(StaffKey), profile.workers.before < profile.workers.after);
 		string termTranslation = LocalizationManager.GetTermTranslation("MenuRoot/Agenda/Fulfillment");
 		string termTranslation2 = LocalizationManager.GetTermTranslation("Popup/StaffGeneralInformationsPopup/MainCatTitle");
 		string termTranslation3 = LocalizationManager.GetTermTranslation("MenuRoot/HomePage/Transition/Administration/Recherche");
@@ -151,7 +151,7 @@ public class SubsidiaryDetailsRecap : AMPopupStandard
 		}
 		string text = "";
 		text = string.Join(", ", list.ToArray());
-		string text2 = ((list.Count > 1) ? LocalizationManager.GetTermTranslation("MicroPopup/SubsidiaryRetrieveConfirmation/ServicesWarningMultiple") : LocalizationManager.GetTermTranslation("MicroPopup/SubsidiaryRetrieveConfirmation/ServicesWarning"));
+		string text2 = ((list.Count > 1) ? LocalizationManager.GetTermTranslation("MicroPopup/SubsidiaryRetrieveConfirmation/ServicesWarningMultiple") : LocalizationManager.GetTermTranslation(ServicesKey));
 		text2 = text2.Replace("#STRATEGIES", text);
 		CreateWarning(WarningReason.Caracs, text2, list.Count > 0);
 	}

@@ -75,15 +75,15 @@ public class SubsidiaryDetailsRetrieveConditionsPopup : AMPopupStandard
 		_hubLabel.text = $"{_hub.airport.iata} - {_hub.airport.city} - {_hub.airport.name}";
 		WebTextureHelper.Instantiate(_hub.airport.country.flagPath, _flag).Load();
 		_recoveryPriceLabel.text = AMTools.AddCurrencyAndFormat(_unfreezeDetails.profile.cost, ":dollars");
-		_dailyIncomeLabel.text = LocalizationManager.GetTranslation("BaseTranslation/CostPerDay").Replace("#VALUE", AMTools.FormatNumberWithSeparator(_hub.benefits));
+		_dailyIncomeLabel.text = LocalizationManager.GetTranslation(DailyCostValueTranslationKey).Replace("#VALUE", AMTools.FormatNumberWithSeparator(_hub.benefits));
 	}
 
 	public void UpdateConditionDisplay()
 	{
 		ViewUnfreezeDetails viewUnfreezeDetails = _unfreezeDetails.viewUnfreezeDetails;
 		_companySituation.Init(viewUnfreezeDetails.hasNoUnfrozenHubRecently.isValid && viewUnfreezeDetails.hasNoUnfreezeEvent.isValid && viewUnfreezeDetails.KmLessThanLimit.isValid);
-		_noUnfrozenHubRecently.Init(viewUnfreezeDetails.hasNoUnfrozenHubRecently.isValid, viewUnfreezeDetails.hasNoUnfrozenHubRecently.isValid ? "" : LocalizationManager.GetTermTranslation("Popup/SubsidiaryDetailsRetrieveConditionsPopup/RemainingTime").Replace("#VALUE", AMTools.FormatTime(viewUnfreezeDetails.hasNoUnfrozenHubRecently.detail)));
-		_noUnfreezeEvent.Init(viewUnfreezeDetails.hasNoUnfreezeEvent.isValid, viewUnfreezeDetails.hasNoUnfreezeEvent.isValid ? "" : LocalizationManager.GetTermTranslation("Popup/SubsidiaryDetailsRetrieveConditionsPopup/Delivery"));
+		_noUnfrozenHubRecently.Init(viewUnfreezeDetails.hasNoUnfrozenHubRecently.isValid, viewUnfreezeDetails.hasNoUnfrozenHubRecently.isValid ? "" : LocalizationManager.GetTermTranslation(RemainingTimeKey).Replace("#VALUE", AMTools.FormatTime(viewUnfreezeDetails.hasNoUnfrozenHubRecently.detail)));
+		_noUnfreezeEvent.Init(viewUnfreezeDetails.hasNoUnfreezeEvent.isValid, viewUnfreezeDetails.hasNoUnfreezeEvent.isValid ? "" : LocalizationManager.GetTermTranslation(DeliveryRunningKey));
 		_kmLessThanLimit.Init(viewUnfreezeDetails.KmLessThanLimit.isValid, AMTools.FormatNumberWithSeparator(viewUnfreezeDetails.KmLessThanLimit.detail) + " km");
 		_retrieveCost.Init(viewUnfreezeDetails.unfreezePrice.isValid);
 		_retrieveCostDetail.Init(viewUnfreezeDetails.unfreezePrice.isValid, $"{AMTools.AddCurrencyAndFormat(ResourcesUpdater.dollars, ":dollars:")} / {AMTools.AddCurrencyAndFormat(_unfreezeDetails.profile.cost, ":dollars:")}");
