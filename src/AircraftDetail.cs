@@ -260,20 +260,20 @@ public class AircraftDetail
 	private void SetAgeLabel(string ageMark)
 	{
 		AgeMarkLabel.text = ageMark;
-		double num = double.Parse(ageMark.Split(new string[1] { "/" }, StringSplitOptions.None)[0], System.Globalization.CultureInfo.InvariantCulture);
-		if (num < LOW_AGE_MAX)
+		double age = double.Parse(ageMark.Split(new string[1] { "/" }, StringSplitOptions.None)[0], System.Globalization.CultureInfo.InvariantCulture);
+		if (age < LOW_AGE_MAX)
 		{
 			AgeMarkLabel.color = MaintenanceColors.GetColorWithSeverity(MaintenanceColors.Severity.Low);
 		}
-		else if (num < MEDIUM_AGE_MAX)
+		else if (age < MEDIUM_AGE_MAX)
 		{
 			AgeMarkLabel.color = MaintenanceColors.GetColorWithSeverity(MaintenanceColors.Severity.Medium);
 		}
-		else if (num < HIGH_AGE_MAX)
+		else if (age < HIGH_AGE_MAX)
 		{
 			AgeMarkLabel.color = MaintenanceColors.GetColorWithSeverity(MaintenanceColors.Severity.High);
 		}
-		else if (num < ULTRA_AGE_MAX)
+		else if (age < ULTRA_AGE_MAX)
 		{
 			AgeMarkLabel.color = MaintenanceColors.GetColorWithSeverity(MaintenanceColors.Severity.Ultra);
 		}
@@ -358,10 +358,10 @@ public class AircraftDetail
 
 	private void SetPayload()
 	{
-		float num = (float)_profile.seats.eco * ECO_PAYLOAD_FACTOR + (float)_profile.seats.business * BUS_PAYLOAD_FACTOR + (float)_profile.seats.first * FIRST_PAYLOAD_FACTOR + (float)_profile.payload;
-		float num2 = num / (float)_profile.model.payload;
-		string labelText = num.ToString("0.##") + "/" + _profile.model.payload.ToString("0.##");
-		PayloadGauge.SetGaugeFill(num2 * 100f, labelText);
+		float load = (float)_profile.seats.eco * ECO_PAYLOAD_FACTOR + (float)_profile.seats.business * BUS_PAYLOAD_FACTOR + (float)_profile.seats.first * FIRST_PAYLOAD_FACTOR + (float)_profile.payload;
+		float loadRatio = load / (float)_profile.model.payload;
+		string labelText = load.ToString("0.##") + "/" + _profile.model.payload.ToString("0.##");
+		PayloadGauge.SetGaugeFill(loadRatio * 100f, labelText);
 	}
 
 	private void SetROI()

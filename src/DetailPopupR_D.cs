@@ -53,16 +53,16 @@ public class DetailPopupR_D : MonoBehaviour
 
         string str = API_AM_Info.IsSpeed ? " :time_irl:" : string.Empty;
 
-        double num = 0.0;
+        double nextStepPrice = 0.0;
         for (int i = 0; i < item.steps.Length; i++)
         {
             this.levelDescription[i].descriptionLabel.text = item.steps[i].details;
             this.levelDescription[i].descriptionLabel.width = (AMTools.IsHd ? 1080 : 540);
             this.levelDescription[i].toggleHighlight.SetActive(value: false);
             this.levelDescription[i].toggle.SetActive(value: false);
-            if (!item.steps[i].unlocked && num == 0.0)
+            if (!item.steps[i].unlocked && nextStepPrice == 0.0)
             {
-                num = item.steps[i].price;
+                nextStepPrice = item.steps[i].price;
                 var timeSpan = TimeSpan.FromSeconds(item.steps[i].duration);
                 if (timeSpan.TotalHours >= 24.0)
                 {
@@ -105,7 +105,7 @@ public class DetailPopupR_D : MonoBehaviour
             this.levelDescription[i].toggleHighlight.SetActive(value: false);
         }
 
-        this.priceLabel.text = AMTools.FormatNumberWithSeparator(num, false, false, false);
+        this.priceLabel.text = AMTools.FormatNumberWithSeparator(nextStepPrice, false, false, false);
         this.bluebarTrigger.onClick.Clear();
         SetLastLevelUnlocked(item);
     }
@@ -119,31 +119,31 @@ public class DetailPopupR_D : MonoBehaviour
         this.timeLabel.text = "-";
         this.descriptionLabel.GetComponent<UILabel>().text = item.description;
 
-        double num = 0.0;
-        for (int num2 = 0; num2 < item.steps.Length; num2++)
+        double nextStepPrice = 0.0;
+        for (int i = 0; i < item.steps.Length; i++)
         {
-            this.levelDescription[num2].descriptionLabel.text = item.steps[num2].details;
-            this.levelDescription[num2].descriptionLabel.width = (AMTools.IsHd ? 1080 : 540);
-            if (item.steps[num2].stepId.ToString() == stepId)
+            this.levelDescription[i].descriptionLabel.text = item.steps[i].details;
+            this.levelDescription[i].descriptionLabel.width = (AMTools.IsHd ? 1080 : 540);
+            if (item.steps[i].stepId.ToString() == stepId)
             {
-                this.levelDescription[num2].descriptionLabel.UpdateNGUIText();
-                Vector2 vector2 = NGUIText.CalculatePrintedSize(item.steps[num2].details);
-                this.levelDescription[num2].toggleHighlight.SetActive(value: true);
-                this.levelDescription[num2].toggleHighlight.GetComponent<UISprite>()
+                this.levelDescription[i].descriptionLabel.UpdateNGUIText();
+                Vector2 vector2 = NGUIText.CalculatePrintedSize(item.steps[i].details);
+                this.levelDescription[i].toggleHighlight.SetActive(value: true);
+                this.levelDescription[i].toggleHighlight.GetComponent<UISprite>()
                     .SetDimensions((int)vector2.x + (AMTools.IsHd ? 8 : 4), (int)vector2.y + (AMTools.IsHd ? 4 : 2));
             }
             else
             {
-                this.levelDescription[num2].toggleHighlight.SetActive(value: false);
+                this.levelDescription[i].toggleHighlight.SetActive(value: false);
             }
 
             string str = API_AM_Info.IsSpeed ? " :time_irl:" : string.Empty;
 
-            this.levelDescription[num2].toggle.SetActive(value: false);
-            if (!item.steps[num2].unlocked && num == 0.0)
+            this.levelDescription[i].toggle.SetActive(value: false);
+            if (!item.steps[i].unlocked && nextStepPrice == 0.0)
             {
-                num = item.steps[num2].price;
-                var timeSpan2 = TimeSpan.FromSeconds(item.steps[num2].duration);
+                nextStepPrice = item.steps[i].price;
+                var timeSpan2 = TimeSpan.FromSeconds(item.steps[i].duration);
                 if (timeSpan2.TotalHours >= 24.0)
                 {
                     switch (LocalizationManager.CurrentLanguage)
@@ -171,21 +171,21 @@ public class DetailPopupR_D : MonoBehaviour
                     this.timeLabel.text = string.Format("{0:00}H {1:00}M", timeSpan2.Hours, timeSpan2.Minutes) + str;
                 }
             }
-            else if (item.steps[num2].unlocked)
+            else if (item.steps[i].unlocked)
             {
-                this.levelDescription[num2].toggle.SetActive(value: true);
-                this.indexLastEventUnlocked = num2;
+                this.levelDescription[i].toggle.SetActive(value: true);
+                this.indexLastEventUnlocked = i;
             }
         }
 
-        for (int num2 = item.steps.Length; num2 < 4; num2++)
+        for (int i = item.steps.Length; i < 4; i++)
         {
-            this.levelDescription[num2].descriptionLabel.text = "";
-            this.levelDescription[num2].toggle.SetActive(value: false);
-            this.levelDescription[num2].toggleHighlight.SetActive(value: false);
+            this.levelDescription[i].descriptionLabel.text = "";
+            this.levelDescription[i].toggle.SetActive(value: false);
+            this.levelDescription[i].toggleHighlight.SetActive(value: false);
         }
 
-        this.priceLabel.text = AMTools.FormatNumberWithSeparator(num, false, false, false);
+        this.priceLabel.text = AMTools.FormatNumberWithSeparator(nextStepPrice, false, false, false);
         this.bluebarTrigger.onClick.Clear();
         SetLastLevelUnlocked(item);
     }

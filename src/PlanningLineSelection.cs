@@ -117,29 +117,29 @@ public class PlanningLineSelection : AMPopupStandard
 
 	private void InitLines(PLANNING.AircraftPlanning json)
 	{
-		int num = json.lines.Length;
-		_filter.savedContent = new List<SortableLinePlanning>(num);
+		int lineCount = json.lines.Length;
+		_filter.savedContent = new List<SortableLinePlanning>(lineCount);
 		_lineListEntries = new List<PlanningLineElement>(16);
 		_pageIndex = 0;
 		FooterSelectCountryButton.ClearCountries();
 		_lines = new List<LineInfoAgenda>();
-		int num2 = (int)(_currentDate.DayOfWeek - 1);
-		if (num2 == -1)
+		int dayIndex = (int)(_currentDate.DayOfWeek - 1);
+		if (dayIndex == -1)
 		{
-			num2 = 6;
+			dayIndex = 6;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < lineCount; i++)
 		{
 			LineInfoAgenda lineInfo = new LineInfoAgenda(json.lines[i]);
 			_lines.Add(lineInfo);
 			SortableLinePlanning sortableLinePlanning = new SortableLinePlanning(lineInfo);
-			sortableLinePlanning.currentDay = num2;
+			sortableLinePlanning.currentDay = dayIndex;
 			_filter.savedContent.Add(sortableLinePlanning);
 			FooterSelectCountryButton.AddCountry(lineInfo.idCountryDestination, lineInfo.nameCountryDestination);
 		}
 		FooterSelectCountryButton.UpdateFilterValues();
 		_loading = false;
-		if (num == 0)
+		if (lineCount == 0)
 		{
 			_buyLinePopup.SetActive(true);
 			return;
@@ -215,8 +215,8 @@ public class PlanningLineSelection : AMPopupStandard
 	{
 		if (!_loadingNextLines && _filteredLineItems != null)
 		{
-			float num = ((_currentListData.ListDisplayMode != 0) ? _currentListData.Grid.G_ScrollView.verticalScrollBar.value : _currentListData.Grid.G_ScrollView.horizontalScrollBar.value);
-			if (!(num < 0.8f) && 16 * (_pageIndex + 2) < _filteredLineItems.Length + 16)
+			float scrollValue = ((_currentListData.ListDisplayMode != 0) ? _currentListData.Grid.G_ScrollView.verticalScrollBar.value : _currentListData.Grid.G_ScrollView.horizontalScrollBar.value);
+			if (!(scrollValue < 0.8f) && 16 * (_pageIndex + 2) < _filteredLineItems.Length + 16)
 			{
 				_pageIndex++;
 				StartCoroutine(LoadNextLines());

@@ -78,8 +78,8 @@ public class PlanningWeeklyFlightLineElement : MonoBehaviour
 
 	private void DisplayLineAndAirportInfo()
 	{
-		string[] array = _line.name.Split(' ');
-		_lineNameLabel.text = array[array.Length - 1];
+		string[] nameParts = _line.name.Split(' ');
+		_lineNameLabel.text = nameParts[nameParts.Length - 1];
 		UILabel lineNameLabel = _lineNameLabel;
 		lineNameLabel.text = lineNameLabel.text + " - [FDF9C5FF]" + _line.cityEnd + "[-]";
 		_airportNameLabel.text = _line.airportName;
@@ -93,26 +93,26 @@ public class PlanningWeeklyFlightLineElement : MonoBehaviour
 
 	public void UpdateDemandInfo()
 	{
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
-		int num4 = 0;
+		float ecoCovered = 0f;
+		float firstCovered = 0f;
+		float businessCovered = 0f;
+		int cargoLeft = 0;
 		Demand demand = _line.demand;
 		foreach (Demand item in _line.remainingDemand)
 		{
-			num += 100f - (float)item.eco / (float)demand.eco * 100f;
-			num2 += 100f - (float)item.first / (float)demand.first * 100f;
-			num3 += 100f - (float)item.business / (float)demand.business * 100f;
-			num4 += item.cargo;
+			ecoCovered += 100f - (float)item.eco / (float)demand.eco * 100f;
+			firstCovered += 100f - (float)item.first / (float)demand.first * 100f;
+			businessCovered += 100f - (float)item.business / (float)demand.business * 100f;
+			cargoLeft += item.cargo;
 		}
-		num /= 7f;
-		num3 /= 7f;
-		num2 /= 7f;
+		ecoCovered /= 7f;
+		businessCovered /= 7f;
+		firstCovered /= 7f;
 		NumberFormatInfo nfi = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
 		nfi.PercentDecimalDigits = 0;
 		if (_line.demand.eco != 0)
 		{
-			DisplayDemandPercentage(_ecoWeaklyDemandLabel, num, nfi);
+			DisplayDemandPercentage(_ecoWeaklyDemandLabel, ecoCovered, nfi);
 		}
 		else
 		{
@@ -120,7 +120,7 @@ public class PlanningWeeklyFlightLineElement : MonoBehaviour
 		}
 		if (_line.demand.business != 0)
 		{
-			DisplayDemandPercentage(_businessWeaklyDemandLabel, num3, nfi);
+			DisplayDemandPercentage(_businessWeaklyDemandLabel, businessCovered, nfi);
 		}
 		else
 		{
@@ -128,7 +128,7 @@ public class PlanningWeeklyFlightLineElement : MonoBehaviour
 		}
 		if (_line.demand.first != 0)
 		{
-			DisplayDemandPercentage(_firstWeaklyDemandLabel, num2, nfi);
+			DisplayDemandPercentage(_firstWeaklyDemandLabel, firstCovered, nfi);
 		}
 		else
 		{
@@ -136,8 +136,8 @@ public class PlanningWeeklyFlightLineElement : MonoBehaviour
 		}
 		if (AirlineInfo.HasCargo)
 		{
-			_cargoWeaklyDemandLabel.text = num4 + " t";
-			_cargoWeaklyDemandLabel.color = ((num4 >= 0) ? AMColors.PositiveNumberColor : AMColors.NegativeNumberColor);
+			_cargoWeaklyDemandLabel.text = cargoLeft + " t";
+			_cargoWeaklyDemandLabel.color = ((cargoLeft >= 0) ? AMColors.PositiveNumberColor : AMColors.NegativeNumberColor);
 			_cargoContainer.SetActive(true);
 		}
 		else

@@ -104,21 +104,21 @@ public class TycoonRanking : AMPopupStandard
 
 	private int RankedAirlinesGrid_OnCustomSort(Transform x, Transform y)
 	{
-		RankReward component = x.GetComponent<RankReward>();
-		RankReward component2 = y.GetComponent<RankReward>();
-		if (component.firstID == component2.firstID)
+		RankReward xReward = x.GetComponent<RankReward>();
+		RankReward yReward = y.GetComponent<RankReward>();
+		if (xReward.firstID == yReward.firstID)
 		{
-			if (component.lastID == component2.lastID)
+			if (xReward.lastID == yReward.lastID)
 			{
 				return 0;
 			}
-			if (component2.firstID == component2.lastID)
+			if (yReward.firstID == yReward.lastID)
 			{
 				return -1;
 			}
 			return 1;
 		}
-		if (component.firstID <= component2.firstID)
+		if (xReward.firstID <= yReward.firstID)
 		{
 			return -1;
 		}
@@ -143,16 +143,16 @@ public class TycoonRanking : AMPopupStandard
 				bottomPage = result.paging.current;
 			}
 			pageCount = result.paging.pageCount;
-			int num = Mathf.FloorToInt(result.ranking.stars / 5f);
-			int num2 = result.ranking.stars % 5;
-			if (num2 == 0)
+			int starTier = Mathf.FloorToInt(result.ranking.stars / 5f);
+			int starCount = result.ranking.stars % 5;
+			if (starCount == 0)
 			{
-				num2 = 5;
-				num--;
+				starCount = 5;
+				starTier--;
 			}
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < starCount; i++)
 			{
-				switch (num)
+				switch (starTier)
 				{
 				case 0:
 					AirlineStars[i].spriteName = "Common_Star_Bronze";
@@ -200,20 +200,20 @@ public class TycoonRanking : AMPopupStandard
 			}
 			for (int j = 0; j < result.list.Length; j++)
 			{
-				bool flag = false;
+				bool isWinner = false;
 				for (int k = 0; k < ranks.Length; k++)
 				{
 					if (ranks[k].first <= result.list[j].rank && ranks[k].last >= result.list[j].rank)
 					{
-						flag = ranks[k].first == ranks[k].last;
-						if (!flag && ranks[k].first == result.list[j].rank)
+						isWinner = ranks[k].first == ranks[k].last;
+						if (!isWinner && ranks[k].first == result.list[j].rank)
 						{
 							NGUITools.AddChild(RankedAirlinesGrid.gameObject, RewardPrefab).GetComponent<RankReward>().Init(Array.Find(result.badges, (APIJSON.RANKINGTYCOONSEASON.Badge x) => x.id == k + 1), result.list[j].airline.gains, ranks[k].first, ranks[k].last);
 						}
 						break;
 					}
 				}
-				GameObject prefab = (flag ? RankedAirlineWinnerPrefab : RankedAirlinePrefab);
+				GameObject prefab = (isWinner ? RankedAirlineWinnerPrefab : RankedAirlinePrefab);
 				NGUITools.AddChild(RankedAirlinesGrid.gameObject, prefab).GetComponent<RankedTycoonSeasonPlayer>().Init(result.list[j], result.badges);
 			}
 			RankedAirlinesGrid.Reposition();
@@ -229,21 +229,21 @@ public class TycoonRanking : AMPopupStandard
 	{
 		if (!UpdateList)
 		{
-			bool flag = false;
+			bool found = false;
 			for (int i = 0; i < RankedAirlinesGrid.transform.childCount; i++)
 			{
 				if (RankedAirlinesGrid.transform.GetChild(i).GetComponent<RankedTycoonSeasonPlayer>() != null)
 				{
-					RankedTycoonSeasonPlayer component = RankedAirlinesGrid.transform.GetChild(i).GetComponent<RankedTycoonSeasonPlayer>();
-					if (component.myRankedPlayer.airline.id == API_AM_Info._id_player)
+					RankedTycoonSeasonPlayer player = RankedAirlinesGrid.transform.GetChild(i).GetComponent<RankedTycoonSeasonPlayer>();
+					if (player.myRankedPlayer.airline.id == API_AM_Info._id_player)
 					{
-						RankedAirlineListScrollView.MoveRelative(-component.transform.localPosition);
+						RankedAirlineListScrollView.MoveRelative(-player.transform.localPosition);
 						RankedAirlineListScrollView.RestrictWithinBounds(true);
-						flag = true;
+						found = true;
 					}
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
 				RankedAirlineListScrollView.MoveRelative(-RankedAirlinesGrid.transform.GetChild(0).localPosition);
 				RankedAirlineListScrollView.RestrictWithinBounds(true);
