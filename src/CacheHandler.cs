@@ -124,8 +124,8 @@ public class CacheHandler : MonoBehaviour
 		{
 			SQLiteAPIRow cachedTexture = rows[0];
 			texture = null;
-			string absolutePath = cachedTexture.FindData(API_AM_Info.FILE_NAME).ToString();
-			string fileName = PathHolder.SavePath + absolutePath;
+			string fileName = cachedTexture.FindData(API_AM_Info.FILE_NAME).ToString();
+			string absolutePath = PathHolder.SavePath + fileName;
 			texture = GetTextureFromCache(itemName, TextureFormat.ARGB32, true);
 
 			if (texture != null)

@@ -106,11 +106,11 @@ public class ModifyLinePriceGuidedTourLegacy : GuidedTourLegacy
         List<UIEventTrigger> manageTriggers = new List<UIEventTrigger>();
         foreach (var go in ligneListUpdater.lines)
         {
-            manageTriggers.Add(go.GetComponent<UIEventTrigger>());
-            ligneTriggers.Add(go.transform.Find("Gerer").GetComponent<UIEventTrigger>());
+            ligneTriggers.Add(go.GetComponent<UIEventTrigger>());
+            manageTriggers.Add(go.transform.Find("Gerer").GetComponent<UIEventTrigger>());
         }
-        StartCoroutine(SetNextRoutine(5, manageTriggers));
-        StartCoroutine(SetNextRoutine(4, ligneTriggers));
+        StartCoroutine(SetNextRoutine(5, ligneTriggers));
+        StartCoroutine(SetNextRoutine(4, manageTriggers));
     }
 
     private void ChooseManagementFees()

@@ -208,7 +208,7 @@ public class PlaneAgendaProgUpdater : AMPopup {
 
 	private IEnumerator CreatePlanes(AircraftsListResult aircraftPage) {
 		panelPlanes.GetComponent<UIPanel>().alpha = 0;
-		_lineNames = new Dictionary<int, string>();
+		_planeNames = new Dictionary<int, string>();
 
 		for (int i = 0; i < aircraftPage.aircrafts.Length; ++i) {
 			GameObject planePref;
@@ -229,7 +229,7 @@ public class PlaneAgendaProgUpdater : AMPopup {
 				EventDelegate OpenLigneListCallBack = new EventDelegate(planePref.GetComponent<PlaneAgendaInfo>(), "OpenLigneList");
 				EventDelegate.Add(planePref.GetComponent<UIEventTrigger>().onClick, OpenLigneListCallBack);
 			}
-			_lineNames.Add(i, aircraftPage.aircrafts[i].name);
+			_planeNames.Add(i, aircraftPage.aircrafts[i].name);
 			planes.Add(planePref);
 		}
 		(panelPlanes.transform.FindChild("Grid")).GetComponent<UIGrid>().sorting = UIGrid.Sorting.Custom;
@@ -374,7 +374,7 @@ public class PlaneAgendaProgUpdater : AMPopup {
 		List<int> idplaneschanged;
 
 		string entrytext = _btnList.transform.Find("Recherche/Closed").GetComponent<UIInput>().value;
-		idplaneschanged = AMTools.SearchAirportName(entrytext, _lineNames);
+		idplaneschanged = AMTools.SearchAirportName(entrytext, _planeNames);
 		for (int i = 0; i < planes.Count; ++i) {
 			GameObject plane = planes[i];
 			if (idplaneschanged.Contains(i) == true) {
@@ -466,7 +466,7 @@ public class PlaneAgendaProgUpdater : AMPopup {
 	
 	static PlaneAgendaProgUpdater		instance = null;
 	private bool 						_isChangingGrid = false;
-	private Dictionary<int, string>		_lineNames;
+	private Dictionary<int, string>		_planeNames;
 	public static bool					changingHub = false;
 	[SerializeField]
 	private GameObject					_womanPrefab;
