@@ -20,7 +20,6 @@ public class ResearchUpdater : AMPopup {
 
     SortedDictionary<float, int> steps;
 
-    private int currentValueSelected;
     private bool sendingBudget;
     private int nbSteps;
     private List<string> keyArray;

@@ -16,8 +16,6 @@ namespace Helper
         private IEnumerator _ramCacheLoadingRoutine;
         private static List<string> _currentTexturesBeingProcessed;
 
-        private bool _beingProcessed;
-
         private float _resizeFactor;
 
         public static WebTextureHelper Instantiate(string picturePath, UITexture uiTexture, OnApplyTextureHandler @delegate = null)
@@ -97,7 +95,6 @@ namespace Helper
             if (!_currentTexturesBeingProcessed.Contains(_textureData.name))
             {
                 _currentTexturesBeingProcessed.Add(_textureData.name);
-                _beingProcessed = true;
             }
 
             CacheHandler.OnTextureCached += OnTextureCached;
@@ -154,8 +151,6 @@ namespace Helper
                     _currentTexturesBeingProcessed.Remove(name);
                 }
             }
-
-            _beingProcessed = false;
         }
 
         private void OnTextureFailedToCache(string name)
@@ -170,8 +165,6 @@ namespace Helper
             {
                 _currentTexturesBeingProcessed.Remove(name);
             }
-
-            _beingProcessed = false;
         }
 
         private void ApplyTexture(Texture2D texture)
