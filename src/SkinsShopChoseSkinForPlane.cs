@@ -182,18 +182,18 @@ public class SkinsShopChoseSkinForPlane : MonoBehaviour
         {
             SkinsShopChoseAicraft skinsShopChoseAircraft = aircrafts[i].GetComponent<SkinsShopChoseAicraft>();
 
-            skinsShopChoseAircraft.SetState(selectAllToggle.value);
-
             // Change aircraft's state (selected)and add to the list
             if (selectAllToggle.value == true && skinsShopChoseAircraft.isSelected == false)
             {
                 idsSelected.Add(skinsShopChoseAircraft.playerAircraft.id);
             }
             // Change aircraft's state (unselected) and remove from the list
-            else if (aircrafts[i].GetComponent<SkinsShopChoseAicraft>().isSelected)
+            else if (selectAllToggle.value == false && aircrafts[i].GetComponent<SkinsShopChoseAicraft>().isSelected)
             {
                 idsSelected.Remove(skinsShopChoseAircraft.playerAircraft.id);
             }
+
+            skinsShopChoseAircraft.SetState(selectAllToggle.value);
         }
     }
 
