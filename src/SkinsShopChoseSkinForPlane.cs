@@ -260,7 +260,7 @@ public class SkinsShopChoseSkinForPlane : MonoBehaviour
                     this.updater._indicator = AMTools.SpawnLoadingPrefab(this.updater.PrefabLoading, this.gameObject, 1.0f, 11000, 0);
                 }
 
-                AM.API.SkinsShop.RequestAircraftsList(currentPage, this.updater.currentAircraft.aircraft.id);
+                AM.API.SkinsShop.RequestAircraftsList(currentPage, aircraftId);
             }
         }
     }
