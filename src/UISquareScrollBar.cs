@@ -416,7 +416,7 @@ public class UISquareScrollBar : MonoBehaviour
 
         if (currentMode == Mode.HORIZONTAL)
         {
-            if (isAbove)
+            if (!isAbove)
             {
                 newPos.x = finalPos.x + growWidth / 2f + offsetBetweenSquares * index + shrinkWidth * (index - 1) + shrinkWidth / 2f;
             }
