@@ -120,7 +120,7 @@ public class UISquareScrollBar : MonoBehaviour
     {
         if (currentMode == Mode.HORIZONTAL)
         {
-            scrollView.GetComponent<SpringPanel>().target.x = parent.transform.GetChild(currentStep).localPosition.x + offsetSnap.x;
+            scrollView.GetComponent<SpringPanel>().target.x = -parent.transform.GetChild(currentStep).localPosition.x + offsetSnap.x;
         }
         else
         {
