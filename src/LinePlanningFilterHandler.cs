@@ -20,6 +20,13 @@ public class LinePlanningFilterHandler : FilterHandler<SortableLinePlanning>
         FooterSelectDurationButton.OnDurationChanged -= OnDurationChanged;
     }
 
+    public override void RemoveListeners()
+    {
+        base.RemoveListeners();
+        FooterSelectCountryButton.OnCountryChanged -= OnCountryChanged;
+        FooterSelectDurationButton.OnDurationChanged -= OnDurationChanged;
+    }
+
     private void OnCountryChanged(int countryId)
     {
         if (_destinationCountryId == countryId)

@@ -272,6 +272,11 @@ public class PlanningLineSelection : AMPopupStandard
 		_filter.OnFilterChanged -= OnLineListChanged;
 	}
 
+	private void OnDestroy()
+	{
+		_filter.RemoveListeners();
+	}
+
 	public override void StartAfterReset()
 	{
 		FullScreenLoader.InfiniteLoader.StaticBeginLoading();

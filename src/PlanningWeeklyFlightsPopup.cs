@@ -85,6 +85,11 @@ public class PlanningWeeklyFlightsPopup : AMPopupStandard
         Footer.ShowFooter();
         CleanFooterButtonActions();
     }
+
+    private void OnDestroy()
+    {
+        _filter.RemoveListeners();
+    }
     
     private void CleanFooterButtonActions()
     {

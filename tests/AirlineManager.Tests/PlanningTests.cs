@@ -86,6 +86,39 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J16_LineList_ClosedAndOpenedAgain_OnlyTheOpenListFollowsTheCountryChosen()
+        {
+            using var game = TestGame.AtHome("planning");
+            game.ClickArea("Planning");
+            game.Wait(1f);
+            game.Click(game.PathOf("PlanningCat/PlannifierVolsButton"));
+            game.WaitFor("ItemPrefab/hubName  label  \"CDG - Paris\"");
+            game.Click(game.PathOf("ItemPrefab/button"));
+            const string aircraft = "AMPopupManager/Planning Aircraft Selection/G_GameObject/";
+            const string lines = "AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/";
+            game.WaitFor(aircraft + "1/_nameLabel");
+            game.Click(aircraft + "0");
+            game.WaitFor(lines + "0/_airportNameLabel  label  \"Nice Cote d'Azur\"");
+
+            // the first list's filter, then the list closed (back to the aircraft) and opened again
+            var closedList = game.Host.Find("AMPopupManager/Planning Line Selection")!.GetComponent<PlanningLineSelection>();
+            var closedFilter = (LinePlanningFilterHandler)typeof(PlanningLineSelection)
+                .GetField("_filter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(closedList)!;
+            int closedFilterRuns = 0;
+            closedFilter.OnFilterChanged += _ => closedFilterRuns++;
+            game.Key("Escape");
+            game.Wait(1f);
+            game.Click(aircraft + "0");
+            game.WaitFor(lines + "0/_airportNameLabel  label  \"Nice Cote d'Azur\"");
+
+            game.Click("Footer/buttonsParent/button/list");   // the footer's country list: France
+            game.Click("Footer/buttonsParent/button/list/items/0");
+            string screen = game.WaitFor("Footer/buttonsParent/button/label  label  \"France\"");
+            Assert.Contains(lines + "1/_airportNameLabel  label  \"Lyon Saint-Exupery\"", screen);   // the open list: France's lines
+            Assert.Equal(0, closedFilterRuns);   // the closed list's filter no longer follows the footer
+        }
+
+        [Fact]
         public void J16_AFlightDraggedOntoTheWeek_IsAddedAtTheHourAndDayWhereItIsDropped()
         {
             using var game = TestGame.AtHome("planning");
