@@ -56,10 +56,16 @@ public class AircraftPurchaseLiveryChoice : AMPopupStandard
         pageIndex = 0;
         selectedSkinID = -1;
         
+        filterHandler?.RemoveListeners();
         filterHandler = new SkinsFilterHandler {savedContent = new List<SortableSkin>()};
 
         RequestSkins(aircraftID);
 
+    }
+
+    private void OnDestroy()
+    {
+        filterHandler?.RemoveListeners();
     }
 
     private void RequestSkins(int aircraftID)

@@ -130,6 +130,11 @@ public class AircraftPurchaseModelChoice : AMPopupStandard
         FooterSelectLineButton.OnLoadLineFinished -= OnLineLoadedRequestFinished;
     }
 
+    private void OnDestroy()
+    {
+        _filterHandler.RemoveListeners();
+    }
+
     private static string GetAircraftCatTranslation(string cat)
     {
         switch (cat)

@@ -76,6 +76,13 @@ public class AircraftPurchaseModelFilterHandler : FilterHandler<SortableAircraft
         FooterSwitchAvailableAircraftButton.OnAvailableAircraftChanged -= OnAvailableAircraftChanged;
     }
 
+    public override void RemoveListeners()
+    {
+        base.RemoveListeners();
+        FooterSelectLineButton.OnLineChanged -= LineChanged;
+        FooterSwitchAvailableAircraftButton.OnAvailableAircraftChanged -= OnAvailableAircraftChanged;
+    }
+
     protected override List<SortableAircraftModel> FilterByCategory(List<SortableAircraftModel> content)
     {
         return new SelectingCategoryFilter<SortableAircraftModel>(categoryFilter).

@@ -304,6 +304,11 @@ public class AircraftsListMenu : AMPopupStandard
         RemoveListeners();
     }
 
+    private void OnDestroy()
+    {
+        _filter.RemoveListeners();
+    }
+
     public void AircraftSold(int id)
     {
         _filter.savedContent = _filter.savedContent.Where(aircraft => aircraft.GetID() != id).ToList();

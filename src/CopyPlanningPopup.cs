@@ -864,4 +864,9 @@ public class CopyPlanningPopup : AMPopupStandard
         AM.API.Aircrafts.OnAircraftsRequestFinished -= InitAircraftsCreation;
         base.Close();
     }
+
+    private void OnDestroy()
+    {
+        m_aircraftCopyFilterHandler.RemoveListeners();
+    }
 }

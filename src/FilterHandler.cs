@@ -57,6 +57,8 @@ public abstract class FilterHandler<T> where T : SortableContent
         FooterSearchButton.OnSearchChanged -= OnResearchChange;
         FooterSelectCategoryButton.OnCategoryChanged -= OnCategoryChange;
         FooterSelectFilterTypeButton.OnFilterTypeChanged -= OnFilterTypeChange;
+        // released: its finalizer would reset the shared category later, under the filter of a list opened since
+        System.GC.SuppressFinalize(this);
     }
 
     protected void OnResearchChange(string input)

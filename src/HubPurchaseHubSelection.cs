@@ -131,4 +131,9 @@ public class HubPurchaseHubSelection : AMPopupWithBigList<HubPurchaseHubElement,
 		AM.API.Hubs.OnHubToBuyRequestFinished += OnHubsLoaded;
 		RequestHub();
 	}
+
+	private void OnDestroy()
+	{
+		_filter.RemoveListeners();
+	}
 }

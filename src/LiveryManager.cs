@@ -94,6 +94,11 @@ public abstract class LiveryManager : AMPopupStandard
 		AM.API.SkinsShop.OnSkinsRequestFinished -= OnSkinsRequestFinished;
 	}
 
+	private void OnDestroy()
+	{
+		aircraftsResultsFilterHandler.RemoveListeners();
+	}
+
 	void OnFilterTypeChanged(int filterType)
 	{
 		switch (filterType)

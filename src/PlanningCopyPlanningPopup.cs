@@ -400,6 +400,11 @@ public class PlanningCopyPlanningPopup : AMPopupStandard
         _filter.OnFilterChanged -= OnAircraftsListChanged;
     }
 
+    private void OnDestroy()
+    {
+        _filter.RemoveListeners();
+    }
+
     #region public secondary peices methods
 
     /// <summary>

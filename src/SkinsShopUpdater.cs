@@ -1143,6 +1143,12 @@ public class SkinsShopUpdater : AMPopupStandard
 		AM.API.SkinsShop.OnRemoveSkinRequestFinished -= OnRemoveSkinFinished;
 	}
 
+	private void OnDestroy()
+	{
+		aircraftsResultsFilterHandler.RemoveListeners();
+		skinsFilterHandler.RemoveListeners();
+	}
+
 	public override void ReturnButtonUse()
 	{
 		AMPopupManager.ClosePopup();
