@@ -834,6 +834,8 @@ public class CopyPlanningPopup : AMPopupStandard
 
                             if ((int)t_value.day == j && t_value.routeID == info.lineID)
                             {
+                                var t_aircraft = filteredAircrafts.First(arg => arg.GetID() == entry.Key).AircraftCopyProfile;
+                                t_value.remainingDemand = t_value.remainingDemand - new Demand(t_aircraft.ecoSeats, t_aircraft.busSeats, t_aircraft.firstSeats, t_aircraft.payload) * 2;
                                 routeDemands[value] = t_value;
                                 break;
                             }
