@@ -16,6 +16,8 @@ public class SecretaryPicture : MonoBehaviour
 
     private void AirlineOnOnAirlineInfoRequestFinished(APIJSON.AIRLINE.Airline airline)
     {
+        if (airline.profile.id != API_AM_Info._id_player) return;   // another airline's profile
+
         string secretaryPicture = "";
 
         if (API_AM_Info.IsInTuto)

@@ -129,6 +129,26 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void J24_AnotherAirlinesProfile_LeavesMySecretaryPicture()
+        {
+            using var game = TestGame.AtHome("social");
+            var secretary = new UnityEngine.GameObject("Secretary");   // a screen's secretary picture, as its scene holds it
+            var texture = secretary.AddComponent<UITexture>();
+            secretary.AddComponent<SecretaryPicture>().SDSubFolderPath = "Secretary";
+            var mine = new UnityEngine.Texture2D(1, 1);
+            texture.mainTexture = mine;
+
+            game.Click(TestGame.HomePage + "ProfileButton");
+            game.Click("Profile/_rankingButton");
+            game.WaitFor("Profile/Ranking/G_GameObject/2/_name  label  \"Nordic Wings\"");
+            game.Click("Profile/Ranking/G_GameObject/2/_button");
+            game.WaitFor("Profile/OtherProfile/companyName  label  \"Nordic Wings\"");
+            game.Wait(0.2f);
+
+            Assert.Same(mine, texture.mainTexture);
+        }
+
+        [Fact]
         public void J24_ASecondReport_SendsItsOwnReasonAndARefusalShowsTheServersReason()
         {
             using var game = TestGame.AtHome("social");
