@@ -324,14 +324,14 @@ public class AircraftDetailUpdater : AMPopup {
 
                 #region Boutons Locales
 		child = this.venteAvion.transform.Find("Label");
-		if(AircraftInTheList.current!=null && AircraftInTheList.current.isRental){
+		if(this.currentAircraft.isRental){
 			child.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/Plane/Vente_Rendre/Label1");
 		}else{
 			child.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/Plane/Vente_Rendre/Label2");
 		}
 		
 		child = this.reconfigAvion.transform.Find("Label");
-		if(AircraftInTheList.current!=null && AircraftInTheList.current.isRental){
+		if(this.currentAircraft.isRental){
 			child.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/Plane/ReconfigurerRent/Label");
 		}else{
 			child.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/Plane/Reconfigurer/Label");
@@ -473,13 +473,13 @@ public class AircraftDetailUpdater : AMPopup {
 	public void OpenSellAircraft(){
 		this.sellPanel.GetComponent<TweenScale>().PlayForward();
 		string myConcat = string.Empty;
-		if(AircraftInTheList.current.isRental){
+		if(this.currentAircraft.isRental){
 			myConcat = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Action");
 		}else{
 			myConcat = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Action2");
 		}
-		myConcat = myConcat.Replace("#NAME",AircraftInTheList.current.planeName.text);
-		myConcat = myConcat.Replace("#PRICE",AMTools.FormatNumberWithSpace(AircraftInTheList.current.sellPrice));
+		myConcat = myConcat.Replace("#NAME",this.currentAircraft.model.name + " / " + this.currentAircraft.name);
+		myConcat = myConcat.Replace("#PRICE",AMTools.FormatNumberWithSpace(this.currentAircraft.isRental ? this.currentAircraft.guarantee : this.currentAircraft.sellPrice));
 		
 		this.sellPanel.transform.FindChild("Action").GetComponent<UILabel>().text = myConcat;
 		this.sellPanel.SetActive(true);
@@ -583,7 +583,7 @@ public class AircraftDetailUpdater : AMPopup {
 			GameObject error = this.sellPanel.transform.Find("ErrorConnection").gameObject;
 			this.sellPanel.transform.FindChild("Price").gameObject.SetActive(false);
 			this.sellPanel.transform.FindChild("Action").gameObject.SetActive(false);
-			if(AircraftInTheList.current.isRental){
+			if(this.currentAircraft.isRental){
 				error.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Error3");
 			}else{
 				error.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Error3");
@@ -595,7 +595,7 @@ public class AircraftDetailUpdater : AMPopup {
 			GameObject error = this.sellPanel.transform.Find("ErrorConnection").gameObject;
 			this.sellPanel.transform.FindChild("Price").gameObject.SetActive(false);
 			this.sellPanel.transform.FindChild("Action").gameObject.SetActive(false);
-			if(AircraftInTheList.current.isRental){
+			if(this.currentAircraft.isRental){
 				error.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Error3");
 			}else{
 				error.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Error3");
@@ -635,7 +635,7 @@ public class AircraftDetailUpdater : AMPopup {
 		child.GetComponent<UILabel>().text = this.aircraftAge + " " + I2.Loc.ScriptLocalization.Get("WeekDays/Month");
 		
 		child = this.venteAvion.transform.Find("Label");
-		if (AircraftInTheList.current != null && AircraftInTheList.current.isRental) {
+		if (this.currentAircraft != null && this.currentAircraft.isRental) {
 			child.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/Plane/Vente_Rendre/Label1");
 		} else {
 			child.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/Plane/Vente_Rendre/Label2");
@@ -645,14 +645,14 @@ public class AircraftDetailUpdater : AMPopup {
 		if (this.totalSieges != 0) child.GetComponent<UILabel>().text = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/Plane/Sieges").Replace("XXX",this.totalSieges.ToString());
 		
 		string myConcat = this.sellPanel.transform.FindChild("Action").GetComponent<UILabel>().text;
-		if (AircraftInTheList.current != null) {
-			if (AircraftInTheList.current.isRental) {
+		if (this.currentAircraft != null) {
+			if (this.currentAircraft.isRental) {
 				myConcat = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Action");
 			} else {
 				myConcat = I2.Loc.ScriptLocalization.Get("Popup/PopupDetailAvion/SellPanel/Action2");
 			}
-			myConcat = myConcat.Replace("#NAME", AircraftInTheList.current.planeName.text);
-			myConcat = myConcat.Replace("#PRICE", AMTools.FormatNumberWithSpace(AircraftInTheList.current.sellPrice));
+			myConcat = myConcat.Replace("#NAME", this.currentAircraft.model.name + " / " + this.currentAircraft.name);
+			myConcat = myConcat.Replace("#PRICE", AMTools.FormatNumberWithSpace(this.currentAircraft.isRental ? this.currentAircraft.guarantee : this.currentAircraft.sellPrice));
 		}
 
 		this.sellPanel.transform.FindChild("Action").GetComponent<UILabel>().text = myConcat;
