@@ -560,8 +560,6 @@ public class PlanningCopyPlanningPopup : AMPopupStandard
                         var route = routeDemands[j];
                         if ((int) route.Day == day && route.RouteId == flight.lineID)
                         {
-                            var aircraft = _selectedAircrafts[planning.Key].Aircraft;
-                            route.RemainingDemand = route.RemainingDemand - new Demand(aircraft.ecoSeats, aircraft.busSeats, aircraft.firstSeats, aircraft.payload) * 2;
                             routeDemands[j] = route;
                             break;
                         }
