@@ -95,7 +95,7 @@ public class API_Request
 	public void Abort()
 	{
 
-		if (request != null && !request.isDone)
+		if (request != null && (!request.isDone || TimeoutProcess != null)) // one that ended without a status still waits for its timeout's retry
 		{
 			myContext.StopCoroutine(TimeoutProcess);
 			request.Abort();

@@ -103,7 +103,7 @@ public class API_Response
 		Debug.Log("LoggingDownloadHandler :: CompleteContent - DOWNLOAD COMPLETE! " + myAPIRequest.request.responseCode + " MESSAGE : " + responseMessage);
 
 
-		if (myAPIRequest.TimeoutProcess != null)
+		if (myAPIRequest.TimeoutProcess != null && myAPIRequest.request.responseCode != 0) // no status: the timeout sends it once more, then fails
 		{
 			myAPIRequest.myContext.StopCoroutine(myAPIRequest.TimeoutProcess);
 		}

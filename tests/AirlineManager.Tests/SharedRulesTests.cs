@@ -133,6 +133,98 @@ namespace AirlineManager.Tests
         }
 
         [Fact]
+        public void RequestWithoutAnswerStatus_ConnectionRefused_FailsAfterItsRetry_AndTheErrorPopupsRetryReplaysIt()
+        {
+            using var game = TestGame.AtHome("rules");
+            game.Wait(2f);   // the home page's own requests are answered
+            // a game server gone: its port refuses the connection, the request ends without an HTTP status
+            var gone = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            gone.Start();
+            int port = ((System.Net.IPEndPoint)gone.LocalEndpoint).Port;
+            gone.Stop();
+            string rootUrl = API_AM_Info.ROOT_URL;
+            int failures = 0;
+            void OnFailed() => failures++;
+            // a screen's wiring: a failed request shows the connection-error popup that retries it
+            void ShowError() { if (failures == 1) ErrorPopup.DisplayConnectionError(() => AM.API.Finance.RequestResources()); }
+            AM.OnRequestFailed += OnFailed;
+            AM.OnRequestFailed += ShowError;
+            try
+            {
+                API_AM_Info.ROOT_URL = "http://127.0.0.1:" + port;
+                UnityEngine.Time.timeScale = 10f;   // API_Request.TIMEOUT is game time
+                float sent = UnityEngine.Time.time;
+                AM.API.Finance.RequestResources();
+
+                Assert.True(game.Host.Until(() => failures > 0, 15f), "the caller was never told of the failure");
+                Assert.True(UnityEngine.Time.time - sent >= 2 * API_Request.TIMEOUT);   // sent once more before failing
+                Assert.Contains("Retry", game.WaitFor("BaseTranslation/LostConnection"));
+                Assert.Equal(1, failures);
+
+                game.Click(game.PathOf("errorButton"));   // Retry
+
+                Assert.True(game.Host.Until(() => failures == 2, 15f), "the retried request never failed");
+                game.Wait(1f);
+                Assert.Equal(2, failures);   // each request fails once
+            }
+            finally
+            {
+                UnityEngine.Time.timeScale = 1f;
+                API_AM_Info.ROOT_URL = rootUrl;
+                AM.OnRequestFailed -= OnFailed;
+                AM.OnRequestFailed -= ShowError;
+            }
+        }
+
+        [Fact]
+        public void RequestWithoutAnswerStatus_ReplacedByANewerOne_IsNotSentAgain()
+        {
+            using var game = TestGame.AtHome("rules");
+            game.Wait(2f);   // the home page's own requests are answered
+            // a game server that answers the ping and every other request with a line that holds no HTTP status
+            var dropping = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            var received = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            dropping.Start();
+            _ = System.Threading.Tasks.Task.Run(async () =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using var client = await dropping.AcceptTcpClientAsync();
+                        var stream = client.GetStream();
+                        string line = await new System.IO.StreamReader(stream).ReadLineAsync() ?? "";
+                        received.Enqueue(line);
+                        string answer = line.Contains("/ping") ? "HTTP/1.1 200 OK\r\nContent-Length: 0\r\nConnection: close\r\n\r\n" : "no status\r\n\r\n";
+                        await stream.WriteAsync(System.Text.Encoding.ASCII.GetBytes(answer));
+                    }
+                }
+                catch (Exception) { }   // the listener stopped
+            });
+            string rootUrl = API_AM_Info.ROOT_URL;
+            try
+            {
+                API_AM_Info.ROOT_URL = "http://127.0.0.1:" + ((System.Net.IPEndPoint)dropping.LocalEndpoint).Port;
+                UnityEngine.Time.timeScale = 10f;   // API_Request.TIMEOUT is game time
+                AM.API.Aircrafts.RequestAircrafts();   // the fleet's first page: no status
+                Assert.True(game.Host.Until(() => received.Any(l => l.Contains("/aircrafts/1")), 10f), "no request: " + string.Join(" | ", received));
+                game.Wait(0.2f);
+
+                API_AM_Info.ROOT_URL = rootUrl;
+                AM.API.Aircrafts.RequestAircrafts(-1, "all", 2);   // the player turns to the second page: the first one's request ends
+                game.Wait(2 * API_Request.TIMEOUT + 5f);   // game time
+
+                Assert.Single(received, l => l.Contains("/aircrafts/"));   // the ended request is not sent once more
+            }
+            finally
+            {
+                UnityEngine.Time.timeScale = 1f;
+                API_AM_Info.ROOT_URL = rootUrl;
+                dropping.Stop();
+            }
+        }
+
+        [Fact]
         public void APopupTappedTwiceWhileAnotherOpens_OpensOnce()
         {
             using var game = TestGame.AtHome("fleet");
