@@ -367,7 +367,7 @@ public class BankEmprunt : AMPopup
         AM.API.Finance.OnSendMarketLoanFinished -= OnSendExpressLoanFinished;
         AM.API.Finance.OnSendExpressLoanFinished -= OnSendExpressLoanFinished;
         AM.API.User.OnBadConnection -= HandleOnBadExpressLoanConnection;
-        AM.API.User.OnBadConnection -= HandleOnBadExpressLoanConnection;
+        AM.API.User.OnBadConnection -= HandleOnBadMarketLoanConnection;
         _loading = false;
     }
 
@@ -552,7 +552,7 @@ public class BankEmprunt : AMPopup
         _loadingContainer = NGUITools.AddChild(_estim.gameObject, PrefabLoading);
         AM.API.Finance.OnSendMarketLoanFinished += OnSendExpressLoanFinished;
         AM.API.Finance.SendMarketLoan(_save.id.ToString(), _userPrice, _weekSelected, _purcent, _userTs);
-        AM.API.User.OnBadConnection += HandleOnBadExpressLoanConnection;
+        AM.API.User.OnBadConnection += HandleOnBadMarketLoanConnection;
     }
 
     #endregion
@@ -588,6 +588,7 @@ public class BankEmprunt : AMPopup
         MainRouter.TutoButton.tuto = null;
         AM.API.Finance.OnLoansRequestFinished -= _instance.OnSendExpressLoanFinished;
 		AM.API.User.OnBadConnection -= HandleOnBadExpressLoanConnection;
+		AM.API.User.OnBadConnection -= HandleOnBadMarketLoanConnection;
     }
 
 	void LocalizeEvent()
@@ -606,6 +607,23 @@ public class BankEmprunt : AMPopup
 			tablePop.Add("bankId", _save.id);
 			tablePop.Add("amount", _userPrice);
 			tablePop.Add("duration", _weekSelected);
+		}
+
+		pop.OpenError(tablePop);
+	}
+	void HandleOnBadMarketLoanConnection()
+	{
+
+		ErrorHandler pop = MainRouter.ErrorHandler;
+		System.Collections.Hashtable tablePop = new System.Collections.Hashtable();
+		if (!_refresh)
+		{
+			tablePop.Add("Request", "stockMarketLoan");
+			tablePop.Add("bankId", _save.id);
+			tablePop.Add("amount", _userPrice);
+			tablePop.Add("duration", _weekSelected);
+			tablePop.Add("growthRate", _purcent);
+			tablePop.Add("estimatedStructuralProfit", _userTs);
 		}
 
 		pop.OpenError(tablePop);
