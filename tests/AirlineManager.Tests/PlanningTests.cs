@@ -12,6 +12,14 @@ namespace AirlineManager.Tests
         // The Planning transition button, the first hub, the aircraft of that row, the latest line (CDG - NCE): its week
         static void OpenTheWeekOfNice(TestGame game, int aircraftRow)
         {
+            OpenTheLinesOf(game, aircraftRow);
+            game.Click("AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/0/PlanningButton");
+            game.WaitFor(Week + "_lineAndHubLabel  label  \"CDG - NCE\"");
+        }
+
+        // The Planning transition button, the first hub, the aircraft of that row: its line list
+        static void OpenTheLinesOf(TestGame game, int aircraftRow)
+        {
             game.ClickArea("Planning");
             game.Wait(1f);
             game.Click(game.PathOf("PlanningCat/PlannifierVolsButton"));
@@ -20,8 +28,6 @@ namespace AirlineManager.Tests
             game.WaitFor("AMPopupManager/Planning Aircraft Selection/G_GameObject/1/_nameLabel");
             game.Click("AMPopupManager/Planning Aircraft Selection/G_GameObject/" + aircraftRow);
             game.WaitFor("AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/0/_airportNameLabel  label  \"Nice Cote d'Azur\"");
-            game.Click("AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/0/PlanningButton");
-            game.WaitFor(Week + "_lineAndHubLabel  label  \"CDG - NCE\"");
         }
 
         [Fact]
@@ -89,16 +95,9 @@ namespace AirlineManager.Tests
         public void J16_LineList_ClosedAndOpenedAgain_OnlyTheOpenListFollowsTheCountryChosen()
         {
             using var game = TestGame.AtHome("planning");
-            game.ClickArea("Planning");
-            game.Wait(1f);
-            game.Click(game.PathOf("PlanningCat/PlannifierVolsButton"));
-            game.WaitFor("ItemPrefab/hubName  label  \"CDG - Paris\"");
-            game.Click(game.PathOf("ItemPrefab/button"));
             const string aircraft = "AMPopupManager/Planning Aircraft Selection/G_GameObject/";
             const string lines = "AMPopupManager/Planning Line Selection/ListData#1/G_GameObject/";
-            game.WaitFor(aircraft + "1/_nameLabel");
-            game.Click(aircraft + "0");
-            game.WaitFor(lines + "0/_airportNameLabel  label  \"Nice Cote d'Azur\"");
+            OpenTheLinesOf(game, 0);
 
             // the first list's filter, then the list closed (back to the aircraft) and opened again
             var closedList = game.Host.Find("AMPopupManager/Planning Line Selection")!.GetComponent<PlanningLineSelection>();
